@@ -1,0 +1,6 @@
+using Robust.Shared.Serialization.Manager.Attributes;
+
+namespace Content.Velrivo.Server.Achievements.Conditions;
+
+[DataDefinition]
+public sealed partial class PickpocketCondition : AchievementCondition;

@@ -1,0 +1,5 @@
+namespace Content.Velrivo.Server.Achievements.Conditions;
+
+public sealed partial class SingularityBustedCondition : AchievementCondition
+{
+}

@@ -1,0 +1,5 @@
+using Robust.Shared.Prototypes;
+
+namespace Content.Velrivo.Server.Achievements.Conditions;
+
+public sealed partial class SupermatterConsumedCondition : AchievementCondition;

@@ -1,0 +1,11 @@
+using Robust.Shared.GameObjects;
+using Robust.Shared.Serialization.Manager;
+using Robust.Shared.Serialization.Manager.Definition;
+using Robust.Shared.Serialization.Markdown.Mapping;
+using Robust.Shared.Serialization.Markdown.Validation;
+using Robust.Shared.Serialization.Markdown.Value;
+using Robust.Shared.ViewVariables;
+
+namespace Content.Velrivo.Server.Achievements.Conditions;
+
+public sealed partial class WeldDoorCondition : AchievementCondition;

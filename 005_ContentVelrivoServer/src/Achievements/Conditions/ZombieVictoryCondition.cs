@@ -1,0 +1,3 @@
+namespace Content.Velrivo.Server.Achievements.Conditions;
+
+public sealed partial class ZombieVictoryCondition : AchievementCondition;

@@ -1,0 +1,16 @@
+using Robust.Shared.Analyzers;
+using Robust.Shared.GameObjects;
+using Robust.Shared.Serialization.Manager.Attributes;
+
+namespace Content.Velrivo.Server.Shadowling.Rules
+{
+    [RegisterComponent, Access(typeof(ShadowlingRuleSystem))]
+    public sealed partial class ShadowlingRuleComponent : Component
+    {
+        /// <summary>
+        /// Only ShadowlingRuleSystem may change this; DataField lets data files preset it.
+        /// </summary>
+        [DataField]
+        public ShadowlingWinCondition WinCondition;
+   }
+}

@@ -1,0 +1,19 @@
+using Content.Velrivo.Server.Singularity.Systems;
+using Content.Velrivo.Shared.Singularity.Components;
+using Robust.Shared.Analyzers;
+using Robust.Shared.GameObjects;
+using Robust.Shared.Serialization;
+using Robust.Shared.Serialization.Manager.Attributes;
+
+namespace Content.Velrivo.Server.Singularity;
+
+[RegisterComponent, Access(typeof(RadCollectorSignalSystem))]
+public sealed partial class RadCollectorSignalComponent : Component
+{
+    /// <summary>
+    /// Collector state last recorded, used to detect changes; prototypes or saved data can preset
+    /// it.
+    /// </summary>
+    [DataField]
+    public RadCollectorState LastState;
+}

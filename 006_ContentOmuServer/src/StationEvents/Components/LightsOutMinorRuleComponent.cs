@@ -1,0 +1,27 @@
+using Content.Omu.Server.StationEvents.Events;
+using Content.Server.Lightning;
+using Content.Shared.StationEvents.Components;
+using Robust.Shared.GameObjects;
+using Robust.Shared.Prototypes;
+using Robust.Shared.Serialization.Manager.Attributes;
+
+namespace Content.Omu.Server.StationEvents.Components;
+
+/// <summary>
+/// Attached to a <see cref="Content.Server.StationEvents.Components.StationEventComponent"/> to specify how
+/// likely lights are to be damaged.
+/// </summary>
+[RegisterComponent]
+[Access(typeof(LightsOutMinorRule))]
+public sealed partial class LightsOutMinorRuleComponent : LightsOutRuleComponent
+{
+    /// <summary>
+    /// Replaces the base rule's damage chance for this event, as a probability.
+    /// </summary>
+    public override float DamageProbability { get; set; } = 0.6f;
+
+    /// <summary>
+    /// Starts empty rather than null, so entries can be added without a null check.
+    /// </summary>
+    public List<EntityUid> AllLights = new();
+}

@@ -1,0 +1,5 @@
+using Content.Shared.Actions;
+
+namespace Content.Omu.Shared.MansusMob;
+
+public sealed partial class MansusScreechEvent : InstantActionEvent;

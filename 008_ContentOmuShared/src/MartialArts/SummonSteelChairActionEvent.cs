@@ -1,0 +1,5 @@
+using Content.Shared.Actions;
+
+namespace Content.Omu.Shared.MartialArts;
+
+public sealed partial class SummonSteelChairActionEvent : InstantActionEvent;

@@ -1,0 +1,8 @@
+using Content.Velrivo.Shared.Changeling.Components.Abilities;
+using Content.Shared.DoAfter;
+using Robust.Shared.Serialization;
+
+namespace Content.Velrivo.Shared.Changeling.Actions;
+
+[Serializable, NetSerializable]
+public sealed partial class AbsorbDNADoAfterEvent : SimpleDoAfterEvent;

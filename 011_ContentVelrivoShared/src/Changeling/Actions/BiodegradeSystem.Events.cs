@@ -1,0 +1,5 @@
+using Content.Shared.Actions;
+
+namespace Content.Velrivo.Shared.Changeling.Actions;
+
+public sealed partial class ActionBiodegradeEvent : InstantActionEvent;

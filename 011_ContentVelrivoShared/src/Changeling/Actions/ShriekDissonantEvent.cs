@@ -1,0 +1,6 @@
+using Content.Shared.Actions;
+
+namespace Content.Velrivo.Shared.Changeling.Actions;
+
+
+public sealed partial class ShriekDissonantEvent : InstantActionEvent;

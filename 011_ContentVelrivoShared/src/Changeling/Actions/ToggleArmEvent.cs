@@ -1,0 +1,13 @@
+using Content.Shared.Actions;
+using Robust.Shared.Serialization;
+
+namespace Content.Velrivo.Shared.Changeling.Actions;
+
+[Serializable, NetSerializable]
+public sealed partial class ToggleArmbladeEvent : InstantActionEvent;
+
+[Serializable, NetSerializable]
+public sealed partial class ToggleArmHammerEvent : InstantActionEvent;
+
+[Serializable, NetSerializable]
+public sealed partial class ToggleArmClawEvent : InstantActionEvent;

@@ -1,0 +1,7 @@
+using Content.Shared.DoAfter;
+using Robust.Shared.Serialization;
+
+namespace Content.Velrivo.Shared.CrewMonitoring;
+
+[Serializable, NetSerializable]
+public sealed partial class CrewMonitorScanningDoAfterEvent : SimpleDoAfterEvent;

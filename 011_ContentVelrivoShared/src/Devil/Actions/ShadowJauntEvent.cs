@@ -1,0 +1,5 @@
+using Content.Shared.Actions;
+
+namespace Content.Velrivo.Shared.Devil.Actions;
+
+public sealed partial class ShadowJauntEvent : InstantActionEvent;

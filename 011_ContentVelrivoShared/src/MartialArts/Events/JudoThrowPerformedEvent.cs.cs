@@ -1,0 +1,10 @@
+using Robust.Shared.Serialization;
+using Robust.Shared.Serialization.Manager.Attributes;
+
+namespace Content.Velrivo.Shared.MartialArts.Events;
+
+/// <summary>
+///     Ditto, but for JudoThrow
+/// </summary>
+[Serializable, NetSerializable, DataDefinition]
+public sealed partial class JudoThrowPerformedEvent : EntityEventArgs;

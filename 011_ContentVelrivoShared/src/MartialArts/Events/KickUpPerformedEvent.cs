@@ -1,0 +1,3 @@
+namespace Content.Velrivo.Shared.MartialArts.Events;
+
+public sealed partial class KickUpPerformedEvent : BaseCapoeiraEvent;

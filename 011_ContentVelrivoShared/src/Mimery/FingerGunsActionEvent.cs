@@ -1,0 +1,5 @@
+using Content.Shared.Magic.Events;
+
+namespace Content.Velrivo.Shared.Mimery;
+
+public sealed partial class FingerGunsActionEvent : ProjectileSpellEvent;

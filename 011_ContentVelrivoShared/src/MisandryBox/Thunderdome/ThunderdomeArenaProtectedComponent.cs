@@ -1,0 +1,4 @@
+namespace Content.Velrivo.Shared.MisandryBox.Thunderdome;
+
+[RegisterComponent]
+public sealed partial class ThunderdomeArenaProtectedComponent : Component;

@@ -1,0 +1,4 @@
+namespace Content.Velrivo.Shared.MobCall;
+
+[RegisterComponent]
+public sealed partial class MobCallableComponent : Component;

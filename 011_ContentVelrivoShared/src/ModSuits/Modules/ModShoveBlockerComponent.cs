@@ -1,0 +1,9 @@
+using Robust.Shared.GameStates;
+
+namespace Content.Velrivo.Shared.ModSuits.Modules;
+
+[RegisterComponent, NetworkedComponent]
+public sealed partial class ModShoveBlockerComponent : Component
+{
+
+}

@@ -1,0 +1,7 @@
+using Content.Shared.Roles.Components;
+using Robust.Shared.Serialization;
+
+namespace Content.Velrivo.Shared.Pirates.Roles;
+
+[RegisterComponent]
+public sealed partial class PirateRoleComponent : BaseMindRoleComponent;

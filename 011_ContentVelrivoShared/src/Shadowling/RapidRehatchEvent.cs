@@ -1,0 +1,8 @@
+using Content.Shared.Actions;
+using Robust.Shared.Serialization;
+
+namespace Content.Velrivo.Shared.Shadowling;
+
+
+[Serializable, NetSerializable]
+public sealed partial class RapidRehatchEvent : InstantActionEvent;

@@ -1,0 +1,7 @@
+using Content.Shared.DoAfter;
+using Robust.Shared.Serialization;
+
+namespace Content.Velrivo.Shared.Vehicles.Clowncar;
+
+[NetSerializable, Serializable]
+public sealed partial class ClownCarOpenTrunkDoAfterEvent : SimpleDoAfterEvent;

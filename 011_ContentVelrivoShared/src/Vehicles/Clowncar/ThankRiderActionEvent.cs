@@ -1,0 +1,5 @@
+using Content.Shared.Actions;
+
+namespace Content.Velrivo.Shared.Vehicles.Clowncar;
+
+public sealed partial class ThankRiderActionEvent : InstantActionEvent;

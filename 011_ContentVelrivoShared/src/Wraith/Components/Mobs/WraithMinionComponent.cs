@@ -1,0 +1,6 @@
+using Robust.Shared.GameObjects;
+
+namespace Content.Velrivo.Shared.Wraith.Components.Mobs;
+
+[RegisterComponent]
+public sealed partial class WraithMinionComponent : Component;

@@ -1,0 +1,5 @@
+using Content.Shared.Actions;
+
+namespace Content.Velrivo.Shared.Wraith.Events;
+
+public sealed partial class DefileEvent : EntityTargetActionEvent;

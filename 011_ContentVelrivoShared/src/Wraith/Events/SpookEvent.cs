@@ -1,0 +1,6 @@
+using System.Numerics;
+using Content.Shared.Actions;
+
+namespace Content.Velrivo.Shared.Wraith.Events;
+
+public sealed partial class SpookEvent : WorldTargetActionEvent;

@@ -1,0 +1,7 @@
+using Robust.Shared.Serialization;
+using Content.Shared.DoAfter;
+
+namespace Content.Velrivo.Shared.Xenobiology;
+
+[Serializable, NetSerializable]
+public sealed partial class SlimeLatchDoAfterEvent : SimpleDoAfterEvent;

@@ -1,0 +1,6 @@
+using Robust.Shared.GameStates;
+
+namespace Content.Velrivo.Shared.Xenomorph;
+
+[RegisterComponent, NetworkedComponent]
+public sealed partial class ShowXenoLarvaInfectionIconComponent : Component;
