@@ -325,7 +325,7 @@ namespace SDL3
 		/// </summary>
 		[LibraryImport("SDL3")]
 		[UnmanagedCallConv(CallConvs = [typeof(CallConvCdecl)])]
-		public static partial SDL_bool SDL_GetSensorData(IntPtr sensor, [MarshalUsing(typeof(SpanMarshaller<float, float>))] Span<float> data, int num_values);
+		public static partial SDL_bool SDL_GetSensorData(IntPtr sensor, [MarshalUsing(typeof(SpanMarshaller<,>))] Span<float> data, int num_values);
 		
 
 		/// <summary>

@@ -1,0 +1,202 @@
+using System.Collections.Concurrent;
+using System.Reflection;
+using Content.Server.Administration.Managers;
+using Robust.Server.Player;
+using Robust.Shared.Configuration;
+using Robust.Shared.Console;
+using Robust.Shared.ContentPack;
+using Robust.Shared.GameObjects;
+using Robust.Shared.IoC;
+using Robust.Shared.Localization;
+using Robust.Shared.Log;
+using Robust.Shared.Map;
+using Robust.Shared.Network;
+using Robust.Shared.Player;
+using Robust.Shared.Prototypes;
+using Robust.Shared.Random;
+using Robust.Shared.Serialization.Manager;
+using Robust.Shared.Timing;
+
+namespace Content.Host;
+
+/// <summary>
+/// The server: boots the engine with the content assembly, runs the tick loop and the console.
+/// The program and the tests start it the same way, through <see cref="Boot"/>.
+/// </summary>
+public sealed class ServerHost
+{
+    public DependencyCollection Dependencies { get; private set; } = default!;
+    public ModLoader Mods { get; } = new();
+    public EntitySystemManager Systems { get; private set; } = default!;
+    public EntityManager Entities { get; private set; } = default!;
+    public ConsoleHost Console { get; private set; } = default!;
+    public IPrototypeManager Prototypes { get; private set; } = default!;
+    public GameTiming Timing { get; private set; } = default!;
+    public MapId DefaultMap { get; private set; }
+    public bool Running { get; private set; }
+
+    private readonly ConcurrentQueue<string> _input = new();
+    private ISawmill _log = default!;
+
+    /// <summary>The assemblies that hold game code: the engine's own and the content's.</summary>
+    public static readonly Assembly[] Assemblies =
+    [
+        typeof(IEntityManager).Assembly,
+        typeof(Content.Omu.Shared.Entry.EntryPoint).Assembly,
+    ];
+
+    /// <summary>Reads <c>--cvar name=value</c> pairs from the command line.</summary>
+    public static ServerHost Boot(string[] args)
+    {
+        var host = new ServerHost();
+        host.Start(args);
+        return host;
+    }
+
+    private void Start(string[] args)
+    {
+        Dependencies = IoCManager.InitThread();
+        RegisterEngine();
+        RegisterContent();
+
+        var config = (ConfigurationManager) Dependencies.Resolve<IConfigurationManager>();
+        foreach (var assembly in Assemblies)
+            config.LoadCVarsFromAssembly(assembly);
+        for (var i = 0; i + 1 < args.Length; i++)
+        {
+            if (args[i] == "--cvar" && args[i + 1].Split('=', 2) is [var name, var value])
+                config.OverrideDefault(name, value);
+        }
+
+        _log = Dependencies.Resolve<ILogManager>().GetSawmill("host");
+
+        // Content registers its own services in PreInit, before the graph is built.
+        foreach (var assembly in Assemblies.Skip(1))
+            Mods.LoadGameAssembly(assembly);
+        Mods.BroadcastRunLevel(ModRunLevel.PreInit);
+        Dependencies.BuildGraph();
+
+        var factory = Dependencies.Resolve<IComponentFactory>();
+        foreach (var assembly in Assemblies)
+            factory.RegisterTypes(assembly);
+
+        Prototypes = Dependencies.Resolve<IPrototypeManager>();
+        ((PrototypeManager) Prototypes).Initialize(Assemblies);
+        ((PrototypeManager) Prototypes).LoadDirectory(FindResources("Prototypes"));
+
+        Mods.BroadcastRunLevel(ModRunLevel.Init);
+
+        Entities = (EntityManager) Dependencies.Resolve<IEntityManager>();
+        Systems = (EntitySystemManager) Dependencies.Resolve<IEntitySystemManager>();
+        Systems.Initialize(Assemblies, Dependencies);
+
+        Console = (ConsoleHost) Dependencies.Resolve<IConsoleHost>();
+        Console.GroupController = Dependencies.Resolve<IAdminManager>() as IConGroupControllerImplementation;
+        foreach (var assembly in Assemblies.Skip(1))
+            Console.LoadCommands(assembly, Dependencies);
+        Console.RegisterCommand("quit", "Stops the server.", "quit", (_, _, _) => Running = false);
+
+        Mods.BroadcastRunLevel(ModRunLevel.PostInit);
+
+        Entities.System<SharedMapSystem>().CreateMap(out var mapId);
+        DefaultMap = mapId;
+        Timing = (GameTiming) Dependencies.Resolve<IGameTiming>();
+        Running = true;
+
+        _log.Info($"Loaded {Mods.EntryPoints.Count} entry points: {string.Join(", ", Mods.EntryPoints.Select(e => e.GetType().FullName))}");
+        _log.Info($"Created {Systems.AllSystems.Count} systems: {string.Join(", ", Systems.AllSystems.Select(s => s.GetType().Name).Order())}");
+        var kinds = Prototypes.GetPrototypeKinds().Select(k => $"{k} {Prototypes.EnumeratePrototypes(Prototypes.GetKindType(k)).Count()}");
+        _log.Info($"Loaded prototypes: {string.Join(", ", kinds)}");
+        _log.Info($"Registered {Console.AvailableCommands.Count} commands: {string.Join(", ", Console.AvailableCommands.Keys.Order())}");
+        _log.Info($"Default map {DefaultMap} ready; ticking at {Timing.TickRate} per second.");
+    }
+
+    private void RegisterEngine()
+    {
+        // Config and logging are wanted before the graph is built.
+        IoCManager.RegisterInstance<ILogManager>(new LogManager());
+        IoCManager.RegisterInstance<IConfigurationManager>(new ConfigurationManager());
+        IoCManager.Register<IGameTiming, GameTiming>();
+        IoCManager.Register<IRobustRandom, RobustRandom>();
+        IoCManager.Register<ILocalizationManager, LocalizationManager>();
+        IoCManager.Register<INetManager, ServerNetManager>();
+        IoCManager.Register<IComponentFactory, ComponentFactory>();
+        IoCManager.Register<ISerializationManager, SerializationManager>();
+        IoCManager.Register<IPrototypeManager, PrototypeManager>();
+        IoCManager.Register<IEntityManager, EntityManager>();
+        IoCManager.Register<IEntitySystemManager, EntitySystemManager>();
+        IoCManager.Register<IConsoleHost, ConsoleHost>();
+        IoCManager.Register<IPlayerManager, PlayerManager>();
+        IoCManager.Register<ISharedPlayerManager, PlayerManager>();
+        IoCManager.Register<INetworkOutbox, PlayerManager>();
+    }
+
+    /// <summary>The base game's and the forks' server managers.</summary>
+    private void RegisterContent()
+    {
+        IoCManager.Register<IAdminManager, AdminManager>();
+    }
+
+    /// <summary>Resources/ is found from the program's folder upwards, or from the working folder.</summary>
+    public static string FindResources(string sub)
+    {
+        foreach (var start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+        {
+            for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+            {
+                var path = Path.Combine(dir.FullName, "Resources", sub);
+                if (Directory.Exists(path))
+                    return path;
+            }
+        }
+
+        throw new DirectoryNotFoundException($"Resources/{sub} not found above {AppContext.BaseDirectory}");
+    }
+
+    /// <summary>One tick: time advances, systems update, queued deletions happen, typed commands run.</summary>
+    public void Tick()
+    {
+        Timing.AdvanceTick();
+        Mods.BroadcastUpdate(ModUpdateLevel.PreEngine, Timing.FrameTime);
+        Systems.TickUpdate(Timing.FrameTime);
+        Mods.BroadcastUpdate(ModUpdateLevel.PostEngine, Timing.FrameTime);
+        Entities.CullDeletionQueue();
+        while (Running && _input.TryDequeue(out var line))
+            Console.ExecuteCommand(line);
+    }
+
+    /// <summary>Ticks 30 times a second, reading console commands from the input until quit or its end.</summary>
+    public void Run(TextReader input)
+    {
+        var ended = false;
+        var reader = new Thread(() =>
+        {
+            while (input.ReadLine() is { } line)
+                _input.Enqueue(line);
+            ended = true;
+        }) { IsBackground = true };
+        reader.Start();
+
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (Running)
+        {
+            var inputDone = ended;
+            Tick();
+            if (inputDone && _input.IsEmpty)
+                break;
+            var wait = Timing.CurTime - Timing.TickPeriod - clock.Elapsed;
+            if (wait > TimeSpan.Zero)
+                Thread.Sleep(wait);
+        }
+
+        Shutdown();
+    }
+
+    public void Shutdown()
+    {
+        Running = false;
+        Mods.Shutdown();
+        Systems.Shutdown();
+        _log.Info("Server stopped.");
+    }
+}

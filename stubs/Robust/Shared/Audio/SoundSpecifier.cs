@@ -1,0 +1,66 @@
+// Stand-in for the engine's sound references: Robust.Shared.Audio.SoundSpecifier and AudioParams.
+using Robust.Shared.Serialization;
+using Robust.Shared.Serialization.Manager.Attributes;
+
+namespace Robust.Shared.Audio;
+
+[Serializable, NetSerializable, DataDefinition]
+public partial record struct AudioParams
+{
+    public static readonly AudioParams Default = new();
+
+    [DataField] public float Volume { get; set; }
+    [DataField] public float Pitch { get; set; } = 1f;
+    [DataField] public float? Variation { get; set; }
+
+    public AudioParams() { }
+
+    public AudioParams(float volume, float pitch = 1f, float? variation = null)
+    {
+        Volume = volume;
+        Pitch = pitch;
+        Variation = variation;
+    }
+
+    public AudioParams WithVolume(float volume) => this with { Volume = volume };
+    public AudioParams WithPitch(float pitch) => this with { Pitch = pitch };
+    public AudioParams WithVariation(float? variation) => this with { Variation = variation };
+}
+
+/// <summary>
+/// A sound to play. YAML: a plain path gives a <see cref="SoundPathSpecifier"/>; a mapping with
+/// <c>path</c> or <c>collection</c>, and optional <c>params</c>, gives the matching kind.
+/// </summary>
+[Serializable, NetSerializable]
+public abstract class SoundSpecifier
+{
+    public AudioParams Params { get; set; } = AudioParams.Default;
+}
+
+[Serializable, NetSerializable]
+public sealed class SoundPathSpecifier : SoundSpecifier
+{
+    public string Path { get; }
+
+    public SoundPathSpecifier(string path, AudioParams? @params = null)
+    {
+        Path = path;
+        Params = @params ?? AudioParams.Default;
+    }
+
+    public override string ToString() => $"SoundPathSpecifier({Path})";
+}
+
+[Serializable, NetSerializable]
+public sealed class SoundCollectionSpecifier : SoundSpecifier
+{
+    public string Collection { get; }
+
+    public SoundCollectionSpecifier(string collection, AudioParams? @params = null)
+    {
+        Collection = collection;
+        Params = @params ?? AudioParams.Default;
+    }
+
+    public override string ToString() => $"SoundCollectionSpecifier({Collection})";
+}

@@ -1,0 +1,151 @@
+// Stand-in for the engine's map and transform systems: Robust.Shared.GameObjects. Positions without physics or grids.
+using System.Diagnostics.CodeAnalysis;
+using System.Numerics;
+using Robust.Shared.IoC;
+using Robust.Shared.Map;
+
+namespace Robust.Shared.GameObjects;
+
+public class SharedMapSystem : EntitySystem
+{
+    private readonly Dictionary<MapId, EntityUid> _maps = new();
+    private int _nextMapId = 1;
+
+    public IEnumerable<MapId> GetAllMapIds() => _maps.Keys;
+
+    public EntityUid CreateMap(out MapId mapId, bool runMapInit = true)
+    {
+        mapId = new MapId(_nextMapId++);
+        var uid = EntityManager.CreateEntityUninitialized(null, MapCoordinates.Nullspace);
+        var map = AddComp<MapComponent>(uid);
+        map.MapId = mapId;
+        _maps[mapId] = uid;
+        var xform = Transform(uid);
+        xform.MapID = mapId;
+        xform.MapUid = uid;
+        MetaData(uid).EntityName = $"map {mapId}";
+        EntityManager.InitializeAndStartEntity(uid, false);
+        if (runMapInit)
+            InitializeMap(mapId);
+        return uid;
+    }
+
+    public EntityUid CreateMap(bool runMapInit = true) => CreateMap(out _, runMapInit);
+
+    public bool MapExists(MapId mapId) => _maps.ContainsKey(mapId);
+
+    public bool TryGetMap(MapId mapId, [NotNullWhen(true)] out EntityUid? uid)
+    {
+        uid = _maps.TryGetValue(mapId, out var u) && Exists(u) ? u : null;
+        return uid != null;
+    }
+
+    public EntityUid GetMap(MapId mapId) => TryGetMap(mapId, out var uid) ? uid.Value : throw new ArgumentException($"No map {mapId}");
+
+    /// <summary>Nullspace counts as initialised: what spawns there is map-initialised at once.</summary>
+    public bool IsInitialized(MapId mapId)
+        => mapId == MapId.Nullspace || TryGetMap(mapId, out var uid) && Comp<MapComponent>(uid.Value).MapInitialized;
+
+    public void InitializeMap(MapId mapId)
+    {
+        var uid = GetMap(mapId);
+        var map = Comp<MapComponent>(uid);
+        if (map.MapInitialized)
+            return;
+        map.MapInitialized = true;
+        foreach (var ent in EntityManager.GetEntities().Where(e => Transform(e).MapID == mapId).ToList())
+            EntityManager.RunMapInit(ent);
+    }
+
+    public void DeleteMap(MapId mapId)
+    {
+        if (_maps.Remove(mapId, out var uid))
+            Del(uid);
+    }
+}
+
+public class SharedTransformSystem : EntitySystem
+{
+    public void SetCoordinates(EntityUid uid, EntityCoordinates coordinates)
+    {
+        var xform = Transform(uid);
+        Detach(uid, xform);
+        if (!Exists(coordinates.EntityId))
+        {
+            xform.LocalPosition = coordinates.Position;
+            return;
+        }
+
+        var parent = Transform(coordinates.EntityId);
+        xform.ParentUid = coordinates.EntityId;
+        xform.LocalPosition = coordinates.Position;
+        parent.Children.Add(uid);
+        SetMap(uid, xform, parent.MapID, parent.MapUid);
+    }
+
+    private void SetMap(EntityUid uid, TransformComponent xform, MapId mapId, EntityUid? mapUid)
+    {
+        xform.MapID = mapId;
+        xform.MapUid = mapUid;
+        foreach (var child in xform.Children)
+            SetMap(child, Transform(child), mapId, mapUid);
+    }
+
+    /// <summary>Takes the entity off its parent, into nullspace.</summary>
+    public void Detach(EntityUid uid, TransformComponent xform)
+    {
+        if (Exists(xform.ParentUid))
+            Transform(xform.ParentUid).Children.Remove(uid);
+        xform.ParentUid = EntityUid.Invalid;
+        if (!HasComp<MapComponent>(uid))
+            SetMap(uid, xform, MapId.Nullspace, null);
+    }
+
+    public Vector2 GetWorldPosition(EntityUid uid)
+    {
+        var xform = Transform(uid);
+        var pos = xform.LocalPosition;
+        for (var parent = xform.ParentUid; Exists(parent) && !HasComp<MapComponent>(parent); parent = Transform(parent).ParentUid)
+            pos += Transform(parent).LocalPosition;
+        return pos;
+    }
+
+    public Vector2 GetWorldPosition(TransformComponent xform) => GetWorldPosition(xform.Owner);
+
+    public MapCoordinates GetMapCoordinates(EntityUid uid) => new(GetWorldPosition(uid), Transform(uid).MapID);
+
+    public MapCoordinates GetMapCoordinates(TransformComponent xform) => GetMapCoordinates(xform.Owner);
+
+    public MapCoordinates ToMapCoordinates(EntityCoordinates coordinates)
+    {
+        if (!Exists(coordinates.EntityId))
+            return new MapCoordinates(coordinates.Position, MapId.Nullspace);
+        var parent = GetMapCoordinates(coordinates.EntityId);
+        var offset = HasComp<MapComponent>(coordinates.EntityId) ? Vector2.Zero : parent.Position;
+        return new MapCoordinates(offset + coordinates.Position, parent.MapId);
+    }
+
+    public EntityUid? GetParentUid(EntityUid uid) => Transform(uid).ParentUid is { Valid: true } p ? p : null;
+
+    public bool InRange(EntityCoordinates a, EntityCoordinates b, float range)
+    {
+        var ma = ToMapCoordinates(a);
+        var mb = ToMapCoordinates(b);
+        return ma.MapId == mb.MapId && ma.MapId != MapId.Nullspace && (ma.Position - mb.Position).Length() <= range;
+    }
+
+    public bool InRange(EntityUid a, EntityUid b, float range)
+    {
+        var ma = GetMapCoordinates(a);
+        var mb = GetMapCoordinates(b);
+        return ma.MapId == mb.MapId && ma.MapId != MapId.Nullspace && (ma.Position - mb.Position).Length() <= range;
+    }
+}
+
+public sealed class MetaDataSystem : EntitySystem
+{
+    public void SetEntityName(EntityUid uid, string name, MetaDataComponent? meta = null) => (meta ?? MetaData(uid)).EntityName = name;
+
+    public void SetEntityDescription(EntityUid uid, string description, MetaDataComponent? meta = null)
+        => (meta ?? MetaData(uid)).EntityDescription = description;
+}

@@ -1,0 +1,41 @@
+// Stand-in for the engine's localization: Robust.Shared.Localization. Gives the id with its arguments after it.
+using System.Globalization;
+
+namespace Robust.Shared.Localization;
+
+[Serializable]
+public readonly record struct LocId(string Id)
+{
+    public static implicit operator string(LocId id) => id.Id;
+    public static implicit operator LocId(string id) => new(id);
+    public override string ToString() => Id;
+}
+
+public interface ILocalizationManager
+{
+    string GetString(string id, params (string, object)[] args);
+    bool HasString(string id);
+}
+
+public sealed class LocalizationManager : ILocalizationManager
+{
+    public string GetString(string id, params (string, object)[] args) => Loc.Format(id, args);
+
+    /// <summary>No translation files are loaded, so no id has a text of its own.</summary>
+    public bool HasString(string id) => false;
+}
+
+public static class Loc
+{
+    public static string GetString(string id) => id;
+
+    public static string GetString(string id, params (string, object)[] args) => Format(id, args);
+
+    internal static string Format(string id, (string, object)[] args)
+    {
+        if (args.Length == 0)
+            return id;
+        var parts = args.Select(a => $"{a.Item1}: {Convert.ToString(a.Item2, CultureInfo.InvariantCulture)}");
+        return $"{id} ({string.Join(", ", parts)})";
+    }
+}

@@ -1,0 +1,71 @@
+// Stand-in for the engine's maths types: Robust.Shared.Maths.
+using System.Globalization;
+using System.Numerics;
+
+namespace Robust.Shared.Maths;
+
+[Serializable]
+public readonly record struct Vector2i(int X, int Y)
+{
+    public static readonly Vector2i Zero = new(0, 0);
+    public static Vector2i operator +(Vector2i a, Vector2i b) => new(a.X + b.X, a.Y + b.Y);
+    public static Vector2i operator -(Vector2i a, Vector2i b) => new(a.X - b.X, a.Y - b.Y);
+    public static implicit operator Vector2(Vector2i v) => new(v.X, v.Y);
+}
+
+[Serializable]
+public readonly record struct Color(float R, float G, float B, float A = 1f)
+{
+    public static readonly Color White = new(1f, 1f, 1f);
+    public static readonly Color Black = new(0f, 0f, 0f);
+    public static readonly Color Red = new(1f, 0f, 0f);
+    public static readonly Color Green = new(0f, 1f, 0f);
+    public static readonly Color Blue = new(0f, 0f, 1f);
+    public static readonly Color Transparent = new(0f, 0f, 0f, 0f);
+
+    /// <summary>Reads #RRGGBB or #RRGGBBAA (the # may be left out).</summary>
+    public static Color FromHex(ReadOnlySpan<char> hex, Color? fallback = null)
+    {
+        var text = hex.TrimStart('#');
+        if ((text.Length == 6 || text.Length == 8) && uint.TryParse(text, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var value))
+        {
+            if (text.Length == 6)
+                value = (value << 8) | 0xFF;
+            return new Color((value >> 24 & 0xFF) / 255f, (value >> 16 & 0xFF) / 255f, (value >> 8 & 0xFF) / 255f, (value & 0xFF) / 255f);
+        }
+
+        return fallback ?? throw new FormatException($"Invalid color {hex}");
+    }
+
+    public string ToHex()
+    {
+        static int Byte(float f) => (int) MathF.Round(Math.Clamp(f, 0f, 1f) * 255f);
+        return $"#{Byte(R):X2}{Byte(G):X2}{Byte(B):X2}{Byte(A):X2}";
+    }
+
+    public Color WithAlpha(float alpha) => this with { A = alpha };
+}
+
+/// <summary>An angle in radians.</summary>
+[Serializable]
+public readonly record struct Angle(double Theta)
+{
+    public static readonly Angle Zero = new(0);
+
+    public static Angle FromDegrees(double degrees) => new(degrees * Math.PI / 180.0);
+
+    public double Degrees => Theta * 180.0 / Math.PI;
+
+    public Vector2 RotateVec(Vector2 vec)
+    {
+        var (sin, cos) = Math.SinCos(Theta);
+        return new Vector2((float) (cos * vec.X - sin * vec.Y), (float) (sin * vec.X + cos * vec.Y));
+    }
+
+    public Vector2 ToVec() => RotateVec(Vector2.UnitX);
+
+    public static Angle operator +(Angle a, Angle b) => new(a.Theta + b.Theta);
+    public static Angle operator -(Angle a, Angle b) => new(a.Theta - b.Theta);
+    public static implicit operator Angle(double theta) => new(theta);
+    public static implicit operator double(Angle angle) => angle.Theta;
+}

@@ -1,0 +1,41 @@
+// Stand-in for the engine's entity prototype: Robust.Shared.Prototypes.EntityPrototype and ComponentRegistry.
+using Robust.Shared.Serialization.Manager.Attributes;
+using YamlDotNet.RepresentationModel;
+
+namespace Robust.Shared.Prototypes;
+
+[Prototype("entity")]
+public sealed class EntityPrototype : IPrototype, IInheritingPrototype
+{
+    [IdDataField]
+    public string ID { get; private set; } = default!;
+
+    [DataField]
+    public string Name { get; private set; } = "";
+
+    [DataField]
+    public string Description { get; private set; } = "";
+
+    [ParentDataField]
+    public string[]? Parents { get; private set; }
+
+    [AbstractDataField]
+    public bool Abstract { get; private set; }
+
+    /// <summary>YAML: a sequence of mappings, each with <c>type: ComponentName</c>; parents' entries are merged in.</summary>
+    [DataField]
+    public ComponentRegistry Components { get; private set; } = new();
+
+    public override string ToString() => $"EntityPrototype({ID})";
+
+    /// <param name="Mapping">The component's YAML mapping (with its <c>type</c> key), merged with the parents'.</param>
+    public sealed record ComponentRegistryEntry(YamlMappingNode Mapping);
+}
+
+/// <summary>Component name (as written after <c>type:</c>) to its YAML.</summary>
+public sealed class ComponentRegistry : Dictionary<string, EntityPrototype.ComponentRegistryEntry>
+{
+    public ComponentRegistry() { }
+
+    public ComponentRegistry(IDictionary<string, EntityPrototype.ComponentRegistryEntry> entries) : base(entries) { }
+}
