@@ -251,48 +251,42 @@ public sealed class EntityManager : IEntityManager
             _byType[type] = byType = new Dictionary<EntityUid, IComponent>();
         byType[uid] = comp;
 
-        comp.LifeStage = ComponentLifeStage.Adding;
-        var add = new ComponentAdd();
-        Bus.RaiseComponentEvent(uid, comp, ref add);
-        comp.LifeStage = ComponentLifeStage.Added;
+        RaiseStage<ComponentAdd>(uid, comp, ComponentLifeStage.Adding, ComponentLifeStage.Added);
+    }
+
+    /// <summary>Raises one lifecycle event on the component, with its stage set during and after it.</summary>
+    private void RaiseStage<T>(EntityUid uid, IComponent comp, ComponentLifeStage during, ComponentLifeStage after) where T : new()
+    {
+        comp.LifeStage = during;
+        var ev = new T();
+        Bus.RaiseComponentEvent(uid, comp, ref ev);
+        comp.LifeStage = after;
     }
 
     private void InitComponent(EntityUid uid, IComponent comp)
     {
-        if (comp.LifeStage != ComponentLifeStage.Added)
-            return;
-        comp.LifeStage = ComponentLifeStage.Initializing;
-        var init = new ComponentInit();
-        Bus.RaiseComponentEvent(uid, comp, ref init);
-        comp.LifeStage = ComponentLifeStage.Initialized;
+        if (comp.LifeStage == ComponentLifeStage.Added)
+            RaiseStage<ComponentInit>(uid, comp, ComponentLifeStage.Initializing, ComponentLifeStage.Initialized);
     }
 
     private void StartComponent(EntityUid uid, IComponent comp)
     {
-        if (comp.LifeStage != ComponentLifeStage.Initialized)
-            return;
-        comp.LifeStage = ComponentLifeStage.Starting;
-        var startup = new ComponentStartup();
-        Bus.RaiseComponentEvent(uid, comp, ref startup);
-        comp.LifeStage = ComponentLifeStage.Running;
+        if (comp.LifeStage == ComponentLifeStage.Initialized)
+            RaiseStage<ComponentStartup>(uid, comp, ComponentLifeStage.Starting, ComponentLifeStage.Running);
+    }
+
+    private void ShutdownComponent(EntityUid uid, IComponent comp)
+    {
+        if (comp.Running)
+            RaiseStage<ComponentShutdown>(uid, comp, ComponentLifeStage.Stopping, ComponentLifeStage.Stopped);
     }
 
     private void ShutdownAndRemove(EntityUid uid, IComponent comp)
     {
         if (comp.LifeStage >= ComponentLifeStage.Removing)
             return;
-        if (comp.Running)
-        {
-            comp.LifeStage = ComponentLifeStage.Stopping;
-            var shutdown = new ComponentShutdown();
-            Bus.RaiseComponentEvent(uid, comp, ref shutdown);
-            comp.LifeStage = ComponentLifeStage.Stopped;
-        }
-
-        comp.LifeStage = ComponentLifeStage.Removing;
-        var remove = new ComponentRemove();
-        Bus.RaiseComponentEvent(uid, comp, ref remove);
-        comp.LifeStage = ComponentLifeStage.Deleted;
+        ShutdownComponent(uid, comp);
+        RaiseStage<ComponentRemove>(uid, comp, ComponentLifeStage.Removing, ComponentLifeStage.Deleted);
         _entities[uid].Remove(comp.GetType());
         _byType[comp.GetType()].Remove(uid);
     }
@@ -360,14 +354,7 @@ public sealed class EntityManager : IEntityManager
     {
         if (!TryGetComponent<T>(uid, out var comp))
             return false;
-        if (comp.Running)
-        {
-            comp.LifeStage = ComponentLifeStage.Stopping;
-            var shutdown = new ComponentShutdown();
-            Bus.RaiseComponentEvent(uid, comp, ref shutdown);
-            comp.LifeStage = ComponentLifeStage.Stopped;
-        }
-
+        ShutdownComponent(uid, comp);
         _removeQueue.Add((uid, comp));
         return true;
     }
