@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.Reflection;
 using Content.Server.Administration.Managers;
+using Content.Server.Database;
 using Robust.Server.Player;
 using Robust.Shared.Configuration;
 using Robust.Shared.Console;
@@ -43,6 +44,7 @@ public sealed class ServerHost
     [
         typeof(IEntityManager).Assembly,
         typeof(Content.Omu.Shared.Entry.EntryPoint).Assembly,
+        typeof(IServerDbManager).Assembly,
     ];
 
     /// <summary>Reads <c>--cvar name=value</c> pairs from the command line.</summary>
@@ -98,6 +100,9 @@ public sealed class ServerHost
 
         Mods.BroadcastRunLevel(ModRunLevel.PostInit);
 
+        Dependencies.Resolve<IServerDbManager>().Init();
+        Dependencies.Resolve<UserDbDataManager>().Initialize();
+
         Entities.System<SharedMapSystem>().CreateMap(out var mapId);
         DefaultMap = mapId;
         Timing = (GameTiming) Dependencies.Resolve<IGameTiming>();
@@ -135,6 +140,8 @@ public sealed class ServerHost
     private void RegisterContent()
     {
         IoCManager.Register<IAdminManager, AdminManager>();
+        IoCManager.Register<IServerDbManager, ServerDbManager>();
+        IoCManager.Register<UserDbDataManager>();
     }
 
     /// <summary>Resources/ is found from the program's folder upwards, or from the working folder.</summary>

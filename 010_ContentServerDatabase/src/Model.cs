@@ -11,7 +11,55 @@ using Microsoft.Extensions.Logging;
 
 namespace Content.Server.Database
 {
+    #region Players
+
+    public sealed class Player
+    {
+        [Key]
+        public Guid UserId { get; set; }
+
+        public int? YautjaRank { get; set; }
+    }
+
+    [Table("antag_weights")]
+    public sealed class AntagWeight
+    {
+        public int Id { get; set; }
+
+        public int ZenvazoCoinsBalance { get; set; }
+    }
+    #endregion
+
+    #region Profiles
+
+    public sealed class Profile
+    {
+        public int Id { get; set; }
+
+        public bool Synthetic { get; set; }
+
+        public string? Platoon { get; set; }
+
+        public string? TtsVoice { get; set; }
+    }
+
+    public sealed class ProfileBasicSkill
+    {
+        public int Id { get; set; }
+    }
+
+    public sealed class ProfileEasySkill
+    {
+        public int Id { get; set; }
+    }
+    #endregion
+
     #region Polls
+
+    public sealed class Poll
+    {
+        public int Id { get; set; }
+    }
 
     /// <summary>
     /// Marks that a poll has been seen by a player.

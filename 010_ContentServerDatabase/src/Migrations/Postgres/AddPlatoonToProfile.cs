@@ -10,5 +10,22 @@ namespace Content.Server.Database.Migrations.Postgres
     [Migration("20260717032516_AddPlatoonToProfile")]
     public partial class AddPlatoonToProfile : Migration
     {
+        /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.AddColumn<string>(
+                name: "platoon",
+                table: "profile",
+                type: "text",
+                nullable: true);
+        }
+
+        /// <inheritdoc />
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropColumn(
+                name: "platoon",
+                table: "profile");
+        }
     }
 }

@@ -6,6 +6,8 @@ using Microsoft.EntityFrameworkCore.Metadata;
 
 namespace Content.Server.Database.Migrations.Postgres
 {
+    [DbContext(typeof(PostgresServerDbContext))]
+    [Migration("20260726000000_YautjaRank")]
     public partial class YautjaRank : Migration
     {
         /// <summary>
@@ -13,5 +15,23 @@ namespace Content.Server.Database.Migrations.Postgres
         /// reflection.
         /// </summary>
         public YautjaRank() : base() { }
+
+        /// <inheritdoc />
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.AddColumn<int>(
+                name: "yautja_rank",
+                table: "player",
+                type: "integer",
+                nullable: true);
+        }
+
+        /// <inheritdoc />
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropColumn(
+                name: "yautja_rank",
+                table: "player");
+        }
     }
 }
