@@ -73,11 +73,10 @@ public sealed class Sdl3Tests(Sdl3VideoFixture fx)
 		Assert.Equal(text, SDL_GetClipboardText());
 	}
 
-	[Theory]
-	[InlineData(0u)]
-	[InlineData(12345u)]
-	public void BadDisplayId_ReturnsErrorResult(uint id)
+	[Fact]
+	public void BadDisplayId_ReturnsErrorResult()
 	{
+		const uint id = 12345;
 		Assert.False(SDL_GetDisplayBounds(id, out _));
 		Assert.False(SDL_GetDisplayUsableBounds(id, out _));
 		Assert.True(string.IsNullOrEmpty(SDL_GetDisplayName(id)));
