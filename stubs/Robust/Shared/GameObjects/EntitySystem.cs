@@ -89,11 +89,6 @@ public abstract partial class EntitySystem : IEntitySystem
     protected void SubscribeNetworkEvent<T>(EntitySessionEventHandler<T> handler, Type[]? before = null, Type[]? after = null) where T : notnull
         => Bus.SubscribeNetwork(typeof(T), (msg, args) => handler((T) msg, args));
 
-    protected void SubscribeAllEvent<T>(EntitySessionEventHandler<T> handler, Type[]? before = null, Type[]? after = null) where T : notnull
-    {
-        SubscribeNetworkEvent(handler, before, after);
-    }
-
     /// <summary>Subscribes the methods marked with the subscription attributes; derived systems add their own after base.</summary>
     public virtual void AutoSubscriptions()
     {

@@ -64,7 +64,7 @@ public sealed class EntityEventBus(EntityManager entityManager) : IEventBus
     {
         if (!dict.TryGetValue(evType, out var list))
             dict[evType] = list = new SubList();
-        if (sub.CompType != null && list.Items.Any(s => s.CompType == sub.CompType && s.Owner == sub.Owner && dict == _directed))
+        if (sub.CompType != null && list.Items.Any(s => s.CompType == sub.CompType && s.Owner == sub.Owner))
             throw new InvalidOperationException($"Duplicate subscription of {sub.Owner.Name} to {sub.CompType.Name}/{evType.Name}");
         list.Items.Add(sub);
         list.Dirty = true;
