@@ -22,7 +22,7 @@ public sealed class ActivateBuffOnWearSystem : EntitySystem
             return;
 
         buffComp.Active = !comp.Invert;
-        Dirty(ent, comp);
+        Dirty(ent, buffComp);
     }
 
     private void OnUnequip(EntityUid ent, ActivateBuffOnWearComponent comp, GotUnequippedEvent args)
@@ -31,6 +31,6 @@ public sealed class ActivateBuffOnWearSystem : EntitySystem
             return;
 
         buffComp.Active = comp.Invert;
-        Dirty(ent, comp);
+        Dirty(ent, buffComp);
     }
 }

@@ -27,7 +27,7 @@ public sealed class ActivateBuffOnWieldSystem : EntitySystem
             return;
 
         buffComp.Active = !comp.Invert;
-        Dirty(ent, comp);
+        Dirty(ent, buffComp);
     }
 
     private void OnUnwield(EntityUid ent, ActivateBuffOnWieldComponent comp, ItemUnwieldedEvent args)
@@ -39,6 +39,6 @@ public sealed class ActivateBuffOnWieldSystem : EntitySystem
             return;
 
         buffComp.Active = comp.Invert;
-        Dirty(ent, comp);
+        Dirty(ent, buffComp);
     }
 }

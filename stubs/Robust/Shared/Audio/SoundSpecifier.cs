@@ -1,4 +1,4 @@
-// Stand-in for the engine's sound references: Robust.Shared.Audio.SoundSpecifier and AudioParams.
+// Stand-in for the engine's sound references and audio presets: Robust.Shared.Audio.
 using Robust.Shared.Serialization;
 using Robust.Shared.Serialization.Manager.Attributes;
 
@@ -63,4 +63,11 @@ public sealed class SoundCollectionSpecifier : SoundSpecifier
     }
 
     public override string ToString() => $"SoundCollectionSpecifier({Collection})";
+}
+
+[Robust.Shared.Prototypes.Prototype]
+public sealed partial class AudioPresetPrototype : Robust.Shared.Prototypes.IPrototype
+{
+    [IdDataField]
+    public string ID { get; private set; } = default!;
 }

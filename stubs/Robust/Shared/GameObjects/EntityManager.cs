@@ -212,7 +212,11 @@ public sealed class EntityManager : IEntityManager
             DeleteEntity(child);
         System<SharedTransformSystem>().Detach(uid.Value, xform);
 
-        foreach (var comp in _entities[uid.Value].Values.ToArray())
+        // Every component shuts down before any is removed; the metadata goes last.
+        var comps = _entities[uid.Value].Values.OrderBy(c => c is MetaDataComponent).ToArray();
+        foreach (var comp in comps)
+            ShutdownComponent(uid.Value, comp);
+        foreach (var comp in comps)
             ShutdownAndRemove(uid.Value, comp);
         meta.EntityLifeStage = EntityLifeStage.Deleted;
         _entities.Remove(uid.Value);

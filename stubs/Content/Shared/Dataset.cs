@@ -1,0 +1,11 @@
+// Stand-in for the base game's datasets: Content.Shared.Dataset.
+using Robust.Shared.Prototypes;
+
+namespace Content.Shared.Dataset;
+
+[Prototype]
+public sealed partial class LocalizedDatasetPrototype : IPrototype
+{
+    [IdDataField]
+    public string ID { get; private set; } = default!;
+}

@@ -1,0 +1,87 @@
+// Stand-in for the base game's hands: Content.Shared.Hands.
+using Content.Shared.Hands.Components;
+using Robust.Shared.Map;
+
+namespace Content.Shared.Hands.Components
+{
+    [RegisterComponent]
+    public sealed partial class HandsComponent : Component
+    {
+        /// <summary>The hands' names, in order.</summary>
+        [DataField]
+        public List<string> SortedHands = new();
+
+        /// <summary>What each hand holds.</summary>
+        [ViewVariables]
+        public Dictionary<string, EntityUid?> Hands = new();
+    }
+}
+
+namespace Content.Shared.Hands.EntitySystems
+{
+    public class SharedHandsSystem : EntitySystem
+    {
+        [Dependency] private readonly SharedTransformSystem _transform = default!;
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            SubscribeLocalEvent<HandsComponent, ComponentInit>(OnInit);
+        }
+
+        private void OnInit(Entity<HandsComponent> ent, ref ComponentInit args)
+        {
+            foreach (var hand in ent.Comp.SortedHands)
+                ent.Comp.Hands.TryAdd(hand, null);
+        }
+
+        public bool IsHolding(Entity<HandsComponent?> ent, EntityUid? entity, out string? inHand)
+        {
+            inHand = null;
+            var hands = ent.Comp;
+            if (entity == null || !Resolve(ent, ref hands, false))
+                return false;
+            foreach (var (hand, held) in hands.Hands)
+            {
+                if (held == entity)
+                {
+                    inHand = hand;
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        public bool TryGetEmptyHand(Entity<HandsComponent?> ent, out string? emptyHand)
+        {
+            emptyHand = null;
+            var hands = ent.Comp;
+            if (!Resolve(ent, ref hands, false))
+                return false;
+            foreach (var hand in hands.SortedHands)
+            {
+                if (hands.Hands.GetValueOrDefault(hand) is not { } held || !Exists(held))
+                {
+                    emptyHand = hand;
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>Puts the entity in the first empty hand; it then moves with the holder.</summary>
+        public bool TryPickupAnyHand(EntityUid uid, EntityUid entity, bool checkActionBlocker = true,
+            bool animateUser = false, bool animate = true, HandsComponent? handsComp = null)
+        {
+            if (!Resolve(uid, ref handsComp, false) || !Exists(entity) ||
+                !TryGetEmptyHand((uid, handsComp), out var hand))
+                return false;
+            handsComp.Hands[hand!] = entity;
+            _transform.SetCoordinates(entity, new EntityCoordinates(uid, System.Numerics.Vector2.Zero));
+            Dirty(uid, handsComp);
+            return true;
+        }
+    }
+}

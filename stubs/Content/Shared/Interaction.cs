@@ -1,0 +1,10 @@
+// Stand-in for the base game's interaction events: Content.Shared.Interaction.
+namespace Content.Shared.Interaction;
+
+/// <summary>Raised on a user that activates something in the world, such as a bot's click on a target.</summary>
+public sealed class UserActivateInWorldEvent(EntityUid user, EntityUid target, bool complex) : HandledEntityEventArgs
+{
+    public EntityUid User { get; } = user;
+    public EntityUid Target { get; } = target;
+    public bool Complex { get; } = complex;
+}
