@@ -161,6 +161,9 @@ public sealed class OmuSharedTests : IDisposable
     {
         var (wrestler, item, action) = Wrestler();
         Assert.Contains(action, Ents.GetComponent<ActionsComponent>(wrestler).Actions);
+        var inHands = new GetItemActionsEvent(Sys<SharedActionsSystem>(), item, wrestler, true);
+        Ents.RaiseLocalEvent(item, inHands);
+        Assert.Empty(inHands.Actions);
         var shouts = new List<string>();
         Ents.Bus.SubscribeDirected(typeof(OmuSharedTests), typeof(MetaDataComponent),
             (EntityUid _, IComponent? _, ref WrestlingCatchphraseEvent ev) => shouts.Add(ev.Message), null, null);
