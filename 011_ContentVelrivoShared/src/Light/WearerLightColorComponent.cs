@@ -1,6 +1,5 @@
 namespace Content.Velrivo.Shared.Light;
 
-using System.ComponentModel;
 using Content.Shared.Humanoid.Prototypes;
 using Robust.Shared.Analyzers;
 using Robust.Shared.GameObjects;

@@ -9,6 +9,8 @@ namespace Content.Velrivo.Shared.Particles;
 [DataRecord]
 public partial record struct ColorCurveKey
 {
+    public ColorCurveKey() { }
+
     /// <summary>
     /// Required, so every color key must give its own place on the curve.
     /// </summary>
@@ -22,6 +24,8 @@ public partial record struct ColorCurveKey
 [DataRecord]
 public partial record struct Vector2CurveKey
 {
+    public Vector2CurveKey() { }
+
     [DataField(required: true)]
     public float Time { get; private set; } = 0f;
 
@@ -32,6 +36,8 @@ public partial record struct Vector2CurveKey
 [DataRecord]
 public partial record struct ParticleBurstData
 {
+    public ParticleBurstData() { }
+
     /// <summary>
     /// Optional; a burst entry without a time fires at zero.
     /// </summary>

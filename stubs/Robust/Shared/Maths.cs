@@ -52,6 +52,13 @@ public readonly record struct Angle(double Theta)
 {
     public static readonly Angle Zero = new(0);
 
+    /// <summary>The angle a fraction of the way from a to b, the short way round.</summary>
+    public static Angle Lerp(in Angle a, in Angle b, float factor)
+    {
+        var diff = Math.IEEERemainder(b.Theta - a.Theta, Math.PI * 2);
+        return new Angle(a.Theta + diff * factor);
+    }
+
     public static Angle FromDegrees(double degrees) => new(degrees * Math.PI / 180.0);
 
     public double Degrees => Theta * 180.0 / Math.PI;

@@ -25,6 +25,17 @@ public partial record struct AudioParams
     public AudioParams WithVolume(float volume) => this with { Volume = volume };
     public AudioParams WithPitch(float pitch) => this with { Pitch = pitch };
     public AudioParams WithVariation(float? variation) => this with { Variation = variation };
+
+    [DataField] public float ReferenceDistance { get; set; } = 1f;
+    [DataField] public float RolloffFactor { get; set; } = 1f;
+    [DataField] public float MaxDistance { get; set; } = 20f;
+    [DataField] public bool Loop { get; set; }
+
+    public AudioParams WithPitchScale(float pitch) => this with { Pitch = pitch };
+    public AudioParams WithReferenceDistance(float distance) => this with { ReferenceDistance = distance };
+    public AudioParams WithRolloffFactor(float rolloff) => this with { RolloffFactor = rolloff };
+    public AudioParams WithMaxDistance(float distance) => this with { MaxDistance = distance };
+    public AudioParams WithLoop(bool loop) => this with { Loop = loop };
 }
 
 /// <summary>

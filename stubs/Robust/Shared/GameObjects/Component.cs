@@ -1,4 +1,12 @@
 // Stand-in for the engine's components and their attributes: Robust.Shared.GameObjects.
+using System.Collections.Immutable;
+using Robust.Shared.Serialization;
+using Robust.Shared.Serialization.Manager;
+using Robust.Shared.Serialization.Manager.Definition;
+using Robust.Shared.Serialization.Markdown.Mapping;
+using Robust.Shared.Serialization.Markdown.Validation;
+using Robust.Shared.Timing;
+
 namespace Robust.Shared.GameObjects;
 
 public enum ComponentLifeStage : byte
@@ -39,6 +47,25 @@ public abstract partial class Component : IComponent
 
     /// <summary>Tick of the last change, set by Dirty.</summary>
     public uint LastModifiedTick { get; set; }
+
+    /// <summary>Tick at which the component was added.</summary>
+    public GameTick CreationTick { get; set; }
+
+    protected Component() { }
+
+    // The members generated serialization code calls on its base. The base holds no data fields of its own,
+    // so copying, reading, writing and comparing it has nothing to do.
+    protected Component(ISerializationGeneratedCopy _, Component source, ISerializationManager? serialization, SerializationHookContext hookCtx, ISerializationContext? context) { }
+    protected Component(ISerializationGeneratedRead _, MappingDataNode node, ISerializationManager? serialization, SerializationHookContext hookCtx, ISerializationContext? context) { }
+    public virtual Component Instantiate() => (Component) Activator.CreateInstance(GetType())!;
+    public virtual void Copy(ref Component target, ISerializationManager? serialization, SerializationHookContext hookCtx, ISerializationContext? context = null) { }
+    public virtual void Copy(ref object target, ISerializationManager? serialization, SerializationHookContext hookCtx, ISerializationContext? context = null) { }
+    public virtual void ReadComp(ref Component target, MappingDataNode node, ISerializationManager? serialization, SerializationHookContext hookCtx, ISerializationContext? context) { }
+    public static void Read(ref Component target, MappingDataNode node, ISerializationManager? serialization, SerializationHookContext hookCtx, ISerializationContext? context) { }
+    public static void Write(Component obj, MappingDataNode mapping, ISerializationManager serialization, ISerializationContext? context, bool alwaysWrite, ImmutableDictionary<string, object> defaultValues) { }
+    public static bool AreEqual(Component left, Component right, ISerializationManager serialization, ISerializationContext? context = null) => left.GetType() == right.GetType();
+    public static void Validate(Dictionary<string, ValidationNode> nodes, MappingDataNode node, ISerializationManager serialization, ISerializationContext? context = null) { }
+    public static void GetFieldDefinitions(Component instance, List<DataFieldDefinition> fields, string[]? fieldsParsed = null) { }
 }
 
 /// <summary>Discovered at start; registered under the class name less "Component".</summary>

@@ -245,6 +245,8 @@ public sealed class EntityManager : IEntityManager
     private void AddComponentInternal(EntityUid uid, IComponent comp)
     {
         comp.Owner = uid;
+        if (comp is Component c)
+            c.CreationTick = _timing.CurTick;
         var type = comp.GetType();
         _entities[uid][type] = comp;
         if (!_byType.TryGetValue(type, out var byType))

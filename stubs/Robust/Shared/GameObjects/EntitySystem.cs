@@ -73,15 +73,15 @@ public abstract partial class EntitySystem : IEntitySystem
 
     protected void SubscribeLocalEvent<TComp, TEvent>(ComponentEventHandler<TComp, TEvent> handler, Type[]? before = null, Type[]? after = null)
         where TComp : IComponent where TEvent : notnull
-        => Bus.SubscribeDirected(GetType(), typeof(TComp), (EntityUid uid, IComponent? comp, ref TEvent ev) => handler(uid, (TComp) comp!, ev), before, after);
+        => Bus.SubscribeDirected(GetType(), typeof(TComp), (EntityUid uid, IComponent? comp, ref TEvent ev) => handler(uid, (TComp) comp!, ev), before, after, handler.Method);
 
     protected void SubscribeLocalEvent<TComp, TEvent>(ComponentEventRefHandler<TComp, TEvent> handler, Type[]? before = null, Type[]? after = null)
         where TComp : IComponent where TEvent : notnull
-        => Bus.SubscribeDirected(GetType(), typeof(TComp), (EntityUid uid, IComponent? comp, ref TEvent ev) => handler(uid, (TComp) comp!, ref ev), before, after);
+        => Bus.SubscribeDirected(GetType(), typeof(TComp), (EntityUid uid, IComponent? comp, ref TEvent ev) => handler(uid, (TComp) comp!, ref ev), before, after, handler.Method);
 
     protected void SubscribeLocalEvent<TComp, TEvent>(EntityEventRefHandler<TComp, TEvent> handler, Type[]? before = null, Type[]? after = null)
         where TComp : IComponent where TEvent : notnull
-        => Bus.SubscribeDirected(GetType(), typeof(TComp), (EntityUid uid, IComponent? comp, ref TEvent ev) => handler(new Entity<TComp>(uid, (TComp) comp!), ref ev), before, after);
+        => Bus.SubscribeDirected(GetType(), typeof(TComp), (EntityUid uid, IComponent? comp, ref TEvent ev) => handler(new Entity<TComp>(uid, (TComp) comp!), ref ev), before, after, handler.Method);
 
     protected void SubscribeNetworkEvent<T>(EntityEventHandler<T> handler, Type[]? before = null, Type[]? after = null) where T : notnull
         => Bus.SubscribeNetwork(typeof(T), (msg, _) => handler((T) msg));
@@ -152,7 +152,7 @@ public abstract partial class EntitySystem : IEntitySystem
         if (compType == null)
             Bus.SubscribeBroadcast(GetType(), invoker, before, after);
         else
-            Bus.SubscribeDirected(GetType(), compType, invoker, before, after);
+            Bus.SubscribeDirected(GetType(), compType, invoker, before, after, method);
     }
 
     private void Invoke(MethodInfo method, object?[] args)

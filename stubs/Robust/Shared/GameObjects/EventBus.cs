@@ -37,8 +37,9 @@ public sealed class EntityEventBus(EntityManager entityManager) : IEventBus
 {
     internal delegate void RefInvoker<T>(EntityUid uid, IComponent? comp, ref T ev);
 
-    private sealed class Subscription(Type owner, Type? compType, Type[]? before, Type[]? after, Delegate invoker, int order)
+    private sealed class Subscription(Type owner, Type? compType, Type[]? before, Type[]? after, Delegate invoker, int order, MethodInfo? handler = null)
     {
+        public readonly MethodInfo? Handler = handler;
         public readonly Type Owner = owner;
         public readonly Type? CompType = compType;
         public readonly Type[] Before = before ?? [];
@@ -64,14 +65,18 @@ public sealed class EntityEventBus(EntityManager entityManager) : IEventBus
     {
         if (!dict.TryGetValue(evType, out var list))
             dict[evType] = list = new SubList();
-        if (sub.CompType != null && list.Items.Any(s => s.CompType == sub.CompType && s.Owner == sub.Owner))
+        var same = list.Items.FirstOrDefault(s => sub.CompType != null && s.CompType == sub.CompType && s.Owner == sub.Owner);
+        // The same handler subscribed again (by hand and by attribute) is one subscription.
+        if (same != null && same.Handler != null && same.Handler == sub.Handler)
+            return;
+        if (same != null)
             throw new InvalidOperationException($"Duplicate subscription of {sub.Owner.Name} to {sub.CompType.Name}/{evType.Name}");
         list.Items.Add(sub);
         list.Dirty = true;
     }
 
-    internal void SubscribeDirected<TEvent>(Type owner, Type compType, RefInvoker<TEvent> invoker, Type[]? before, Type[]? after)
-        => Add(_directed, typeof(TEvent), new Subscription(owner, compType, before, after, invoker, _order++));
+    internal void SubscribeDirected<TEvent>(Type owner, Type compType, RefInvoker<TEvent> invoker, Type[]? before, Type[]? after, MethodInfo? handler = null)
+        => Add(_directed, typeof(TEvent), new Subscription(owner, compType, before, after, invoker, _order++, handler));
 
     internal void SubscribeBroadcast<TEvent>(Type owner, RefInvoker<TEvent> invoker, Type[]? before, Type[]? after)
         => Add(_broadcast, typeof(TEvent), new Subscription(owner, null, before, after, invoker, _order++));

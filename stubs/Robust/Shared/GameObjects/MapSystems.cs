@@ -125,6 +125,15 @@ public class SharedTransformSystem : EntitySystem
         return new MapCoordinates(offset + coordinates.Position, parent.MapId);
     }
 
+    /// <summary>Where the entity stands, relative to its map (a container's contents stand where the container does).</summary>
+    public EntityCoordinates GetMoverCoordinates(EntityUid uid)
+    {
+        var xform = Transform(uid);
+        return xform.MapUid is { } map ? new EntityCoordinates(map, GetWorldPosition(uid)) : xform.Coordinates;
+    }
+
+    public void Unanchor(EntityUid uid, TransformComponent? xform = null) => (xform ?? Transform(uid)).Anchored = false;
+
     public EntityUid? GetParentUid(EntityUid uid) => Transform(uid).ParentUid is { Valid: true } p ? p : null;
 
     public bool InRange(EntityCoordinates a, EntityCoordinates b, float range)

@@ -41,3 +41,7 @@ public sealed partial class MapComponent : Component
     public bool MapInitialized { get; set; }
     public bool MapPaused { get; set; }
 }
+
+/// <summary>Entity coordinates as sent over the network.</summary>
+[Serializable]
+public readonly record struct NetCoordinates(NetEntity NetEntity, Vector2 Position);

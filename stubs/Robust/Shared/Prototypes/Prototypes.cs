@@ -75,3 +75,10 @@ public sealed record PrototypesReloadedEventArgs(IReadOnlyDictionary<Type, Proto
 
     public sealed record PrototypeChangeSet(IReadOnlyDictionary<string, IPrototype> Modified);
 }
+
+/// <summary>Puts every entity prototype with the marked component into the named categories.</summary>
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class EntityCategoryAttribute(params string[] categories) : Attribute
+{
+    public string[] Categories { get; } = categories;
+}

@@ -18,6 +18,7 @@ public interface IRobustRandom
     TimeSpan Next(TimeSpan minTime, TimeSpan maxTime);
     bool Prob(float chance);
     T Pick<T>(IReadOnlyList<T> list);
+    T Pick<T>(List<T> list);
     T Pick<T>(ICollection<T> collection);
     T PickAndTake<T>(IList<T> list);
     void Shuffle<T>(IList<T> list);
@@ -41,6 +42,7 @@ public sealed class RobustRandom : IRobustRandom
     public TimeSpan Next(TimeSpan minTime, TimeSpan maxTime) => minTime + (maxTime - minTime) * _random.NextDouble();
     public bool Prob(float chance) => _random.NextDouble() < chance;
     public T Pick<T>(IReadOnlyList<T> list) => list[_random.Next(list.Count)];
+    public T Pick<T>(List<T> list) => list[_random.Next(list.Count)];
     public T Pick<T>(ICollection<T> collection) => collection.ElementAt(_random.Next(collection.Count));
 
     public T PickAndTake<T>(IList<T> list)

@@ -10,6 +10,9 @@ using Robust.Shared.Maths;
 using Robust.Shared.Prototypes;
 using Robust.Shared.Serialization.Manager.Attributes;
 using Robust.Shared.Serialization.Manager.Exceptions;
+using Robust.Shared.Serialization.Markdown;
+using Robust.Shared.Serialization.Markdown.Validation;
+using Robust.Shared.Serialization.Markdown.Value;
 using Robust.Shared.Serialization.TypeSerializers.Implementations.Custom;
 using Robust.Shared.Serialization.TypeSerializers.Interfaces;
 using Robust.Shared.Utility;
@@ -29,6 +32,15 @@ public interface ISerializationManager
 
     /// <summary>Deep copy of data definitions, arrays and collections; other objects are shared.</summary>
     T CreateCopy<T>(T source);
+
+    /// <summary>Copies through a registered custom copier; none is registered, so generated code copies field by field.</summary>
+    bool TryCustomCopy<T>(T source, ref T target, SerializationHookContext hookCtx, bool alwaysCallSerializer = false, ISerializationContext? context = null);
+
+    T Read<T>(DataNode node, SerializationHookContext hookCtx = default, ISerializationContext? context = null);
+
+    DataNode WriteValue<T>(T value, bool alwaysWrite = false, ISerializationContext? context = null);
+
+    ValidationNode ValidateNode<T>(DataNode node, ISerializationContext? context = null);
 }
 
 public sealed class SerializationManager : ISerializationManager
@@ -74,6 +86,26 @@ public sealed class SerializationManager : ISerializationManager
     public void Populate(object target, YamlMappingNode node) => PopulateCore(target, node, false);
 
     public T CreateCopy<T>(T source) => (T) Copy(source)!;
+
+    public bool TryCustomCopy<T>(T source, ref T target, SerializationHookContext hookCtx, bool alwaysCallSerializer = false, ISerializationContext? context = null) => false;
+
+    public T Read<T>(DataNode node, SerializationHookContext hookCtx = default, ISerializationContext? context = null) => Read<T>(node.Yaml);
+
+    public DataNode WriteValue<T>(T value, bool alwaysWrite = false, ISerializationContext? context = null)
+        => new ValueDataNode(value is IFormattable f ? f.ToString(null, Inv) : value?.ToString());
+
+    public ValidationNode ValidateNode<T>(DataNode node, ISerializationContext? context = null)
+    {
+        try
+        {
+            Read<T>(node.Yaml);
+            return new ValidationNode(true);
+        }
+        catch (Exception e) when (e is InvalidMappingException or FormatException or InvalidCastException)
+        {
+            return new ValidationNode(false, e.Message);
+        }
+    }
 
     #region Scalars
 

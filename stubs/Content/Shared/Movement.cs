@@ -1,0 +1,74 @@
+// Stand-in for the base game's movement, friction and action blocking: Content.Shared.Movement, Content.Shared.Friction, Content.Shared.ActionBlocker.
+using Content.Shared.Movement.Events;
+using Robust.Shared.Physics.Controllers;
+
+namespace Content.Shared.Movement.Components
+{
+    [Flags]
+    public enum MoveButtons : byte
+    {
+        None = 0,
+        Up = 1,
+        Down = 2,
+        Left = 4,
+        Right = 8,
+        Walk = 16,
+    }
+
+    [RegisterComponent]
+    public sealed partial class InputMoverComponent : Component
+    {
+        public MoveButtons HeldMoveButtons = MoveButtons.None;
+        public bool CanMove = true;
+    }
+}
+
+namespace Content.Shared.Movement.Events
+{
+    /// <summary>Raised on a mover to ask whether it may move.</summary>
+    public sealed class UpdateCanMoveEvent(EntityUid uid) : CancellableEntityEventArgs
+    {
+        public EntityUid Uid { get; } = uid;
+    }
+}
+
+namespace Content.Shared.Movement.Systems
+{
+    /// <summary>Raised on a body to scale the friction of the tile it stands on.</summary>
+    [ByRefEvent]
+    public record struct TileFrictionEvent(float Modifier);
+}
+
+namespace Content.Shared.Movement.Pulling.Components
+{
+    [RegisterComponent]
+    public sealed partial class PullerComponent : Component
+    {
+        public EntityUid? Pulling;
+    }
+}
+
+namespace Content.Shared.Friction
+{
+    /// <summary>Slows bodies by the friction of their tile; nothing here has tiles, so it only orders the controllers.</summary>
+    public sealed class TileFrictionController : VirtualController;
+}
+
+namespace Content.Shared.ActionBlocker
+{
+    using Content.Shared.Movement.Components;
+
+    public sealed class ActionBlockerSystem : EntitySystem
+    {
+        /// <summary>Asks whether the mover may move and keeps the answer on its <see cref="InputMoverComponent"/>.</summary>
+        public bool UpdateCanMove(EntityUid uid, InputMoverComponent? mover = null)
+        {
+            if (!Resolve(uid, ref mover, false))
+                return false;
+            var ev = new UpdateCanMoveEvent(uid);
+            RaiseLocalEvent(uid, ev);
+            mover.CanMove = !ev.Cancelled;
+            return mover.CanMove;
+        }
+    }
+}
