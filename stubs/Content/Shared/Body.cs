@@ -58,6 +58,14 @@ namespace Content.Shared.Body.Part
         Hand,
         Leg,
         Foot,
+        Tail,
+    }
+
+    public enum BodyPartSymmetry
+    {
+        None = 0,
+        Left,
+        Right,
     }
 
     [RegisterComponent]
@@ -65,6 +73,13 @@ namespace Content.Shared.Body.Part
     {
         [DataField]
         public BodyPartType PartType;
+
+        [DataField]
+        public BodyPartSymmetry Symmetry = BodyPartSymmetry.None;
+
+        /// <summary>The species the part came from.</summary>
+        [DataField]
+        public string Species = "";
 
         /// <summary>The body the part is attached to, if any.</summary>
         [ViewVariables]
@@ -120,6 +135,19 @@ namespace Content.Shared.Body.Systems
                 EnsureComp<OrganComponent>(Spawn(organProto, coords)).Body = body;
             foreach (var next in slot.Connections)
                 SpawnSlot(body, proto, next, part ?? parentPart, done);
+        }
+
+        /// <summary>Every part attached to the body.</summary>
+        public IEnumerable<(EntityUid Id, BodyPartComponent Component)> GetBodyChildren(EntityUid? id)
+        {
+            if (id == null)
+                yield break;
+            var query = EntityQueryEnumerator<BodyPartComponent>();
+            while (query.MoveNext(out var uid, out var part))
+            {
+                if (part.Body == id)
+                    yield return (uid, part);
+            }
         }
 
         public IEnumerable<(EntityUid Id, BodyPartComponent Component)> GetBodyChildrenOfType(EntityUid bodyId, BodyPartType type, BodyComponent? body = null)

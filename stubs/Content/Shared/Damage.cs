@@ -16,7 +16,7 @@ namespace Content.Shared.Damage
 {
 
     /// <summary>Damage by damage type id.</summary>
-    [DataDefinition]
+    [DataDefinition, Serializable]
     public sealed partial class DamageSpecifier
     {
         [DataField("types")]
@@ -74,4 +74,9 @@ namespace Content.Shared.Damage
             return delta;
         }
     }
+}
+
+namespace Content.Shared.Damage.ForceSay
+{
+    internal static class NamespaceMarker;
 }

@@ -23,6 +23,10 @@ public sealed class DoAfterArgs(IEntityManager entManager, EntityUid user, TimeS
 
     /// <summary>Cancels when the user moves.</summary>
     public bool BreakOnMove;
+
+    public bool BreakOnDamage;
+    public bool NeedHand;
+    public float? DistanceThreshold;
 }
 
 public sealed class DoAfter(DoAfterId id, DoAfterArgs args, TimeSpan startTime, EntityCoordinates userPosition)
@@ -34,9 +38,11 @@ public sealed class DoAfter(DoAfterId id, DoAfterArgs args, TimeSpan startTime, 
     public bool Cancelled;
 }
 
-[ImplicitDataDefinitionForInheritors]
+[ImplicitDataDefinitionForInheritors, Serializable]
 public abstract partial class DoAfterEvent : HandledEntityEventArgs
 {
+    public virtual DoAfterEvent Clone() => this;
+
     public DoAfter DoAfter = default!;
     public bool Cancelled => DoAfter.Cancelled;
     public EntityUid User => DoAfter.Args.User;
@@ -44,6 +50,7 @@ public abstract partial class DoAfterEvent : HandledEntityEventArgs
     public EntityUid? Used => DoAfter.Args.Used;
 }
 
+[Serializable]
 public abstract partial class SimpleDoAfterEvent : DoAfterEvent;
 
 [RegisterComponent]
@@ -59,6 +66,8 @@ public sealed partial class DoAfterComponent : Component
 public class SharedDoAfterSystem : EntitySystem
 {
     [Dependency] private readonly IGameTiming _timing = default!;
+
+    public bool TryStartDoAfter(DoAfterArgs args) => TryStartDoAfter(args, out _);
 
     public bool TryStartDoAfter(DoAfterArgs args, out DoAfterId? id)
     {

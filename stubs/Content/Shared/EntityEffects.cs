@@ -12,9 +12,46 @@ namespace Content.Shared.EntityEffects
 
         /// <summary>The effect's line in the guidebook, or null for none.</summary>
         public virtual string? EntityEffectGuidebookText(IPrototypeManager prototype, IEntitySystemManager entSys) => null;
+
+        public abstract void RaiseEvent(EntityUid target, IEntityManager entityManager);
     }
 
-    public abstract partial class EntityEffectBase<T> : EntityEffect where T : EntityEffectBase<T>;
+    /// <summary>An effect raises its event on the target for the effect systems.</summary>
+    public abstract partial class EntityEffectBase<T> : EntityEffect where T : EntityEffectBase<T>
+    {
+        public override void RaiseEvent(EntityUid target, IEntityManager entityManager)
+        {
+            var ev = new EntityEffectEvent<T>((T) this);
+            entityManager.RaiseLocalEvent(target, ref ev);
+        }
+    }
+
+    [ByRefEvent]
+    public readonly record struct EntityEffectEvent<T>(T Effect) where T : EntityEffectBase<T>;
+
+    /// <summary>Applies the effect to entities with <typeparamref name="TComp"/>.</summary>
+    public abstract class EntityEffectSystem<TComp, TEffect> : EntitySystem
+        where TComp : IComponent where TEffect : EntityEffectBase<TEffect>
+    {
+        public override void Initialize()
+        {
+            base.Initialize();
+            SubscribeLocalEvent<TComp, EntityEffectEvent<TEffect>>(Effect);
+        }
+
+        protected abstract void Effect(Entity<TComp> entity, ref EntityEffectEvent<TEffect> args);
+    }
+
+    public class SharedEntityEffectsSystem : EntitySystem
+    {
+        public bool TryApplyEffect(EntityUid target, EntityEffect effect)
+        {
+            if (!Exists(target))
+                return false;
+            effect.RaiseEvent(target, EntityManager);
+            return true;
+        }
+    }
 }
 
 namespace Content.Shared.EntityEffects.Effects

@@ -14,6 +14,9 @@ namespace Content.Shared.Hands.Components
         /// <summary>What each hand holds.</summary>
         [ViewVariables]
         public Dictionary<string, EntityUid?> Hands = new();
+
+        public string? ActiveHandId;
+        public int Count => SortedHands.Count;
     }
 }
 
@@ -33,6 +36,35 @@ namespace Content.Shared.Hands.EntitySystems
         {
             foreach (var hand in ent.Comp.SortedHands)
                 ent.Comp.Hands.TryAdd(hand, null);
+        }
+
+        public EntityUid? GetActiveItem(Entity<HandsComponent?> ent)
+            => TryComp(ent, out HandsComponent? hands) && hands.ActiveHandId is { } hand ? GetHeldItem(ent.Owner, hand) : null;
+
+        public EntityUid? GetHeldItem(EntityUid uid, string hand)
+            => TryComp(uid, out HandsComponent? hands) && hands.Hands.GetValueOrDefault(hand) is { } held && Exists(held) ? held : null;
+
+        /// <summary>The items in each hand, in hand order.</summary>
+        public IEnumerable<EntityUid> EnumerateHeld(Entity<HandsComponent?> ent)
+        {
+            if (!TryComp(ent, out HandsComponent? hands))
+                yield break;
+            foreach (var hand in hands.SortedHands)
+            {
+                if (GetHeldItem(ent.Owner, hand) is { } held)
+                    yield return held;
+            }
+        }
+
+        /// <summary>Empties the hand that holds the entity, if one does.</summary>
+        public void RemoveHeld(EntityUid entity)
+        {
+            var query = EntityQueryEnumerator<HandsComponent>();
+            while (query.MoveNext(out _, out var hands))
+            {
+                foreach (var hand in hands.Hands.Where(h => h.Value == entity).Select(h => h.Key).ToList())
+                    hands.Hands[hand] = null;
+            }
         }
 
         public bool IsHolding(Entity<HandsComponent?> ent, EntityUid? entity, out string? inHand)
@@ -84,4 +116,9 @@ namespace Content.Shared.Hands.EntitySystems
             return true;
         }
     }
+}
+
+namespace Content.Shared.Hands
+{
+    internal static class NamespaceMarker;
 }

@@ -1,10 +1,28 @@
-// Stand-in for the base game's interaction events: Content.Shared.Interaction.
-namespace Content.Shared.Interaction;
-
-/// <summary>Raised on a user that activates something in the world, such as a bot's click on a target.</summary>
-public sealed class UserActivateInWorldEvent(EntityUid user, EntityUid target, bool complex) : HandledEntityEventArgs
+// Stand-in for the base game's interaction events: Content.Shared.Interaction (activating in the world, using an item on an entity, using it in hand).
+namespace Content.Shared.Interaction
 {
-    public EntityUid User { get; } = user;
-    public EntityUid Target { get; } = target;
-    public bool Complex { get; } = complex;
+    /// <summary>Raised on a user that activates something in the world, such as a bot's click on a target.</summary>
+    public sealed class UserActivateInWorldEvent(EntityUid user, EntityUid target, bool complex) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Target { get; } = target;
+        public bool Complex { get; } = complex;
+    }
+
+    /// <summary>Raised on the target when a user uses an item on it.</summary>
+    public sealed class InteractUsingEvent(EntityUid user, EntityUid used, EntityUid target) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Used { get; } = used;
+        public EntityUid Target { get; } = target;
+    }
+}
+
+namespace Content.Shared.Interaction.Events
+{
+    /// <summary>Raised on an item its holder uses in hand.</summary>
+    public sealed class UseInHandEvent(EntityUid user) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+    }
 }

@@ -3,10 +3,13 @@ using Robust.Shared.Player;
 
 namespace Content.Shared.Popups;
 
-public enum PopupType
+public enum PopupType : byte
 {
     Small,
+    SmallCaution,
+    Medium,
     MediumCaution,
+    Large,
     LargeCaution,
 }
 
@@ -22,6 +25,13 @@ public class SharedPopupSystem : EntitySystem
         if (recipient is { } to)
             Show(message, uid, [to], type);
     }
+
+    /// <summary>Shown to everyone near the entity.</summary>
+    public void PopupEntity(string? message, EntityUid uid, PopupType type = PopupType.Small)
+        => Show(message, uid, [], type);
+
+    public void PopupPredicted(string? message, EntityUid uid, EntityUid? recipient, PopupType type = PopupType.Small)
+        => Show(message, uid, recipient is { } to ? [to] : [], type);
 
     public void PopupEntity(string? message, EntityUid uid, EntityUid recipient, PopupType type = PopupType.Small)
         => Show(message, uid, [recipient], type);

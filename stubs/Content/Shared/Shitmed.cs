@@ -13,6 +13,9 @@ namespace Content.Shared._Shitmed.Medical.Surgery.Wounds.Components
     [RegisterComponent]
     public sealed partial class WoundableComponent : Component
     {
+        [DataField]
+        public bool CanRemove = true;
+
         /// <summary>The woundable this one hangs from, such as the arm of a hand.</summary>
         [ViewVariables]
         public EntityUid? ParentWoundable;
@@ -23,6 +26,19 @@ namespace Content.Shared._Shitmed.Medical.Surgery.Wounds.Systems
 {
     public sealed class WoundSystem : EntitySystem
     {
+        [Dependency] private readonly SharedTransformSystem _xform = default!;
+
+        /// <summary>Amputates a removable woundable; the part drops where the body stands.</summary>
+        public void AmputateWoundableSafely(EntityUid parent, EntityUid part, WoundableComponent? woundable = null)
+        {
+            if (!Resolve(part, ref woundable) || woundable.ParentWoundable != parent || !woundable.CanRemove)
+                return;
+            var body = CompOrNull<BodyPartComponent>(part)?.Body;
+            AmputateWoundable(parent, part, woundable);
+            if (body != null)
+                _xform.SetCoordinates(part, _xform.GetMoverCoordinates(body.Value));
+        }
+
         /// <summary>Cuts the woundable off its parent: it and whatever hangs from it leave the body.</summary>
         public void AmputateWoundable(EntityUid parentWoundableEntity, EntityUid woundableEntity, WoundableComponent? woundableComp = null)
         {

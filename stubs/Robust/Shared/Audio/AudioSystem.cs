@@ -1,10 +1,23 @@
 // Stand-in for the engine's audio system: Robust.Shared.Audio.Systems. Nothing is heard; each sound is recorded and logged.
+using Robust.Shared.Audio.Components;
 using Robust.Shared.GameObjects;
 
 namespace Robust.Shared.Audio.Systems;
 
 public class SharedAudioSystem : EntitySystem
 {
+    /// <summary>Auxiliary effect entities by the id they were made under.</summary>
+    public readonly Dictionary<string, EntityUid> Auxiliaries = new();
+
+    /// <summary>Linear gain to decibels.</summary>
+    public static float GainToVolume(float gain) => gain <= 0 ? float.NegativeInfinity : 20f * MathF.Log10(gain);
+
+    public void SetAuxiliary(EntityUid uid, AudioComponent audio, EntityUid? auxUid)
+    {
+        audio.Auxiliary = auxUid;
+        Dirty(uid, audio);
+    }
+
     /// <summary>Every sound asked for, in order, with the entity it was played at.</summary>
     public readonly List<(SoundSpecifier Sound, EntityUid Source)> Played = new();
 

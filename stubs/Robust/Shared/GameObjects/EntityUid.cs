@@ -25,6 +25,10 @@ public readonly record struct NetEntity(int Id) : IComparable<NetEntity>
 
 public record struct Entity<T>(EntityUid Owner, T Comp) where T : IComponent?
 {
+    // Fields, so a resolve can fill the component in place.
+    public EntityUid Owner = Owner;
+    public T Comp = Comp;
+
     public static implicit operator EntityUid(Entity<T> ent) => ent.Owner;
     public static implicit operator Entity<T>((EntityUid Owner, T Comp) tuple) => new(tuple.Owner, tuple.Comp);
     public static implicit operator Entity<T?>(EntityUid uid) => new(uid, default);
