@@ -104,7 +104,7 @@ public sealed class BilliardsSimulation
     public static List<BilliardsBall> Rack(Random random)
     {
         var balls = new BilliardsBall[BallCount];
-        balls[CueBall] = new(HeadSpot);
+        balls[CueBall] = new(HeadSpot, false);
 
         var seat = 0;
         // Rows of 1 to 5 seats fill all 15 RackOrder entries, so every index from 1 to 15 is set.
@@ -119,7 +119,7 @@ public sealed class BilliardsSimulation
                     // The apex sits on the foot spot, and rows grow towards the rail at X =
                     // Length, centred on its Y.
                     var position = new Vector2(row * RackRowSpacing, (offset - row / 2f) * RackSpacing);
-                    balls[RackOrder[seat++]] = new(FootSpot + position + jitter);
+                    balls[RackOrder[seat++]] = new(FootSpot + position + jitter, false);
                 }
             }
         }

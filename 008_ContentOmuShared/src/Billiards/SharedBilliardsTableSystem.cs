@@ -544,7 +544,7 @@ public abstract class SharedBilliardsTableSystem : EntitySystem
         for (var i = 0; i < table.Players.Count; i++)
         {
             var player = table.Players[i];
-            player.Score = StartingScore(table, args.Mode);
+            player = player with { Score = StartingScore(table, args.Mode) };
             table.Players[i] = player;
         }
         table.Mode = args.Mode;

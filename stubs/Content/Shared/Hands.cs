@@ -53,6 +53,19 @@ namespace Content.Shared.Hands.EntitySystems
             return false;
         }
 
+        /// <summary>What the entity holds: items still in its hands, not since put somewhere else.</summary>
+        public IEnumerable<EntityUid> EnumerateHeld(Entity<HandsComponent?> ent)
+        {
+            var hands = ent.Comp;
+            if (!Resolve(ent, ref hands, false))
+                yield break;
+            foreach (var hand in hands.SortedHands)
+            {
+                if (hands.Hands.GetValueOrDefault(hand) is { } held && Exists(held) && Transform(held).ParentUid == ent.Owner)
+                    yield return held;
+            }
+        }
+
         public bool TryGetEmptyHand(Entity<HandsComponent?> ent, out string? emptyHand)
         {
             emptyHand = null;

@@ -8,3 +8,11 @@ public sealed class UserActivateInWorldEvent(EntityUid user, EntityUid target, b
     public EntityUid Target { get; } = target;
     public bool Complex { get; } = complex;
 }
+
+/// <summary>Raised on the target when a user uses a held item on it.</summary>
+public sealed class InteractUsingEvent(EntityUid user, EntityUid used, EntityUid target) : HandledEntityEventArgs
+{
+    public EntityUid User { get; } = user;
+    public EntityUid Used { get; } = used;
+    public EntityUid Target { get; } = target;
+}

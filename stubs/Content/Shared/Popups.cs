@@ -29,6 +29,14 @@ public class SharedPopupSystem : EntitySystem
     public void PopupEntity(string? message, EntityUid uid, Filter filter, bool recordReplay, PopupType type = PopupType.Small)
         => Show(message, uid, filter.Recipients.Select(s => s.AttachedEntity).OfType<EntityUid>().ToArray(), type);
 
+    /// <summary>Shown to everyone who sees the entity, the user included: no client here has shown it already.</summary>
+    public void PopupPredicted(string? message, EntityUid uid, EntityUid? recipient, PopupType type = PopupType.Small)
+        => PopupEntity(message, uid, type);
+
+    /// <summary>Shown to everyone who sees the entity.</summary>
+    public void PopupEntity(string? message, EntityUid uid, PopupType type = PopupType.Small)
+        => PopupEntity(message, uid, Filter.Pvs(uid), true, type);
+
     private void Show(string? message, EntityUid uid, EntityUid[] recipients, PopupType type)
     {
         if (message == null)

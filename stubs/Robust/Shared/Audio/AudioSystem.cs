@@ -15,4 +15,8 @@ public class SharedAudioSystem : EntitySystem
         Played.Add((sound, source));
         Log.Debug($"sound {sound} at {source}");
     }
+
+    /// <summary>Played for everyone near the source; the user's own client played it already.</summary>
+    public void PlayPredicted(SoundSpecifier? sound, EntityUid source, EntityUid? user, AudioParams? audioParams = null)
+        => PlayPvs(sound, source, audioParams);
 }

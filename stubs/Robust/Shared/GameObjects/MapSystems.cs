@@ -101,6 +101,9 @@ public class SharedTransformSystem : EntitySystem
             SetMap(uid, xform, MapId.Nullspace, null);
     }
 
+    /// <summary>Puts the entity where the target stands, beside it on the same parent.</summary>
+    public void DropNextTo(EntityUid entity, EntityUid target) => SetCoordinates(entity, Transform(target).Coordinates);
+
     public Vector2 GetWorldPosition(EntityUid uid)
     {
         var xform = Transform(uid);

@@ -15,3 +15,92 @@ public abstract class BoundUserInterfaceMessage : EntityEventArgs
 /// <summary>What the server sends a window to show.</summary>
 [Serializable]
 public abstract class BoundUserInterfaceState;
+
+/// <summary>Raised on the window's entity when a player's window closes.</summary>
+public sealed class BoundUIClosedEvent : BoundUserInterfaceMessage;
+
+/// <summary>Sent by a player's client to close its window.</summary>
+[Serializable]
+public sealed class CloseBoundInterfaceMessage : BoundUserInterfaceMessage;
+
+/// <summary>The network event a player's client sends: a window message for an entity's window.</summary>
+[Serializable]
+public sealed class BoundUIWrapMessage(NetEntity entity, BoundUserInterfaceMessage message, Enum uiKey) : EntityEventArgs
+{
+    public NetEntity Entity { get; } = entity;
+    public BoundUserInterfaceMessage Message { get; } = message;
+    public Enum UiKey { get; } = uiKey;
+}
+
+/// <summary>
+/// Keeps which players have which entity's windows open. A message from a player's client is raised
+/// on the entity, as from the player's attached entity, only while that player has the window open.
+/// </summary>
+public class SharedUserInterfaceSystem : EntitySystem
+{
+    private readonly Dictionary<(EntityUid Entity, Enum Key), HashSet<EntityUid>> _open = new();
+
+    public override void Initialize()
+    {
+        base.Initialize();
+        SubscribeNetworkEvent<BoundUIWrapMessage>(OnMessage);
+    }
+
+    public bool IsUiOpen(EntityUid uid, Enum key, EntityUid actor)
+        => _open.TryGetValue((uid, key), out var actors) && actors.Contains(actor);
+
+    public bool TryOpenUi(EntityUid uid, Enum key, EntityUid actor, bool predicted = false)
+    {
+        if (!Exists(uid) || !Exists(actor))
+            return false;
+        if (!_open.TryGetValue((uid, key), out var actors))
+            _open[(uid, key)] = actors = new();
+        actors.Add(actor);
+        return true;
+    }
+
+    public void CloseUi(EntityUid uid, Enum key, EntityUid actor)
+    {
+        if (!_open.TryGetValue((uid, key), out var actors) || !actors.Remove(actor))
+            return;
+        RaiseLocalEvent(uid, new BoundUIClosedEvent { UiKey = key, Entity = GetNetEntity(uid), Actor = actor });
+    }
+
+    private void OnMessage(BoundUIWrapMessage msg, EntitySessionEventArgs args)
+    {
+        if (args.SenderSession.AttachedEntity is not { } actor ||
+            !TryGetEntity(msg.Entity, out var uid) || !IsUiOpen(uid.Value, msg.UiKey, actor))
+        {
+            return;
+        }
+
+        var message = msg.Message;
+        message.UiKey = msg.UiKey;
+        message.Entity = msg.Entity;
+        message.Actor = actor;
+        if (message is CloseBoundInterfaceMessage)
+            CloseUi(uid.Value, msg.UiKey, actor);
+        else
+            RaiseLocalEvent(uid.Value, (object) message);
+    }
+}
+
+public abstract partial class EntitySystem
+{
+    public sealed partial class Subscriptions
+    {
+        /// <summary>Subscribes the window messages of one key on entities with the component.</summary>
+        public void BuiEvents<TComp>(Enum key, Action<BuiEventSubscriber<TComp>> subscribe) where TComp : IComponent
+            => subscribe(new BuiEventSubscriber<TComp>(System, key));
+    }
+
+    public sealed class BuiEventSubscriber<TComp>(EntitySystem system, Enum key) where TComp : IComponent
+    {
+        public void Event<TEvent>(EntityEventRefHandler<TComp, TEvent> handler) where TEvent : BoundUserInterfaceMessage
+            => system.Bus.SubscribeDirected(system.GetType(), typeof(TComp), (EntityUid uid, IComponent? comp, ref TEvent ev) =>
+            {
+                if (Equals(ev.UiKey, key))
+                    handler(new Entity<TComp>(uid, (TComp) comp!), ref ev);
+            }, null, null);
+    }
+}

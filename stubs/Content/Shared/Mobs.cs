@@ -1,0 +1,33 @@
+// Stand-in for the base game's mob states: Content.Shared.Mobs.
+using Content.Shared.Mobs.Components;
+
+namespace Content.Shared.Mobs
+{
+    public enum MobState : byte
+    {
+        Invalid = 0,
+        Alive,
+        Critical,
+        Dead,
+    }
+}
+
+namespace Content.Shared.Mobs.Components
+{
+    [RegisterComponent]
+    public sealed partial class MobStateComponent : Component
+    {
+        [DataField]
+        public MobState CurrentState = MobState.Alive;
+    }
+}
+
+namespace Content.Shared.Mobs.Systems
+{
+    public sealed class MobStateSystem : EntitySystem
+    {
+        /// <summary>Critical or dead.</summary>
+        public bool IsIncapacitated(EntityUid target, MobStateComponent? component = null)
+            => Resolve(target, ref component, false) && component.CurrentState is MobState.Critical or MobState.Dead;
+    }
+}
