@@ -147,10 +147,10 @@ public abstract class SharedBilliardsTableSystem : EntitySystem
     {
         var table = ent.Comp;
         // Shooting needs a full rack of 16 balls, no shot running and a cue in hand. Freeplay
-        // ignores seats and turns.
+        // and TimeAttack, which has no seats, ignore seats and turns.
         if (table.ShotEnd is not null || table.Balls.Count != 16 || HeldCue(table, user) is null)
             return false;
-        return table.Mode == BilliardsMode.Freeplay ||
+        return table.Mode is BilliardsMode.Freeplay or BilliardsMode.TimeAttack ||
             table.Mode != BilliardsMode.Freeplay && !table.Finished && PlayerIndex(table, user) == table.Turn;
     }
 
