@@ -44,18 +44,6 @@ namespace Content.Shared.Hands.EntitySystems
         public EntityUid? GetHeldItem(EntityUid uid, string hand)
             => TryComp(uid, out HandsComponent? hands) && hands.Hands.GetValueOrDefault(hand) is { } held && Exists(held) ? held : null;
 
-        /// <summary>The items in each hand, in hand order.</summary>
-        public IEnumerable<EntityUid> EnumerateHeld(Entity<HandsComponent?> ent)
-        {
-            if (!TryComp(ent, out HandsComponent? hands))
-                yield break;
-            foreach (var hand in hands.SortedHands)
-            {
-                if (GetHeldItem(ent.Owner, hand) is { } held)
-                    yield return held;
-            }
-        }
-
         /// <summary>Empties the hand that holds the entity, if one does.</summary>
         public void RemoveHeld(EntityUid entity)
         {
@@ -83,6 +71,19 @@ namespace Content.Shared.Hands.EntitySystems
             }
 
             return false;
+        }
+
+        /// <summary>What the entity holds: items still in its hands, not since put somewhere else.</summary>
+        public IEnumerable<EntityUid> EnumerateHeld(Entity<HandsComponent?> ent)
+        {
+            var hands = ent.Comp;
+            if (!Resolve(ent, ref hands, false))
+                yield break;
+            foreach (var hand in hands.SortedHands)
+            {
+                if (hands.Hands.GetValueOrDefault(hand) is { } held && Exists(held) && Transform(held).ParentUid == ent.Owner)
+                    yield return held;
+            }
         }
 
         public bool TryGetEmptyHand(Entity<HandsComponent?> ent, out string? emptyHand)

@@ -26,7 +26,8 @@ namespace Content.Shared.Mobs.Components
     [RegisterComponent]
     public sealed partial class MobStateComponent : Component
     {
-        [DataField] public MobState CurrentState = MobState.Alive;
+        [DataField]
+        public MobState CurrentState = MobState.Alive;
     }
 }
 
@@ -37,5 +38,8 @@ namespace Content.Shared.Mobs.Systems
         public bool IsDead(EntityUid uid, MobStateComponent? state = null)
             => Resolve(uid, ref state, false) && state.CurrentState == MobState.Dead;
 
+        /// <summary>Critical or dead.</summary>
+        public bool IsIncapacitated(EntityUid target, MobStateComponent? component = null)
+            => Resolve(target, ref component, false) && component.CurrentState is MobState.Critical or MobState.Dead;
     }
 }

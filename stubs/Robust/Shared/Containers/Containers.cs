@@ -38,6 +38,13 @@ public sealed partial class ContainerManagerComponent : Component
     public readonly Dictionary<string, BaseContainer> Containers = new();
 }
 
+/// <summary>Raised on the container's owner after an entity went in.</summary>
+public sealed class EntInsertedIntoContainerMessage(EntityUid entity, BaseContainer container) : EntityEventArgs
+{
+    public EntityUid Entity { get; } = entity;
+    public BaseContainer Container { get; } = container;
+}
+
 public class SharedContainerSystem : EntitySystem
 {
     [Dependency] private readonly SharedTransformSystem _xform = default!;
@@ -78,6 +85,7 @@ public class SharedContainerSystem : EntitySystem
             return false;
         container.Entities.Add(toInsert);
         _xform.SetCoordinates(toInsert, new EntityCoordinates(container.Owner, Vector2.Zero));
+        RaiseLocalEvent(container.Owner, new EntInsertedIntoContainerMessage(toInsert, container));
         return true;
     }
 
