@@ -61,3 +61,80 @@ public record struct ModModuleActivatedEvent(EntityUid Suit, EntityUid? Wearer);
 [ByRefEvent]
 public record struct ModModuleDeactivatedEvent(EntityUid Suit, EntityUid? Wearer);
 #endregion
+
+#region Suit and module events
+/// <summary>
+/// Raised on a module when it goes into a suit.
+/// </summary>
+[ByRefEvent]
+public record struct ModModuleInstalledEvent(EntityUid Suit);
+
+/// <summary>
+/// Raised on a module when it is taken out of a suit.
+/// </summary>
+[ByRefEvent]
+public record struct ModModuleRemovedEvent(EntityUid Suit);
+
+/// <summary>
+/// Raised on a toggle module before it turns on; a handler cancels it with a locale id as reason.
+/// </summary>
+[ByRefEvent]
+public record struct ModModuleActivateAttemptEvent(EntityUid Suit, EntityUid? User)
+{
+    public bool Cancelled;
+    public string? Reason;
+}
+
+/// <summary>
+/// Raised on every module of a suit before a user may work it; a module cancels it to deny access.
+/// </summary>
+[ByRefEvent]
+public record struct ModSuitAccessAttemptEvent(EntityUid User)
+{
+    public bool Cancelled;
+}
+
+/// <summary>
+/// Raised on every module when the suit's wearer changes.
+/// </summary>
+[ByRefEvent]
+public record struct ModSuitWearerChangedEvent(EntityUid? OldWearer, EntityUid? NewWearer);
+
+/// <summary>
+/// Raised on the suit whenever something its interface shows changes.
+/// </summary>
+[ByRefEvent]
+public record struct ModSuitUpdatedEvent;
+#endregion
+
+#region Interface messages
+[Serializable, NetSerializable]
+public sealed class ModSuitActivateMessage : BoundUserInterfaceMessage;
+
+[Serializable, NetSerializable]
+public sealed class ModSuitToggleAllPartsMessage : BoundUserInterfaceMessage;
+
+[Serializable, NetSerializable]
+public sealed class ModSuitTogglePartMessage(string slot) : BoundUserInterfaceMessage
+{
+    public readonly string Slot = slot;
+}
+
+[Serializable, NetSerializable]
+public sealed class ModSuitModuleToggleMessage(NetEntity module) : BoundUserInterfaceMessage
+{
+    public readonly NetEntity Module = module;
+}
+
+[Serializable, NetSerializable]
+public sealed class ModSuitModulePinMessage(NetEntity module) : BoundUserInterfaceMessage
+{
+    public readonly NetEntity Module = module;
+}
+
+[Serializable, NetSerializable]
+public sealed class ModSuitModuleRemoveMessage(NetEntity module) : BoundUserInterfaceMessage
+{
+    public readonly NetEntity Module = module;
+}
+#endregion

@@ -60,8 +60,18 @@ public abstract partial class WorldTargetActionEvent : BaseActionEvent
 
 
 /// <summary>Raised on an item to ask which actions it gives the one who holds or wears it.</summary>
-public sealed class GetItemActionsEvent(SharedActionsSystem actions, EntityUid provider, EntityUid user, bool inHands) : EntityEventArgs
+public sealed class GetItemActionsEvent(SharedActionsSystem actions, EntityUid provider, EntityUid user, bool inHands, Content.Shared.Inventory.SlotFlags? slotFlags = null) : EntityEventArgs
 {
+    /// <summary>The flags of the slot the item is worn in; null when held.</summary>
+    public readonly Content.Shared.Inventory.SlotFlags? SlotFlags = slotFlags;
+
+    /// <summary>Offers an action that already exists.</summary>
+    public void AddAction(EntityUid? actionId)
+    {
+        if (actionId is { } action)
+            Actions.Add(action);
+    }
+
     public readonly EntityUid Provider = provider;
     public readonly EntityUid User = user;
     public readonly bool InHands = inHands;
@@ -85,6 +95,15 @@ public sealed partial class ActionComponent : Component
     /// <summary>The entity that has been granted the action.</summary>
     [ViewVariables]
     public EntityUid? AttachedEntity;
+
+    [ViewVariables]
+    public bool Toggled;
+
+    [ViewVariables]
+    public (TimeSpan Start, TimeSpan End)? Cooldown;
+
+    [ViewVariables]
+    public EntityUid? EntityIcon;
 }
 
 [RegisterComponent]
@@ -103,6 +122,8 @@ public sealed partial class ActionsComponent : Component
 
 public class SharedActionsSystem : EntitySystem
 {
+    [Dependency] private readonly Robust.Shared.Timing.IGameTiming _timing = default!;
+
     public override void Initialize()
     {
         base.Initialize();
@@ -111,7 +132,9 @@ public class SharedActionsSystem : EntitySystem
 
     private void OnEquipped(GotEquippedEvent args)
     {
-        var ev = new GetItemActionsEvent(this, args.Equipment, args.Equipee, false);
+        Content.Shared.Inventory.SlotFlags? flags = TryComp(args.Equipee, out Content.Shared.Inventory.InventoryComponent? inv)
+            ? inv.Slots.Find(s => s.Name == args.Slot)?.SlotFlags : null;
+        var ev = new GetItemActionsEvent(this, args.Equipment, args.Equipee, false, flags);
         RaiseLocalEvent(args.Equipment, ev);
         var actions = EnsureComp<ActionsComponent>(args.Equipee);
         foreach (var action in ev.Actions)
@@ -130,6 +153,46 @@ public class SharedActionsSystem : EntitySystem
         return action;
     }
 
+    public Entity<ActionComponent>? GetAction(EntityUid? action, bool logError = true)
+        => action is { } uid && TryComp(uid, out ActionComponent? comp) ? (uid, comp) : null;
+
+    /// <summary>Grants the action to the performer; its event is raised on the container.</summary>
+    public void AddAction(EntityUid performer, EntityUid action, EntityUid? container = null)
+    {
+        var comp = EnsureComp<ActionComponent>(action);
+        comp.Container = container ?? comp.Container;
+        comp.AttachedEntity = performer;
+        EnsureComp<ActionsComponent>(performer).Actions.Add(action);
+    }
+
+    public void RemoveProvidedAction(EntityUid performer, EntityUid container, EntityUid action)
+    {
+        if (!TryComp(action, out ActionComponent? comp) || comp.Container != container || comp.AttachedEntity != performer)
+            return;
+        comp.AttachedEntity = null;
+        if (TryComp(performer, out ActionsComponent? actions))
+            actions.Actions.Remove(action);
+    }
+
+    public void SetToggled(Entity<ActionComponent?>? action, bool toggled)
+    {
+        if (action is { } ent && Resolve(ent.Owner, ref ent.Comp, false))
+            ent.Comp.Toggled = toggled;
+    }
+
+    public void SetCooldown(EntityUid? action, TimeSpan cooldown)
+    {
+        if (action is { } uid && TryComp(uid, out ActionComponent? comp))
+            comp.Cooldown = (_timing.CurTime, _timing.CurTime + cooldown);
+    }
+
+    /// <summary>The action shows this entity as its icon.</summary>
+    public void SetEntityIcon(EntityUid action, EntityUid? icon)
+    {
+        if (TryComp(action, out ActionComponent? comp))
+            comp.EntityIcon = icon;
+    }
+
     /// <summary>Raises the action's event as from the performer, on the entity that provides it.</summary>
     public void PerformAction(EntityUid performer, Entity<ActionComponent> action, BaseActionEvent? actionEvent = null, bool predicted = true)
     {
@@ -140,5 +203,23 @@ public class SharedActionsSystem : EntitySystem
         actionEvent.Action = action;
         actionEvent.Handled = false;
         RaiseLocalEvent(action.Comp.Container ?? performer, (object) actionEvent);
+    }
+}
+
+/// <summary>Makes and keeps the action entities an entity provides.</summary>
+public sealed class ActionContainerSystem : EntitySystem
+{
+    [Dependency] private readonly SharedActionsSystem _actions = default!;
+    [Dependency] private readonly IPrototypeManager _proto = default!;
+
+    /// <summary>Spawns the action unless the id still names one; false when the prototype is unknown.</summary>
+    public bool EnsureAction(EntityUid uid, [System.Diagnostics.CodeAnalysis.NotNullWhen(true)] ref EntityUid? actionId, string? actionPrototypeId)
+    {
+        if (actionId is { } existing && Exists(existing))
+            return true;
+        if (actionPrototypeId == null || !_proto.HasIndex<EntityPrototype>(actionPrototypeId))
+            return false;
+        actionId = _actions.EnsureAction(uid, actionId, actionPrototypeId);
+        return true;
     }
 }

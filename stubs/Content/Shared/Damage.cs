@@ -1,4 +1,6 @@
 // Stand-in for the base game's damage: Content.Shared.Damage.
+using Content.Shared.Damage.Prototypes;
+using Content.Shared.Damage.Systems;
 using Content.Velrivo.Maths.FixedPoint;
 using Robust.Shared.Prototypes;
 
@@ -6,6 +8,13 @@ namespace Content.Shared.Damage.Prototypes
 {
     [Prototype]
     public sealed partial class DamageModifierSetPrototype : IPrototype
+    {
+        [IdDataField]
+        public string ID { get; private set; } = default!;
+    }
+
+    [Prototype]
+    public sealed partial class DamageTypePrototype : IPrototype
     {
         [IdDataField]
         public string ID { get; private set; } = default!;
@@ -30,6 +39,31 @@ namespace Content.Shared.Damage
             return total;
         }
 
+        /// <summary>Each type's damage less its flat reduction (never below zero), times its coefficient.</summary>
+        public static DamageSpecifier ApplyModifierSet(DamageSpecifier damage, DamageModifierSet modifiers)
+        {
+            var result = new DamageSpecifier();
+            foreach (var (type, value) in damage.DamageDict)
+            {
+                var amount = value;
+                if (amount > FixedPoint2.Zero && modifiers.FlatReduction.TryGetValue(type, out var flat))
+                    amount = amount - flat > FixedPoint2.Zero ? amount - flat : FixedPoint2.Zero;
+                if (modifiers.Coefficients.TryGetValue(type, out var coefficient))
+                    amount *= coefficient;
+                result.DamageDict[type] = amount;
+            }
+
+            return result;
+        }
+
+        public static DamageSpecifier operator *(DamageSpecifier damage, float factor)
+        {
+            var result = new DamageSpecifier();
+            foreach (var (type, value) in damage.DamageDict)
+                result.DamageDict[type] = value * factor;
+            return result;
+        }
+
         public static DamageSpecifier operator -(DamageSpecifier damage)
         {
             var negated = new DamageSpecifier();
@@ -37,6 +71,20 @@ namespace Content.Shared.Damage
                 negated.DamageDict[type] = -value;
             return negated;
         }
+    }
+
+    /// <summary>Resistances: damage types multiplied by a coefficient after a flat reduction.</summary>
+    [DataDefinition]
+    public sealed partial class DamageModifierSet
+    {
+        [DataField]
+        public Dictionary<ProtoId<DamageTypePrototype>, float> Coefficients = new();
+
+        [DataField]
+        public Dictionary<ProtoId<DamageTypePrototype>, float> FlatReduction = new();
+
+        [DataField]
+        public bool IgnoreArmorPierceFlags;
     }
 
     [RegisterComponent]
@@ -60,6 +108,13 @@ namespace Content.Shared.Damage
             if (uid is not { } target || !Resolve(target, ref damageable, false))
                 return null;
 
+            if (!ignoreResistances)
+            {
+                var modify = new DamageModifyEvent(damage, origin, target);
+                RaiseLocalEvent(target, modify);
+                damage = modify.Damage;
+            }
+
             var delta = new DamageSpecifier();
             foreach (var (type, value) in damage.DamageDict)
             {
@@ -71,6 +126,7 @@ namespace Content.Shared.Damage
             }
 
             Dirty(target, damageable);
+            RaiseLocalEvent(target, new DamageChangedEvent(delta, delta.GetTotal() > FixedPoint2.Zero, origin));
             return delta;
         }
     }
@@ -79,4 +135,52 @@ namespace Content.Shared.Damage
 namespace Content.Shared.Damage.ForceSay
 {
     internal static class NamespaceMarker;
+}
+
+namespace Content.Shared.Damage.Systems
+{
+    /// <summary>Raised on an entity about to take damage, so what it wears or is can change the amount.</summary>
+    public sealed class DamageModifyEvent(DamageSpecifier damage, EntityUid? origin, EntityUid target) : EntityEventArgs
+    {
+        public DamageSpecifier Damage = damage;
+        public readonly EntityUid? Origin = origin;
+        public readonly EntityUid Target = target;
+    }
+
+    /// <summary>Raised on an entity after its damage changed.</summary>
+    public sealed class DamageChangedEvent(DamageSpecifier delta, bool damageIncreased, EntityUid? origin) : EntityEventArgs
+    {
+        public readonly DamageSpecifier DamageDelta = delta;
+        public readonly bool DamageIncreased = damageIncreased;
+        public readonly EntityUid? Origin = origin;
+    }
+
+    public sealed class SharedStaminaSystem : EntitySystem
+    {
+        /// <summary>Adds stamina damage; at the crit threshold the entity is in stamina crit.</summary>
+        public void TakeStaminaDamage(EntityUid uid, float value, Components.StaminaComponent? component = null, EntityUid? source = null)
+        {
+            if (!Resolve(uid, ref component, false))
+                return;
+            component.StaminaDamage = MathF.Max(0f, component.StaminaDamage + value);
+            component.Critical = component.StaminaDamage >= component.CritThreshold;
+            Dirty(uid, component);
+        }
+    }
+}
+
+namespace Content.Shared.Damage.Components
+{
+    [RegisterComponent]
+    public sealed partial class StaminaComponent : Component
+    {
+        [DataField]
+        public float CritThreshold = 100f;
+
+        [ViewVariables]
+        public float StaminaDamage;
+
+        [ViewVariables]
+        public bool Critical;
+    }
 }

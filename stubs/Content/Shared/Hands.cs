@@ -120,5 +120,10 @@ namespace Content.Shared.Hands.EntitySystems
 
 namespace Content.Shared.Hands
 {
-    internal static class NamespaceMarker;
+    /// <summary>Raised on an item when it leaves a hand.</summary>
+    public sealed class GotUnequippedHandEvent(EntityUid user, EntityUid unequipped) : EntityEventArgs
+    {
+        public readonly EntityUid User = user;
+        public readonly EntityUid Unequipped = unequipped;
+    }
 }

@@ -9,6 +9,19 @@ namespace Content.Shared.Interaction
         public bool Complex { get; } = complex;
     }
 
+    public class SharedInteractionSystem : EntitySystem
+    {
+        [Dependency] private readonly SharedTransformSystem _transform = default!;
+
+        /// <summary>Within range on the same map; nothing here obstructs.</summary>
+        public bool InRangeUnobstructed(EntityUid origin, EntityUid other, float range = 1.5f)
+        {
+            var a = _transform.GetMapCoordinates(origin);
+            var b = _transform.GetMapCoordinates(other);
+            return a.MapId == b.MapId && (a.Position - b.Position).Length() <= range;
+        }
+    }
+
     /// <summary>Raised on the target when a user uses an item on it.</summary>
     public sealed class InteractUsingEvent(EntityUid user, EntityUid used, EntityUid target) : HandledEntityEventArgs
     {

@@ -1,7 +1,9 @@
 // Stand-in for the base game's inventory: Content.Shared.Inventory. Each slot is a container slot of the wearer; equipping raises the base game's events and wearer events are relayed to what is worn.
 using System.Diagnostics.CodeAnalysis;
+using Content.Shared.Damage.Systems;
 using Content.Shared.Hands.EntitySystems;
 using Content.Shared.Inventory.Events;
+using Content.Shared.Movement.Systems;
 using Content.Shared.Whitelist;
 using Robust.Shared.Containers;
 
@@ -71,6 +73,8 @@ namespace Content.Shared.Inventory
         public override void Initialize()
         {
             base.Initialize();
+            SubscribeLocalEvent<InventoryComponent, DamageModifyEvent>(RelayEvent);
+            SubscribeLocalEvent<InventoryComponent, RefreshMovementSpeedModifiersEvent>(RelayEvent);
         }
 
         private void RelayEvent<T>(Entity<InventoryComponent> ent, ref T args) where T : notnull

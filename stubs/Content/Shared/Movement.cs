@@ -37,6 +37,38 @@ namespace Content.Shared.Movement.Systems
     /// <summary>Raised on a body to scale the friction of the tile it stands on.</summary>
     [ByRefEvent]
     public record struct TileFrictionEvent(float Modifier);
+
+    /// <summary>Raised on a mover to gather what scales its walk and sprint speed.</summary>
+    public sealed class RefreshMovementSpeedModifiersEvent : EntityEventArgs
+    {
+        public float WalkSpeedModifier { get; private set; } = 1f;
+        public float SprintSpeedModifier { get; private set; } = 1f;
+
+        public void ModifySpeed(float walk, float sprint)
+        {
+            WalkSpeedModifier *= walk;
+            SprintSpeedModifier *= sprint;
+        }
+    }
+
+    [RegisterComponent]
+    public sealed partial class MovementSpeedModifierComponent : Component
+    {
+        [ViewVariables] public float WalkSpeedModifier = 1f;
+        [ViewVariables] public float SprintSpeedModifier = 1f;
+    }
+
+    public sealed class MovementSpeedModifierSystem : EntitySystem
+    {
+        public void RefreshMovementSpeedModifiers(EntityUid uid)
+        {
+            var ev = new RefreshMovementSpeedModifiersEvent();
+            RaiseLocalEvent(uid, ev);
+            var move = EnsureComp<MovementSpeedModifierComponent>(uid);
+            move.WalkSpeedModifier = ev.WalkSpeedModifier;
+            move.SprintSpeedModifier = ev.SprintSpeedModifier;
+        }
+    }
 }
 
 namespace Content.Shared.Movement.Pulling.Components

@@ -1,20 +1,29 @@
 // Stand-in for the base game's verbs: Content.Shared.Verbs.
 namespace Content.Shared.Verbs;
 
-public class Verb
+public class Verb : IComparable<Verb>
 {
     public string Text = "";
     public int Priority;
     public Action? Act;
+    public Robust.Shared.Utility.SpriteSpecifier? Icon;
+
+    /// <summary>Higher priority first, then by text.</summary>
+    public int CompareTo(Verb? other)
+        => other == null ? -1 : Priority != other.Priority ? other.Priority.CompareTo(Priority) : string.CompareOrdinal(Text, other.Text);
 }
+
+/// <summary>A verb offered for an item someone wears.</summary>
+public sealed class EquipmentVerb : Verb;
 
 /// <summary>The verb of a right-click menu's alternative action.</summary>
 public sealed class AlternativeVerb : Verb;
 
 /// <summary>Raised on the target to collect the verbs of type <typeparamref name="T"/> a user may use on it.</summary>
-public sealed class GetVerbsEvent<T>(EntityUid user, EntityUid target, EntityUid? using_, bool canAccess, bool canInteract) : EntityEventArgs where T : Verb
+public sealed class GetVerbsEvent<T>(EntityUid user, EntityUid target, EntityUid? using_, bool canAccess, bool canInteract, bool canComplexInteract = true) : EntityEventArgs where T : Verb
 {
-    public readonly List<T> Verbs = new();
+    public readonly SortedSet<T> Verbs = new();
+    public bool CanComplexInteract { get; } = canComplexInteract;
     public EntityUid User { get; } = user;
     public EntityUid Target { get; } = target;
     public EntityUid? Using { get; } = using_;

@@ -1,4 +1,4 @@
-using Content.Shared._White.RadialSelector;
+using Content.Trauma.Common.RadialSelector;
 using Content.Shared.Actions;
 using Robust.Shared.GameObjects;
 using Robust.Shared.GameStates;

@@ -1,7 +1,7 @@
 using System.Linq;
 using Content.Velrivo.Shared.ModSuits.Components;
 using Content.Velrivo.Shared.ModSuits.Systems;
-using Content.Shared._White.RadialSelector;
+using Content.Trauma.Common.RadialSelector;
 using Content.Shared.Actions;
 using Content.Shared.Actions.Components;
 using Robust.Shared.GameObjects;

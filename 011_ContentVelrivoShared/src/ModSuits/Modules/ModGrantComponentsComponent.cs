@@ -43,5 +43,6 @@ public enum ModGrantTarget
     /// Listed first, so Suit is the value Target holds when a prototype leaves it unset.
     /// </summary>
     Suit,
-    User
+    Wearer,
+    Part
 }

@@ -31,5 +31,7 @@ public enum ModShootingMode : byte
     /// <remarks>
     /// This is the default value.
     /// </remarks>
-    Disabled,
+    Off,
+    Stormtrooper,
+    Sharpshooter,
 }

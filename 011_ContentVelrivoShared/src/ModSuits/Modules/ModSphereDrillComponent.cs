@@ -11,7 +11,7 @@ namespace Content.Velrivo.Shared.ModSuits.Modules
     /// Hulk's Shoulder Mounted Sphere drill.
     /// </summary>
     [RegisterComponent, NetworkedComponent]
-    public sealed class ModSphereDrillComponent : Component
+    public sealed partial class ModSphereDrillComponent : Component
     {
 
         /// <summary>

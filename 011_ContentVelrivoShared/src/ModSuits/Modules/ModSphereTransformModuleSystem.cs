@@ -4,7 +4,7 @@ using Content.Velrivo.Shared.ModSuits.Components;
 using Content.Velrivo.Shared.ModSuits.Systems;
 using Content.Shared._Velrivo.Wizard.Projectiles;
 using Content.Shared._Lavaland.Atmos;
-using Content.Shared._Lavaland.Mobs;
+using Content.Lavaland.Common.Mobs;
 using Content.Shared.ActionBlocker;
 using Content.Shared.Actions;
 using Content.Shared.Actions.Components;

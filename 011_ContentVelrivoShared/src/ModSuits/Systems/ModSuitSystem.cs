@@ -825,7 +825,7 @@ public sealed partial class ModSuitSystem : EntitySystem
 
         // Drained battery leaves the suit in movement slowing mode
         if (ent.Comp.State == ModSuitState.Active && !ent.Comp.Powered)
-            args.Args.ModifySpeed(ent.Comp.UnpoweredSpeedModifier, false);
+            args.Args.ModifySpeed(ent.Comp.UnpoweredSpeedModifier, ent.Comp.UnpoweredSpeedModifier);
     }
 
     [SubscribeLocalEvent]

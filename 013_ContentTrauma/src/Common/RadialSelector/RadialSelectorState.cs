@@ -14,8 +14,14 @@ public sealed class RadialSelectorState : BoundUserInterfaceState
 {
     public List<RadialSelectorEntry> Entries;
 
-    public RadialSelectorState(List<RadialSelectorEntry> entries)
+    /// <summary>
+    /// Set when the server opens the menu together with this state.
+    /// </summary>
+    public bool Open;
+
+    public RadialSelectorState(List<RadialSelectorEntry> entries, bool open = false)
     {
+        Open = open;
         // Keeps the caller's list itself, so changing that list afterwards also changes this
         // state.
         Entries = entries;

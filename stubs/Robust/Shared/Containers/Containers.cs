@@ -78,6 +78,8 @@ public class SharedContainerSystem : EntitySystem
             return false;
         container.Entities.Add(toInsert);
         _xform.SetCoordinates(toInsert, new EntityCoordinates(container.Owner, Vector2.Zero));
+        RaiseLocalEvent(container.Owner, new EntInsertedIntoContainerMessage(toInsert, container));
+        RaiseLocalEvent(toInsert, new EntGotInsertedIntoContainerMessage(toInsert, container));
         return true;
     }
 
@@ -88,6 +90,7 @@ public class SharedContainerSystem : EntitySystem
             return false;
         if (reparent)
             _xform.SetCoordinates(toRemove, destination ?? _xform.GetMoverCoordinates(container.Owner));
+        RaiseLocalEvent(container.Owner, new EntRemovedFromContainerMessage(toRemove, container));
         return true;
     }
 
@@ -105,4 +108,25 @@ public class SharedContainerSystem : EntitySystem
 
         return removed;
     }
+}
+
+/// <summary>Raised on a container's owner when an entity goes in.</summary>
+public sealed class EntInsertedIntoContainerMessage(EntityUid entity, BaseContainer container) : EntityEventArgs
+{
+    public readonly EntityUid Entity = entity;
+    public readonly BaseContainer Container = container;
+}
+
+/// <summary>Raised on an entity when it goes into a container.</summary>
+public sealed class EntGotInsertedIntoContainerMessage(EntityUid entity, BaseContainer container) : EntityEventArgs
+{
+    public readonly EntityUid Entity = entity;
+    public readonly BaseContainer Container = container;
+}
+
+/// <summary>Raised on a container's owner when an entity comes out.</summary>
+public sealed class EntRemovedFromContainerMessage(EntityUid entity, BaseContainer container) : EntityEventArgs
+{
+    public readonly EntityUid Entity = entity;
+    public readonly BaseContainer Container = container;
 }

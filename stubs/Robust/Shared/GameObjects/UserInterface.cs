@@ -41,4 +41,73 @@ public class SharedUserInterfaceSystem : EntitySystem
         if (!actors.Contains(user))
             actors.Add(user);
     }
+
+    public void CloseUi(EntityUid uid, Enum key, EntityUid? actor, bool predicted = false)
+    {
+        if (actor is { } user && TryComp(uid, out UserInterfaceComponent? ui) && ui.Actors.TryGetValue(key, out var actors))
+            actors.Remove(user);
+    }
+
+    /// <summary>The last state set for each window, by entity and key.</summary>
+    public readonly Dictionary<(EntityUid, Enum), BoundUserInterfaceState> States = new();
+
+    public void SetUiState(EntityUid uid, Enum key, BoundUserInterfaceState state)
+        => States[(uid, key)] = state;
+
+    /// <summary>A message from the actor's window, as the network would bring it in: refused when an attempt handler cancels.</summary>
+    public bool RaiseUiMessage(EntityUid uid, Enum key, BoundUserInterfaceMessage message, EntityUid actor)
+    {
+        var attempt = new BoundUserInterfaceMessageAttempt(actor, message, key);
+        RaiseLocalEvent(uid, attempt);
+        if (attempt.Cancelled)
+            return false;
+        message.UiKey = key;
+        message.Actor = actor;
+        RaiseLocalEvent(uid, (object) message);
+        return true;
+    }
+}
+
+/// <summary>Raised on a window's entity before a message from it is handled; cancel to refuse it.</summary>
+public sealed class BoundUserInterfaceMessageAttempt(EntityUid actor, BoundUserInterfaceMessage message, Enum uiKey) : CancellableEntityEventArgs
+{
+    public readonly EntityUid Actor = actor;
+    public readonly BoundUserInterfaceMessage Message = message;
+    public readonly Enum UiKey = uiKey;
+}
+
+/// <summary>Visual data an entity keeps by key for its client to draw.</summary>
+[RegisterComponent]
+public sealed partial class AppearanceComponent : Component
+{
+    public readonly Dictionary<Enum, object> Data = new();
+}
+
+public class SharedAppearanceSystem : EntitySystem
+{
+    public void SetData(EntityUid uid, Enum key, object value, AppearanceComponent? component = null)
+    {
+        component ??= EnsureComp<AppearanceComponent>(uid);
+        component.Data[key] = value;
+    }
+}
+
+/// <summary>Finds entities by distance.</summary>
+public class EntityLookupSystem : EntitySystem
+{
+    [Robust.Shared.IoC.Dependency] private readonly SharedTransformSystem _transform = default!;
+
+    public HashSet<EntityUid> GetEntitiesInRange(Robust.Shared.Map.MapCoordinates coordinates, float range)
+    {
+        var found = new HashSet<EntityUid>();
+        var query = EntityQueryEnumerator<TransformComponent>();
+        while (query.MoveNext(out var uid, out _))
+        {
+            var at = _transform.GetMapCoordinates(uid);
+            if (at.MapId == coordinates.MapId && (at.Position - coordinates.Position).Length() <= range)
+                found.Add(uid);
+        }
+
+        return found;
+    }
 }

@@ -1,0 +1,5 @@
+// Stand-in for base-game namespaces that ModSuits imports and uses nothing from: Content.Shared.Research.Prototypes, .Effects, .Audio, .Actions.Components.
+namespace Content.Shared.Research.Prototypes { internal static class NamespaceMarker; }
+namespace Content.Shared.Effects { internal static class NamespaceMarker; }
+namespace Content.Shared.Audio { internal static class NamespaceMarker; }
+namespace Content.Shared.Actions.Components { internal static class NamespaceMarker; }

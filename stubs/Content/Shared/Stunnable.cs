@@ -1,0 +1,125 @@
+// Stand-in for the base game's stuns, standing, gravity, buckling, snares and slips: Content.Shared.Stunnable, .Standing, .Gravity, .Buckle, .Ensnaring, .Slippery.
+using Content.Shared.Stunnable;
+using Robust.Shared.Timing;
+
+namespace Content.Shared.Stunnable
+{
+    [RegisterComponent]
+    public sealed partial class StunnedComponent : Component;
+
+    /// <summary>Someone knocked down lies until <see cref="Until"/>.</summary>
+    [RegisterComponent]
+    public sealed partial class KnockedDownComponent : Component
+    {
+        [ViewVariables]
+        public TimeSpan Until;
+    }
+
+    [ByRefEvent]
+    public record struct KnockDownAttemptEvent(TimeSpan Time)
+    {
+        public bool Cancelled;
+    }
+
+    public class SharedStunSystem : EntitySystem
+    {
+        [Dependency] private readonly IGameTiming _timing = default!;
+
+        public override void Update(float frameTime)
+        {
+            var query = EntityQueryEnumerator<KnockedDownComponent>();
+            while (query.MoveNext(out var uid, out var down))
+            {
+                if (_timing.CurTime >= down.Until)
+                    RemCompDeferred<KnockedDownComponent>(uid);
+            }
+        }
+
+        /// <summary>Knocks the entity down for the time, unless something refuses; refresh adds to a knockdown already running.</summary>
+        public bool TryKnockdown(EntityUid uid, TimeSpan time, bool refresh = true, bool autoStand = true, bool drop = true)
+        {
+            var attempt = new KnockDownAttemptEvent(time);
+            RaiseLocalEvent(uid, ref attempt);
+            if (attempt.Cancelled)
+                return false;
+            var down = EnsureComp<KnockedDownComponent>(uid);
+            var from = refresh && down.Until > _timing.CurTime ? down.Until : _timing.CurTime;
+            down.Until = from + time;
+            return true;
+        }
+    }
+}
+
+namespace Content.Shared.Standing
+{
+    public sealed class StandingStateSystem : EntitySystem
+    {
+        public bool IsDown(EntityUid uid) => HasComp<KnockedDownComponent>(uid);
+    }
+}
+
+namespace Content.Shared.Gravity
+{
+    /// <summary>Gravity of a map or grid; what stands there is not weightless while it is on.</summary>
+    [RegisterComponent]
+    public sealed partial class GravityComponent : Component
+    {
+        [DataField]
+        public bool Enabled = true;
+    }
+
+    public class SharedGravitySystem : EntitySystem
+    {
+        public bool IsWeightless(EntityUid uid)
+        {
+            var xform = Transform(uid);
+            return !(TryComp(xform.GridUid, out GravityComponent? grid) && grid.Enabled ||
+                     TryComp(xform.MapUid, out GravityComponent? map) && map.Enabled);
+        }
+    }
+}
+
+namespace Content.Shared.Buckle.Components
+{
+    [RegisterComponent]
+    public sealed partial class BuckleComponent : Component
+    {
+        [ViewVariables]
+        public bool Buckled;
+    }
+}
+
+namespace Content.Shared.Ensnaring.Components
+{
+    [RegisterComponent]
+    public sealed partial class EnsnareableComponent : Component
+    {
+        [ViewVariables]
+        public bool IsEnsnared;
+    }
+
+    /// <summary>Raised on an entity when it becomes ensnared or free.</summary>
+    public sealed class EnsnaredChangedEvent(bool isEnsnared) : EntityEventArgs
+    {
+        public readonly bool IsEnsnared = isEnsnared;
+    }
+}
+
+namespace Content.Shared.Slippery
+{
+    [ByRefEvent]
+    public record struct SlipAttemptEvent(EntityUid? SlipCausingEntity)
+    {
+        public bool NoSlip;
+    }
+}
+
+namespace Content.Shared.Explosion
+{
+    /// <summary>Raised on an entity to scale the explosion damage it takes.</summary>
+    [ByRefEvent]
+    public record struct GetExplosionResistanceEvent(string ExplosionPrototype)
+    {
+        public float DamageCoefficient = 1f;
+    }
+}

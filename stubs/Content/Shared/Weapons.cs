@@ -1,0 +1,103 @@
+// Stand-in for the base game's weapons: Content.Shared.Weapons.*. A gun's modifiers are its base values passed through GunRefreshModifiersEvent.
+using System.Numerics;
+using Content.Shared.Projectiles;
+using Content.Shared.Weapons.Ranged.Components;
+using Content.Shared.Weapons.Ranged.Events;
+using Robust.Shared.Physics.Systems;
+
+namespace Content.Shared.Weapons.Ranged.Components
+{
+    [RegisterComponent]
+    public sealed partial class GunComponent : Component
+    {
+        /// <summary>Who last held the gun when its modifiers were refreshed.</summary>
+        [ViewVariables]
+        public EntityUid? Holder;
+
+        [DataField]
+        public float FireRate = 8f;
+
+        [DataField]
+        public Angle MinAngle = Angle.Zero;
+
+        [DataField]
+        public Angle MaxAngle = Angle.FromDegrees(2);
+
+        [DataField]
+        public Angle AngleIncrease = Angle.FromDegrees(0.5);
+
+        [DataField]
+        public float ProjectileSpeed = 25f;
+
+        [ViewVariables]
+        public float FireRateModified;
+
+        [ViewVariables]
+        public Angle MinAngleModified;
+
+        [ViewVariables]
+        public Angle MaxAngleModified;
+
+        [ViewVariables]
+        public Angle AngleIncreaseModified;
+
+        [ViewVariables]
+        public float ProjectileSpeedModified;
+    }
+}
+
+namespace Content.Shared.Weapons.Ranged.Events
+{
+    [ByRefEvent]
+    public record struct GunRefreshModifiersEvent(Entity<GunComponent> Gun, float FireRate, Angle MinAngle, Angle MaxAngle, Angle AngleIncrease, float ProjectileSpeed);
+
+    /// <summary>Raised on the shooter before a gun fires.</summary>
+    [ByRefEvent]
+    public record struct SelfBeforeGunShotEvent(EntityUid Shooter, Entity<GunComponent> Gun);
+}
+
+namespace Content.Shared.Weapons.Ranged.Systems
+{
+    public abstract class SharedGunSystem : EntitySystem
+    {
+        [Dependency] private readonly SharedPhysicsSystem _physics = default!;
+
+        public void RefreshModifiers(Entity<GunComponent?> gun, EntityUid? user = null)
+        {
+            if (!Resolve(gun, ref gun.Comp, false))
+                return;
+            var comp = gun.Comp;
+            if (user != null)
+                comp.Holder = user;
+            var ev = new GunRefreshModifiersEvent((gun.Owner, comp), comp.FireRate, comp.MinAngle, comp.MaxAngle, comp.AngleIncrease, comp.ProjectileSpeed);
+            RaiseLocalEvent(gun.Owner, ref ev);
+            comp.FireRateModified = ev.FireRate;
+            comp.MinAngleModified = ev.MinAngle;
+            comp.MaxAngleModified = ev.MaxAngle;
+            comp.AngleIncreaseModified = ev.AngleIncrease;
+            comp.ProjectileSpeedModified = ev.ProjectileSpeed;
+            Dirty(gun.Owner, comp);
+        }
+
+        /// <summary>Sends the projectile along the direction at the speed, on top of the shooter's own velocity.</summary>
+        public void ShootProjectile(EntityUid uid, Vector2 direction, Vector2 gunVelocity, EntityUid? gunUid, EntityUid? user = null, float speed = 20f)
+        {
+            var velocity = gunVelocity + (direction == Vector2.Zero ? Vector2.Zero : Vector2.Normalize(direction) * speed);
+            _physics.SetLinearVelocity(uid, velocity);
+            if (TryComp(uid, out ProjectileComponent? projectile))
+            {
+                projectile.Shooter = user;
+                projectile.Weapon = gunUid;
+            }
+        }
+    }
+
+    public sealed class GunSystem : SharedGunSystem;
+}
+
+namespace Content.Shared.Weapons.Melee.Events
+{
+    /// <summary>Raised on the attacker when a melee attack is made.</summary>
+    [ByRefEvent]
+    public record struct MeleeAttackEvent(EntityUid Weapon);
+}

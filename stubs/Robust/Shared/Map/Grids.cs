@@ -1,0 +1,50 @@
+// Stand-in for the engine's grids and tiles: Robust.Shared.Map (+ .Components). A grid keeps its tiles by index, one unit a tile; tile kinds are numbered as they are registered.
+using Robust.Shared.GameObjects;
+using Robust.Shared.Maths;
+
+namespace Robust.Shared.Map.Components
+{
+    [RegisterComponent]
+    public sealed partial class MapGridComponent : Component
+    {
+        public readonly Dictionary<Vector2i, Tile> Tiles = new();
+    }
+}
+
+namespace Robust.Shared.Map
+{
+    /// <summary>A tile kind by number; 0 is no tile.</summary>
+    public readonly record struct Tile(int TypeId)
+    {
+        public static readonly Tile Empty = new(0);
+        public bool IsEmpty => TypeId == 0;
+    }
+
+    public readonly record struct TileRef(EntityUid GridUid, Vector2i GridIndices, Tile Tile);
+
+    public interface ITileDefinition
+    {
+        string ID { get; }
+        ushort TileId { get; set; }
+    }
+
+    public interface ITileDefinitionManager
+    {
+        ITileDefinition this[int id] { get; }
+        void Register(ITileDefinition definition);
+    }
+
+    public sealed class TileDefinitionManager : ITileDefinitionManager
+    {
+        private readonly List<ITileDefinition> _definitions = new();
+
+        public ITileDefinition this[int id] => _definitions[id - 1];
+
+        /// <summary>Numbers the kind from 1, so 0 stays the empty tile.</summary>
+        public void Register(ITileDefinition definition)
+        {
+            _definitions.Add(definition);
+            definition.TileId = (ushort) _definitions.Count;
+        }
+    }
+}
