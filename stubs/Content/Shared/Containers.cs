@@ -1,7 +1,8 @@
-// Stand-in for the base game's item slots: Content.Shared.Containers.ItemSlots. Each slot is a one-entity container.
+// Stand-in for the base game's item slots: Content.Shared.Containers.ItemSlots. Each slot is a one-entity container, filled with its starting item at map init.
 using System.Diagnostics.CodeAnalysis;
 using Content.Shared.Interaction;
 using Robust.Shared.Containers;
+using Robust.Shared.Prototypes;
 
 namespace Content.Shared.Containers.ItemSlots;
 
@@ -18,6 +19,9 @@ public sealed partial class ItemSlot
 {
     [ViewVariables]
     public string ID = string.Empty;
+
+    [DataField]
+    public EntProtoId? StartingItem;
 
     [ViewVariables]
     public ContainerSlot? ContainerSlot;
@@ -48,6 +52,7 @@ public sealed class ItemSlotsSystem : EntitySystem
     {
         base.Initialize();
         SubscribeLocalEvent<ItemSlotsComponent, ComponentInit>(OnInit);
+        SubscribeLocalEvent<ItemSlotsComponent, MapInitEvent>(OnMapInit);
         SubscribeLocalEvent<ItemSlotsComponent, InteractUsingEvent>(OnInteractUsing);
     }
 
@@ -57,6 +62,17 @@ public sealed class ItemSlotsSystem : EntitySystem
         {
             slot.ID = id;
             slot.ContainerSlot = _containers.EnsureContainer<ContainerSlot>(ent, id);
+        }
+    }
+
+    private void OnMapInit(Entity<ItemSlotsComponent> ent, ref MapInitEvent args)
+    {
+        foreach (var slot in ent.Comp.Slots.Values)
+        {
+            if (slot.StartingItem is not { } proto || slot.ContainerSlot is not { } container || container.ContainedEntity != null)
+                continue;
+            var item = Spawn(proto, Transform(ent).Coordinates);
+            _containers.Insert(item, container);
         }
     }
 
