@@ -2,6 +2,8 @@ using System.Collections.Concurrent;
 using System.Reflection;
 using Content.Server.Administration.Managers;
 using Content.Server.Database;
+using Content.Server.Maps;
+using Content.Velrivo.Server.Achievements;
 using Robust.Server.Player;
 using Robust.Shared.Configuration;
 using Robust.Shared.Console;
@@ -88,6 +90,9 @@ public sealed class ServerHost
 
         Mods.BroadcastRunLevel(ModRunLevel.Init);
 
+        // The database is ready before systems read from it.
+        Dependencies.Resolve<IServerDbManager>().Init();
+
         Entities = (EntityManager) Dependencies.Resolve<IEntityManager>();
         Systems = (EntitySystemManager) Dependencies.Resolve<IEntitySystemManager>();
         Systems.Initialize(Assemblies, Dependencies);
@@ -100,7 +105,6 @@ public sealed class ServerHost
 
         Mods.BroadcastRunLevel(ModRunLevel.PostInit);
 
-        Dependencies.Resolve<IServerDbManager>().Init();
         Dependencies.Resolve<UserDbDataManager>().Initialize();
 
         Entities.System<SharedMapSystem>().CreateMap(out var mapId);
@@ -142,6 +146,8 @@ public sealed class ServerHost
         IoCManager.Register<IAdminManager, AdminManager>();
         IoCManager.Register<IServerDbManager, ServerDbManager>();
         IoCManager.Register<UserDbDataManager>();
+        IoCManager.Register<IGameMapManager, GameMapManager>();
+        IoCManager.Register<AchievementManager>();
     }
 
     /// <summary>Resources/ is found from the program's folder upwards, or from the working folder.</summary>

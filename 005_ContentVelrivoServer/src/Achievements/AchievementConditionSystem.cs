@@ -14,7 +14,7 @@ public abstract class AchievementConditionSystem<T> : EntitySystem where T : Ach
     [Dependency] protected AchievementSystem Achievements = default!;
     [Dependency] private IPrototypeManager _proto = default!;
 
-    protected readonly List<(AchievementPrototype, T)> Entries = new();
+    protected readonly List<(AchievementPrototype Prototype, T Comp)> Entries = new();
 
     public override void Initialize()
     {

@@ -156,3 +156,10 @@ namespace Content.Shared.Body.Systems
         }
     }
 }
+
+namespace Content.Shared.Body.Events
+{
+    /// <summary>Raised on a body as it is gibbed.</summary>
+    [ByRefEvent]
+    public record struct BeingGibbedEvent;
+}

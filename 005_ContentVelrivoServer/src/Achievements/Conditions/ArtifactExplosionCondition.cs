@@ -1,5 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
-using Content.Velrivo.Common.Achievements;
+using Content.Velrivo.Shared.Achievements;
 using Robust.Shared.Prototypes;
 
 namespace Content.Velrivo.Server.Achievements.Conditions;

@@ -1,4 +1,4 @@
-using Content.Server.Achievements;
+using Content.Velrivo.Server.Achievements;
 using Content.Shared.Stacks;
 using Robust.Shared.Prototypes;
 using Robust.Shared.Serialization.Manager.Attributes;

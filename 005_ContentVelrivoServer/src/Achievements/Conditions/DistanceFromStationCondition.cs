@@ -1,4 +1,4 @@
-using Content.Server.Achievements;
+using Content.Velrivo.Server.Achievements;
 using Robust.Shared.Serialization.Manager.Attributes;
 
 namespace Content.Velrivo.Server.Achievements.Conditions;

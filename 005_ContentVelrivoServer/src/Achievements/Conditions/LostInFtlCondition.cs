@@ -1,4 +1,4 @@
-using Content.Server.Achievements;
+using Content.Velrivo.Server.Achievements;
 using Content.Server.Shuttles.Components;
 using Content.Shared.Shuttles.Components;
 using Robust.Server.Containers;

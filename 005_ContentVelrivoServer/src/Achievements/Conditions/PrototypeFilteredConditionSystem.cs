@@ -1,5 +1,5 @@
-using Content.Velrivo.Common.Achievements;
-using Content.Server.Achievements;
+using Content.Velrivo.Shared.Achievements;
+using Content.Velrivo.Server.Achievements;
 using Robust.Shared.Prototypes;
 
 namespace Content.Velrivo.Server.Achievements.Conditions;

@@ -1,4 +1,4 @@
-using Content.Shared.Achievements;
+using Content.Velrivo.Shared.Achievements;
 using Content.Shared.IdentityManagement;
 using Content.Shared.Mind;
 using Content.Shared.Roles;

@@ -1,4 +1,4 @@
-using Content.Velrivo.Shared.Achievements.Conditions;
+using Content.Velrivo.Server.Achievements.Conditions;
 using Content.Shared.Item.ItemToggle.Components;
 using Content.Shared.Whitelist;
 using Robust.Shared.GameObjects;

@@ -1,4 +1,4 @@
-using Content.Velrivo.Shared.Achievements.Conditions;
+using Content.Velrivo.Server.Achievements.Conditions;
 using Content.Server.GameTicking;
 using Content.Shared.Damage.Systems;
 using Content.Shared.GameTicking;

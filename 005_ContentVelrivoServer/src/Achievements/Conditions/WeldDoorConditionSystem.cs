@@ -1,4 +1,4 @@
-using Content.Velrivo.Shared.Achievements.Conditions;
+using Content.Velrivo.Server.Achievements.Conditions;
 using Content.Shared.Doors.Components;
 using Content.Shared.Tools.Components;
 using Content.Shared.Tools.Systems;

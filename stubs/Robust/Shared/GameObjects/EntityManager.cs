@@ -95,12 +95,20 @@ public sealed class EntityManager : IEntityManager
     private int _nextUid = 1;
     private EntityEventBus? _bus;
 
-    public EntityEventBus Bus => _bus ??= new EntityEventBus(this);
+    public EntityEventBus Bus => _bus ??= CreateBus();
     public IEventBus EventBus => Bus;
     public IComponentFactory ComponentFactory => _factory;
     public IEntitySystemManager EntitySysManager => _systems;
     public int EntityCount => _entities.Count;
     public IEnumerable<EntityUid> GetEntities() => _entities.Keys.ToArray();
+
+    /// <summary>Prototype loads after the start reach the systems as a broadcast event.</summary>
+    private EntityEventBus CreateBus()
+    {
+        var bus = new EntityEventBus(this);
+        _prototypes.PrototypesReloaded += bus.RaiseEvent;
+        return bus;
+    }
 
     #region Creation
 

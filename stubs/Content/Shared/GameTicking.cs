@@ -1,0 +1,16 @@
+// Stand-in for the base game's shared round events: Content.Shared.GameTicking.
+namespace Content.Shared.GameTicking
+{
+    public enum GameRunLevel
+    {
+        PreRoundLobby = 0,
+        InRound = 1,
+        PostRound = 2,
+    }
+
+    /// <summary>Raised when the round-end summary goes out to the players.</summary>
+    public sealed class RoundEndMessageEvent : EntityEventArgs;
+
+    /// <summary>Raised when a round is cleaned up for the next one.</summary>
+    public sealed class RoundRestartCleanupEvent : EntityEventArgs;
+}

@@ -1,0 +1,30 @@
+// Stand-in for the base game's minds: Content.Shared.Mind (a mind is an entity; the body it owns points to it).
+using System.Diagnostics.CodeAnalysis;
+using Content.Shared.Mind.Components;
+using Robust.Shared.Network;
+
+namespace Content.Shared.Mind
+{
+    [RegisterComponent]
+    public sealed partial class MindComponent : Component
+    {
+        public NetUserId? UserId;
+        public EntityUid? OwnedEntity;
+        public EntityUid? VisitingEntity;
+        public EntityUid? CurrentEntity => VisitingEntity ?? OwnedEntity;
+    }
+
+    public abstract class SharedMindSystem : EntitySystem
+    {
+        /// <summary>The mind that the entity holds.</summary>
+        public bool TryGetMind(EntityUid uid, out EntityUid mindId, [NotNullWhen(true)] out MindComponent? mind)
+        {
+            mindId = default;
+            mind = null;
+            if (!TryComp<MindContainerComponent>(uid, out var container) || container.Mind is not { } id || !TryComp(id, out mind))
+                return false;
+            mindId = id;
+            return true;
+        }
+    }
+}
