@@ -1,5 +1,8 @@
-// Stand-in for the base game's identity names: Content.Shared.IdentityManagement (named in using directives only).
-namespace Content.Shared.IdentityManagement
+// Stand-in for the base game's identities: Content.Shared.IdentityManagement. Nobody is disguised: the identity is the entity's name.
+namespace Content.Shared.IdentityManagement;
+
+public static class Identity
 {
-    internal static class NamespaceMarker;
+    public static string Name(EntityUid uid, IEntityManager ent, EntityUid? viewer = null)
+        => ent.GetComponent<MetaDataComponent>(uid).EntityName;
 }

@@ -10,15 +10,6 @@ namespace Content.Shared.Mobs
         Critical,
         Dead,
     }
-
-    /// <summary>Raised on a mob when its state changes.</summary>
-    public sealed class MobStateChangedEvent(EntityUid target, MobStateComponent component, MobState oldMobState, MobState newMobState) : EntityEventArgs
-    {
-        public readonly EntityUid Target = target;
-        public readonly MobStateComponent Component = component;
-        public readonly MobState OldMobState = oldMobState;
-        public readonly MobState NewMobState = newMobState;
-    }
 }
 
 namespace Content.Shared.Mobs.Components
@@ -26,16 +17,17 @@ namespace Content.Shared.Mobs.Components
     [RegisterComponent]
     public sealed partial class MobStateComponent : Component
     {
-        [DataField] public MobState CurrentState = MobState.Alive;
+        [DataField]
+        public MobState CurrentState = MobState.Alive;
     }
 }
 
 namespace Content.Shared.Mobs.Systems
 {
-    public class MobStateSystem : EntitySystem
+    public sealed class MobStateSystem : EntitySystem
     {
-        public bool IsDead(EntityUid uid, MobStateComponent? state = null)
-            => Resolve(uid, ref state, false) && state.CurrentState == MobState.Dead;
-
+        /// <summary>Critical or dead.</summary>
+        public bool IsIncapacitated(EntityUid target, MobStateComponent? component = null)
+            => Resolve(target, ref component, false) && component.CurrentState is MobState.Critical or MobState.Dead;
     }
 }
