@@ -5,6 +5,17 @@ using Content.Server.GameTicking.Presets;
 using Content.Server.Maps;
 using Content.Shared.Body.Components;
 using Content.Shared.Body.Events;
+using Content.Shared.Cloning.Events;
+using Content.Shared.GameTicking;
+using Content.Shared.Mobs;
+using Content.Velrivo.Common.Botany;
+using Content.Velrivo.Common.Kitchen;
+using Content.Velrivo.Common.Paper;
+using Content.Velrivo.Common.Shuttles;
+using Content.Velrivo.Common.Surgery;
+using Content.Velrivo.Shared.Devil.Contract;
+using Content.Velrivo.Shared.Fishing.Events;
+using Content.Velrivo.Shared.TapeRecorder;
 using Content.Shared.Ghost;
 using Content.Shared.Mind;
 using Content.Shared.Mind.Components;
@@ -212,5 +223,50 @@ public sealed class AchievementTests : IDisposable
             """);
         Gib(mob);
         Assert.Equal(["GibbedOnce"], Sent<AchievementUnlockedEvent>(a).Select(e => e.Achievement.Id));
+    }
+
+    private void Raise<T>(EntityUid uid, T ev)
+    {
+        Ents.EventBus.RaiseLocalEvent(uid, ref ev);
+    }
+
+    private List<string> Unlocks(ICommonSession session) => Sent<AchievementUnlockedEvent>(session).Select(e => e.Achievement.Id).ToList();
+
+    /// <summary>Each event, raised on the first player's mob as the base game raises it, unlocks its achievement for that player alone.</summary>
+    private void CreditsOnlyTheOne((string Id, Action<EntityUid> Raise)[] cases)
+    {
+        var (a, mobA) = Join("alice");
+        var (b, _) = Join("bob");
+        foreach (var (id, raise) in cases)
+        {
+            raise(mobA);
+            Assert.Equal(id, Unlocks(a).LastOrDefault());
+        }
+
+        Assert.Equal(cases.Length, Unlocks(a).Count);
+        Assert.Empty(Unlocks(b));
+    }
+
+    [Fact]
+    public void EventDrivenConditionsCreditTheirPlayer()
+    {
+        CreditsOnlyTheOne(
+        [
+            ("Stamp", m => Raise(m, new PaperStampedEvent())),
+            ("FoodCooked", m => Raise(m, new FoodCookedEvent(3))),
+            ("Harvest", m => Raise(m, new PlantHarvestedEvent(m))),
+            ("OrganTransplant", m => Raise(m, new OrganTransplantedEvent())),
+            ("DevilContract", m => Raise(m, new DevilContractSignedEvent())),
+            ("FishCaught", m => Raise(m, new FishCaughtEvent())),
+            ("TapeRecorded", m => Raise(m, new TapeRecordedEvent())),
+            ("ShuttleCrushed", m => Raise(m, new ShuttleCrushedEvent())),
+            ("Cloned", m => Raise(m, new CloningEvent())),
+            ("Succumb", m =>
+            {
+                Raise(m, new CritSuccumbEvent { Handled = true });
+                Raise(m, new CritSuccumbEvent());
+            }),
+            ("Spawn", m => Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(m, false))),
+        ]);
     }
 }

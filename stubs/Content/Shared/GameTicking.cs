@@ -14,3 +14,13 @@ namespace Content.Shared.GameTicking
     /// <summary>Raised when a round is cleaned up for the next one.</summary>
     public sealed class RoundRestartCleanupEvent : EntityEventArgs;
 }
+
+namespace Content.Shared.GameTicking
+{
+    /// <summary>Raised when a player's mob has spawned into the round.</summary>
+    public sealed class PlayerSpawnCompleteEvent(EntityUid mob, bool lateJoin) : EntityEventArgs
+    {
+        public EntityUid Mob { get; } = mob;
+        public bool LateJoin { get; } = lateJoin;
+    }
+}

@@ -31,3 +31,13 @@ namespace Content.Shared.Mobs.Systems
             => Resolve(target, ref component, false) && component.CurrentState is MobState.Critical or MobState.Dead;
     }
 }
+
+namespace Content.Shared.Mobs
+{
+    /// <summary>Raised on a mob in critical state that chooses to die; whoever handles it marks it.</summary>
+    [ByRefEvent]
+    public record struct CritSuccumbEvent
+    {
+        public bool Handled;
+    }
+}

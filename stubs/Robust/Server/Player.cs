@@ -1,13 +1,12 @@
 // Stand-in for the engine's server player manager: Robust.Server.Player. Players connect through this API, not a socket.
 using System.Diagnostics.CodeAnalysis;
-using Robust.Server.GameObjects;
 using Robust.Shared.Enums;
 using Robust.Shared.GameObjects;
 using Robust.Shared.IoC;
 using Robust.Shared.Network;
 using Robust.Shared.Player;
 
-namespace Robust.Server.GameObjects
+namespace Robust.Shared.Player
 {
     /// <summary>On the entity a player's session is attached to.</summary>
     [RegisterComponent]

@@ -13,3 +13,8 @@ namespace Robust.Shared.Serialization.Markdown.Validation
 {
     internal static class NamespaceMarker;
 }
+
+namespace Robust.Shared.Serialization.Markdown.Value
+{
+    internal static class NamespaceMarker;
+}
