@@ -8,6 +8,8 @@ using Content.Shared.Body.Events;
 using Content.Shared.Cloning.Events;
 using Content.Shared.GameTicking;
 using Content.Shared.Mobs;
+using Content.Shared.Shuttles.Components;
+using Content.Shared._Lavaland.Procedural.Components;
 using Content.Velrivo.Common.Botany;
 using Content.Velrivo.Common.Kitchen;
 using Content.Velrivo.Common.Paper;
@@ -67,12 +69,12 @@ public sealed class AchievementTests : IDisposable
     }
 
     /// <summary>A player joins through the player API; once loaded, a mob with a mind holding a job is attached.</summary>
-    private (ICommonSession Session, EntityUid Mob) Join(string name, Guid? id = null)
+    private (ICommonSession Session, EntityUid Mob) Join(string name, Guid? id = null, Robust.Shared.Map.MapId? map = null)
     {
         var session = Players.Connect(new NetUserId(id ?? Guid.NewGuid()), name);
         WaitFor(() => Manager.IsLoaded(session));
         Players.JoinGame(session);
-        var mob = Ents.SpawnEntity(null, new Robust.Shared.Map.MapCoordinates(default, _server.DefaultMap));
+        var mob = Ents.SpawnEntity(null, new Robust.Shared.Map.MapCoordinates(default, map ?? _server.DefaultMap));
         Ents.AddComponent<BodyComponent>(mob);
         var mind = Ents.Spawn();
         var mindComp = Ents.AddComponent<MindComponent>(mind);
@@ -268,5 +270,31 @@ public sealed class AchievementTests : IDisposable
             }),
             ("Spawn", m => Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(m, false))),
         ]);
+    }
+
+    [Fact]
+    public void PeriodicConditionsCreditWhereThePlayersAre()
+    {
+        var maps = Sys<SharedMapSystem>();
+        Ents.AddComponent<LavalandMapComponent>(maps.CreateMap(out var lavaland));
+        Ents.AddComponent<FTLMapComponent>(maps.CreateMap(out var ftl));
+        var (a, _) = Join("alice", map: lavaland);
+        var (b, _) = Join("bob", map: ftl);
+        var (c, _) = Join("carol");
+        var idle = Players.Connect(new NetUserId(Guid.NewGuid()), "dave");
+        WaitFor(() => Manager.IsLoaded(idle));
+
+        for (var i = 0; i < 5 * 30; i++)
+            _server.Tick();
+        Assert.Equal(["LavalandVisit", "PeriodicRequirements"], Unlocks(a).Order());
+        Assert.Equal(["PeriodicRequirements"], Unlocks(b));
+        Assert.Equal(["PeriodicRequirements"], Unlocks(c));
+        Assert.Equal(0, Progress(idle, "PeriodicRequirements"));
+
+        // Lost in FTL on the third check in a row.
+        for (var i = 0; i < 6 * 30; i++)
+            _server.Tick();
+        Assert.Equal(["LostInFtl", "PeriodicRequirements"], Unlocks(b).Order());
+        Assert.Equal(["LavalandVisit", "PeriodicRequirements"], Unlocks(a).Order());
     }
 }
