@@ -8,6 +8,9 @@ using Content.Shared.Body.Events;
 using Content.Shared.Cloning.Events;
 using Content.Shared.GameTicking;
 using Content.Shared.Mobs;
+using Content.Shared.Mobs.Components;
+using Content.Shared.Projectiles;
+using Content.Velrivo.Common.PlayerListener;
 using Content.Shared.Shuttles.Components;
 using Content.Shared._Lavaland.Procedural.Components;
 using Content.Velrivo.Common.Botany;
@@ -296,5 +299,42 @@ public sealed class AchievementTests : IDisposable
             _server.Tick();
         Assert.Equal(["LostInFtl", "PeriodicRequirements"], Unlocks(b).Order());
         Assert.Equal(["LavalandVisit", "PeriodicRequirements"], Unlocks(a).Order());
+    }
+
+    private void ChangeState(EntityUid mob, MobState state, EntityUid? origin)
+    {
+        var comp = Ents.EnsureComponent<MobStateComponent>(mob);
+        var old = comp.CurrentState;
+        comp.CurrentState = state;
+        Ents.RaiseLocalEvent(mob, new MobStateChangedEvent(mob, comp, old, state, origin), true);
+    }
+
+    [Fact]
+    public void KillFamilyCreditsKillerVictimOrQuitter()
+    {
+        var (a, mobA) = Join("alice");
+        var (b, mobB) = Join("bob");
+        var (c, mobC) = Join("carol");
+        var bullet = Ents.Spawn();
+        Ents.AddComponent<ProjectileComponent>(bullet).Shooter = mobA;
+
+        ChangeState(mobB, MobState.Dead, mobB); // by itself: nobody
+        ChangeState(mobB, MobState.Critical, mobA); // not a kill
+        Assert.Empty(Unlocks(a));
+        ChangeState(mobB, MobState.Dead, bullet); // the shooter killed
+        Assert.Equal(["CausedMobState"], Unlocks(a));
+        ChangeState(mobB, MobState.Dead, mobA);
+        Assert.Empty(Unlocks(b));
+        ChangeState(mobB, MobState.Dead, mobA); // the third time by the same killer
+        Assert.Equal(["KilledBySame"], Unlocks(b));
+
+        Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(mobC, false));
+        ChangeState(mobC, MobState.Critical, mobB);
+        Ents.RaiseLocalEvent(new PlayerRageQuitEvent(c.UserId));
+        Assert.Equal(["KilledBySame", "KillRageQuit"], Unlocks(b));
+        Assert.Equal(["Spawn"], Unlocks(c));
+        ChangeState(mobC, MobState.Dead, null); // soon after spawning
+        Assert.Equal(["Spawn", "EarlyDeath"], Unlocks(c));
+        Assert.Equal(["CausedMobState"], Unlocks(a));
     }
 }

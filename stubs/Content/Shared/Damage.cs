@@ -71,7 +71,19 @@ namespace Content.Shared.Damage
             }
 
             Dirty(target, damageable);
+            if (delta.DamageDict.Count > 0)
+                RaiseLocalEvent(target, new Systems.DamageChangedEvent(delta.DamageDict.Values.Any(v => v > FixedPoint2.Zero), origin));
             return delta;
         }
+    }
+}
+
+namespace Content.Shared.Damage.Systems
+{
+    /// <summary>Raised on an entity whose damage changed; Origin is whoever caused it.</summary>
+    public sealed class DamageChangedEvent(bool damageIncreased, EntityUid? origin) : EntityEventArgs
+    {
+        public readonly bool DamageIncreased = damageIncreased;
+        public readonly EntityUid? Origin = origin;
     }
 }

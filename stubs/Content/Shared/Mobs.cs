@@ -10,6 +10,16 @@ namespace Content.Shared.Mobs
         Critical,
         Dead,
     }
+
+    /// <summary>Raised on a mob, and broadcast, when its state changes; Origin is whoever caused it.</summary>
+    public sealed class MobStateChangedEvent(EntityUid target, MobStateComponent component, MobState oldMobState, MobState newMobState, EntityUid? origin = null) : EntityEventArgs
+    {
+        public readonly EntityUid Target = target;
+        public readonly MobStateComponent Component = component;
+        public readonly MobState OldMobState = oldMobState;
+        public readonly MobState NewMobState = newMobState;
+        public readonly EntityUid? Origin = origin;
+    }
 }
 
 namespace Content.Shared.Mobs.Components
