@@ -7,7 +7,12 @@ using Content.Shared.Body.Components;
 using Content.Shared.Body.Events;
 using Content.Shared.Cloning.Events;
 using Content.Shared.GameTicking;
+using Content.Shared.Damage.Systems;
+using Content.Shared.Humanoid;
 using Content.Shared.Mobs;
+using Content.Shared.Nutrition;
+using Content.Shared.Zombies;
+using Content.Velrivo.Shared.Bible;
 using Content.Shared.Mobs.Components;
 using Content.Shared.Projectiles;
 using Content.Velrivo.Common.PlayerListener;
@@ -336,5 +341,48 @@ public sealed class AchievementTests : IDisposable
         ChangeState(mobC, MobState.Dead, null); // soon after spawning
         Assert.Equal(["Spawn", "EarlyDeath"], Unlocks(c));
         Assert.Equal(["CausedMobState"], Unlocks(a));
+    }
+
+    [Fact]
+    public void RoundEndConditionsCreditTheAttachedPlayers()
+    {
+        var (a, mobA) = Join("alice");
+        var (b, mobB) = Join("bob");
+        var (c, mobC) = Join("carol");
+        var idle = Players.Connect(new NetUserId(Guid.NewGuid()), "dave");
+        WaitFor(() => Manager.IsLoaded(idle));
+        Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(mobA, false));
+        Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(mobB, false));
+        Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(mobC, true));
+        Ents.RaiseLocalEvent(mobB, new DamageChangedEvent(true, null));
+        Ents.RaiseLocalEvent(mobA, new DamageChangedEvent(false, null));
+        // The one living humanoid is a zombie.
+        Ents.AddComponent<MobStateComponent>(mobA);
+        Ents.AddComponent<HumanoidAppearanceComponent>(mobA);
+        Ents.AddComponent<ZombieComponent>(mobA);
+
+        Ticker.EndRound();
+        Assert.Equal(["RoundEnd", "Spawn", "Undamaged", "ZombieVictory"], Unlocks(a).Order());
+        Assert.Equal(["RoundEnd", "Spawn", "ZombieVictory"], Unlocks(b).Order());
+        Assert.Equal(["RoundEnd", "Spawn", "ZombieVictory"], Unlocks(c).Order());
+        Assert.Empty(Sent<AchievementUnlockedEvent>(idle));
+    }
+
+    [Fact]
+    public void PrototypeFilteredConditionsCreditTheUserForTheRightTarget()
+    {
+        var (a, _) = Join("alice");
+        var (b, mobB) = Join("bob");
+        var plain = Ents.Spawn();
+        Ents.AddComponent<MobStateComponent>(plain);
+        var bot = Ents.SpawnEntity("MobWeldbot", new Robust.Shared.Map.MapCoordinates(default, _server.DefaultMap));
+        Ents.EnsureComponent<MobStateComponent>(bot);
+
+        Raise(plain, new BibleSmiteUsed(mobB));
+        Assert.Empty(Unlocks(b));
+        Raise(bot, new BibleSmiteUsed(mobB));
+        Raise(plain, new FullyEatenEvent(mobB));
+        Assert.Equal(["BibleSmite", "Eaten"], Unlocks(b));
+        Assert.Empty(Unlocks(a));
     }
 }

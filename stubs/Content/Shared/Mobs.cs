@@ -36,6 +36,9 @@ namespace Content.Shared.Mobs.Systems
 {
     public sealed class MobStateSystem : EntitySystem
     {
+        public bool IsAlive(EntityUid target, MobStateComponent? component = null)
+            => Resolve(target, ref component, false) && component.CurrentState == MobState.Alive;
+
         /// <summary>Critical or dead.</summary>
         public bool IsIncapacitated(EntityUid target, MobStateComponent? component = null)
             => Resolve(target, ref component, false) && component.CurrentState is MobState.Critical or MobState.Dead;
