@@ -126,7 +126,8 @@ namespace Content.Shared.Damage
             }
 
             Dirty(target, damageable);
-            RaiseLocalEvent(target, new DamageChangedEvent(delta, delta.GetTotal() > FixedPoint2.Zero, origin));
+            if (delta.DamageDict.Count > 0)
+                RaiseLocalEvent(target, new DamageChangedEvent(delta, delta.DamageDict.Values.Any(v => v > FixedPoint2.Zero), origin));
             return delta;
         }
     }

@@ -11,13 +11,14 @@ namespace Content.Shared.Mobs
         Dead,
     }
 
-    /// <summary>Raised on a mob when its state changes.</summary>
-    public sealed class MobStateChangedEvent(EntityUid target, MobStateComponent component, MobState oldMobState, MobState newMobState) : EntityEventArgs
+    /// <summary>Raised on a mob, and broadcast, when its state changes; Origin is whoever caused it.</summary>
+    public sealed class MobStateChangedEvent(EntityUid target, MobStateComponent component, MobState oldMobState, MobState newMobState, EntityUid? origin = null) : EntityEventArgs
     {
         public readonly EntityUid Target = target;
         public readonly MobStateComponent Component = component;
         public readonly MobState OldMobState = oldMobState;
         public readonly MobState NewMobState = newMobState;
+        public readonly EntityUid? Origin = origin;
     }
 }
 
@@ -38,8 +39,21 @@ namespace Content.Shared.Mobs.Systems
         public bool IsDead(EntityUid uid, MobStateComponent? state = null)
             => Resolve(uid, ref state, false) && state.CurrentState == MobState.Dead;
 
+        public bool IsAlive(EntityUid target, MobStateComponent? component = null)
+            => Resolve(target, ref component, false) && component.CurrentState == MobState.Alive;
+
         /// <summary>Critical or dead.</summary>
         public bool IsIncapacitated(EntityUid target, MobStateComponent? component = null)
             => Resolve(target, ref component, false) && component.CurrentState is MobState.Critical or MobState.Dead;
+    }
+}
+
+namespace Content.Shared.Mobs
+{
+    /// <summary>Raised on a mob in critical state that chooses to die; whoever handles it marks it.</summary>
+    [ByRefEvent]
+    public record struct CritSuccumbEvent
+    {
+        public bool Handled;
     }
 }

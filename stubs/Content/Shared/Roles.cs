@@ -1,4 +1,4 @@
-// Stand-in for the base game's jobs, departments and minds: Content.Shared.Roles and Content.Shared.Mind.
+// Stand-in for the base game's jobs, departments, roles and mind containers: Content.Shared.Roles and Content.Shared.Mind.Components.
 using System.Diagnostics.CodeAnalysis;
 using Content.Shared.Roles;
 using Robust.Shared.Prototypes;
@@ -24,6 +24,15 @@ namespace Content.Shared.Roles
         [DataField] public List<ProtoId<JobPrototype>> Roles = new();
     }
 
+    /// <summary>A mind's roles are role components on the mind entity.</summary>
+    public abstract class SharedRoleSystem : EntitySystem
+    {
+        public bool MindHasRole<T>(EntityUid mindId) where T : IComponent => HasComp<T>(mindId);
+
+        public bool MindIsAntagonist(EntityUid? mindId)
+            => mindId is { } mind && EntityManager.GetComponents(mind).Any(c => c is Components.BaseMindRoleComponent { Antag: true });
+    }
+
     /// <summary>Another name a job may go by.</summary>
     [DataDefinition, Serializable]
     public sealed partial class AlternateJobTitle
@@ -38,7 +47,14 @@ namespace Content.Shared.Roles.Components
     public abstract partial class BaseMindRoleComponent : Component
     {
         [DataField] public ProtoId<JobPrototype>? JobPrototype;
+        [DataField] public bool Antag;
     }
+
+    [RegisterComponent]
+    public sealed partial class JobRoleComponent : BaseMindRoleComponent;
+
+    [RegisterComponent]
+    public sealed partial class GhostRoleMarkerRoleComponent : BaseMindRoleComponent;
 }
 
 namespace Content.Shared.Roles.Jobs
