@@ -1,8 +1,10 @@
 using System.Collections.Concurrent;
 using System.Reflection;
+using Content.Server.Administration.Logs;
 using Content.Server.Administration.Managers;
 using Content.Server.Database;
 using Content.Server.Maps;
+using Content.Shared.Maps;
 using Content.Velrivo.Server.Achievements;
 using Robust.Server.Player;
 using Robust.Shared.Configuration;
@@ -87,6 +89,9 @@ public sealed class ServerHost
         Prototypes = Dependencies.Resolve<IPrototypeManager>();
         ((PrototypeManager) Prototypes).Initialize(Assemblies);
         ((PrototypeManager) Prototypes).LoadDirectory(FindResources("Prototypes"));
+        var tiles = Dependencies.Resolve<ITileDefinitionManager>();
+        foreach (var tile in Prototypes.EnumeratePrototypes<ContentTileDefinition>())
+            tiles.Register(tile);
 
         Mods.BroadcastRunLevel(ModRunLevel.Init);
 
@@ -138,6 +143,8 @@ public sealed class ServerHost
         IoCManager.Register<IPlayerManager, PlayerManager>();
         IoCManager.Register<ISharedPlayerManager, PlayerManager>();
         IoCManager.Register<INetworkOutbox, PlayerManager>();
+        IoCManager.Register<ITileDefinitionManager, TileDefinitionManager>();
+        IoCManager.Register<IHttpClientHolder, HttpClientHolder>();
     }
 
     /// <summary>The base game's and the forks' server managers.</summary>
@@ -148,6 +155,7 @@ public sealed class ServerHost
         IoCManager.Register<UserDbDataManager>();
         IoCManager.Register<IGameMapManager, GameMapManager>();
         IoCManager.Register<AchievementManager>();
+        IoCManager.Register<IAdminLogManager, AdminLogManager>();
     }
 
     /// <summary>Resources/ is found from the program's folder upwards, or from the working folder.</summary>

@@ -1,4 +1,3 @@
-using Content.Velrivo.Server.Singularity.Systems;
 using Content.Velrivo.Shared.Singularity.Components;
 using Robust.Shared.Analyzers;
 using Robust.Shared.GameObjects;
@@ -7,7 +6,7 @@ using Robust.Shared.Serialization.Manager.Attributes;
 
 namespace Content.Velrivo.Server.Singularity;
 
-[RegisterComponent, Access(typeof(RadCollectorSignalSystem))]
+[RegisterComponent]
 public sealed partial class RadCollectorSignalComponent : Component
 {
     /// <summary>

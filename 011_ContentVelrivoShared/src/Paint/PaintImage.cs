@@ -30,6 +30,9 @@ public sealed class PaintImage
         Pixels = pixels;
     }
 
+    /// <summary>A copy with its own palette and pixels.</summary>
+    public PaintImage Clone() => new(Width, Height, new List<Color>(Palette), (byte[]) Pixels.Clone());
+
     /// <summary>
     /// The palette index of the colour, added when missing; a full palette gives the nearest entry.
     /// </summary>

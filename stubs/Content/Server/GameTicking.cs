@@ -2,6 +2,7 @@
 using Content.Server.GameTicking.Events;
 using Content.Server.GameTicking.Presets;
 using Content.Shared.GameTicking;
+using Content.Shared.GameTicking.Components;
 using Robust.Shared.Prototypes;
 using Robust.Shared.Timing;
 
@@ -24,8 +25,12 @@ namespace Content.Server.GameTicking
 
         public TimeSpan RoundDuration() => _timing.CurTime - RoundStartTimeSpan;
 
+        /// <summary>The number of the running (or last) round, counted from 1.</summary>
+        public int RoundId { get; private set; }
+
         public void StartRound()
         {
+            RoundId++;
             CurrentPreset = Preset;
             RaiseLocalEvent(new RoundStartingEvent());
             RoundStartTimeSpan = _timing.CurTime;
@@ -38,6 +43,17 @@ namespace Content.Server.GameTicking
             RunLevel = GameRunLevel.PostRound;
             RaiseLocalEvent(new RoundEndTextAppendEvent());
             RaiseLocalEvent(new RoundEndMessageEvent());
+        }
+
+        /// <summary>Spawns the rule's entity, marks it active and started, and raises <see cref="GameRuleStartedEvent"/> on it.</summary>
+        public EntityUid StartGameRule(string ruleId)
+        {
+            var rule = Spawn(ruleId);
+            var comp = EnsureComp<GameRuleComponent>(rule);
+            EnsureComp<ActiveGameRuleComponent>(rule);
+            comp.ActivatedAt = _timing.CurTime;
+            RaiseLocalEvent(rule, new GameRuleStartedEvent(rule, ruleId));
+            return rule;
         }
 
         public void RestartRound()

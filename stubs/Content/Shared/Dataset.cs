@@ -8,4 +8,8 @@ public sealed partial class LocalizedDatasetPrototype : IPrototype
 {
     [IdDataField]
     public string ID { get; private set; } = default!;
+
+    /// <summary>The localization ids it holds.</summary>
+    [DataField]
+    public List<string> Values = new();
 }

@@ -20,7 +20,41 @@ namespace Content.Shared.GameTicking
     /// <summary>Raised when a player's mob has spawned into the round.</summary>
     public sealed class PlayerSpawnCompleteEvent(EntityUid mob, bool lateJoin) : EntityEventArgs
     {
+        public PlayerSpawnCompleteEvent(EntityUid mob, Robust.Shared.Player.ICommonSession player, string? jobId, bool lateJoin,
+            EntityUid station, Content.Shared.Preferences.HumanoidCharacterProfile profile) : this(mob, lateJoin)
+        {
+            Player = player;
+            JobId = jobId;
+            Station = station;
+            Profile = profile;
+        }
+
         public EntityUid Mob { get; } = mob;
         public bool LateJoin { get; } = lateJoin;
+        public Robust.Shared.Player.ICommonSession Player { get; } = default!;
+        public string? JobId { get; }
+        public EntityUid Station { get; }
+        public Content.Shared.Preferences.HumanoidCharacterProfile Profile { get; } = new();
+    }
+}
+
+namespace Content.Shared.GameTicking.Components
+{
+    /// <summary>A game rule's entity.</summary>
+    [RegisterComponent]
+    public sealed partial class GameRuleComponent : Component
+    {
+        public TimeSpan ActivatedAt;
+    }
+
+    /// <summary>On a game rule's entity while the rule runs.</summary>
+    [RegisterComponent]
+    public sealed partial class ActiveGameRuleComponent : Component;
+
+    /// <summary>Raised on a game rule's entity when it starts.</summary>
+    public sealed class GameRuleStartedEvent(EntityUid ruleEntity, string ruleId) : EntityEventArgs
+    {
+        public EntityUid RuleEntity { get; } = ruleEntity;
+        public string RuleId { get; } = ruleId;
     }
 }

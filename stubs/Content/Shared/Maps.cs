@@ -1,5 +1,8 @@
-// Stand-in for the base game's tile kinds: Content.Shared.Maps. Each "tile" prototype is a tile definition.
+// Stand-in for the base game's tile kinds and turfs: Content.Shared.Maps. Each "tile" prototype is a tile definition; a tile is blocked by a body on it.
+using Content.Shared.Physics;
 using Robust.Shared.Map;
+using Robust.Shared.Map.Components;
+using Robust.Shared.Physics.Components;
 using Robust.Shared.Prototypes;
 
 namespace Content.Shared.Maps;
@@ -14,4 +17,26 @@ public sealed partial class ContentTileDefinition : IPrototype, ITileDefinition
 
     [DataField]
     public float Friction = 0.3f;
+}
+
+public sealed class TurfSystem : EntitySystem
+{
+    [Dependency] private readonly SharedTransformSystem _transform = default!;
+
+    /// <summary>Whether a colliding body on one of the mask's layers stands on the grid's tile.</summary>
+    public bool IsTileBlocked(EntityUid gridUid, Vector2i indices, CollisionGroup mask, MapGridComponent? grid = null)
+    {
+        var origin = _transform.GetWorldPosition(gridUid);
+        var query = EntityQueryEnumerator<PhysicsComponent, TransformComponent>();
+        while (query.MoveNext(out var uid, out var body, out var xform))
+        {
+            if (!body.CanCollide || (body.CollisionLayer & (int) mask) == 0 || xform.GridUid != gridUid)
+                continue;
+            var local = _transform.GetWorldPosition(uid) - origin;
+            if ((int) MathF.Floor(local.X) == indices.X && (int) MathF.Floor(local.Y) == indices.Y)
+                return true;
+        }
+
+        return false;
+    }
 }

@@ -26,5 +26,34 @@ namespace Content.Shared.Mind
             mindId = id;
             return true;
         }
+
+        /// <summary>The mind that belongs to the player.</summary>
+        public bool TryGetMind(Robust.Shared.Player.ICommonSession? session, out EntityUid mindId, [NotNullWhen(true)] out MindComponent? mind)
+        {
+            mindId = default;
+            mind = null;
+            if (session == null || !TryGetMind(session.UserId, out var id, out mind))
+                return false;
+            mindId = id.Value;
+            return true;
+        }
+
+        /// <summary>The mind whose user is the player.</summary>
+        public bool TryGetMind(NetUserId user, [NotNullWhen(true)] out EntityUid? mindId, [NotNullWhen(true)] out MindComponent? mind)
+        {
+            var query = EntityQueryEnumerator<MindComponent>();
+            while (query.MoveNext(out var uid, out var comp))
+            {
+                if (comp.UserId != user)
+                    continue;
+                mindId = uid;
+                mind = comp;
+                return true;
+            }
+
+            mindId = null;
+            mind = null;
+            return false;
+        }
     }
 }

@@ -56,10 +56,22 @@ namespace Content.Shared.Movement.Systems
     {
         [ViewVariables] public float WalkSpeedModifier = 1f;
         [ViewVariables] public float SprintSpeedModifier = 1f;
+        [DataField] public float BaseWalkSpeed = 2.5f;
+        [DataField] public float BaseSprintSpeed = 4.5f;
+        [DataField] public float Acceleration = 20f;
     }
 
     public sealed class MovementSpeedModifierSystem : EntitySystem
     {
+        public void ChangeBaseSpeed(EntityUid uid, float baseWalkSpeed, float baseSprintSpeed, float acceleration, MovementSpeedModifierComponent? move = null)
+        {
+            move ??= EnsureComp<MovementSpeedModifierComponent>(uid);
+            move.BaseWalkSpeed = baseWalkSpeed;
+            move.BaseSprintSpeed = baseSprintSpeed;
+            move.Acceleration = acceleration;
+            Dirty(uid, move);
+        }
+
         public void RefreshMovementSpeedModifiers(EntityUid uid)
         {
             var ev = new RefreshMovementSpeedModifiersEvent();

@@ -1,5 +1,7 @@
-// Stand-in for base-game namespaces that ModSuits imports and uses nothing from: Content.Shared.Research.Prototypes, .Effects, .Audio, .Actions.Components.
+// Stand-in for base-game namespaces that content imports and uses nothing from: Content.Shared.Research.Prototypes, .Effects, .Audio, .Actions.Components, .CCVar, .Localizations.
 namespace Content.Shared.Research.Prototypes { internal static class NamespaceMarker; }
 namespace Content.Shared.Effects { internal static class NamespaceMarker; }
 namespace Content.Shared.Audio { internal static class NamespaceMarker; }
 namespace Content.Shared.Actions.Components { internal static class NamespaceMarker; }
+namespace Content.Shared.CCVar { internal static class NamespaceMarker; }
+namespace Content.Shared.Localizations { internal static class NamespaceMarker; }

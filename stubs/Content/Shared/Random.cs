@@ -1,8 +1,25 @@
-// Stand-in for the base game's random helpers: Content.Shared.Random.Helpers.
-namespace Content.Shared.Random.Helpers;
+// Stand-in for the base game's random helpers: Content.Shared.Random (+ .Helpers).
+using Content.Shared.Dataset;
+using Robust.Shared.Prototypes;
+using Robust.Shared.Random;
+
+namespace Content.Shared.Random
+{
+    [Prototype]
+    public sealed partial class WeightedRandomPrototype : IPrototype
+    {
+        [IdDataField] public string ID { get; private set; } = default!;
+    }
+}
+
+namespace Content.Shared.Random.Helpers
+{
 
 public static class SharedRandomExtensions
 {
+    /// <summary>A random one of the dataset's localization ids.</summary>
+    public static string Pick(this IRobustRandom random, LocalizedDatasetPrototype dataset) => random.Pick(dataset.Values);
+
     /// <summary>One seed from several numbers, the same on every machine (unlike HashCode).</summary>
     public static int HashCodeCombine(params int[] values)
     {
@@ -11,4 +28,5 @@ public static class SharedRandomExtensions
             hash = unchecked(hash * 31 + value);
         return hash;
     }
+}
 }

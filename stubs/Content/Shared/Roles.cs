@@ -22,6 +22,9 @@ namespace Content.Shared.Roles
     {
         [IdDataField] public string ID { get; private set; } = default!;
         [DataField] public List<ProtoId<JobPrototype>> Roles = new();
+
+        /// <summary>A job's own department, not one it is only listed in.</summary>
+        [DataField] public bool Primary = true;
     }
 
     /// <summary>A mind's roles are role components on the mind entity.</summary>
@@ -29,12 +32,28 @@ namespace Content.Shared.Roles
     {
         public bool MindHasRole<T>(EntityUid mindId) where T : IComponent => HasComp<T>(mindId);
 
+        /// <summary>Each role on the mind: its component's name, whether it is an antagonist, its job or antag id.</summary>
+        public List<RoleInfo> MindGetAllRoleInfo(Entity<Content.Shared.Mind.MindComponent?> mind)
+            => EntityManager.GetComponents(mind.Owner).OfType<Components.BaseMindRoleComponent>()
+                .Select(r => new RoleInfo(r.GetType().Name, r.Antag, r.AntagPrototype?.Id ?? r.JobPrototype?.Id ?? string.Empty))
+                .ToList();
+
         public bool MindIsAntagonist(EntityUid? mindId)
             => mindId is { } mind && EntityManager.GetComponents(mind).Any(c => c is Components.BaseMindRoleComponent { Antag: true });
     }
 
+    public sealed record RoleInfo(string Name, bool Antagonist, string Prototype);
+
+    public static class AlternateJobTitleExtensions
+    {
+        /// <summary>The alternate title the profile chose for the job, if any.</summary>
+        public static AlternateJobTitle? TryGetAlternateTitle(this Content.Shared.Preferences.HumanoidCharacterProfile profile, string jobId,
+            IPrototypeManager prototypes, Robust.Shared.Configuration.IConfigurationManager cfg)
+            => profile.AlternateTitles.GetValueOrDefault(jobId);
+    }
+
     /// <summary>Another name a job may go by.</summary>
-    [DataDefinition, Serializable]
+    [DataDefinition, Serializable, Robust.Shared.Serialization.NetSerializable]
     public sealed partial class AlternateJobTitle
     {
         [DataField] public string Name = "";
@@ -48,6 +67,7 @@ namespace Content.Shared.Roles.Components
     {
         [DataField] public ProtoId<JobPrototype>? JobPrototype;
         [DataField] public bool Antag;
+        [DataField] public ProtoId<AntagPrototype>? AntagPrototype;
     }
 
     [RegisterComponent]

@@ -66,6 +66,10 @@ namespace Content.Shared.Gravity
     {
         [DataField]
         public bool Enabled = true;
+
+        /// <summary>Always on, without a generator.</summary>
+        [DataField]
+        public bool Inherent;
     }
 
     public class SharedGravitySystem : EntitySystem

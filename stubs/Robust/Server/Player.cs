@@ -33,8 +33,9 @@ namespace Robust.Server.Player
         public int PlayerCount => _sessions.Count;
         public event EventHandler<SessionStatusEventArgs>? PlayerStatusChanged;
 
-        private sealed class Session(NetUserId userId, string name) : ICommonSession
+        private sealed class Session(NetUserId userId, string name) : ICommonSession, INetChannel
         {
+            public INetChannel Channel => this;
             public NetUserId UserId { get; } = userId;
             public string Name { get; } = name;
             public SessionStatus Status { get; set; } = SessionStatus.Connecting;

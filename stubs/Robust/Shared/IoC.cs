@@ -6,6 +6,14 @@ namespace Robust.Shared.IoC;
 [AttributeUsage(AttributeTargets.Field)]
 public sealed class DependencyAttribute : Attribute;
 
+/// <summary>Marks a class whose dependencies a source generator injects; here reflection injects them all the same.</summary>
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class HasDependenciesGeneratedAttribute : Attribute;
+
+/// <summary>Marks a class (not a system) whose <see cref="DependencyAttribute"/> fields are injected.</summary>
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class HasDependenciesAttribute : Attribute;
+
 public interface IPostInjectInit
 {
     void PostInject();

@@ -10,6 +10,7 @@ public readonly record struct Vector2i(int X, int Y)
     public static readonly Vector2i Zero = new(0, 0);
     public static Vector2i operator +(Vector2i a, Vector2i b) => new(a.X + b.X, a.Y + b.Y);
     public static Vector2i operator -(Vector2i a, Vector2i b) => new(a.X - b.X, a.Y - b.Y);
+    public static Vector2i operator *(Vector2i a, int b) => new(a.X * b, a.Y * b);
     public static implicit operator Vector2(Vector2i v) => new(v.X, v.Y);
 }
 
@@ -71,8 +72,22 @@ public readonly record struct Angle(double Theta)
 
     public Vector2 ToVec() => RotateVec(Vector2.UnitX);
 
+    /// <summary>The way the angle faces in the world: angle zero faces down (-Y).</summary>
+    public Vector2 ToWorldVec() => RotateVec(-Vector2.UnitY);
+
     public static Angle operator +(Angle a, Angle b) => new(a.Theta + b.Theta);
     public static Angle operator -(Angle a, Angle b) => new(a.Theta - b.Theta);
     public static implicit operator Angle(double theta) => new(theta);
     public static implicit operator double(Angle angle) => angle.Theta;
+}
+
+public static class VectorExtensions
+{
+    /// <summary>The world angle that faces along the vector (the inverse of <see cref="Angle.ToWorldVec"/>).</summary>
+    public static Angle ToWorldAngle(this Vector2 vec) => new(Math.Atan2(vec.Y, vec.X) + Math.PI / 2);
+}
+
+public static class MathHelper
+{
+    public static double DegreesToRadians(double degrees) => degrees * Math.PI / 180.0;
 }

@@ -10,5 +10,6 @@ namespace Robust.Shared.IoC.Exceptions { internal static class NamespaceMarker; 
 namespace Robust.Shared.Map.Components { internal static class NamespaceMarker; }
 namespace Robust.Shared.Physics.Components { internal static class NamespaceMarker; }
 namespace Robust.Shared.Reflection { internal static class NamespaceMarker; }
+namespace Robust.Shared.Toolshed { internal static class NamespaceMarker; }
 namespace Robust.Shared.Serialization.Manager.Result { internal static class NamespaceMarker; }
 namespace Robust.Shared.Serialization.TypeSerializers.Implementations { internal static class NamespaceMarker; }

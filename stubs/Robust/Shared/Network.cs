@@ -55,3 +55,20 @@ public abstract class NetMessage
     public abstract void ReadFromBuffer(Lidgren.Network.NetIncomingMessage buffer, Robust.Shared.Serialization.IRobustSerializer serializer);
     public abstract void WriteToBuffer(Lidgren.Network.NetOutgoingMessage buffer, Robust.Shared.Serialization.IRobustSerializer serializer);
 }
+
+/// <summary>A player's connection; network events sent on it reach that player.</summary>
+public interface INetChannel
+{
+    NetUserId UserId { get; }
+}
+
+/// <summary>The one HTTP client the server shares.</summary>
+public interface IHttpClientHolder
+{
+    System.Net.Http.HttpClient Client { get; }
+}
+
+public sealed class HttpClientHolder : IHttpClientHolder
+{
+    public System.Net.Http.HttpClient Client { get; } = new();
+}

@@ -2,6 +2,7 @@
 using System.Numerics;
 using Robust.Shared.GameObjects;
 using Robust.Shared.IoC;
+using Robust.Shared.Serialization.Manager.Attributes;
 using Robust.Shared.Physics.Components;
 using Robust.Shared.Physics.Controllers;
 
@@ -22,6 +23,13 @@ namespace Robust.Shared.Physics.Components
         public Vector2 LinearVelocity;
         public bool Predict;
         public BodyStatus BodyStatus;
+
+        /// <summary>The collision layers the body is on (the content's collision group flags).</summary>
+        [DataField]
+        public int CollisionLayer;
+
+        [DataField]
+        public bool CanCollide = true;
     }
 }
 

@@ -4,7 +4,7 @@ using Robust.Shared.Serialization.Manager.Attributes;
 
 namespace Content.Velrivo.Server.Shadowling.Rules
 {
-    [RegisterComponent, Access(typeof(ShadowlingRuleSystem))]
+    [RegisterComponent]
     public sealed partial class ShadowlingRuleComponent : Component
     {
         /// <summary>

@@ -10,7 +10,7 @@ namespace Content.Velrivo.Server.StationEvents.Components;
 /// <summary>
 ///     State of the game director, which dynamically schedules station events based on player activity and stress.
 /// </summary>
-[RegisterComponent, Access(typeof(GameDirector.GameDirectorSystem))]
+[RegisterComponent]
 public sealed partial class GameDirectorComponent : Component
 {
     /// <summary>

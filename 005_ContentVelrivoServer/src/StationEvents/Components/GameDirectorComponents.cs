@@ -11,7 +11,6 @@ namespace Content.Velrivo.Server.StationEvents.Components;
 /// Spawns reinforcements on a station.
 /// </summary>
 [RegisterComponent]
-[Access(typeof(GameDirector.GameDirectorSystem))]
 public sealed partial class GameDirectorReinforcementComponent : Component
 {
     /// <summary>
@@ -42,7 +41,6 @@ public sealed partial class GameDirectorReinforcementComponent : Component
 /// Used for things like VT where you need the engie for a lot of stuff.
 /// </summary>
 [RegisterComponent]
-[Access(typeof(GameDirector.GameDirectorSystem))]
 public sealed partial class GameDirectorRequiresStaffComponent : Component
 {
     /// <summary>

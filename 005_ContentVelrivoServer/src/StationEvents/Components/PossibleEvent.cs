@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Content.Velrivo.Common.StationEvents.SecretPlus;
-using Content.Velrivo.Server.StationEvents.EntitySystems;
 using Content.Velrivo.Server.StationEvents.Metric;
 using Content.Server.Database;
 using Content.Server.GameTicking.Rules;

@@ -1,11 +1,17 @@
 // Stand-in for the engine's audio system: Robust.Shared.Audio.Systems. Nothing is heard; each sound is recorded and logged.
 using Robust.Shared.Audio.Components;
 using Robust.Shared.GameObjects;
+using Robust.Shared.IoC;
+using Robust.Shared.Map;
+using Robust.Shared.Player;
+using Robust.Shared.Prototypes;
 
 namespace Robust.Shared.Audio.Systems;
 
 public class SharedAudioSystem : EntitySystem
 {
+    [Dependency] private readonly IPrototypeManager _prototypes = default!;
+
     /// <summary>Auxiliary effect entities by the id they were made under.</summary>
     public readonly Dictionary<string, EntityUid> Auxiliaries = new();
 
@@ -21,15 +27,42 @@ public class SharedAudioSystem : EntitySystem
     /// <summary>Every sound asked for, in order, with the entity it was played at.</summary>
     public readonly List<(SoundSpecifier Sound, EntityUid Source)> Played = new();
 
-    public void PlayPvs(SoundSpecifier? sound, EntityUid source, AudioParams? audioParams = null)
+    /// <summary>Each preset gets an auxiliary effect entity, made once the prototypes are loaded.</summary>
+    public override void Initialize()
     {
-        if (sound == null)
-            return;
-        Played.Add((sound, source));
-        Log.Debug($"sound {sound} at {source}");
+        base.Initialize();
+        foreach (var preset in _prototypes.EnumeratePrototypes<AudioPresetPrototype>())
+            Auxiliaries[preset.ID] = EntityManager.Spawn(null);
     }
 
+    /// <summary>Records the sound and gives back the entity that plays it, which holds its flags and effect.</summary>
+    private (EntityUid Entity, AudioComponent Component)? Play(SoundSpecifier? sound, EntityUid source, string where)
+    {
+        if (sound == null)
+            return null;
+        Played.Add((sound, source));
+        Log.Debug($"sound {sound} {where}");
+        var uid = EntityManager.Spawn(null);
+        return (uid, EntityManager.AddComponent<AudioComponent>(uid));
+    }
+
+    public (EntityUid Entity, AudioComponent Component)? PlayPvs(SoundSpecifier? sound, EntityUid source, AudioParams? audioParams = null)
+        => Play(sound, source, $"at {source}");
+
+    public (EntityUid Entity, AudioComponent Component)? PlayPvs(SoundSpecifier? sound, EntityCoordinates coordinates, AudioParams? audioParams = null)
+        => Play(sound, coordinates.EntityId, $"at {coordinates}");
+
+    public (EntityUid Entity, AudioComponent Component)? PlayStatic(SoundSpecifier? sound, Filter playerFilter, EntityCoordinates coordinates, bool recordReplay, AudioParams? audioParams = null)
+        => Play(sound, coordinates.EntityId, $"at {coordinates} to {string.Join(", ", playerFilter.Recipients)}");
+
+    public (EntityUid Entity, AudioComponent Component)? PlayEntity(SoundSpecifier? sound, Filter playerFilter, EntityUid uid, bool recordReplay, AudioParams? audioParams = null)
+        => Play(sound, uid, $"at {uid} to {string.Join(", ", playerFilter.Recipients)}");
+
+    /// <summary>Heard by the one player wherever they are.</summary>
+    public (EntityUid Entity, AudioComponent Component)? PlayGlobal(SoundSpecifier? sound, ICommonSession recipient, AudioParams? audioParams = null)
+        => Play(sound, recipient.AttachedEntity ?? EntityUid.Invalid, $"to {recipient}");
+
     /// <summary>Played for everyone near the source; the user's own client played it already.</summary>
-    public void PlayPredicted(SoundSpecifier? sound, EntityUid source, EntityUid? user, AudioParams? audioParams = null)
+    public (EntityUid Entity, AudioComponent Component)? PlayPredicted(SoundSpecifier? sound, EntityUid source, EntityUid? user, AudioParams? audioParams = null)
         => PlayPvs(sound, source, audioParams);
 }

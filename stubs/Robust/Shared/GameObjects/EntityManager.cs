@@ -76,6 +76,8 @@ public interface IEntityManager
     void RaiseLocalEvent<T>(T args) where T : notnull;
     void RaiseLocalEvent<T>(ref T args);
     T System<T>() where T : IEntitySystem;
+    void AddComponents(EntityUid uid, ComponentRegistry registry, bool removeExisting = true);
+    void RemoveComponents(EntityUid uid, ComponentRegistry registry);
     bool TrySystem<T>([NotNullWhen(true)] out T? system) where T : IEntitySystem;
 }
 
@@ -135,6 +137,26 @@ public sealed class EntityManager : IEntityManager
         }
 
         return uid;
+    }
+
+    /// <summary>Adds each listed component, read from its YAML; one already there stays unless <paramref name="removeExisting"/>.</summary>
+    public void AddComponents(EntityUid uid, ComponentRegistry registry, bool removeExisting = true)
+    {
+        foreach (var (name, entry) in registry)
+        {
+            var reg = _factory.GetRegistration(name);
+            if (!removeExisting && HasComponent(uid, reg.Type))
+                continue;
+            if (HasComponent(uid, reg.Type))
+                RemoveComponent(uid, reg.Type);
+            AddComponent(uid, (IComponent) _serialization.Read(reg.Type, entry.Mapping)!, overwrite: true);
+        }
+    }
+
+    public void RemoveComponents(EntityUid uid, ComponentRegistry registry)
+    {
+        foreach (var name in registry.Keys)
+            RemoveComponent(uid, _factory.GetRegistration(name).Type);
     }
 
     public EntityUid CreateEntityUninitialized(string? prototypeName, EntityCoordinates coordinates)

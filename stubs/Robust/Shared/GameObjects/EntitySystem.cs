@@ -191,6 +191,8 @@ public abstract partial class EntitySystem : IEntitySystem
     protected void RaiseNetworkEvent(EntityEventArgs message) => _outbox.Send(message, null);
     protected void RaiseNetworkEvent(EntityEventArgs message, ICommonSession session) => _outbox.Send(message, [session]);
     protected void RaiseNetworkEvent(EntityEventArgs message, Filter filter) => _outbox.Send(message, filter.Recipients);
+    protected void RaiseNetworkEvent(EntityEventArgs message, Robust.Shared.Network.INetChannel channel)
+        => _outbox.Send(message, Filter.Broadcast().Recipients.Where(s => s.UserId == channel.UserId).ToArray());
     protected void RaiseNetworkEvent(EntityEventArgs message, EntityUid recipient)
     {
         if (TryComp<ActorComponentBase>(recipient, out var actor))

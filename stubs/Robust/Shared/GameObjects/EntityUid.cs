@@ -21,6 +21,14 @@ public readonly record struct NetEntity(int Id) : IComparable<NetEntity>
     public bool IsValid() => Id > 0;
     public int CompareTo(NetEntity other) => Id.CompareTo(other.Id);
     public override string ToString() => Id.ToString();
+
+    /// <summary>A network id as the console writes it, the number alone.</summary>
+    public static bool TryParse(string text, out NetEntity entity)
+    {
+        var ok = int.TryParse(text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out var id);
+        entity = new NetEntity(ok ? id : 0);
+        return ok;
+    }
 }
 
 public record struct Entity<T>(EntityUid Owner, T Comp) where T : IComponent?

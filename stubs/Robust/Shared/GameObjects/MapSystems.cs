@@ -3,6 +3,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Numerics;
 using Robust.Shared.IoC;
 using Robust.Shared.Map;
+using Robust.Shared.Map.Components;
+using Robust.Shared.Maths;
 
 namespace Robust.Shared.GameObjects;
 
@@ -57,6 +59,41 @@ public class SharedMapSystem : EntitySystem
             EntityManager.RunMapInit(ent);
     }
 
+    public void SetTiles(EntityUid uid, MapGridComponent grid, List<(Vector2i GridIndices, Tile Tile)> tiles)
+    {
+        foreach (var (indices, tile) in tiles)
+        {
+            if (tile.IsEmpty)
+                grid.Tiles.Remove(indices);
+            else
+                grid.Tiles[indices] = tile;
+        }
+    }
+
+    /// <summary>The tile under a map position; a grid's tiles are one unit wide from its origin.</summary>
+    public Vector2i TileIndicesFor(EntityUid uid, MapGridComponent grid, MapCoordinates coordinates)
+    {
+        var local = coordinates.Position - EntityManager.System<SharedTransformSystem>().GetWorldPosition(uid);
+        return new Vector2i((int) MathF.Floor(local.X), (int) MathF.Floor(local.Y));
+    }
+
+    public Vector2i TileIndicesFor(EntityUid uid, MapGridComponent grid, EntityCoordinates coordinates)
+        => TileIndicesFor(uid, grid, EntityManager.System<SharedTransformSystem>().ToMapCoordinates(coordinates));
+
+    public Vector2 GridTileToWorldPos(EntityUid uid, MapGridComponent grid, Vector2i tile)
+        => EntityManager.System<SharedTransformSystem>().GetWorldPosition(uid) + new Vector2(tile.X + 0.5f, tile.Y + 0.5f);
+
+    public EntityCoordinates GridTileToLocal(EntityUid uid, MapGridComponent grid, Vector2i tile)
+        => new(uid, new Vector2(tile.X + 0.5f, tile.Y + 0.5f));
+
+    /// <summary>A tile that is set; an unset one gives the empty tile and false.</summary>
+    public bool TryGetTileRef(EntityUid uid, MapGridComponent grid, Vector2i indices, out TileRef tile)
+    {
+        var found = grid.Tiles.TryGetValue(indices, out var t);
+        tile = new TileRef(uid, indices, found ? t : Tile.Empty);
+        return found;
+    }
+
     public void DeleteMap(MapId mapId)
     {
         if (_maps.Remove(mapId, out var uid))
@@ -80,8 +117,40 @@ public class SharedTransformSystem : EntitySystem
         xform.ParentUid = coordinates.EntityId;
         xform.LocalPosition = coordinates.Position;
         parent.Children.Add(uid);
+        xform.GridUid = HasComp<MapGridComponent>(coordinates.EntityId) ? coordinates.EntityId : parent.GridUid;
         SetMap(uid, xform, parent.MapID, parent.MapUid);
     }
+
+    public void SetMapCoordinates(EntityUid uid, MapCoordinates coordinates)
+    {
+        if (EntityManager.System<SharedMapSystem>().TryGetMap(coordinates.MapId, out var map))
+            SetCoordinates(uid, new EntityCoordinates(map.Value, coordinates.Position));
+    }
+
+    /// <summary>Map coordinates as coordinates on their map.</summary>
+    public EntityCoordinates ToCoordinates(MapCoordinates coordinates)
+        => EntityManager.System<SharedMapSystem>().TryGetMap(coordinates.MapId, out var map)
+            ? new EntityCoordinates(map.Value, coordinates.Position)
+            : new EntityCoordinates(EntityUid.Invalid, coordinates.Position);
+
+    public EntityUid? GetGrid(EntityCoordinates coordinates)
+        => HasComp<MapGridComponent>(coordinates.EntityId) ? coordinates.EntityId : CompOrNull<TransformComponent>(coordinates.EntityId)?.GridUid;
+
+    public void SetLocalRotation(EntityUid uid, Angle angle) => Transform(uid).LocalRotation = angle;
+
+    public Angle GetWorldRotation(EntityUid uid)
+    {
+        var xform = Transform(uid);
+        var angle = xform.LocalRotation;
+        for (var parent = xform.ParentUid; Exists(parent) && !HasComp<MapComponent>(parent); parent = Transform(parent).ParentUid)
+            angle += Transform(parent).LocalRotation;
+        return angle;
+    }
+
+    public Angle GetWorldRotation(TransformComponent xform) => GetWorldRotation(xform.Owner);
+
+    public void SetWorldRotation(EntityUid uid, Angle angle)
+        => SetLocalRotation(uid, angle - (GetWorldRotation(uid) - Transform(uid).LocalRotation));
 
     private void SetMap(EntityUid uid, TransformComponent xform, MapId mapId, EntityUid? mapUid)
     {
@@ -118,6 +187,8 @@ public class SharedTransformSystem : EntitySystem
     public MapCoordinates GetMapCoordinates(EntityUid uid) => new(GetWorldPosition(uid), Transform(uid).MapID);
 
     public MapCoordinates GetMapCoordinates(TransformComponent xform) => GetMapCoordinates(xform.Owner);
+
+    public MapCoordinates GetMapCoordinates(EntityUid uid, TransformComponent? xform) => GetMapCoordinates(uid);
 
     public MapCoordinates ToMapCoordinates(EntityCoordinates coordinates)
     {

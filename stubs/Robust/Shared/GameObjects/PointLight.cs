@@ -1,4 +1,4 @@
-// Stand-in for the engine's point lights: Robust.Shared.GameObjects. A light is its settings; nothing is drawn.
+// Stand-in for the engine's point lights and occluders: Robust.Shared.GameObjects. A light is its settings; nothing is drawn.
 using System.Diagnostics.CodeAnalysis;
 using Robust.Shared.Maths;
 using Robust.Shared.Serialization.Manager.Attributes;
@@ -47,4 +47,12 @@ public class SharedPointLightSystem : EntitySystem
         set();
         Dirty(uid, light);
     }
+}
+
+/// <summary>Blocks sight through the tile the entity stands on.</summary>
+[RegisterComponent]
+public sealed partial class OccluderComponent : Component
+{
+    [DataField]
+    public bool Enabled = true;
 }

@@ -103,6 +103,15 @@ public class SharedUserInterfaceSystem : EntitySystem
             RaiseUiMessage(uid.Value, msg.UiKey, message, actor);
     }
 
+    /// <summary>A message to the actor's window, sent to the actor's player.</summary>
+    public void ServerSendUiMessage(EntityUid uid, Enum key, BoundUserInterfaceMessage message, EntityUid actor)
+    {
+        message.UiKey = key;
+        message.Entity = GetNetEntity(uid);
+        message.Actor = actor;
+        RaiseNetworkEvent(message, actor);
+    }
+
     /// <summary>The last state set for each window, by entity and key.</summary>
     public readonly Dictionary<(EntityUid, Enum), BoundUserInterfaceState> States = new();
 

@@ -31,6 +31,7 @@ namespace Robust.Shared.Map
     public interface ITileDefinitionManager
     {
         ITileDefinition this[int id] { get; }
+        ITileDefinition this[string id] { get; }
         void Register(ITileDefinition definition);
     }
 
@@ -39,6 +40,8 @@ namespace Robust.Shared.Map
         private readonly List<ITileDefinition> _definitions = new();
 
         public ITileDefinition this[int id] => _definitions[id - 1];
+
+        public ITileDefinition this[string id] => _definitions.First(d => d.ID == id);
 
         /// <summary>Numbers the kind from 1, so 0 stays the empty tile.</summary>
         public void Register(ITileDefinition definition)

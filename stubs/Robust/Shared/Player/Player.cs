@@ -25,6 +25,7 @@ namespace Robust.Shared.Player
         SessionStatus Status { get; }
         EntityUid? AttachedEntity { get; }
         DateTime ConnectedTime { get; }
+        INetChannel Channel { get; }
     }
 
     public sealed class SessionStatusEventArgs(ICommonSession session, SessionStatus oldStatus, SessionStatus newStatus) : EventArgs

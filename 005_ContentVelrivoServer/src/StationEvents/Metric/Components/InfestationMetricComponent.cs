@@ -6,7 +6,7 @@ using Robust.Shared.Serialization.Manager.Attributes;
 
 namespace Content.Velrivo.Server.StationEvents.Metric.Components;
 
-[RegisterComponent, Access(typeof(InfestationMetricSystem))]
+[RegisterComponent]
 public sealed partial class InfestationMetricComponent : Component
 {
     [DataField]

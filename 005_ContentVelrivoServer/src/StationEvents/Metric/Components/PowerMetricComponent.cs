@@ -5,7 +5,7 @@ using Robust.Shared.ViewVariables;
 
 namespace Content.Velrivo.Server.StationEvents.Metric.Components;
 
-[RegisterComponent, Access(typeof(PowerMetricSystem))]
+[RegisterComponent]
 public sealed partial class PowerMetricComponent : Component
 {
     [DataField]

@@ -22,7 +22,6 @@ using Robust.Shared.ViewVariables;
 namespace Content.Velrivo.Server.StationEvents.Metric.Components;
 
 [RegisterComponent]
-[Access(typeof(StationAtmosMetricSystem))]
 public sealed partial class StationAtmosMetricComponent : Component
 {
     /// <summary>

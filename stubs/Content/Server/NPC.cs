@@ -1,0 +1,321 @@
+// Stand-in for the base game's NPCs: Content.Server.NPC (blackboards, HTN plans run as operator lists, steering).
+using System.Diagnostics.CodeAnalysis;
+using System.Numerics;
+using System.Threading;
+using System.Threading.Tasks;
+using Content.Server.NPC.HTN;
+using Content.Server.NPC.HTN.PrimitiveTasks;
+using Content.Shared.Movement.Systems;
+using Robust.Shared.Map;
+using Robust.Shared.Physics.Components;
+
+namespace Content.Server.NPC
+{
+    /// <summary>What an NPC knows, by key.</summary>
+    public sealed class NPCBlackboard
+    {
+        public const string Owner = "Owner";
+        public const string VisionRadius = "VisionRadius";
+
+        private readonly Dictionary<string, object> _values = new();
+
+        public T GetValue<T>(string key) => (T) _values[key];
+
+        public T? GetValueOrDefault<T>(string key, IEntityManager entManager)
+            => TryGetValue<T>(key, out var value, entManager) ? value : default;
+
+        public bool TryGetValue<T>(string key, [NotNullWhen(true)] out T? value, IEntityManager entManager)
+        {
+            if (_values.TryGetValue(key, out var obj) && obj is T typed)
+            {
+                value = typed;
+                return true;
+            }
+
+            value = default;
+            return false;
+        }
+
+        public void SetValue(string key, object value) => _values[key] = value;
+
+        public bool Remove<T>(string key) => _values.Remove(key);
+
+        public bool ContainsKey(string key) => _values.ContainsKey(key);
+
+        public string GetVisionRadiusKey(IEntityManager entManager) => VisionRadius;
+    }
+
+}
+
+namespace Content.Server.NPC.Components
+{
+    /// <summary>Where an NPC is steering to.</summary>
+    [RegisterComponent]
+    public sealed partial class NPCSteeringComponent : Component
+    {
+        public EntityCoordinates Coordinates;
+        public float Range;
+    }
+}
+
+namespace Content.Server.NPC.Systems
+{
+    using Content.Server.NPC.Components;
+
+    /// <summary>Sets blackboard values from outside the plan.</summary>
+    public sealed class NPCSystem : EntitySystem
+    {
+        public void SetBlackboard(EntityUid uid, string key, object value, HTNComponent? component = null)
+        {
+            if (Resolve(uid, ref component, false))
+                component.Blackboard.SetValue(key, value);
+        }
+    }
+
+    /// <summary>Moves registered NPCs straight at their target at their base walk speed until within range.</summary>
+    public sealed class NPCSteeringSystem : EntitySystem
+    {
+        [Dependency] private readonly SharedTransformSystem _transform = default!;
+
+        public NPCSteeringComponent Register(EntityUid uid, EntityCoordinates coordinates)
+        {
+            var steering = EnsureComp<NPCSteeringComponent>(uid);
+            steering.Coordinates = coordinates;
+            return steering;
+        }
+
+        public void Unregister(EntityUid uid)
+        {
+            if (TryComp(uid, out PhysicsComponent? body))
+                body.LinearVelocity = Vector2.Zero;
+            RemComp<NPCSteeringComponent>(uid);
+        }
+
+        public override void Update(float frameTime)
+        {
+            var query = EntityQueryEnumerator<NPCSteeringComponent, PhysicsComponent>();
+            while (query.MoveNext(out var uid, out var steering, out var body))
+            {
+                if (!Exists(steering.Coordinates.EntityId))
+                {
+                    body.LinearVelocity = Vector2.Zero;
+                    continue;
+                }
+
+                var target = _transform.ToMapCoordinates(steering.Coordinates).Position;
+                var offset = target - _transform.GetWorldPosition(uid);
+                var speed = CompOrNull<MovementSpeedModifierComponent>(uid)?.BaseWalkSpeed ?? 0f;
+                body.LinearVelocity = offset.Length() <= MathF.Max(steering.Range, 0.05f) || speed <= 0f
+                    ? Vector2.Zero
+                    : Vector2.Normalize(offset) * MathF.Min(speed, offset.Length() / frameTime);
+            }
+        }
+    }
+}
+
+namespace Content.Server.NPC.HTN
+{
+    public enum HTNOperatorStatus : byte
+    {
+        Continuing,
+        Failed,
+        Finished,
+    }
+
+    /// <summary>When an operator with a conditional shutdown is shut down: after its own task or after the whole plan.</summary>
+    public enum HTNPlanState : byte
+    {
+        TaskFinished,
+        PlanFinished,
+    }
+
+    /// <summary>
+    /// An NPC run by a plan: its <see cref="Tasks"/> are planned in order (each one's Plan effects go on the
+    /// blackboard), then run one after another (Startup, Update until done, Shutdown); a failure or the end of
+    /// the plan starts a new plan.
+    /// </summary>
+    [RegisterComponent]
+    public sealed partial class HTNComponent : Component
+    {
+        [DataField]
+        public List<HTNOperator> Tasks = new();
+
+        [ViewVariables]
+        public NPCBlackboard Blackboard = new();
+
+        [DataField]
+        public bool Enabled = true;
+
+        /// <summary>The index of the running task; null while there is no plan.</summary>
+        [ViewVariables]
+        public int? CurrentTask;
+
+        /// <summary>Operators started in this plan that shut down when the plan does.</summary>
+        public readonly List<IHtnConditionalShutdown> PlanShutdowns = new();
+
+        public bool OperatorsReady;
+    }
+
+    /// <summary>Raised on the NPC when its plan raises an event (see <see cref="PrimitiveTasks.Operators.RaiseEventOperator"/>).</summary>
+    [ByRefEvent]
+    public record struct HTNRaisedEvent(EntityUid Owner, EntityUid? Target, EntityEventArgs Args);
+
+    public sealed class HTNSystem : EntitySystem
+    {
+        [Dependency] private readonly IEntitySystemManager _systems = default!;
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            SubscribeLocalEvent<HTNComponent, ComponentStartup>(OnStartup);
+            SubscribeLocalEvent<HTNComponent, ComponentShutdown>(OnShutdown);
+        }
+
+        private void OnStartup(EntityUid uid, HTNComponent component, ComponentStartup args)
+        {
+            component.Blackboard.SetValue(NPCBlackboard.Owner, uid);
+            foreach (var task in component.Tasks)
+            {
+                IoCManager.InjectDependencies(task);
+                task.Initialize(_systems);
+            }
+
+            component.OperatorsReady = true;
+        }
+
+        private void OnShutdown(EntityUid uid, HTNComponent component, ComponentShutdown args) => EndPlan(component);
+
+        /// <summary>Disabling drops the running plan; enabling makes the next update plan afresh.</summary>
+        public void SetHTNEnabled(Entity<HTNComponent> ent, bool enabled, float planCooldown = 0f)
+        {
+            ent.Comp.Enabled = enabled;
+            EndPlan(ent.Comp);
+        }
+
+        public override void Update(float frameTime)
+        {
+            var query = EntityQueryEnumerator<HTNComponent>();
+            while (query.MoveNext(out _, out var htn))
+            {
+                if (!htn.Enabled || !htn.OperatorsReady || htn.Tasks.Count == 0)
+                    continue;
+
+                if (htn.CurrentTask == null && !Plan(htn))
+                    continue;
+
+                var index = htn.CurrentTask!.Value;
+                var task = htn.Tasks[index];
+                var status = task.Update(htn.Blackboard, frameTime);
+                if (status == HTNOperatorStatus.Continuing)
+                    continue;
+
+                ShutdownTask(htn, task, status);
+                if (status == HTNOperatorStatus.Failed || index + 1 >= htn.Tasks.Count)
+                {
+                    EndPlan(htn);
+                    continue;
+                }
+
+                htn.CurrentTask = index + 1;
+                StartTask(htn, htn.Tasks[index + 1]);
+            }
+        }
+
+        private bool Plan(HTNComponent htn)
+        {
+            foreach (var task in htn.Tasks)
+            {
+                var (valid, effects) = task.Plan(htn.Blackboard, CancellationToken.None).GetAwaiter().GetResult();
+                if (!valid)
+                    return false;
+                foreach (var (key, value) in effects ?? [])
+                    htn.Blackboard.SetValue(key, value);
+            }
+
+            htn.CurrentTask = 0;
+            StartTask(htn, htn.Tasks[0]);
+            return true;
+        }
+
+        private static void StartTask(HTNComponent htn, HTNOperator task)
+        {
+            task.Startup(htn.Blackboard);
+            if (task is IHtnConditionalShutdown { ShutdownState: HTNPlanState.PlanFinished } conditional)
+                htn.PlanShutdowns.Add(conditional);
+        }
+
+        private static void ShutdownTask(HTNComponent htn, HTNOperator task, HTNOperatorStatus status)
+        {
+            if (task is IHtnConditionalShutdown { ShutdownState: HTNPlanState.TaskFinished } conditional)
+                conditional.ConditionalShutdown(htn.Blackboard);
+            task.TaskShutdown(htn.Blackboard, status);
+        }
+
+        private static void EndPlan(HTNComponent htn)
+        {
+            if (htn.CurrentTask is { } index && index < htn.Tasks.Count)
+                ShutdownTask(htn, htn.Tasks[index], HTNOperatorStatus.Failed);
+            foreach (var conditional in htn.PlanShutdowns)
+                conditional.ConditionalShutdown(htn.Blackboard);
+            htn.PlanShutdowns.Clear();
+            htn.CurrentTask = null;
+        }
+    }
+}
+
+namespace Content.Server.NPC.HTN.PrimitiveTasks
+{
+    /// <summary>One step of an NPC's plan, read from YAML with <c>!type:</c>.</summary>
+    [ImplicitDataDefinitionForInheritors]
+    public abstract partial class HTNOperator
+    {
+        public virtual void Initialize(IEntitySystemManager sysManager) { }
+
+        /// <summary>Whether the step can run now, and what it puts on the blackboard if it does.</summary>
+        public virtual Task<(bool Valid, Dictionary<string, object>? Effects)> Plan(NPCBlackboard blackboard, CancellationToken cancelToken)
+            => Task.FromResult<(bool, Dictionary<string, object>?)>((true, null));
+
+        public virtual void Startup(NPCBlackboard blackboard) { }
+
+        public virtual HTNOperatorStatus Update(NPCBlackboard blackboard, float frameTime) => HTNOperatorStatus.Finished;
+
+        public virtual void TaskShutdown(NPCBlackboard blackboard, HTNOperatorStatus status) { }
+    }
+
+    /// <summary>An operator that undoes its startup when its task or its whole plan ends.</summary>
+    public interface IHtnConditionalShutdown
+    {
+        HTNPlanState ShutdownState { get; }
+
+        void ConditionalShutdown(NPCBlackboard blackboard);
+    }
+}
+
+namespace Content.Server.NPC.HTN.PrimitiveTasks.Operators
+{
+    /// <summary>Raises <see cref="HTNRaisedEvent"/> on the NPC with its <see cref="Args"/> and the entity under <see cref="TargetKey"/>.</summary>
+    public sealed partial class RaiseEventOperator : HTNOperator
+    {
+        [Dependency] private readonly IEntityManager _entManager = default!;
+
+        [DataField(required: true)]
+        public EntityEventArgs Args = default!;
+
+        [DataField]
+        public string? TargetKey;
+
+        public override HTNOperatorStatus Update(NPCBlackboard blackboard, float frameTime)
+        {
+            var owner = blackboard.GetValue<EntityUid>(NPCBlackboard.Owner);
+            EntityUid? target = TargetKey != null && blackboard.TryGetValue<EntityUid>(TargetKey, out var t, _entManager) ? t : null;
+            var ev = new HTNRaisedEvent(owner, target, Args);
+            _entManager.RaiseLocalEvent(owner, ref ev);
+            return HTNOperatorStatus.Finished;
+        }
+    }
+}
+
+namespace Content.Server.NPC.HTN.PrimitiveTasks.Operators.Specific
+{
+    internal static class NamespaceMarker;
+}
