@@ -143,6 +143,10 @@ namespace Content.Server.NPC.HTN
         [ViewVariables]
         public NPCBlackboard Blackboard = new();
 
+        /// <summary>Numbers the plan reads, such as its vision radius and melee range, put on the blackboard at startup.</summary>
+        [DataField("blackboard")]
+        public Dictionary<string, float> Values = new();
+
         [DataField]
         public bool Enabled = true;
 
@@ -174,6 +178,8 @@ namespace Content.Server.NPC.HTN
         private void OnStartup(EntityUid uid, HTNComponent component, ComponentStartup args)
         {
             component.Blackboard.SetValue(NPCBlackboard.Owner, uid);
+            foreach (var (key, value) in component.Values)
+                component.Blackboard.SetValue(key, value);
             foreach (var task in component.Tasks)
             {
                 IoCManager.InjectDependencies(task);
