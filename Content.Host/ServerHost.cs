@@ -4,6 +4,7 @@ using Content.Server.Administration.Managers;
 using Content.Server.Database;
 using Content.Server.Maps;
 using Content.Velrivo.Server.Achievements;
+using Content.Velrivo.Server.Redial;
 using Robust.Server.Player;
 using Robust.Shared.Configuration;
 using Robust.Shared.Console;
@@ -148,6 +149,7 @@ public sealed class ServerHost
         IoCManager.Register<UserDbDataManager>();
         IoCManager.Register<IGameMapManager, GameMapManager>();
         IoCManager.Register<AchievementManager>();
+        IoCManager.Register<RedialManager>();
     }
 
     /// <summary>Resources/ is found from the program's folder upwards, or from the working folder.</summary>

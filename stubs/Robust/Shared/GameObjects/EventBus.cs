@@ -75,6 +75,10 @@ public sealed class EntityEventBus(EntityManager entityManager) : IEventBus
         list.Dirty = true;
     }
 
+    /// <summary>How many handlers the system has subscribed to the directed event.</summary>
+    public int DirectedHandlers(Type owner, Type evType)
+        => _directed.TryGetValue(evType, out var list) ? list.Items.Count(s => s.Owner == owner) : 0;
+
     internal void SubscribeDirected<TEvent>(Type owner, Type compType, RefInvoker<TEvent> invoker, Type[]? before, Type[]? after, MethodInfo? handler = null)
         => Add(_directed, typeof(TEvent), new Subscription(owner, compType, before, after, invoker, _order++, handler));
 

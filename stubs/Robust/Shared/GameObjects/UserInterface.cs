@@ -1,4 +1,6 @@
 // Stand-in for the engine's user-interface messages and states: Robust.Shared.GameObjects.
+using Robust.Shared.Serialization.Manager.Attributes;
+
 namespace Robust.Shared.GameObjects;
 
 /// <summary>A message from a player's open window, raised on the window's entity.</summary>
@@ -16,14 +18,21 @@ public abstract class BoundUserInterfaceMessage : EntityEventArgs
 [Serializable]
 public abstract class BoundUserInterfaceState;
 
-/// <summary>The windows an entity offers, by key.</summary>
+/// <summary>The windows an entity offers, by key (<c>enum.PaintUiKey.Key</c> in YAML).</summary>
 [RegisterComponent]
 public sealed partial class UserInterfaceComponent : Component
 {
-    public readonly Dictionary<Enum, InterfaceData> Interfaces = new();
+    [DataField]
+    public Dictionary<Enum, InterfaceData> Interfaces = new();
 }
 
-public sealed record InterfaceData(string ClientType);
+/// <summary>The client's window class for a key.</summary>
+[DataDefinition]
+public sealed partial class InterfaceData
+{
+    [DataField("type")]
+    public string ClientType = "";
+}
 
 /// <summary>Raised on the window's entity when a player's window closes.</summary>
 public sealed class BoundUIClosedEvent : BoundUserInterfaceMessage;

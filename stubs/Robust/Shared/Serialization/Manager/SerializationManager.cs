@@ -71,6 +71,8 @@ public sealed class SerializationManager : ISerializationManager
             return ReadComponents(node);
         if (type.IsEnum)
             return ReadEnum(type, node);
+        if (type == typeof(Enum))
+            return ReadAnyEnum(node);
 
         if (node is YamlScalarNode scalar && GetTypeTag(node) == null)
             return ReadScalar(type, scalar);
@@ -255,6 +257,18 @@ public sealed class SerializationManager : ISerializationManager
         }
 
         throw Fail(node, $"expected a {type.Name} name, got a {node.NodeType} node");
+    }
+
+    /// <summary>A value of any enum, named with its type: <c>enum.TypeName.Member</c>.</summary>
+    private static object ReadAnyEnum(YamlNode node)
+    {
+        if (node is not YamlScalarNode { Value: { } text } || text.Split('.') is not ["enum", var typeName, var member])
+            throw Fail(node, "expected an enum value as enum.TypeName.Member");
+        var types = AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes)
+            .Where(t => t.IsEnum && t.Name == typeName).Distinct().ToList();
+        if (types.Count != 1)
+            throw Fail(node, $"{types.Count} enum types are named '{typeName}'");
+        return ReadEnum(types[0], new YamlScalarNode(member));
     }
 
     #endregion
