@@ -136,6 +136,7 @@ public sealed class VelrivoSharedTests : IDisposable
         var crate = Spawn(x: 1f);
         Comp<TransformComponent>(crate).Anchored = true;
         var pod = Sys<DropPodSystem>().Launch(new EntityCoordinates(Map, new Vector2(5f, 0f)), ["Paintbrush"], [crate])!.Value;
+        var empty = Sys<DropPodSystem>().Launch(new EntityCoordinates(Map, Vector2.Zero))!.Value;
 
         var drop = Comp<DropPodComponent>(pod);
         Assert.Equal("DropPod", Ents.MetaQuery(pod).EntityPrototype!.ID);
@@ -148,6 +149,7 @@ public sealed class VelrivoSharedTests : IDisposable
         Assert.True(Ents.EntityExists(pod));
         Ticks(4);
         Assert.False(Ents.EntityExists(pod));
+        Assert.False(Ents.EntityExists(empty));
         Assert.False(Sys<SharedContainerSystem>().IsEntityInContainer(crate));
         var xform = Sys<SharedTransformSystem>();
         Assert.Equal(new Vector2(5f, 0f), xform.GetWorldPosition(crate));
@@ -408,8 +410,10 @@ public sealed class VelrivoSharedTests : IDisposable
         Ticks(2);
         Assert.False(nullspace.Sprinting);
         nullspace.Frozen = true;
+        var stamina = nullspace.Stamina;
         Ticks(60);
         Assert.Equal(Vector2.Zero, body.LinearVelocity);
+        Assert.Equal(Math.Min(1f, stamina + 0.5f), nullspace.Stamina, 0.01f);
     }
 
     [Fact]
