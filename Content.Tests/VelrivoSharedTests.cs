@@ -390,6 +390,9 @@ public sealed class VelrivoSharedTests : IDisposable
         Assert.Equal(0.8f, Vector2.Dot(body.LinearVelocity, facing), 0.01f);
         Assert.Equal(0f, Vector2.Dot(body.LinearVelocity, new Vector2(facing.Y, -facing.X)), 0.001f);
         Assert.True(Vector2.Dot(Sys<SharedTransformSystem>().GetWorldPosition(player), facing) > 0.5f);
+        mover.HeldMoveButtons = MoveButtons.Right;
+        Ticks(30);
+        Assert.Equal(0.8f, Vector2.Dot(body.LinearVelocity, new Vector2(facing.Y, -facing.X)), 0.01f);
 
         // Sprinting drains stamina for five seconds, then the player walks exhausted until it is back to 0.3.
         mover.HeldMoveButtons = MoveButtons.Up | MoveButtons.Walk;
