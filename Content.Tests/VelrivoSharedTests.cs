@@ -462,6 +462,10 @@ public sealed class VelrivoSharedTests : IDisposable
         Assert.Null(later.Palette);
         Assert.Empty(later.Chunks);
 
+        var merged = delta.CreateNewFullState(full);
+        Assert.Equal(surface.Image.Pixels, merged.Pixels);
+        Assert.All(full.Pixels, p => Assert.Equal(0, p));
+
         var copy = Spawn("PaintCanvas");
         var copySurface = Comp<PaintSurfaceComponent>(copy);
         HandleState(copy, copySurface, full);
