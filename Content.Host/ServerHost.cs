@@ -6,6 +6,7 @@ using Content.Server.Database;
 using Content.Server.Maps;
 using Content.Shared.Maps;
 using Content.Velrivo.Server.Achievements;
+using Content.Velrivo.Server.Redial;
 using Robust.Server.Player;
 using Robust.Shared.Configuration;
 using Robust.Shared.Console;
@@ -156,6 +157,7 @@ public sealed class ServerHost
         IoCManager.Register<IGameMapManager, GameMapManager>();
         IoCManager.Register<AchievementManager>();
         IoCManager.Register<IAdminLogManager, AdminLogManager>();
+        IoCManager.Register<RedialManager>();
     }
 
     /// <summary>Resources/ is found from the program's folder upwards, or from the working folder.</summary>
