@@ -36,6 +36,7 @@ namespace Content.Shared.Hands.EntitySystems
         {
             foreach (var hand in ent.Comp.SortedHands)
                 ent.Comp.Hands.TryAdd(hand, null);
+            ent.Comp.ActiveHandId ??= ent.Comp.SortedHands.FirstOrDefault();
         }
 
         public EntityUid? GetActiveItem(Entity<HandsComponent?> ent)
