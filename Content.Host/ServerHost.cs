@@ -134,6 +134,7 @@ public sealed class ServerHost
         IoCManager.Register<IPrototypeManager, PrototypeManager>();
         IoCManager.Register<IEntityManager, EntityManager>();
         IoCManager.Register<IEntitySystemManager, EntitySystemManager>();
+        IoCManager.Register<ITileDefinitionManager, TileDefinitionManager>();
         IoCManager.Register<IConsoleHost, ConsoleHost>();
         IoCManager.Register<IPlayerManager, PlayerManager>();
         IoCManager.Register<ISharedPlayerManager, PlayerManager>();

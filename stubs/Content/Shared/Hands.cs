@@ -104,6 +104,22 @@ namespace Content.Shared.Hands.EntitySystems
             return false;
         }
 
+        public int CountFreeHands(Entity<HandsComponent?> ent)
+        {
+            var hands = ent.Comp;
+            if (!Resolve(ent, ref hands, false))
+                return 0;
+            return hands.SortedHands.Count(hand => hands.Hands.GetValueOrDefault(hand) is not { } held || !Exists(held));
+        }
+
+        /// <summary>Into a free hand, or else dropped where the user stands.</summary>
+        public void PickupOrDrop(EntityUid? uid, EntityUid entity, bool checkActionBlocker = true, bool animateUser = false,
+            bool animate = true, HandsComponent? handsComp = null)
+        {
+            if (uid == null || !TryPickupAnyHand(uid.Value, entity, checkActionBlocker, animateUser, animate, handsComp))
+                _transform.SetCoordinates(entity, uid is { } user ? _transform.GetMoverCoordinates(user) : Transform(entity).Coordinates);
+        }
+
         /// <summary>Puts the entity in the first empty hand; it then moves with the holder.</summary>
         public bool TryPickupAnyHand(EntityUid uid, EntityUid entity, bool checkActionBlocker = true,
             bool animateUser = false, bool animate = true, HandsComponent? handsComp = null)

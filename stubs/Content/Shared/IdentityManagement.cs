@@ -5,4 +5,7 @@ public static class Identity
 {
     public static string Name(EntityUid uid, IEntityManager ent, EntityUid? viewer = null)
         => ent.GetComponent<MetaDataComponent>(uid).EntityName;
+
+    /// <summary>The entity that stands for the uid's identity: itself, since nobody is disguised.</summary>
+    public static EntityUid Entity(EntityUid uid, IEntityManager ent) => uid;
 }

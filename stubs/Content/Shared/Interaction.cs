@@ -1,4 +1,5 @@
-// Stand-in for the base game's interaction events: Content.Shared.Interaction (activating in the world, using an item on an entity, using it in hand).
+// Stand-in for the base game's interaction events: Content.Shared.Interaction (activating in the world, using an item on an entity, using it in hand, attempts).
+using Robust.Shared.Map;
 namespace Content.Shared.Interaction
 {
     /// <summary>Raised on a user that activates something in the world, such as a bot's click on a target.</summary>
@@ -13,6 +14,10 @@ namespace Content.Shared.Interaction
     {
         [Dependency] private readonly SharedTransformSystem _transform = default!;
 
+        public bool InRangeUnobstructed(Entity<TransformComponent?> origin, Entity<TransformComponent?> other, float range,
+            Content.Shared.Physics.CollisionGroup collisionMask)
+            => InRangeUnobstructed(origin.Owner, other.Owner, range);
+
         /// <summary>Within range on the same map; nothing here obstructs.</summary>
         public bool InRangeUnobstructed(EntityUid origin, EntityUid other, float range = 1.5f)
         {
@@ -20,6 +25,16 @@ namespace Content.Shared.Interaction
             var b = _transform.GetMapCoordinates(other);
             return a.MapId == b.MapId && (a.Position - b.Position).Length() <= range;
         }
+    }
+
+    /// <summary>Raised on the item a user clicked with, after any interaction with the target.</summary>
+    public sealed class AfterInteractEvent(EntityUid user, EntityUid used, EntityUid? target, EntityCoordinates clickLocation, bool canReach) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Used { get; } = used;
+        public EntityUid? Target { get; } = target;
+        public EntityCoordinates ClickLocation { get; } = clickLocation;
+        public bool CanReach { get; } = canReach;
     }
 
     /// <summary>Raised on the target when a user uses an item on it.</summary>
@@ -33,6 +48,30 @@ namespace Content.Shared.Interaction
 
 namespace Content.Shared.Interaction.Events
 {
+    /// <summary>Raised on a user that tries to interact, with the target if there is one.</summary>
+    [ByRefEvent]
+    public record struct InteractionAttemptEvent(EntityUid Uid, EntityUid? Target)
+    {
+        public bool Cancelled;
+    }
+
+    /// <summary>Raised on a user that tries to use an item.</summary>
+    public sealed class UseAttemptEvent(EntityUid uid, EntityUid used) : CancellableEntityEventArgs
+    {
+        public EntityUid Uid { get; } = uid;
+        public EntityUid Used { get; } = used;
+    }
+
+    /// <summary>Raised on a user that tries to attack.</summary>
+    public sealed class AttackAttemptEvent(EntityUid uid, EntityUid? target = null) : CancellableEntityEventArgs
+    {
+        public EntityUid Uid { get; } = uid;
+        public EntityUid? Target { get; } = target;
+    }
+
+    /// <summary>Raised on a user that tries to drop what it holds.</summary>
+    public sealed class DropAttemptEvent : CancellableEntityEventArgs;
+
     /// <summary>Raised on an item its holder uses in hand.</summary>
     public sealed class UseInHandEvent(EntityUid user) : HandledEntityEventArgs
     {

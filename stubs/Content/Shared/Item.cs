@@ -10,6 +10,13 @@ namespace Content.Shared.Item
         [IdDataField]
         public string ID { get; private set; } = default!;
     }
+
+    /// <summary>Raised on a user that tries to pick an item up.</summary>
+    public sealed class PickupAttemptEvent(EntityUid user, EntityUid item) : CancellableEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Item { get; } = item;
+    }
 }
 
 namespace Content.Shared.Item.ItemToggle.Components

@@ -1,4 +1,4 @@
-// Stand-in for the base game's movement, friction and action blocking: Content.Shared.Movement, Content.Shared.Friction, Content.Shared.ActionBlocker.
+// Stand-in for the base game's movement, pulling, friction and action blocking: Content.Shared.Movement, Content.Shared.Friction, Content.Shared.ActionBlocker.
 using Content.Shared.Movement.Events;
 using Robust.Shared.Physics.Controllers;
 
@@ -25,6 +25,10 @@ namespace Content.Shared.Movement.Components
 
 namespace Content.Shared.Movement.Events
 {
+    /// <summary>Raised on a body to scale the friction of the tile it stands on.</summary>
+    [ByRefEvent]
+    public record struct TileFrictionEvent(float Modifier);
+
     /// <summary>Raised on a mover to ask whether it may move.</summary>
     public sealed class UpdateCanMoveEvent(EntityUid uid) : CancellableEntityEventArgs
     {
@@ -34,10 +38,6 @@ namespace Content.Shared.Movement.Events
 
 namespace Content.Shared.Movement.Systems
 {
-    /// <summary>Raised on a body to scale the friction of the tile it stands on.</summary>
-    [ByRefEvent]
-    public record struct TileFrictionEvent(float Modifier);
-
     /// <summary>Raised on a mover to gather what scales its walk and sprint speed.</summary>
     public sealed class RefreshMovementSpeedModifiersEvent : EntityEventArgs
     {
@@ -78,12 +78,61 @@ namespace Content.Shared.Movement.Pulling.Components
     {
         public EntityUid? Pulling;
     }
+
+    [RegisterComponent]
+    public sealed partial class PullableComponent : Component
+    {
+        public EntityUid? Puller;
+        public bool BeingPulled => Puller != null;
+    }
+}
+
+namespace Content.Shared.Movement.Pulling.Systems
+{
+    using Content.Shared.Movement.Pulling.Components;
+
+    /// <summary>Who pulls whom; a puller pulls one entity at a time.</summary>
+    public sealed class PullingSystem : EntitySystem
+    {
+        public bool TryStartPull(EntityUid pullerUid, EntityUid pullableUid)
+        {
+            if (pullerUid == pullableUid || !Exists(pullableUid))
+                return false;
+            var puller = EnsureComp<PullerComponent>(pullerUid);
+            var pullable = EnsureComp<PullableComponent>(pullableUid);
+            if (puller.Pulling is { } old && TryComp(old, out PullableComponent? oldPullable))
+                TryStopPull(old, oldPullable);
+            if (pullable.Puller is { } other && TryComp(other, out PullerComponent? otherPuller))
+                otherPuller.Pulling = null;
+            puller.Pulling = pullableUid;
+            pullable.Puller = pullerUid;
+            return true;
+        }
+
+        public bool TryStopPull(EntityUid pullableUid, PullableComponent pullable, EntityUid? user = null)
+        {
+            if (pullable.Puller is not { } puller)
+                return false;
+            if (TryComp(puller, out PullerComponent? pullerComp))
+                pullerComp.Pulling = null;
+            pullable.Puller = null;
+            return true;
+        }
+    }
 }
 
 namespace Content.Shared.Friction
 {
     /// <summary>Slows bodies by the friction of their tile; nothing here has tiles, so it only orders the controllers.</summary>
     public sealed class TileFrictionController : VirtualController;
+
+    /// <summary>Scales the friction of what stands on (or in) this entity.</summary>
+    [RegisterComponent]
+    public sealed partial class TileFrictionModifierComponent : Component
+    {
+        [DataField]
+        public float Modifier = 1f;
+    }
 }
 
 namespace Content.Shared.ActionBlocker
@@ -92,6 +141,14 @@ namespace Content.Shared.ActionBlocker
 
     public sealed class ActionBlockerSystem : EntitySystem
     {
+        /// <summary>Asks the user whether it may interact, with the target if there is one.</summary>
+        public bool CanInteract(EntityUid user, EntityUid? target)
+        {
+            var ev = new Content.Shared.Interaction.Events.InteractionAttemptEvent(user, target);
+            RaiseLocalEvent(user, ref ev);
+            return !ev.Cancelled;
+        }
+
         /// <summary>Asks whether the mover may move and keeps the answer on its <see cref="InputMoverComponent"/>.</summary>
         public bool UpdateCanMove(EntityUid uid, InputMoverComponent? mover = null)
         {

@@ -17,3 +17,9 @@ namespace Content.Shared.Wieldable
 
     public sealed class ItemUnwieldedEvent : EntityEventArgs;
 }
+
+namespace Content.Shared.Wieldable
+{
+    /// <summary>Named for the order of event handlers only.</summary>
+    public sealed class SharedWieldableSystem : EntitySystem;
+}

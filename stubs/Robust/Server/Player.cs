@@ -31,6 +31,7 @@ namespace Robust.Server.Player
 
         public IEnumerable<ICommonSession> Sessions => _sessions.Values.ToArray();
         public int PlayerCount => _sessions.Count;
+        public EntityUid? LocalEntity => null;
         public event EventHandler<SessionStatusEventArgs>? PlayerStatusChanged;
 
         private sealed class Session(NetUserId userId, string name) : ICommonSession

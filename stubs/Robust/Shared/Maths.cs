@@ -76,3 +76,18 @@ public readonly record struct Angle(double Theta)
     public static implicit operator Angle(double theta) => new(theta);
     public static implicit operator double(Angle angle) => angle.Theta;
 }
+
+/// <summary>An axis-aligned box.</summary>
+[Serializable]
+public readonly record struct Box2(Vector2 BottomLeft, Vector2 TopRight)
+{
+    public Vector2 Center => (BottomLeft + TopRight) / 2f;
+
+    public static Box2 CenteredAround(Vector2 center, Vector2 size) => new(center - size / 2f, center + size / 2f);
+}
+
+public static class Vector2Helpers
+{
+    /// <summary>The vector scaled to length 1; the zero vector stays zero.</summary>
+    public static Vector2 Normalized(this Vector2 vec) => vec == Vector2.Zero ? vec : Vector2.Normalize(vec);
+}

@@ -2,6 +2,7 @@
 using System.Numerics;
 using Robust.Shared.GameObjects;
 using Robust.Shared.IoC;
+using Robust.Shared.Serialization.Manager.Attributes;
 using Robust.Shared.Physics.Components;
 using Robust.Shared.Physics.Controllers;
 
@@ -12,6 +13,14 @@ namespace Robust.Shared.Physics
         OnGround,
         InAir,
     }
+
+    public enum BodyType : byte
+    {
+        Static,
+        Kinematic,
+        Dynamic,
+        KinematicController,
+    }
 }
 
 namespace Robust.Shared.Physics.Components
@@ -20,8 +29,15 @@ namespace Robust.Shared.Physics.Components
     public sealed partial class PhysicsComponent : Component
     {
         public Vector2 LinearVelocity;
+        public float AngularVelocity;
         public bool Predict;
         public BodyStatus BodyStatus;
+
+        [DataField]
+        public BodyType BodyType = BodyType.Dynamic;
+
+        [DataField]
+        public float Mass = 1f;
     }
 }
 
@@ -43,13 +59,40 @@ namespace Robust.Shared.Physics.Systems
                 Dirty(uid, body);
         }
 
+        public void SetAngularVelocity(EntityUid uid, float value, bool dirty = true, object? manager = null, PhysicsComponent? body = null)
+        {
+            if (Resolve(uid, ref body, false))
+                body.AngularVelocity = value;
+        }
+
+        public void SetBodyStatus(EntityUid uid, PhysicsComponent body, BodyStatus status, bool dirty = true) => body.BodyStatus = status;
+
+        /// <summary>Prediction is the client's; the server has nothing to recompute.</summary>
+        public void UpdateIsPredicted(EntityUid? uid, PhysicsComponent? body = null) { }
+
+        /// <summary>Touches are found afresh each step here, so there is nothing to rebuild.</summary>
+        public void RegenerateContacts(Entity<PhysicsComponent?> ent) { }
+
+        /// <summary>The body's velocity plus that of each parent body it rides on.</summary>
+        public Vector2 GetMapLinearVelocity(EntityUid uid)
+        {
+            var velocity = Vector2.Zero;
+            for (var cur = uid; cur.IsValid(); cur = Transform(cur).ParentUid)
+            {
+                if (TryComp(cur, out PhysicsComponent? body))
+                    velocity += body.LinearVelocity;
+            }
+
+            return velocity;
+        }
+
         public override void Update(float frameTime)
         {
             var xforms = GetEntityQuery<TransformComponent>();
             var query = EntityQueryEnumerator<PhysicsComponent>();
             while (query.MoveNext(out var uid, out var body))
             {
-                if (body.LinearVelocity != Vector2.Zero && xforms.TryGetComponent(uid, out var xform) && !xform.Anchored)
+                if (body.LinearVelocity != Vector2.Zero && body.BodyType != BodyType.Static && xforms.TryGetComponent(uid, out var xform) && !xform.Anchored)
                     xform.LocalPosition += body.LinearVelocity * frameTime;
             }
         }
@@ -62,9 +105,37 @@ namespace Robust.Shared.Physics.Controllers
     public abstract class VirtualController : EntitySystem
     {
         [Dependency] protected readonly Robust.Shared.Physics.Systems.SharedPhysicsSystem PhysicsSystem = default!;
+        [Dependency] protected readonly SharedTransformSystem TransformSystem = default!;
 
         public virtual void UpdateBeforeSolve(bool prediction, float frameTime) { }
         public virtual void UpdateAfterSolve(bool prediction, float frameTime) { }
+
+        public void SetAngularVelocity(EntityUid uid, float value, bool dirty = true, object? manager = null, PhysicsComponent? body = null)
+        {
+            if (Resolve(uid, ref body, false))
+                body.AngularVelocity = value;
+        }
+
+        public void SetBodyStatus(EntityUid uid, PhysicsComponent body, BodyStatus status, bool dirty = true) => body.BodyStatus = status;
+
+        /// <summary>Prediction is the client's; the server has nothing to recompute.</summary>
+        public void UpdateIsPredicted(EntityUid? uid, PhysicsComponent? body = null) { }
+
+        /// <summary>Touches are found afresh each step here, so there is nothing to rebuild.</summary>
+        public void RegenerateContacts(Entity<PhysicsComponent?> ent) { }
+
+        /// <summary>The body's velocity plus that of each parent body it rides on.</summary>
+        public Vector2 GetMapLinearVelocity(EntityUid uid)
+        {
+            var velocity = Vector2.Zero;
+            for (var cur = uid; cur.IsValid(); cur = Transform(cur).ParentUid)
+            {
+                if (TryComp(cur, out PhysicsComponent? body))
+                    velocity += body.LinearVelocity;
+            }
+
+            return velocity;
+        }
 
         public override void Update(float frameTime) => UpdateBeforeSolve(false, frameTime);
     }
@@ -73,4 +144,14 @@ namespace Robust.Shared.Physics.Controllers
 namespace Robust.Shared.Physics.Shapes
 {
     internal static class NamespaceMarker;
+}
+
+namespace Robust.Shared.Physics.Events
+{
+    /// <summary>Raised on a body about to touch another; cancelled, the two pass through each other.</summary>
+    [ByRefEvent]
+    public record struct PreventCollideEvent(EntityUid OurEntity, EntityUid OtherEntity)
+    {
+        public bool Cancelled;
+    }
 }

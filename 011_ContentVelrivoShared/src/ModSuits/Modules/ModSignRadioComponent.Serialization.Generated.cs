@@ -3,7 +3,7 @@ using Robust.Shared.GameObjects;
 using Robust.Shared.GameStates;
 using Robust.Shared.Prototypes;
 using Robust.Shared.Serialization.Manager.Attributes;
-using Content.Shared._LorneRex.Language;
+using Content.Shared._EinsteinEngines.Language;
 
 namespace Content.Velrivo.Shared.ModSuits.Modules
 {

@@ -1,6 +1,7 @@
 using System.Numerics;
 using Content.Velrivo.Shared.ModSuits.Components;
 using Content.Velrivo.Shared.ModSuits.Systems;
+using Content.Shared.Damage;
 using Content.Shared.Damage.Components;
 using Content.Shared.Damage.Systems;
 using Content.Shared.Friction;

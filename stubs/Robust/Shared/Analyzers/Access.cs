@@ -1,4 +1,4 @@
-// Stand-in for the engine's analyzer attributes: Robust.Shared.Analyzers. They only mark code.
+// Stand-in for the engine's analyzer attributes: Robust.Shared.Analyzers. They mark code; EntitySystem.AutoSubscriptions reads SubscribeLocalEvent.
 namespace Robust.Shared.Analyzers;
 
 [Flags]
@@ -25,3 +25,11 @@ public sealed class AccessAttribute(params Type[] friends) : Attribute
 
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Method)]
 public sealed class VirtualAttribute : Attribute;
+
+/// <summary>Subscribes the method (directed: (Entity&lt;T&gt;, ref TEvent) or (EntityUid, T, TEvent); broadcast: (TEvent)).</summary>
+[AttributeUsage(AttributeTargets.Method)]
+public sealed class SubscribeLocalEventAttribute(Type[]? before = null, Type[]? after = null) : Attribute
+{
+    public Type[]? Before { get; set; } = before;
+    public Type[]? After { get; set; } = after;
+}

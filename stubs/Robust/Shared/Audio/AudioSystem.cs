@@ -21,15 +21,28 @@ public class SharedAudioSystem : EntitySystem
     /// <summary>Every sound asked for, in order, with the entity it was played at.</summary>
     public readonly List<(SoundSpecifier Sound, EntityUid Source)> Played = new();
 
-    public void PlayPvs(SoundSpecifier? sound, EntityUid source, AudioParams? audioParams = null)
+    /// <summary>A sound that does not loop is over at once here; a looping one plays as an entity until stopped.</summary>
+    public (EntityUid Entity, AudioComponent Component)? PlayPvs(SoundSpecifier? sound, EntityUid source, AudioParams? audioParams = null)
     {
         if (sound == null)
-            return;
+            return null;
         Played.Add((sound, source));
         Log.Debug($"sound {sound} at {source}");
+        if (!(audioParams ?? sound.Params).Loop)
+            return null;
+        var stream = Spawn();
+        return (stream, AddComp<AudioComponent>(stream));
     }
 
     /// <summary>Played for everyone near the source; the user's own client played it already.</summary>
-    public void PlayPredicted(SoundSpecifier? sound, EntityUid source, EntityUid? user, AudioParams? audioParams = null)
+    public (EntityUid Entity, AudioComponent Component)? PlayPredicted(SoundSpecifier? sound, EntityUid source, EntityUid? user, AudioParams? audioParams = null)
         => PlayPvs(sound, source, audioParams);
+
+    /// <summary>Ends a playing sound; gives null, for the caller to keep as its stream.</summary>
+    public EntityUid? Stop(EntityUid? uid, AudioComponent? component = null)
+    {
+        if (HasComp<AudioComponent>(uid))
+            QueueDel(uid);
+        return null;
+    }
 }

@@ -70,6 +70,9 @@ public class SharedContainerSystem : EntitySystem
 
     public bool IsEntityInContainer(EntityUid uid) => TryGetContainingContainer(uid, out _);
 
+    public bool Insert(Entity<TransformComponent?, MetaDataComponent?> toInsert, BaseContainer container, TransformComponent? containerXform = null, bool force = false)
+        => Insert(toInsert.Owner, container, containerXform, force);
+
     public bool Insert(EntityUid toInsert, BaseContainer container, TransformComponent? containerXform = null, bool force = false)
     {
         if (container.Contains(toInsert) || !container.CanInsert || toInsert == container.Owner)

@@ -1,6 +1,7 @@
 // Stand-in for the engine's entity systems: Robust.Shared.GameObjects.
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
+using Robust.Shared.Analyzers;
 using Robust.Shared.IoC;
 using Robust.Shared.Log;
 using Robust.Shared.Map;
@@ -14,14 +15,6 @@ public interface IEntitySystem
     void Initialize();
     void Update(float frameTime);
     void Shutdown();
-}
-
-/// <summary>Subscribes the method (directed: (Entity&lt;T&gt;, ref TEvent) or (EntityUid, T, TEvent); broadcast: (TEvent)).</summary>
-[AttributeUsage(AttributeTargets.Method)]
-public sealed class SubscribeLocalEventAttribute : Attribute
-{
-    public Type[]? Before { get; set; }
-    public Type[]? After { get; set; }
 }
 
 /// <summary>Subscribes the method to a network event: (TEvent msg, EntitySessionEventArgs args) or (TEvent msg).</summary>
@@ -233,6 +226,8 @@ public abstract partial class EntitySystem : IEntitySystem
     protected bool RemComp<T>(EntityUid uid) where T : IComponent => EntityManager.RemoveComponent<T>(uid);
     protected bool RemComp(EntityUid uid, IComponent component) => EntityManager.RemoveComponent(uid, component);
     protected bool RemCompDeferred<T>(EntityUid uid) where T : IComponent => EntityManager.RemoveComponentDeferred<T>(uid);
+    protected bool RemCompDeferred(EntityUid uid, IComponent component) => EntityManager.RemoveComponentDeferred(uid, component);
+    protected IComponentFactory Factory => EntityManager.ComponentFactory;
     protected EntityQuery<T> GetEntityQuery<T>() where T : IComponent => EntityManager.GetEntityQuery<T>();
     protected EntityQueryEnumerator<T> EntityQueryEnumerator<T>() where T : IComponent => EntityManager.EntityQueryEnumerator<T>();
     protected EntityQueryEnumerator<T1, T2> EntityQueryEnumerator<T1, T2>() where T1 : IComponent where T2 : IComponent => EntityManager.EntityQueryEnumerator<T1, T2>();
@@ -257,6 +252,25 @@ public abstract partial class EntitySystem : IEntitySystem
     protected void Del(EntityUid? uid) => EntityManager.DeleteEntity(uid);
     protected void QueueDel(EntityUid? uid) => EntityManager.QueueDeleteEntity(uid);
     protected bool PredictedQueueDel(EntityUid? uid) { EntityManager.QueueDeleteEntity(uid); return true; }
+    protected EntityUid PredictedSpawnAttachedTo(string? prototype, EntityCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
+
+    /// <summary>Spawns the entity into the owner's container; if it does not go in, it is deleted.</summary>
+    protected bool PredictedTrySpawnInContainer(string? prototype, EntityUid containerUid, string containerId, [NotNullWhen(true)] out EntityUid? uid)
+    {
+        uid = null;
+        var containers = EntityManager.System<Robust.Shared.Containers.SharedContainerSystem>();
+        if (!containers.TryGetContainer(containerUid, containerId, out var container))
+            return false;
+        var spawned = EntityManager.SpawnEntity(prototype, Transform(containerUid).Coordinates);
+        if (!containers.Insert(spawned, container))
+        {
+            Del(spawned);
+            return false;
+        }
+
+        uid = spawned;
+        return true;
+    }
     protected bool Exists([NotNullWhen(true)] EntityUid? uid) => EntityManager.EntityExists(uid);
     protected bool Deleted([NotNullWhen(false)] EntityUid? uid) => EntityManager.Deleted(uid);
 
@@ -268,6 +282,7 @@ public abstract partial class EntitySystem : IEntitySystem
     protected MetaDataComponent MetaData(EntityUid uid) => EntityManager.MetaQuery(uid);
     protected TransformComponent Transform(EntityUid uid) => EntityManager.GetComponent<TransformComponent>(uid);
     protected string Name(EntityUid uid, MetaDataComponent? meta = null) => (meta ?? MetaData(uid)).EntityName;
+    protected string Description(EntityUid uid, MetaDataComponent? meta = null) => (meta ?? MetaData(uid)).EntityDescription;
     protected EntityPrototype? Prototype(EntityUid uid) => MetaData(uid).EntityPrototype;
     protected bool Paused(EntityUid uid) => MetaData(uid).EntityPaused;
     protected string ToPrettyString(EntityUid? uid) => EntityManager.ToPrettyString(uid);
@@ -279,6 +294,8 @@ public abstract partial class EntitySystem : IEntitySystem
     protected bool TryGetEntity(NetEntity? net, [NotNullWhen(true)] out EntityUid? uid) => EntityManager.TryGetEntity(net, out uid);
     protected List<NetEntity> GetNetEntityList(IEnumerable<EntityUid> uids) => EntityManager.GetNetEntityList(uids);
     protected List<EntityUid> GetEntityList(IEnumerable<NetEntity> nets) => EntityManager.GetEntityList(nets);
+    protected NetCoordinates GetNetCoordinates(EntityCoordinates coordinates) => new(GetNetEntity(coordinates.EntityId), coordinates.Position);
+    protected EntityCoordinates GetCoordinates(NetCoordinates coordinates) => new(GetEntity(coordinates.NetEntity), coordinates.Position);
 
     #endregion
 }

@@ -41,7 +41,12 @@ public sealed class EntitySystemManager : IEntitySystemManager
                 _byType[t] = system;
         }
 
-        dependencies.Fallback = type => _byType.GetValueOrDefault(type);
+        // Systems answer for their types; an EntityQuery<T> dependency is the entity manager's query.
+        var getQuery = typeof(IEntityManager).GetMethod(nameof(IEntityManager.GetEntityQuery))!;
+        dependencies.Fallback = type => _byType.GetValueOrDefault(type) ??
+            (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(EntityQuery<>)
+                ? getQuery.MakeGenericMethod(type.GetGenericArguments()).Invoke(dependencies.Resolve<IEntityManager>(), null)
+                : null);
         foreach (var system in _systems)
             dependencies.Inject(system);
         foreach (var system in _systems)

@@ -1,8 +1,9 @@
-// Stand-in for the engine's map and transform systems: Robust.Shared.GameObjects. Positions without physics or grids.
+// Stand-in for the engine's map and transform systems: Robust.Shared.GameObjects. Positions, grid tiles of one unit and what is anchored on them.
 using System.Diagnostics.CodeAnalysis;
 using System.Numerics;
 using Robust.Shared.IoC;
 using Robust.Shared.Map;
+using Robust.Shared.Maths;
 
 namespace Robust.Shared.GameObjects;
 
@@ -57,6 +58,32 @@ public class SharedMapSystem : EntitySystem
             EntityManager.RunMapInit(ent);
     }
 
+    /// <summary>The grid's tile under the coordinates; one unit a tile.</summary>
+    public TileRef GetTileRef(EntityUid gridUid, Robust.Shared.Map.Components.MapGridComponent grid, EntityCoordinates coordinates)
+    {
+        var local = coordinates.EntityId == gridUid
+            ? coordinates.Position
+            : System<SharedTransformSystem>().ToMapCoordinates(coordinates).Position - System<SharedTransformSystem>().GetWorldPosition(gridUid);
+        var indices = new Vector2i((int) MathF.Floor(local.X), (int) MathF.Floor(local.Y));
+        return new TileRef(gridUid, indices, grid.Tiles.GetValueOrDefault(indices, Tile.Empty));
+    }
+
+    /// <summary>The entities anchored on the grid's tile.</summary>
+    public AnchoredEntitiesEnumerator GetAnchoredEntities(Entity<Robust.Shared.Map.Components.MapGridComponent> grid, Vector2i indices)
+    {
+        var found = new List<EntityUid>();
+        foreach (var child in Transform(grid.Owner).Children)
+        {
+            var xform = Transform(child);
+            if (xform.Anchored && (int) MathF.Floor(xform.LocalPosition.X) == indices.X && (int) MathF.Floor(xform.LocalPosition.Y) == indices.Y)
+                found.Add(child);
+        }
+
+        return new AnchoredEntitiesEnumerator(found);
+    }
+
+    private T System<T>() where T : IEntitySystem => EntityManager.System<T>();
+
     public void DeleteMap(MapId mapId)
     {
         if (_maps.Remove(mapId, out var uid))
@@ -64,8 +91,29 @@ public class SharedMapSystem : EntitySystem
     }
 }
 
+public struct AnchoredEntitiesEnumerator(List<EntityUid> entities)
+{
+    private int _index;
+
+    public bool MoveNext([NotNullWhen(true)] out EntityUid? uid)
+    {
+        uid = _index < entities.Count ? entities[_index++] : null;
+        return uid != null;
+    }
+}
+
 public class SharedTransformSystem : EntitySystem
 {
+    /// <summary>Fixes the entity to the tile it stands on.</summary>
+    public bool AnchorEntity(EntityUid uid, TransformComponent? xform = null)
+    {
+        xform ??= Transform(uid);
+        var pos = xform.LocalPosition;
+        xform.LocalPosition = new Vector2(MathF.Floor(pos.X) + 0.5f, MathF.Floor(pos.Y) + 0.5f);
+        xform.Anchored = true;
+        return true;
+    }
+
     public void SetCoordinates(EntityUid uid, EntityCoordinates coordinates)
     {
         var xform = Transform(uid);
@@ -118,6 +166,8 @@ public class SharedTransformSystem : EntitySystem
     public MapCoordinates GetMapCoordinates(EntityUid uid) => new(GetWorldPosition(uid), Transform(uid).MapID);
 
     public MapCoordinates GetMapCoordinates(TransformComponent xform) => GetMapCoordinates(xform.Owner);
+
+    public MapCoordinates GetMapCoordinates(EntityUid uid, TransformComponent xform) => GetMapCoordinates(uid);
 
     public MapCoordinates ToMapCoordinates(EntityCoordinates coordinates)
     {

@@ -18,6 +18,8 @@ public class SharedPointLightSystem : EntitySystem
 {
     public bool TryGetLight(EntityUid uid, [NotNullWhen(true)] out PointLightComponent? light) => TryComp(uid, out light);
 
+    public PointLightComponent EnsureLight(EntityUid uid) => EnsureComp<PointLightComponent>(uid);
+
     public void SetEnabled(EntityUid uid, bool enabled, PointLightComponent? light = null)
     {
         if (Resolve(uid, ref light, false))

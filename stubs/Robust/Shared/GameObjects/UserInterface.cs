@@ -1,4 +1,5 @@
-// Stand-in for the engine's user-interface messages and states: Robust.Shared.GameObjects.
+// Stand-in for the engine's user-interface messages and states, and its lookups by range: Robust.Shared.GameObjects.
+using Robust.Shared.Maths;
 namespace Robust.Shared.GameObjects;
 
 /// <summary>A message from a player's open window, raised on the window's entity.</summary>
@@ -168,9 +169,24 @@ public class SharedAppearanceSystem : EntitySystem
 }
 
 /// <summary>Finds entities by distance.</summary>
+[Flags]
+public enum LookupFlags : byte
+{
+    None = 0,
+    Approximate = 1 << 0,
+    Dynamic = 1 << 1,
+    Static = 1 << 2,
+    Sundries = 1 << 3,
+    Contained = 1 << 4,
+    Uncontained = Dynamic | Static | Sundries,
+    All = Contained | Uncontained,
+}
+
+/// <summary>Finds entities by distance from a point; an entity takes up the tile-sized box around its position.</summary>
 public class EntityLookupSystem : EntitySystem
 {
     [Robust.Shared.IoC.Dependency] private readonly SharedTransformSystem _transform = default!;
+    [Robust.Shared.IoC.Dependency] private readonly Robust.Shared.Containers.SharedContainerSystem _container = default!;
 
     public HashSet<EntityUid> GetEntitiesInRange(Robust.Shared.Map.MapCoordinates coordinates, float range)
     {
@@ -185,4 +201,42 @@ public class EntityLookupSystem : EntitySystem
 
         return found;
     }
+
+    public void GetEntitiesInRange<T>(Robust.Shared.Map.MapId mapId, System.Numerics.Vector2 position, float range,
+        HashSet<Entity<T>> entities, LookupFlags flags = LookupFlags.Uncontained) where T : IComponent
+    {
+        var query = EntityQueryEnumerator<T>();
+        while (query.MoveNext(out var uid, out var comp))
+        {
+            var at = _transform.GetMapCoordinates(uid);
+            if (at.MapId == mapId && at.MapId != Robust.Shared.Map.MapId.Nullspace &&
+                (at.Position - position).Length() <= range && Matches(uid, flags))
+                entities.Add(new Entity<T>(uid, comp));
+        }
+    }
+
+    public void GetEntitiesInRange<T>(Robust.Shared.Map.MapCoordinates coordinates, float range, HashSet<Entity<T>> entities,
+        LookupFlags flags = LookupFlags.Uncontained) where T : IComponent
+        => GetEntitiesInRange(coordinates.MapId, coordinates.Position, range, entities, flags);
+
+    public void GetEntitiesInRange<T>(Robust.Shared.Map.EntityCoordinates coordinates, float range, HashSet<Entity<T>> entities,
+        LookupFlags flags = LookupFlags.Uncontained) where T : IComponent
+        => GetEntitiesInRange(_transform.ToMapCoordinates(coordinates), range, entities, flags);
+
+    /// <summary>Contained entities only with Contained; with Static or Dynamic alone, only bodies of that kind.</summary>
+    private bool Matches(EntityUid uid, LookupFlags flags)
+    {
+        if ((flags & LookupFlags.Contained) == 0 && _container.IsEntityInContainer(uid))
+            return false;
+        var isStatic = Transform(uid).Anchored ||
+                       TryComp(uid, out Robust.Shared.Physics.Components.PhysicsComponent? body) && body.BodyType == Robust.Shared.Physics.BodyType.Static;
+        if ((flags & LookupFlags.Uncontained) == LookupFlags.Static)
+            return isStatic;
+        if ((flags & LookupFlags.Uncontained) == LookupFlags.Dynamic)
+            return !isStatic;
+        return true;
+    }
+
+    public Box2 GetWorldAABB(EntityUid uid)
+        => Box2.CenteredAround(_transform.GetWorldPosition(uid), System.Numerics.Vector2.One);
 }

@@ -57,5 +57,8 @@ namespace Robust.Shared.Player
         bool TryGetSessionByUsername(string username, [System.Diagnostics.CodeAnalysis.NotNullWhen(true)] out ICommonSession? session);
         bool TryGetSessionByEntity(EntityUid uid, [System.Diagnostics.CodeAnalysis.NotNullWhen(true)] out ICommonSession? session);
         ICommonSession GetSessionById(NetUserId user);
+
+        /// <summary>The entity of the player at this machine; a server has none.</summary>
+        EntityUid? LocalEntity { get; }
     }
 }

@@ -1,4 +1,8 @@
 // Stand-in for the engine's entity prototype: Robust.Shared.Prototypes.EntityPrototype and ComponentRegistry.
+using System.Diagnostics.CodeAnalysis;
+using Robust.Shared.GameObjects;
+using Robust.Shared.IoC;
+using Robust.Shared.Serialization.Manager;
 using Robust.Shared.Serialization.Manager.Attributes;
 using YamlDotNet.RepresentationModel;
 
@@ -27,6 +31,16 @@ public sealed class EntityPrototype : IPrototype, IInheritingPrototype
     public ComponentRegistry Components { get; private set; } = new();
 
     public override string ToString() => $"EntityPrototype({ID})";
+
+    /// <summary>Reads the prototype's entry for the component type, if it has one.</summary>
+    public bool TryGetComponent<T>([NotNullWhen(true)] out T? component, IComponentFactory factory) where T : IComponent
+    {
+        component = default;
+        if (!Components.TryGetValue(factory.GetComponentName(typeof(T)), out var entry))
+            return false;
+        component = (T) IoCManager.Resolve<ISerializationManager>().Read(typeof(T), entry.Mapping)!;
+        return true;
+    }
 
     /// <param name="Mapping">The component's YAML mapping (with its <c>type</c> key), merged with the parents'.</param>
     public sealed record ComponentRegistryEntry(YamlMappingNode Mapping);

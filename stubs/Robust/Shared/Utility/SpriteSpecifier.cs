@@ -13,7 +13,10 @@ public abstract record SpriteSpecifier
     public static readonly SpriteSpecifier Invalid = new Texture("/Textures/error.rsi/error.png");
 
     [Serializable, NetSerializable]
-    public sealed record Texture(string Path) : SpriteSpecifier;
+    public sealed record Texture(string Path) : SpriteSpecifier
+    {
+        public Texture(ResPath path) : this(path.CanonPath) { }
+    }
 
     [Serializable, NetSerializable]
     public sealed record Rsi(string RsiPath, string State) : SpriteSpecifier;
