@@ -128,6 +128,19 @@ public class SharedActionsSystem : EntitySystem
     {
         base.Initialize();
         SubscribeLocalEvent<GotEquippedEvent>(OnEquipped);
+        SubscribeLocalEvent<GotUnequippedEvent>(OnUnequipped);
+    }
+
+    /// <summary>What the item provided goes with it.</summary>
+    private void OnUnequipped(GotUnequippedEvent args)
+    {
+        if (!TryComp(args.Equipee, out ActionsComponent? actions))
+            return;
+        foreach (var action in actions.Actions.ToList())
+        {
+            if (TryComp(action, out ActionComponent? comp) && comp.Container == args.Equipment)
+                RemoveProvidedAction(args.Equipee, args.Equipment, action);
+        }
     }
 
     private void OnEquipped(GotEquippedEvent args)

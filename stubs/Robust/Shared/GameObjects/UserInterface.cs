@@ -21,10 +21,18 @@ public abstract class BoundUserInterfaceState;
 [RegisterComponent]
 public sealed partial class UserInterfaceComponent : Component
 {
-    public readonly Dictionary<Enum, InterfaceData> Interfaces = new();
+    /// <summary>YAML: <c>interfaces: {enum.KeyType.Key: {type: ClientWindowType}}</c>.</summary>
+    [Robust.Shared.Serialization.Manager.Attributes.DataField]
+    public Dictionary<Enum, InterfaceData> Interfaces = new();
 }
 
-public sealed record InterfaceData(string ClientType);
+[Robust.Shared.Serialization.Manager.Attributes.DataDefinition]
+public sealed partial class InterfaceData
+{
+    /// <summary>The client's window type; nothing is drawn here.</summary>
+    [Robust.Shared.Serialization.Manager.Attributes.DataField("type")]
+    public string ClientType = "";
+}
 
 /// <summary>Raised on the window's entity when a player's window closes.</summary>
 public sealed class BoundUIClosedEvent : BoundUserInterfaceMessage;
@@ -168,7 +176,6 @@ public class SharedAppearanceSystem : EntitySystem
     }
 }
 
-/// <summary>Finds entities by distance.</summary>
 [Flags]
 public enum LookupFlags : byte
 {

@@ -71,6 +71,8 @@ public sealed class SerializationManager : ISerializationManager
             return ReadComponents(node);
         if (type.IsEnum)
             return ReadEnum(type, node);
+        if (type == typeof(Enum))
+            return ReadEnumValue(node);
 
         if (node is YamlScalarNode scalar && GetTypeTag(node) == null)
             return ReadScalar(type, scalar);
@@ -227,6 +229,20 @@ public sealed class SerializationManager : ISerializationManager
         if (operators.Count > 0 || type.IsPrimitive)
             throw Fail(node, $"'{text}' is not a valid {type.Name}");
         throw Fail(node, $"cannot read {type.Name} from a scalar ('{text}')");
+    }
+
+    /// <summary>A value of any enum, written <c>enum.TypeName.Member</c>.</summary>
+    private static object ReadEnumValue(YamlNode node)
+    {
+        var text = (node as YamlScalarNode)?.Value ?? "";
+        var parts = text.Split('.');
+        if (parts is not ["enum", var typeName, var member])
+            throw Fail(node, $"'{text}' is not enum.Type.Member");
+        var type = AppDomain.CurrentDomain.GetAssemblies()
+                       .SelectMany(a => a.GetTypes())
+                       .FirstOrDefault(t => t.IsEnum && t.Name == typeName)
+                   ?? throw Fail(node, $"no enum named {typeName}");
+        return ReadEnum(type, new YamlScalarNode(member));
     }
 
     private static object ReadEnum(Type type, YamlNode node)
