@@ -39,7 +39,7 @@ public sealed class ModSuitTests : IDisposable
 
     private Client Join(string name, float x = 0f)
     {
-        var mob = Spawn("MobHuman", x);
+        var mob = Spawn("MobHumanDressed", x);
         var players = (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
         var session = players.Connect(new NetUserId(Guid.NewGuid()), name);
         players.JoinGame(session);

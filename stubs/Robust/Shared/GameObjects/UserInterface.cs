@@ -1,5 +1,7 @@
 // Stand-in for the engine's user-interface messages and states, and its lookups by range: Robust.Shared.GameObjects.
 using Robust.Shared.Maths;
+using Robust.Shared.Serialization.Manager.Attributes;
+
 namespace Robust.Shared.GameObjects;
 
 /// <summary>A message from a player's open window, raised on the window's entity.</summary>
@@ -17,20 +19,19 @@ public abstract class BoundUserInterfaceMessage : EntityEventArgs
 [Serializable]
 public abstract class BoundUserInterfaceState;
 
-/// <summary>The windows an entity offers, by key.</summary>
+/// <summary>The windows an entity offers, by key (<c>enum.PaintUiKey.Key</c> in YAML).</summary>
 [RegisterComponent]
 public sealed partial class UserInterfaceComponent : Component
 {
-    /// <summary>YAML: <c>interfaces: {enum.KeyType.Key: {type: ClientWindowType}}</c>.</summary>
-    [Robust.Shared.Serialization.Manager.Attributes.DataField]
+    [DataField]
     public Dictionary<Enum, InterfaceData> Interfaces = new();
 }
 
-[Robust.Shared.Serialization.Manager.Attributes.DataDefinition]
+/// <summary>The client's window class for a key.</summary>
+[DataDefinition]
 public sealed partial class InterfaceData
 {
-    /// <summary>The client's window type; nothing is drawn here.</summary>
-    [Robust.Shared.Serialization.Manager.Attributes.DataField("type")]
+    [DataField("type")]
     public string ClientType = "";
 }
 

@@ -72,7 +72,7 @@ public sealed class SerializationManager : ISerializationManager
         if (type.IsEnum)
             return ReadEnum(type, node);
         if (type == typeof(Enum))
-            return ReadEnumValue(node);
+            return ReadAnyEnum(node);
 
         if (node is YamlScalarNode scalar && GetTypeTag(node) == null)
             return ReadScalar(type, scalar);
@@ -231,20 +231,6 @@ public sealed class SerializationManager : ISerializationManager
         throw Fail(node, $"cannot read {type.Name} from a scalar ('{text}')");
     }
 
-    /// <summary>A value of any enum, written <c>enum.TypeName.Member</c>.</summary>
-    private static object ReadEnumValue(YamlNode node)
-    {
-        var text = (node as YamlScalarNode)?.Value ?? "";
-        var parts = text.Split('.');
-        if (parts is not ["enum", var typeName, var member])
-            throw Fail(node, $"'{text}' is not enum.Type.Member");
-        var type = AppDomain.CurrentDomain.GetAssemblies()
-                       .SelectMany(a => a.GetTypes())
-                       .FirstOrDefault(t => t.IsEnum && t.Name == typeName)
-                   ?? throw Fail(node, $"no enum named {typeName}");
-        return ReadEnum(type, new YamlScalarNode(member));
-    }
-
     private static object ReadEnum(Type type, YamlNode node)
     {
         try
@@ -271,6 +257,18 @@ public sealed class SerializationManager : ISerializationManager
         }
 
         throw Fail(node, $"expected a {type.Name} name, got a {node.NodeType} node");
+    }
+
+    /// <summary>A value of any enum, named with its type: <c>enum.TypeName.Member</c>.</summary>
+    private static object ReadAnyEnum(YamlNode node)
+    {
+        if (node is not YamlScalarNode { Value: { } text } || text.Split('.') is not ["enum", var typeName, var member])
+            throw Fail(node, "expected an enum value as enum.TypeName.Member");
+        var types = AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes)
+            .Where(t => t.IsEnum && t.Name == typeName).Distinct().ToList();
+        if (types.Count != 1)
+            throw Fail(node, $"{types.Count} enum types are named '{typeName}'");
+        return ReadEnum(types[0], new YamlScalarNode(member));
     }
 
     #endregion
