@@ -3,12 +3,24 @@ using Content.Host;
 using Content.Shared.Actions;
 using Content.Shared.Alert;
 using Content.Shared.Armor;
+using Content.Shared.Containers.ItemSlots;
+using Content.Shared.Damage;
+using Content.Shared.Damage.Systems;
+using Content.Shared.Examine;
+using Content.Shared.Forensics.Components;
+using Content.Shared.Hands.EntitySystems;
+using Content.Shared.Interaction;
 using Content.Shared.Inventory;
+using Content.Shared.Movement.Systems;
+using Content.Shared.Power.Components;
+using Content.Shared.Stacks;
 using Content.Shared.Popups;
 using Content.Shared.Verbs;
 using Content.Shared.Wires;
 using Content.Velrivo.Shared.ModSuits;
 using Content.Velrivo.Shared.ModSuits.Components;
+using Content.Velrivo.Shared.ModSuits.Modules;
+using Content.Velrivo.Shared.ModSuits.Systems;
 using Robust.Server.Player;
 using Robust.Shared.GameObjects;
 using Robust.Shared.Map;
@@ -71,7 +83,7 @@ public sealed class ModSuitTests : IDisposable
         var client = Wear();
         Press(client, Suit.DeployActionEntity);
         Seconds(1.5);
-        Assert.True(Sys<Velrivo.Shared.ModSuits.Systems.ModSuitSystem>().AllPartsDeployed((_suit, Suit)));
+        Assert.True(Sys<ModSuitSystem>().AllPartsDeployed((_suit, Suit)));
         return client;
     }
 
@@ -110,7 +122,7 @@ public sealed class ModSuitTests : IDisposable
         Assert.Equal(_suit, lamp.Suit);
         Assert.Equal("helmet lamp module", Ents.GetComponent<MetaDataComponent>(lamp.ActionEntity!.Value).EntityName);
         Assert.True(Ents.EntityExists(Suit.ActivateActionEntity) && Ents.EntityExists(Suit.DeployActionEntity));
-        Assert.NotNull(Sys<Velrivo.Shared.ModSuits.Systems.ModSuitSystem>().GetBattery((_suit, Suit)));
+        Assert.NotNull(Sys<ModSuitSystem>().GetBattery((_suit, Suit)));
     }
 
     [Fact]
@@ -211,7 +223,7 @@ public sealed class ModSuitTests : IDisposable
         Assert.Equal("modsuit-close-panel-first", Popups[^1]);
 
         Ents.GetComponent<WiresPanelComponent>(_suit).Open = false;
-        var battery = Sys<Velrivo.Shared.ModSuits.Systems.ModSuitSystem>().GetBattery((_suit, Suit))!.Value;
+        var battery = Sys<ModSuitSystem>().GetBattery((_suit, Suit))!.Value;
         battery.Comp.CurrentCharge = 1f;
         Press(client, Suit.ActivateActionEntity);
         Assert.Equal("modsuit-no-power", Popups[^1]);
@@ -254,5 +266,194 @@ public sealed class ModSuitTests : IDisposable
         Assert.True(lamp.Pinned);
         Assert.True(Send(wearer, new ModSuitModulePinMessage(Ents.GetNetEntity(Module("ModModuleHeadLamp")))));
         Assert.False(lamp.Pinned);
+    }
+
+    /// <summary>The user uses the module item on the suit; true when it went in.</summary>
+    private bool Install(Client client, string proto)
+    {
+        var module = Spawn(proto);
+        var ev = new InteractUsingEvent(client.Mob, module, _suit);
+        Ents.RaiseLocalEvent(_suit, ev);
+        Assert.True(ev.Handled);
+        return Suit.ModulesContainer.Contains(module);
+    }
+
+    private NetEntity Net(string proto) => Ents.GetNetEntity(Module(proto));
+
+    private void Use(Client client, string proto)
+        => Press(client, Ents.GetComponent<ModModuleComponent>(Module(proto)).ActionEntity);
+
+    private void SetPanel(bool open)
+        => Sys<SharedWiresSystem>().TogglePanel(_suit, Ents.GetComponent<WiresPanelComponent>(_suit), open);
+
+    private BatteryComponent Battery => Sys<ModSuitSystem>().GetBattery((_suit, Suit))!.Value.Comp;
+
+    private void Toggle(Client client)
+    {
+        Press(client, Suit.ActivateActionEntity);
+        Seconds(4.5);
+    }
+
+    [Fact]
+    public void ModulesInstallOnlyPastEveryCheckInOrder()
+    {
+        var client = WearDeployed();
+        Toggle(client);
+        Assert.False(Install(client, "ModModuleHandLamp"));
+        Assert.Equal("modsuit-deactivate-first", Popups[^1]);
+        Assert.False(Sys<SharedWiresSystem>().TogglePanel(_suit, Ents.GetComponent<WiresPanelComponent>(_suit), true, client.Mob));
+        Assert.Equal("modsuit-panel-sealed", Popups[^1]);
+
+        Toggle(client);
+        var refusals = new (string Module, string Reason)[]
+        {
+            ("ModModuleHandLamp", "modsuit-open-panel-first"),
+            ("ModModuleHatHolder", "modsuit-module-not-allowed"),
+            ("ModModuleHeavyPlating", "modsuit-module-too-complex"),
+            ("ModModuleJetpack", "modsuit-module-missing-part"),
+            ("ModModuleEmpPulse", "modsuit-module-duplicate"),
+            ("ModModuleArmorPlating", "modsuit-module-incompatible"),
+        };
+        foreach (var (module, reason) in refusals)
+        {
+            Assert.False(Install(client, module));
+            Assert.Equal(reason, Popups[^1]);
+            SetPanel(true);
+        }
+
+        Assert.True(Install(client, "ModModuleHandLamp"));
+        Assert.StartsWith("modsuit-module-installed", Popups[^1]);
+        var lamp = Ents.GetComponent<ModModuleComponent>(Module("ModModuleHandLamp"));
+        Assert.Equal(_suit, lamp.Suit);
+        Assert.Contains(lamp.ActionEntity!.Value, Ents.GetComponent<ActionsComponent>(client.Mob).Actions);
+    }
+
+    [Fact]
+    public void ModulesComeOutIntoTheHandUnlessBuiltIn()
+    {
+        var client = Wear();
+        var emp = Module("ModModuleEmpPulse");
+        Assert.True(Send(client, new ModSuitModuleRemoveMessage(Net("ModModuleEmpPulse"))));
+        Assert.Equal("modsuit-open-panel-first", Popups[^1]);
+
+        SetPanel(true);
+        Send(client, new ModSuitModuleRemoveMessage(Net("ModModuleDnaLock")));
+        Assert.Equal("modsuit-module-not-removable", Popups[^1]);
+        Send(client, new ModSuitModuleRemoveMessage(Ents.GetNetEntity(emp)));
+        Assert.False(Suit.ModulesContainer.Contains(emp));
+        Assert.Null(Ents.GetComponent<ModModuleComponent>(emp).Suit);
+        Assert.True(Sys<SharedHandsSystem>().IsHolding(client.Mob, emp, out _));
+        Assert.DoesNotContain(Ents.GetComponent<ModModuleComponent>(emp).ActionEntity!.Value, Ents.GetComponent<ActionsComponent>(client.Mob).Actions);
+    }
+
+    [Fact]
+    public void ModulesRunOnPowerWithCooldownsOneActiveAtATimeAndPinnedActions()
+    {
+        var client = WearDeployed();
+        Use(client, "ModModuleEmpPulse");
+        Assert.Equal("modsuit-module-suit-inactive", Popups[^1]);
+
+        Toggle(client);
+        var before = Battery.CurrentCharge;
+        Use(client, "ModModuleEmpPulse");
+        Assert.True(before - Battery.CurrentCharge >= 100f);
+        Use(client, "ModModuleEmpPulse");
+        Assert.Equal("modsuit-module-cooldown", Popups[^1]);
+
+        SetPanel(false);
+        Toggle(client);
+        SetPanel(true);
+        Assert.True(Install(client, "ModModuleHandLamp"));
+        SetPanel(false);
+        Toggle(client);
+        var helmet = Suit.PartEntities["head"];
+        Use(client, "ModModuleHeadLamp");
+        Assert.True(Ents.GetComponent<PointLightComponent>(helmet).Enabled);
+        Assert.Equal(4f, Ents.GetComponent<PointLightComponent>(helmet).Radius);
+        Use(client, "ModModuleHandLamp");
+        Assert.False(Ents.GetComponent<ModModuleComponent>(Module("ModModuleHeadLamp")).Active);
+        Assert.False(Ents.GetComponent<PointLightComponent>(helmet).Enabled);
+        Assert.True(Ents.GetComponent<PointLightComponent>(Suit.PartEntities["gloves"]).Enabled);
+        Assert.Equal(-3f, Battery.ChargeRate);
+
+        var action = Ents.GetComponent<ModModuleComponent>(Module("ModModuleHandLamp")).ActionEntity!.Value;
+        Send(client, new ModSuitModulePinMessage(Net("ModModuleHandLamp")));
+        Assert.DoesNotContain(action, Ents.GetComponent<ActionsComponent>(client.Mob).Actions);
+        Send(client, new ModSuitModulePinMessage(Net("ModModuleHandLamp")));
+        Assert.Contains(action, Ents.GetComponent<ActionsComponent>(client.Mob).Actions);
+    }
+
+    [Fact]
+    public void DnaLockRefusesEveryoneElse()
+    {
+        var client = WearDeployed();
+        Ents.AddComponent(client.Mob, new DnaComponent { DNA = "AGCT" });
+        Use(client, "ModModuleDnaLock");
+        Assert.Equal("AGCT", Ents.GetComponent<ModDnaLockModuleComponent>(Module("ModModuleDnaLock")).LockedDna);
+
+        var other = Join("helper", 1f);
+        Verbs<EquipmentVerb>(other).Single().Act!();
+        Seconds(3.1);
+        Assert.Equal("modsuit-access-denied", Popups[^1]);
+        Assert.Equal(ModSuitState.Inactive, Suit.State);
+
+        Toggle(client);
+        Assert.Equal(ModSuitState.Active, Suit.State);
+    }
+
+    [Fact]
+    public void PowerDrainsRunsOutSlowsTheWearerAndComesBackWithFuel()
+    {
+        var client = WearDeployed();
+        SetPanel(true);
+        Send(client, new ModSuitModuleRemoveMessage(Net("ModModuleEmpPulse")));
+        Assert.True(Install(client, "ModModuleArmorPlating"));
+        SetPanel(false);
+        Assert.Equal(0f, Battery.ChargeRate);
+
+        Toggle(client);
+        var plating = Ents.GetComponent<ModModuleComponent>(Module("ModModuleArmorPlating"));
+        Assert.True(plating.Active);
+        Assert.Equal(-2.5f, Battery.ChargeRate);
+        var hit = new DamageModifyEvent(new DamageSpecifier { DamageDict = { ["Blunt"] = 10 } }, null, client.Mob);
+        Ents.RaiseLocalEvent(client.Mob, hit);
+        Assert.Equal(5, hit.Damage.GetTotal().Int());
+
+        Battery.CurrentCharge = 1f;
+        Seconds(1);
+        Assert.False(Suit.Powered);
+        Assert.False(plating.Active);
+        Assert.Contains("modsuit-out-of-power", Popups);
+        Assert.Equal(0.5f, Ents.GetComponent<MovementSpeedModifierComponent>(client.Mob).WalkSpeedModifier);
+        Use(client, "ModModuleHeadLamp");
+        Assert.Equal("modsuit-no-power", Popups[^1]);
+
+        var fuel = Spawn("ModFuelSheet");
+        Ents.RaiseLocalEvent(_suit, new InteractUsingEvent(client.Mob, fuel, _suit));
+        Assert.Equal("modsuit-core-refueled", Popups[^1]);
+        Assert.Equal(5, Ents.GetComponent<StackComponent>(fuel).Count);
+        Assert.True(Suit.Powered);
+        Assert.True(plating.Active);
+        Assert.Equal(1f, Ents.GetComponent<MovementSpeedModifierComponent>(client.Mob).WalkSpeedModifier);
+    }
+
+    [Fact]
+    public void ExamineListsComplexityChargeAndModules()
+    {
+        List<string> Examine()
+        {
+            var ev = new ExaminedEvent(_suit, _suit, true);
+            Ents.RaiseLocalEvent(_suit, ev);
+            return ev.Markup;
+        }
+
+        var lines = Examine();
+        Assert.Equal("modsuit-examine-complexity (current: 4, max: 10)", lines[0]);
+        Assert.Equal("modsuit-examine-charge (percent: 100)", lines[1]);
+        Assert.Single(lines, l => l.StartsWith("modsuit-examine-module-builtin"));
+        Assert.Equal(2, lines.Count(l => l.StartsWith("modsuit-examine-module (")));
+
+        Assert.True(Sys<ItemSlotsSystem>().TryEject(_suit, Suit.CoreSlotId, null, out _));
+        Assert.Equal("modsuit-examine-no-core", Examine()[1]);
     }
 }
