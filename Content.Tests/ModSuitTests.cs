@@ -6,6 +6,7 @@ using Content.Shared.Armor;
 using Content.Shared.Containers.ItemSlots;
 using Content.Shared.Damage;
 using Content.Shared.Damage.Systems;
+using Content.Shared.Emp;
 using Content.Shared.Examine;
 using Content.Shared.Forensics.Components;
 using Content.Shared.Hands.EntitySystems;
@@ -417,7 +418,7 @@ public sealed class ModSuitTests : IDisposable
         Assert.Equal(-2.5f, Battery.ChargeRate);
         var hit = new DamageModifyEvent(new DamageSpecifier { DamageDict = { ["Blunt"] = 10 } }, null, client.Mob);
         Ents.RaiseLocalEvent(client.Mob, hit);
-        Assert.Equal(5, hit.Damage.GetTotal().Int());
+        Assert.Equal(4, hit.Damage.GetTotal().Int()); // the boots take 0.8 of it, the plating half of that
 
         Battery.CurrentCharge = 1f;
         Seconds(1);
@@ -455,5 +456,28 @@ public sealed class ModSuitTests : IDisposable
 
         Assert.True(Sys<ItemSlotsSystem>().TryEject(_suit, Suit.CoreSlotId, null, out _));
         Assert.Equal("modsuit-examine-no-core", Examine()[1]);
+    }
+
+    [Fact]
+    public void ShieldAndPlatingModulesActThroughTheActiveSuit()
+    {
+        var client = WearDeployed();
+        SetPanel(true);
+        Assert.True(Install(client, "ModModuleEmpShield"));
+        Assert.True(Install(client, "ModModuleBootPlating"));
+        SetPanel(false);
+        Toggle(client);
+        var boots = Ents.GetComponent<ArmorComponent>(Suit.PartEntities["shoes"]);
+        Assert.Equal(0.4f, boots.Modifiers.Coefficients["Blunt"], 3);
+
+        var bystander = Spawn(null, 0.5f);
+        Sys<SharedEmpSystem>().EmpPulse(Ents.GetComponent<TransformComponent>(client.Mob).Coordinates, 2f, 100f, TimeSpan.FromSeconds(5));
+        Assert.True(Ents.HasComponent<EmpDisabledComponent>(bystander));
+        Assert.False(Ents.HasComponent<EmpDisabledComponent>(_suit));
+
+        Toggle(client);
+        Assert.Equal(0.8f, Ents.GetComponent<ArmorComponent>(Suit.PartEntities["shoes"]).Modifiers.Coefficients["Blunt"], 3);
+        Sys<SharedEmpSystem>().EmpPulse(Ents.GetComponent<TransformComponent>(client.Mob).Coordinates, 2f, 100f, TimeSpan.FromSeconds(5));
+        Assert.True(Ents.HasComponent<EmpDisabledComponent>(_suit));
     }
 }
