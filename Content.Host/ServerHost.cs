@@ -3,6 +3,7 @@ using System.Reflection;
 using Content.Server.Administration.Managers;
 using Content.Server.Database;
 using Content.Server.Maps;
+using Content.Server.Players.PlayTimeTracking;
 using Content.Velrivo.Server.Achievements;
 using Robust.Server.Player;
 using Robust.Shared.Configuration;
@@ -40,6 +41,7 @@ public sealed class ServerHost
 
     private readonly ConcurrentQueue<string> _input = new();
     private ISawmill _log = default!;
+    private PlayTimeTrackingManager _playTime = default!;
 
     /// <summary>The assemblies that hold game code: the engine's own and the content's.</summary>
     public static readonly Assembly[] Assemblies =
@@ -110,6 +112,7 @@ public sealed class ServerHost
         Entities.System<SharedMapSystem>().CreateMap(out var mapId);
         DefaultMap = mapId;
         Timing = (GameTiming) Dependencies.Resolve<IGameTiming>();
+        _playTime = Dependencies.Resolve<PlayTimeTrackingManager>();
         Running = true;
 
         _log.Info($"Loaded {Mods.EntryPoints.Count} entry points: {string.Join(", ", Mods.EntryPoints.Select(e => e.GetType().FullName))}");
@@ -148,6 +151,7 @@ public sealed class ServerHost
         IoCManager.Register<UserDbDataManager>();
         IoCManager.Register<IGameMapManager, GameMapManager>();
         IoCManager.Register<AchievementManager>();
+        IoCManager.Register<PlayTimeTrackingManager>();
     }
 
     /// <summary>Resources/ is found from the program's folder upwards, or from the working folder.</summary>
@@ -166,10 +170,11 @@ public sealed class ServerHost
         throw new DirectoryNotFoundException($"Resources/{sub} not found above {AppContext.BaseDirectory}");
     }
 
-    /// <summary>One tick: time advances, systems update, queued deletions happen, typed commands run.</summary>
+    /// <summary>One tick: time advances, play time grows, systems update, queued deletions happen, typed commands run.</summary>
     public void Tick()
     {
         Timing.AdvanceTick();
+        _playTime.Update(Timing.TickPeriod);
         Mods.BroadcastUpdate(ModUpdateLevel.PreEngine, Timing.FrameTime);
         Systems.TickUpdate(Timing.FrameTime);
         Mods.BroadcastUpdate(ModUpdateLevel.PostEngine, Timing.FrameTime);

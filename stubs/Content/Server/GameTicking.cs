@@ -66,3 +66,25 @@ namespace Content.Server.GameTicking.Presets
         [IdDataField] public string ID { get; private set; } = default!;
     }
 }
+
+namespace Content.Server.GameTicking.Rules
+{
+    /// <summary>Runs the nuclear operatives rule (named for event order only).</summary>
+    public sealed class NukeopsRuleSystem : EntitySystem;
+}
+
+namespace Content.Server.GameTicking.Rules.Components
+{
+    public enum WinCondition : byte
+    {
+        NukeExploded,
+    }
+
+    /// <summary>The nuclear operatives rule; WinConditions are what happened this round.</summary>
+    [RegisterComponent]
+    public sealed partial class NukeopsRuleComponent : Component
+    {
+        [DataField]
+        public List<WinCondition> WinConditions = new();
+    }
+}

@@ -45,6 +45,9 @@ namespace Content.Shared.Body.Components
         [DataField]
         public ProtoId<BodyPrototype>? Prototype;
     }
+
+    [RegisterComponent]
+    public sealed partial class BrainComponent : Component;
 }
 
 namespace Content.Shared.Body.Part

@@ -1,4 +1,4 @@
-// Stand-in for the base game's blurry vision: Content.Shared.Eye.Blinding.
+// Stand-in for the base game's blurry vision, blindness and eye protection: Content.Shared.Eye.Blinding.
 using Content.Shared.Eye.Blinding.Components;
 
 namespace Content.Shared.Eye.Blinding.Components
@@ -9,12 +9,39 @@ namespace Content.Shared.Eye.Blinding.Components
         [ViewVariables]
         public float Magnitude;
     }
+
+    [RegisterComponent]
+    public sealed partial class BlindableComponent : Component
+    {
+        [ViewVariables]
+        public bool IsBlind;
+    }
+
+    /// <summary>A tool that hurts unprotected eyes while Toggled, for StatusEffectTime.</summary>
+    [RegisterComponent]
+    public sealed partial class RequiresEyeProtectionComponent : Component
+    {
+        [DataField]
+        public bool Toggled;
+
+        [DataField]
+        public TimeSpan StatusEffectTime;
+    }
 }
 
 namespace Content.Shared.Eye.Blinding.Systems
 {
     [ByRefEvent]
     public record struct GetBlurEvent(float Blur);
+
+    /// <summary>Raised on someone to sum the eye protection they wear.</summary>
+    public sealed class GetEyeProtectionEvent : EntityEventArgs
+    {
+        public TimeSpan Protection;
+    }
+
+    /// <summary>Hurts unprotected eyes (named for event order only).</summary>
+    public sealed class EyeProtectionSystem : EntitySystem;
 
     public sealed class BlurryVisionSystem : EntitySystem
     {

@@ -24,3 +24,10 @@ namespace Content.Shared.GameTicking
         public bool LateJoin { get; } = lateJoin;
     }
 }
+
+namespace Content.Shared.GameTicking.Components
+{
+    /// <summary>On a game rule while it runs.</summary>
+    [RegisterComponent]
+    public sealed partial class ActiveGameRuleComponent : Component;
+}

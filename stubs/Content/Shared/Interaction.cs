@@ -1,4 +1,4 @@
-// Stand-in for the base game's interaction events: Content.Shared.Interaction (activating in the world, using an item on an entity, using it in hand).
+// Stand-in for the base game's interaction events: Content.Shared.Interaction (activating in the world, using an item on an entity, using it in hand, hugs, suicide).
 namespace Content.Shared.Interaction
 {
     /// <summary>Raised on a user that activates something in the world, such as a bot's click on a target.</summary>
@@ -37,6 +37,16 @@ namespace Content.Shared.Interaction.Events
     public sealed class UseInHandEvent(EntityUid user) : HandledEntityEventArgs
     {
         public EntityUid User { get; } = user;
+    }
+
+    /// <summary>Raised on the target of a friendly interaction such as a hug; User made it.</summary>
+    [ByRefEvent]
+    public readonly record struct InteractionSuccessEvent(EntityUid User);
+
+    /// <summary>Raised on a body whose player kills themselves to become a ghost; whoever acts marks it handled.</summary>
+    public sealed class SuicideGhostEvent(EntityUid victim) : HandledEntityEventArgs
+    {
+        public readonly EntityUid Victim = victim;
     }
 }
 

@@ -4,6 +4,10 @@ using Robust.Shared.Prototypes;
 
 namespace Content.Shared.Item
 {
+    /// <summary>Something that can be picked up.</summary>
+    [RegisterComponent]
+    public sealed partial class ItemComponent : Component;
+
     [Prototype]
     public sealed partial class ItemSizePrototype : IPrototype
     {

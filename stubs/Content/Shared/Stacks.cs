@@ -1,9 +1,20 @@
 // Stand-in for the base game's stacks: Content.Shared.Stacks. A stack set to zero is deleted.
+using Robust.Shared.Prototypes;
+
 namespace Content.Shared.Stacks;
+
+[Prototype]
+public sealed class StackPrototype : IPrototype
+{
+    [IdDataField] public string ID { get; private set; } = default!;
+}
 
 [RegisterComponent]
 public sealed partial class StackComponent : Component
 {
+    [DataField]
+    public ProtoId<StackPrototype> StackTypeId;
+
     [DataField]
     public int Count = 1;
 }

@@ -1,4 +1,4 @@
-// Stand-in for the base game's stuns, standing, gravity, buckling, snares and slips: Content.Shared.Stunnable, .Standing, .Gravity, .Buckle, .Ensnaring, .Slippery.
+// Stand-in for the base game's stuns and stun batons, standing, gravity, buckling, snares and slips: Content.Shared.Stunnable, .Standing, .Gravity, .Buckle, .Ensnaring, .Slippery.
 using Content.Shared.Stunnable;
 using Robust.Shared.Timing;
 
@@ -6,6 +6,9 @@ namespace Content.Shared.Stunnable
 {
     [RegisterComponent]
     public sealed partial class StunnedComponent : Component;
+
+    [RegisterComponent]
+    public sealed partial class StunbatonComponent : Component;
 
     /// <summary>Someone knocked down lies until <see cref="Until"/>.</summary>
     [RegisterComponent]
@@ -56,6 +59,10 @@ namespace Content.Shared.Standing
     {
         public bool IsDown(EntityUid uid) => HasComp<KnockedDownComponent>(uid);
     }
+
+    /// <summary>Raised on a mob that falls and lets go of what it holds.</summary>
+    [ByRefEvent]
+    public record struct DropHandItemsEvent;
 }
 
 namespace Content.Shared.Gravity
@@ -107,6 +114,13 @@ namespace Content.Shared.Ensnaring.Components
 
 namespace Content.Shared.Slippery
 {
+    [RegisterComponent]
+    public sealed partial class SlipperyComponent : Component;
+
+    /// <summary>Raised on the slippery entity when Slipped slips on it.</summary>
+    [ByRefEvent]
+    public readonly record struct SlipEvent(EntityUid Slipped);
+
     [ByRefEvent]
     public record struct SlipAttemptEvent(EntityUid? SlipCausingEntity)
     {

@@ -9,3 +9,15 @@ public sealed partial class TagPrototype : IPrototype
     [IdDataField]
     public string ID { get; private set; } = default!;
 }
+
+[RegisterComponent]
+public sealed partial class TagComponent : Component
+{
+    [DataField]
+    public HashSet<ProtoId<TagPrototype>> Tags = new();
+}
+
+public sealed class TagSystem : EntitySystem
+{
+    public bool HasTag(EntityUid uid, ProtoId<TagPrototype> tag) => TryComp<TagComponent>(uid, out var tags) && tags.Tags.Contains(tag);
+}

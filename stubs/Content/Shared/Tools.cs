@@ -1,4 +1,4 @@
-// Stand-in for the base game's tools: Content.Shared.Tools. A tool lists the qualities it has.
+// Stand-in for the base game's tools: Content.Shared.Tools. A tool lists the qualities it has; a weld that finishes welds or unwelds.
 using Content.Shared.Tools;
 using Robust.Shared.Prototypes;
 
@@ -18,11 +18,40 @@ namespace Content.Shared.Tools.Components
     {
         [DataField] public HashSet<ProtoId<ToolQualityPrototype>> Qualities = new();
     }
+
+    /// <summary>Raised on a tool before its user uses it; cancelled, it does nothing.</summary>
+    public sealed class ToolUseAttemptEvent(EntityUid user) : CancellableEntityEventArgs
+    {
+        public readonly EntityUid User = user;
+    }
+
+    [RegisterComponent]
+    public sealed partial class WeldableComponent : Component
+    {
+        [DataField]
+        public bool IsWelded;
+    }
 }
 
 namespace Content.Shared.Tools.Systems
 {
+    using Content.Shared.DoAfter;
     using Content.Shared.Tools.Components;
+
+    /// <summary>Raised on what is being welded when the weld ends.</summary>
+    public sealed partial class WeldFinishedEvent : SimpleDoAfterEvent;
+
+    public sealed class WeldableSystem : EntitySystem
+    {
+        public override void Initialize()
+        {
+            SubscribeLocalEvent<WeldableComponent, WeldFinishedEvent>((Entity<WeldableComponent> ent, ref WeldFinishedEvent args) =>
+            {
+                if (!args.Cancelled)
+                    ent.Comp.IsWelded = !ent.Comp.IsWelded;
+            });
+        }
+    }
 
     public class SharedToolSystem : EntitySystem
     {

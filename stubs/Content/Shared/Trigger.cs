@@ -9,7 +9,15 @@ namespace Content.Shared.Trigger.Components
     {
         [DataField]
         public string? KeyOut;
+
+        /// <summary>Who primed it.</summary>
+        [ViewVariables]
+        public EntityUid? User;
     }
+
+    /// <summary>On a timer item while its timer runs.</summary>
+    [RegisterComponent]
+    public sealed partial class ActiveTimerTriggerComponent : Component;
 }
 
 namespace Content.Shared.Trigger

@@ -100,4 +100,11 @@ namespace Content.Shared.Weapons.Melee.Events
     /// <summary>Raised on the attacker when a melee attack is made.</summary>
     [ByRefEvent]
     public record struct MeleeAttackEvent(EntityUid Weapon);
+
+    /// <summary>Raised on what a melee attack hits; Used is the weapon, or the attacker itself when bare-handed.</summary>
+    public sealed class AttackedEvent(EntityUid used, EntityUid user) : HandledEntityEventArgs
+    {
+        public readonly EntityUid Used = used;
+        public readonly EntityUid User = user;
+    }
 }

@@ -21,6 +21,10 @@ public sealed class EntityWhitelistSystem : EntitySystem
     public bool IsValid(EntityWhitelist whitelist, EntityUid uid)
         => IsWhitelistPass(whitelist, uid);
 
+    /// <summary>A missing whitelist passes.</summary>
+    public bool IsWhitelistPassOrNull(EntityWhitelist? whitelist, EntityUid uid)
+        => whitelist == null || IsWhitelistPass(whitelist, uid);
+
     public bool IsWhitelistPass(EntityWhitelist? whitelist, EntityUid uid)
     {
         if (whitelist?.Components is not { Length: > 0 } names)

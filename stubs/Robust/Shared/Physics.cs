@@ -70,6 +70,13 @@ namespace Robust.Shared.Physics.Controllers
     }
 }
 
+namespace Robust.Shared.Physics.Events
+{
+    /// <summary>Raised on each of two bodies when they start to touch.</summary>
+    [ByRefEvent]
+    public readonly record struct StartCollideEvent(EntityUid OurEntity, EntityUid OtherEntity);
+}
+
 namespace Robust.Shared.Physics.Shapes
 {
     internal static class NamespaceMarker;

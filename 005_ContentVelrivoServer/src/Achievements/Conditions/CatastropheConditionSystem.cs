@@ -1,4 +1,5 @@
 using Content.Server.Nuke;
+using Content.Shared.Station.Components;
 using Content.Velrivo.Shared.Supermatter.Events;
 using Robust.Server.Player;
 using Robust.Shared.GameObjects;
@@ -19,13 +20,16 @@ public sealed class CatastropheConditionSystem : AchievementConditionSystem<Cata
     }
 
     /// <summary>
-    /// OwningStation is compared directly with each player's GridUid in ProgressOnGrid.
+    /// Each grid of the owning station is compared with each player's GridUid in ProgressOnGrid.
     /// </summary>
     private void OnNukeExploded(NukeExplodedEvent ev)
     {
         // A nuke with no owning station progresses nobody.
-        if (ev.OwningStation is {} uid)
-            ProgressOnGrid(uid);
+        if (TryComp<StationDataComponent>(ev.OwningStation, out var station))
+        {
+            foreach (var grid in station.Grids)
+                ProgressOnGrid(grid);
+        }
     }
 
     private void OnDelaminated(SupermatterDelaminatedEvent ev)

@@ -33,6 +33,7 @@ public record struct Entity<T>(EntityUid Owner, T Comp) where T : IComponent?
     public static implicit operator Entity<T>((EntityUid Owner, T Comp) tuple) => new(tuple.Owner, tuple.Comp);
     public static implicit operator Entity<T?>(EntityUid uid) => new(uid, default);
     public static implicit operator (EntityUid, T)(Entity<T> ent) => (ent.Owner, ent.Comp);
+    public static implicit operator T(Entity<T> ent) => ent.Comp;
     public void Deconstruct(out EntityUid owner, out T comp) => (owner, comp) = (Owner, Comp);
     public Entity<T?> AsNullable() => new(Owner, Comp);
 }

@@ -1,8 +1,9 @@
-// Stand-in for the engine's map and transform systems: Robust.Shared.GameObjects. Positions without physics or grids.
+// Stand-in for the engine's map and transform systems: Robust.Shared.GameObjects. Positions and grids, without physics.
 using System.Diagnostics.CodeAnalysis;
 using System.Numerics;
 using Robust.Shared.IoC;
 using Robust.Shared.Map;
+using Robust.Shared.Map.Components;
 
 namespace Robust.Shared.GameObjects;
 
@@ -66,6 +67,12 @@ public class SharedMapSystem : EntitySystem
 
 public class SharedTransformSystem : EntitySystem
 {
+    /// <summary>An entity that becomes a grid is its own grid, and the grid of what stands on it.</summary>
+    public override void Initialize()
+    {
+        SubscribeLocalEvent<MapGridComponent, ComponentStartup>((uid, _, _) => SetMap(uid, Transform(uid), Transform(uid).MapID, Transform(uid).MapUid));
+    }
+
     public void SetCoordinates(EntityUid uid, EntityCoordinates coordinates)
     {
         var xform = Transform(uid);
@@ -87,6 +94,7 @@ public class SharedTransformSystem : EntitySystem
     {
         xform.MapID = mapId;
         xform.MapUid = mapUid;
+        xform.GridUid = HasComp<MapGridComponent>(uid) ? uid : Exists(xform.ParentUid) ? Transform(xform.ParentUid).GridUid : null;
         foreach (var child in xform.Children)
             SetMap(child, Transform(child), mapId, mapUid);
     }
