@@ -1,4 +1,64 @@
 using Content.Host;
+using Content.Server.Disposal.Unit;
+using Content.Server.GameTicking.Rules.Components;
+using Content.Server.Gatherable.Components;
+using Content.Server.Holiday.Christmas;
+using Content.Server.ImmovableRod;
+using Content.Server.Instruments;
+using Content.Server.Mining;
+using Content.Server.Nuke;
+using Content.Server.Players.PlayTimeTracking;
+using Content.Server.Power.Components;
+using Content.Server.Shuttles.Components;
+using Content.Server.Singularity.Events;
+using Content.Server.Xenoarchaeology.Artifact.XAE.Components;
+using Content.Shared._Lavaland.Aggression;
+using Content.Shared._Velrivo.Wizard.TimeStop;
+using Content.Shared.Access.Components;
+using Content.Shared.Silicons.Borgs.Components;
+using Content.Shared.Destructible;
+using Content.Shared.DoAfter;
+using Content.Shared.Doors.Components;
+using Content.Shared.Examine;
+using Content.Shared.Eye.Blinding.Components;
+using Content.Shared.GameTicking.Components;
+using Content.Shared.Heretic;
+using Content.Shared.Interaction.Events;
+using Content.Shared.Inventory;
+using Content.Shared.Item;
+using Content.Shared.Item.ItemToggle;
+using Content.Shared.Item.ItemToggle.Components;
+using Content.Shared.Kitchen;
+using Content.Shared.Medical;
+using Content.Shared.MedicalScanner;
+using Content.Shared.Nutrition.Components;
+using Content.Shared.Polymorph;
+using Content.Shared.Prying.Components;
+using Content.Shared.Research.Components;
+using Content.Shared.Singularity.Components;
+using Content.Shared.Slippery;
+using Content.Shared.Stacks;
+using Content.Shared.Standing;
+using Content.Shared.Station.Components;
+using Content.Shared.Strip.Components;
+using Content.Shared.Stunnable;
+using Content.Shared.Throwing;
+using Content.Shared.Tools.Components;
+using Content.Shared.Tools.Systems;
+using Content.Shared.Trigger.Components;
+using Content.Shared.Weapons.Melee.Events;
+using Content.Shared.Xenoarchaeology.Artifact;
+using Content.Shared.Xenoarchaeology.Artifact.Components;
+using Content.Velrivo.Common.Gatherable;
+using Content.Velrivo.Server.Blob.GameTicking;
+using Content.Velrivo.Shared.Blob.Components;
+using Content.Velrivo.Shared.Pirates.Roles;
+using Content.Velrivo.Shared.SlotMachine;
+using Content.Velrivo.Shared.Vehicles;
+using Robust.Shared.Containers;
+using Robust.Shared.Map;
+using Robust.Shared.Map.Components;
+using Robust.Shared.Physics.Events;
 using Content.Server.Database;
 using Content.Server.GameTicking;
 using Content.Server.GameTicking.Presets;
@@ -220,6 +280,8 @@ public sealed class AchievementTests : IDisposable
         Assert.Equal(1, Counted(() => Ents.RemoveComponent<GhostComponent>(mob)));
         var mind = Ents.GetComponent<MindContainerComponent>(mob).Mind!.Value;
         Assert.Equal(0, Counted(() => Ents.RemoveComponent<JobRoleComponent>(mind)));
+        Assert.Equal(0, Counted(() => Ents.AddComponent<PirateRoleComponent>(mind)));
+        Assert.Equal(1, Counted(() => Ents.GetComponent<PirateRoleComponent>(mind).Antag = true));
     }
 
     [Fact]
@@ -241,13 +303,37 @@ public sealed class AchievementTests : IDisposable
         Ents.EventBus.RaiseLocalEvent(uid, ref ev);
     }
 
+    /// <summary>An entity on the default map with the given components.</summary>
+    private EntityUid Thing(params Type[] comps)
+    {
+        var uid = Ents.SpawnEntity(null, new MapCoordinates(default, _server.DefaultMap));
+        foreach (var type in comps)
+            Ents.AddComponent(uid, (IComponent) Activator.CreateInstance(type)!);
+        return uid;
+    }
+
+    /// <summary>A do-after's event as it is raised when the do-after ends.</summary>
+    private T Done<T>(T ev, EntityUid user, EntityUid? target = null) where T : DoAfterEvent
+    {
+        ev.DoAfter = new DoAfter(default, new DoAfterArgs(Ents, user, default, ev, null, target), default, default);
+        return ev;
+    }
+
+    private void InsertInto(EntityUid uid, Type owner)
+    {
+        var containers = Sys<SharedContainerSystem>();
+        containers.Insert(uid, containers.EnsureContainer<ContainerSlot>(Thing(owner), "slot"));
+        containers.TryRemoveFromContainer(uid);
+    }
+
     private List<string> Unlocks(ICommonSession session) => Sent<AchievementUnlockedEvent>(session).Select(e => e.Achievement.Id).ToList();
 
     /// <summary>Each event, raised on the first player's mob as the base game raises it, unlocks its achievement for that player alone.</summary>
     private void CreditsOnlyTheOne((string Id, Action<EntityUid> Raise)[] cases)
     {
         var (a, mobA) = Join("alice");
-        var (b, _) = Join("bob");
+        Sys<SharedMapSystem>().CreateMap(out var elsewhere);
+        var (b, _) = Join("bob", map: elsewhere);
         foreach (var (id, raise) in cases)
         {
             raise(mobA);
@@ -278,6 +364,97 @@ public sealed class AchievementTests : IDisposable
                 Raise(m, new CritSuccumbEvent());
             }),
             ("Spawn", m => Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(m, false))),
+            ("AirlockPry", m => Raise(Thing(typeof(AirlockComponent)), new PriedEvent(m))),
+            ("ArtifactExplosion", m => Raise(Thing(typeof(XenoArtifactNodeComponent), typeof(XAETriggerExplosivesComponent)), new XenoArtifactNodeActivatedEvent(m))),
+            ("BrainInMmi", m =>
+            {
+                Ents.AddComponent<BrainComponent>(m);
+                InsertInto(m, typeof(MMIComponent));
+            }),
+            ("DisposalFlushed", m => InsertInto(m, typeof(DisposalHolderComponent))),
+            ("Destroy", m =>
+            {
+                var pile = Ents.SpawnEntity("GiftPile", new MapCoordinates(default, _server.DefaultMap));
+                Raise(pile, new DamageChangedEvent(new DamageSpecifier(), true, m));
+                Raise(pile, new DestructionEventArgs());
+            }),
+            ("ExamineMeteor", m =>
+            {
+                var meteor = Thing(typeof(MeteorComponent));
+                Raise(meteor, new ExaminedEvent(meteor, m, false));
+                Raise(meteor, new ExaminedEvent(meteor, m, true));
+            }),
+            ("PunchMeteor", m => Raise(Thing(typeof(MeteorComponent)), new AttackedEvent(m, m))),
+            ("Gather", m =>
+            {
+                var bullet = Thing();
+                Ents.AddComponent<ProjectileComponent>(bullet).Shooter = m;
+                Raise(Thing(typeof(GatherableComponent)), new GatheredEvent(bullet));
+            }),
+            ("HarmBaton", m => Raise(Thing(typeof(HumanoidAppearanceComponent)), new AttackedEvent(Thing(typeof(StunbatonComponent), typeof(ItemToggleComponent)), m))),
+            ("HereticAscension", m =>
+            {
+                var mind = Ents.GetComponent<MindContainerComponent>(m).Mind!.Value;
+                Ents.AddComponent<HereticComponent>(mind);
+                Raise(mind, new EventHereticAscension());
+            }),
+            ("Hug", m => Raise(Thing(typeof(HumanoidAppearanceComponent)), new InteractionSuccessEvent(m))),
+            ("MicrowaveId", m => Raise(Thing(typeof(AccessComponent), typeof(IdCardComponent)), new BeingMicrowavedEvent(m))),
+            ("Pickpocket", m =>
+            {
+                Raise(m, Done(new StrippableDoAfterEvent(true, false), m));
+                Raise(m, Done(new StrippableDoAfterEvent(false, false), m));
+            }),
+            ("Playtime", m =>
+            {
+                Players.TryGetSessionByEntity(m, out var session);
+                _server.Dependencies.Resolve<PlayTimeTrackingManager>().AddTimeToTracker(session!, "Overall", TimeSpan.FromHours(2));
+            }),
+            ("PrizeWon", m => Raise(m, new PrizeWonEvent("Jackpot", m))),
+            ("ReturnToSender", m =>
+            {
+                var (grenade, victim) = (Thing(typeof(ActiveTimerTriggerComponent)), Thing());
+                Ents.AddComponent<TimerTriggerComponent>(grenade).User = victim;
+                Raise(grenade, new ThrowDoHitEvent(victim, new ThrownItemComponent { Thrower = m }));
+            }),
+            ("ScanDead", m =>
+            {
+                var corpse = Thing();
+                Ents.AddComponent<MobStateComponent>(corpse).CurrentState = MobState.Dead;
+                Raise(Thing(typeof(ItemComponent), typeof(HealthAnalyzerComponent)), Done(new HealthAnalyzerDoAfterEvent(), m, corpse));
+            }),
+            ("SingularityBusted", m =>
+            {
+                var shot = Thing();
+                Ents.AddComponent<ProjectileComponent>(shot).Shooter = m;
+                Raise(shot, new EventHorizonConsumedEntityEvent(Thing(typeof(SingularityComponent))));
+            }),
+            ("Slip", m => Raise(Thing(typeof(SlipperyComponent)), new SlipEvent(m))),
+            ("Smoke", m =>
+            {
+                Ents.AddComponent<InventoryComponent>(m).Slots.Add(new SlotDefinition { Name = "mask" });
+                var cigarette = Thing(typeof(SmokableComponent));
+                Sys<InventorySystem>().TryEquip(m, cigarette, "mask", force: true);
+                Raise(cigarette, new SmokableSolutionEmptyEvent());
+            }),
+            ("Suicide", m => Raise(m, new SuicideGhostEvent(m))),
+            ("ToggleItem", m => Sys<ItemToggleSystem>().TryActivate(Thing(typeof(ItemToggleComponent), typeof(RequiresEyeProtectionComponent)), m)),
+            ("UnprotectedWelding", m =>
+            {
+                Ents.AddComponent<BlindableComponent>(m);
+                var welder = Thing(typeof(ItemComponent));
+                var eyes = Ents.AddComponent<RequiresEyeProtectionComponent>(welder);
+                (eyes.Toggled, eyes.StatusEffectTime) = (true, TimeSpan.FromSeconds(1));
+                Raise(welder, new ToolUseAttemptEvent(m));
+            }),
+            ("VehicleHorn", m => Raise(Thing(typeof(VehicleComponent)), new VehicleHornedEvent(m))),
+            ("WeldDoor", m => Raise(Thing(typeof(DoorComponent), typeof(WeldableComponent)), Done(new WeldFinishedEvent(), m))),
+            ("Chronofield", m =>
+            {
+                var field = Ents.CreateEntityUninitialized(null, new MapCoordinates(default, _server.DefaultMap));
+                Ents.AddComponent<FreezeContactsComponent>(field);
+                Ents.InitializeAndStartEntity(field);
+            }),
         ]);
     }
 
@@ -287,24 +464,46 @@ public sealed class AchievementTests : IDisposable
         var maps = Sys<SharedMapSystem>();
         Ents.AddComponent<LavalandMapComponent>(maps.CreateMap(out var lavaland));
         Ents.AddComponent<FTLMapComponent>(maps.CreateMap(out var ftl));
-        var (a, _) = Join("alice", map: lavaland);
-        var (b, _) = Join("bob", map: ftl);
-        var (c, _) = Join("carol");
+        var (a, mobA) = Join("alice", map: lavaland);
+        var (b, mobB) = Join("bob", map: ftl);
+        var (c, mobC) = Join("carol");
         var idle = Players.Connect(new NetUserId(Guid.NewGuid()), "dave");
         WaitFor(() => Manager.IsLoaded(idle));
 
+        // Alice and carol play in one band; alice is far from the station's grid on her map.
+        var master = Thing();
+        var lead = Ents.AddComponent<InstrumentComponent>(master);
+        (lead.Playing, lead.InstrumentPlayer) = (true, mobA);
+        var follower = Ents.AddComponent<InstrumentComponent>(Thing());
+        (follower.Playing, follower.Master, follower.InstrumentPlayer) = (true, master, mobC);
+        var station = Ents.AddComponent<StationDataComponent>(Ents.Spawn());
+        var stationGrid = Ents.SpawnEntity(null, new MapCoordinates(new(200, 0), lavaland));
+        Ents.AddComponent<MapGridComponent>(stationGrid);
+        station.Grids.Add(stationGrid);
+        // Carol carries enough credits and stands on a grid with enough power.
+        Ents.AddComponent<InventoryComponent>(mobC).Slots.Add(new SlotDefinition { Name = "pocket" });
+        var cash = Thing();
+        var stack = Ents.AddComponent<StackComponent>(cash);
+        (stack.StackTypeId, stack.Count) = ("Credit", 100);
+        Sys<InventorySystem>().TryEquip(mobC, cash, "pocket", force: true);
+        var grid = Thing(typeof(MapGridComponent));
+        Ents.AddComponent<PowerSupplierComponent>(Ents.SpawnEntity(null, new EntityCoordinates(grid, default))).CurrentSupply = 1_000_000;
+        Sys<SharedTransformSystem>().SetCoordinates(mobC, new EntityCoordinates(grid, default));
+
         for (var i = 0; i < 5 * 30; i++)
             _server.Tick();
-        Assert.Equal(["LavalandVisit", "PeriodicRequirements"], Unlocks(a).Order());
+        Assert.Equal(["Band", "DistanceFromStation", "LavalandVisit", "PeriodicRequirements"], Unlocks(a).Order());
         Assert.Equal(["PeriodicRequirements"], Unlocks(b));
-        Assert.Equal(["PeriodicRequirements"], Unlocks(c));
+        Assert.Equal(["Band", "CarryingStack", "PeriodicRequirements", "PowerSupply"], Unlocks(c).Order());
         Assert.Equal(0, Progress(idle, "PeriodicRequirements"));
 
-        // Lost in FTL on the third check in a row.
+        // Lost in FTL on the third check in a row; hit by a rod and alive five seconds later.
+        Ents.AddComponent<MobStateComponent>(mobB);
+        Raise(mobB, new StartCollideEvent(mobB, Thing(typeof(ImmovableRodComponent))));
         for (var i = 0; i < 6 * 30; i++)
             _server.Tick();
-        Assert.Equal(["LostInFtl", "PeriodicRequirements"], Unlocks(b).Order());
-        Assert.Equal(["LavalandVisit", "PeriodicRequirements"], Unlocks(a).Order());
+        Assert.Equal(["LostInFtl", "PeriodicRequirements", "RodSurvived"], Unlocks(b).Order());
+        Assert.Equal(["Band", "DistanceFromStation", "LavalandVisit", "PeriodicRequirements"], Unlocks(a).Order());
     }
 
     private void ChangeState(EntityUid mob, MobState state, EntityUid? origin)
@@ -341,7 +540,18 @@ public sealed class AchievementTests : IDisposable
         Assert.Equal(["Spawn"], Unlocks(c));
         ChangeState(mobC, MobState.Dead, null); // soon after spawning
         Assert.Equal(["Spawn", "EarlyDeath"], Unlocks(c));
-        Assert.Equal(["CausedMobState"], Unlocks(a));
+
+        // The dead drops what it holds; the boss's killers, and who defibrillates, are credited.
+        Raise(mobC, new DropHandItemsEvent());
+        Raise(Thing(typeof(AggressiveComponent)), new AggressiveKilledEvent([mobA]));
+        Raise(mobC, new TargetBeforeDefibrillatorZapsEvent(mobC));
+        Raise(mobC, new TargetBeforeDefibrillatorZapsEvent(mobB));
+        Raise(mobC, new TargetDefibrillatedEvent(mobB)); // still dead: not revived
+        ChangeState(mobC, MobState.Alive, null);
+        Raise(mobC, new TargetDefibrillatedEvent(mobB));
+        Assert.Equal(["Spawn", "EarlyDeath", "MobStateEntered"], Unlocks(c));
+        Assert.Equal(["KilledBySame", "KillRageQuit", "DefibrillateAttempt", "Defibrillate"], Unlocks(b));
+        Assert.Equal(["CausedMobState", "BossKill"], Unlocks(a));
     }
 
     [Fact]
@@ -362,10 +572,34 @@ public sealed class AchievementTests : IDisposable
         Ents.AddComponent<HumanoidAppearanceComponent>(mobA);
         Ents.AddComponent<ZombieComponent>(mobA);
 
+        // Alice, the captain, and bob are on the station's grid, which leaves as the emergency shuttle; carol is not.
+        _server.Prototypes.LoadString("""
+            - type: department
+              id: Command
+              roles: [ Captain ]
+            """);
+        Ents.GetComponent<JobRoleComponent>(Ents.GetComponent<MindContainerComponent>(mobA).Mind!.Value).JobPrototype = "Captain";
+        var grid = Thing(typeof(MapGridComponent), typeof(EmergencyShuttleComponent));
+        var station = Ents.Spawn();
+        Ents.AddComponent<StationDataComponent>(station).Grids.Add(grid);
+        Sys<SharedTransformSystem>().SetCoordinates(mobA, new EntityCoordinates(grid, default));
+        Sys<SharedTransformSystem>().SetCoordinates(mobB, new EntityCoordinates(grid, default));
+        Ticker.StartRound();
+
+        var rules = Thing(typeof(ActiveGameRuleComponent));
+        Ents.AddComponent<BlobRuleComponent>(rules).Stage = BlobStage.Critical;
+        Ents.AddComponent<NukeopsRuleComponent>(rules).WinConditions.Add(WinCondition.NukeExploded);
+        Ents.DeleteEntity(Thing(typeof(BlobCoreComponent)));
+        var research = Ents.SpawnEntity(null, new EntityCoordinates(grid, default));
+        Ents.AddComponent<TechnologyDatabaseComponent>(research).SupportedDisciplines.Add("Industrial");
+        Raise(research, new TechnologyDatabaseModifiedEvent());
+        Ents.RaiseLocalEvent(new NukeExplodedEvent(station));
+
         Ticker.EndRound();
-        Assert.Equal(["RoundEnd", "Spawn", "Undamaged", "ZombieVictory"], Unlocks(a).Order());
-        Assert.Equal(["RoundEnd", "Spawn", "ZombieVictory"], Unlocks(b).Order());
-        Assert.Equal(["RoundEnd", "Spawn", "ZombieVictory"], Unlocks(c).Order());
+        string[] all = ["BlobDefeated", "CommandProtected", "NukiePayback", "RoundEnd", "Spawn", "ZombieVictory"];
+        Assert.Equal(all.Concat(["Catastrophe", "ResearchComplete", "Undamaged"]).Order(), Unlocks(a).Order());
+        Assert.Equal(all.Concat(["Catastrophe", "ResearchComplete"]).Order(), Unlocks(b).Order());
+        Assert.Equal(all, Unlocks(c).Order());
         Assert.Empty(Sent<AchievementUnlockedEvent>(idle));
     }
 
@@ -383,7 +617,16 @@ public sealed class AchievementTests : IDisposable
         Assert.Empty(Unlocks(b));
         Raise(bot, new BibleSmiteUsed(mobB));
         Raise(plain, new FullyEatenEvent(mobB));
-        Assert.Equal(["BibleSmite", "Eaten"], Unlocks(b));
+        // A knife in bob's hand butchers; bob opens a gift; bob turns into a new form, not back.
+        var knife = Thing();
+        Sys<SharedContainerSystem>().Insert(knife, Sys<SharedContainerSystem>().EnsureContainer<ContainerSlot>(mobB, "hand"));
+        Raise(plain, new BeforeBeingButcheredEvent(knife));
+        var gift = Thing(typeof(ItemComponent));
+        Ents.AddComponent<RandomGiftComponent>(gift).SelectedEntity = "MobWeldbot";
+        Raise(gift, new UseInHandEvent(mobB));
+        Raise(mobB, new PolymorphedEvent(mobB, true));
+        Raise(mobB, new PolymorphedEvent(mobB, false));
+        Assert.Equal(["BibleSmite", "Eaten", "Butcher", "GiftOpened", "PolymorphedInto"], Unlocks(b));
         Assert.Empty(Unlocks(a));
     }
 }
