@@ -5,6 +5,7 @@ using Content.Server.Database;
 using Content.Server.Maps;
 using Content.Server.Players.PlayTimeTracking;
 using Content.Velrivo.Server.Achievements;
+using Content.Velrivo.Server.Redial;
 using Robust.Server.Player;
 using Robust.Shared.Configuration;
 using Robust.Shared.Console;
@@ -152,6 +153,7 @@ public sealed class ServerHost
         IoCManager.Register<IGameMapManager, GameMapManager>();
         IoCManager.Register<AchievementManager>();
         IoCManager.Register<PlayTimeTrackingManager>();
+        IoCManager.Register<RedialManager>();
     }
 
     /// <summary>Resources/ is found from the program's folder upwards, or from the working folder.</summary>
