@@ -573,11 +573,6 @@ public sealed class AchievementTests : IDisposable
         Ents.AddComponent<ZombieComponent>(mobA);
 
         // Alice, the captain, and bob are on the station's grid, which leaves as the emergency shuttle; carol is not.
-        _server.Prototypes.LoadString("""
-            - type: department
-              id: Command
-              roles: [ Captain ]
-            """);
         Ents.GetComponent<JobRoleComponent>(Ents.GetComponent<MindContainerComponent>(mobA).Mind!.Value).JobPrototype = "Captain";
         var grid = Thing(typeof(MapGridComponent), typeof(EmergencyShuttleComponent));
         var station = Ents.Spawn();
