@@ -3,6 +3,7 @@ using System.Reflection;
 using Content.Server.Administration.Managers;
 using Content.Server.Database;
 using Content.Server.Maps;
+using Content.Server.Players.PlayTimeTracking;
 using Content.Velrivo.Server.Achievements;
 using Content.Velrivo.Server.Redial;
 using Robust.Server.Player;
@@ -41,6 +42,7 @@ public sealed class ServerHost
 
     private readonly ConcurrentQueue<string> _input = new();
     private ISawmill _log = default!;
+    private PlayTimeTrackingManager _playTime = default!;
 
     /// <summary>The assemblies that hold game code: the engine's own and the content's.</summary>
     public static readonly Assembly[] Assemblies =
@@ -111,6 +113,7 @@ public sealed class ServerHost
         Entities.System<SharedMapSystem>().CreateMap(out var mapId);
         DefaultMap = mapId;
         Timing = (GameTiming) Dependencies.Resolve<IGameTiming>();
+        _playTime = Dependencies.Resolve<PlayTimeTrackingManager>();
         Running = true;
 
         _log.Info($"Loaded {Mods.EntryPoints.Count} entry points: {string.Join(", ", Mods.EntryPoints.Select(e => e.GetType().FullName))}");
@@ -150,6 +153,7 @@ public sealed class ServerHost
         IoCManager.Register<UserDbDataManager>();
         IoCManager.Register<IGameMapManager, GameMapManager>();
         IoCManager.Register<AchievementManager>();
+        IoCManager.Register<PlayTimeTrackingManager>();
         IoCManager.Register<RedialManager>();
     }
 
@@ -169,10 +173,11 @@ public sealed class ServerHost
         throw new DirectoryNotFoundException($"Resources/{sub} not found above {AppContext.BaseDirectory}");
     }
 
-    /// <summary>One tick: time advances, systems update, queued deletions happen, typed commands run.</summary>
+    /// <summary>One tick: time advances, play time grows, systems update, queued deletions happen, typed commands run.</summary>
     public void Tick()
     {
         Timing.AdvanceTick();
+        _playTime.Update(Timing.TickPeriod);
         Mods.BroadcastUpdate(ModUpdateLevel.PreEngine, Timing.FrameTime);
         Systems.TickUpdate(Timing.FrameTime);
         Mods.BroadcastUpdate(ModUpdateLevel.PostEngine, Timing.FrameTime);

@@ -71,3 +71,10 @@ public sealed class ThrowingSystem : EntitySystem
         }
     }
 }
+
+/// <summary>Raised on a thrown item when it hits Target.</summary>
+public sealed class ThrowDoHitEvent(EntityUid target, ThrownItemComponent component) : HandledEntityEventArgs
+{
+    public readonly EntityUid Target = target;
+    public readonly ThrownItemComponent Component = component;
+}

@@ -1,9 +1,10 @@
-// Stand-in for the engine's map and transform systems: Robust.Shared.GameObjects. Positions, grid tiles of one unit and what is anchored on them.
+// Stand-in for the engine's map and transform systems: Robust.Shared.GameObjects. Positions and grids, without physics: tiles of one unit and what is anchored on them.
 using System.Diagnostics.CodeAnalysis;
 using System.Numerics;
 using Robust.Shared.IoC;
 using Robust.Shared.Map;
 using Robust.Shared.Maths;
+using Robust.Shared.Map.Components;
 
 namespace Robust.Shared.GameObjects;
 
@@ -114,6 +115,12 @@ public class SharedTransformSystem : EntitySystem
         return true;
     }
 
+    /// <summary>An entity that becomes a grid is its own grid, and the grid of what stands on it.</summary>
+    public override void Initialize()
+    {
+        SubscribeLocalEvent<MapGridComponent, ComponentStartup>((uid, _, _) => SetMap(uid, Transform(uid), Transform(uid).MapID, Transform(uid).MapUid));
+    }
+
     public void SetCoordinates(EntityUid uid, EntityCoordinates coordinates)
     {
         var xform = Transform(uid);
@@ -135,6 +142,7 @@ public class SharedTransformSystem : EntitySystem
     {
         xform.MapID = mapId;
         xform.MapUid = mapUid;
+        xform.GridUid = HasComp<MapGridComponent>(uid) ? uid : Exists(xform.ParentUid) ? Transform(xform.ParentUid).GridUid : null;
         foreach (var child in xform.Children)
             SetMap(child, Transform(child), mapId, mapUid);
     }
