@@ -5,6 +5,7 @@ using Content.Server.Administration.Managers;
 using Content.Server.Database;
 using Content.Server.Maps;
 using Content.Shared.Maps;
+using Content.Server.Players.PlayTimeTracking;
 using Content.Velrivo.Server.Achievements;
 using Content.Velrivo.Server.Redial;
 using Robust.Server.Player;
@@ -43,6 +44,7 @@ public sealed class ServerHost
 
     private readonly ConcurrentQueue<string> _input = new();
     private ISawmill _log = default!;
+    private PlayTimeTrackingManager _playTime = default!;
 
     /// <summary>The assemblies that hold game code: the engine's own and the content's.</summary>
     public static readonly Assembly[] Assemblies =
@@ -116,6 +118,7 @@ public sealed class ServerHost
         Entities.System<SharedMapSystem>().CreateMap(out var mapId);
         DefaultMap = mapId;
         Timing = (GameTiming) Dependencies.Resolve<IGameTiming>();
+        _playTime = Dependencies.Resolve<PlayTimeTrackingManager>();
         Running = true;
 
         _log.Info($"Loaded {Mods.EntryPoints.Count} entry points: {string.Join(", ", Mods.EntryPoints.Select(e => e.GetType().FullName))}");
@@ -140,11 +143,11 @@ public sealed class ServerHost
         IoCManager.Register<IPrototypeManager, PrototypeManager>();
         IoCManager.Register<IEntityManager, EntityManager>();
         IoCManager.Register<IEntitySystemManager, EntitySystemManager>();
+        IoCManager.Register<ITileDefinitionManager, TileDefinitionManager>();
         IoCManager.Register<IConsoleHost, ConsoleHost>();
         IoCManager.Register<IPlayerManager, PlayerManager>();
         IoCManager.Register<ISharedPlayerManager, PlayerManager>();
         IoCManager.Register<INetworkOutbox, PlayerManager>();
-        IoCManager.Register<ITileDefinitionManager, TileDefinitionManager>();
         IoCManager.Register<IHttpClientHolder, HttpClientHolder>();
     }
 
@@ -157,6 +160,7 @@ public sealed class ServerHost
         IoCManager.Register<IGameMapManager, GameMapManager>();
         IoCManager.Register<AchievementManager>();
         IoCManager.Register<IAdminLogManager, AdminLogManager>();
+        IoCManager.Register<PlayTimeTrackingManager>();
         IoCManager.Register<RedialManager>();
     }
 
@@ -176,10 +180,11 @@ public sealed class ServerHost
         throw new DirectoryNotFoundException($"Resources/{sub} not found above {AppContext.BaseDirectory}");
     }
 
-    /// <summary>One tick: time advances, systems update, queued deletions happen, typed commands run.</summary>
+    /// <summary>One tick: time advances, play time grows, systems update, queued deletions happen, typed commands run.</summary>
     public void Tick()
     {
         Timing.AdvanceTick();
+        _playTime.Update(Timing.TickPeriod);
         Mods.BroadcastUpdate(ModUpdateLevel.PreEngine, Timing.FrameTime);
         Systems.TickUpdate(Timing.FrameTime);
         Mods.BroadcastUpdate(ModUpdateLevel.PostEngine, Timing.FrameTime);

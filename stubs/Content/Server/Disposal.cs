@@ -1,6 +1,14 @@
-// Stand-in for the base game's disposal tubes: Content.Server.Disposal.Tube.
-namespace Content.Server.Disposal.Tube;
+// Stand-in for the base game's disposals: Content.Server.Disposal.Unit and .Tube.
+namespace Content.Server.Disposal.Unit
+{
+    /// <summary>What carries flushed things through the disposal pipes.</summary>
+    [RegisterComponent]
+    public sealed partial class DisposalHolderComponent : Component;
+}
 
-/// <summary>A disposal tube that passes what travels through it on.</summary>
-[RegisterComponent, Virtual]
-public partial class DisposalTransitComponent : Component;
+namespace Content.Server.Disposal.Tube
+{
+    /// <summary>A disposal tube that passes what travels through it on.</summary>
+    [RegisterComponent, Virtual]
+    public partial class DisposalTransitComponent : Component;
+}

@@ -80,19 +80,10 @@ namespace Content.Server.Station.Systems
     using Content.Shared.Physics;
     using Robust.Shared.Map.Components;
 
-    /// <summary>Stations are entities with <see cref="StationDataComponent"/>; their grids are listed on it.</summary>
-    public sealed class StationSystem : EntitySystem
+    /// <summary>The server's stations: their open tiles.</summary>
+    public sealed class StationSystem : Content.Shared.Station.SharedStationSystem
     {
         [Dependency] private readonly TurfSystem _turf = default!;
-
-        public List<EntityUid> GetStations()
-        {
-            var list = new List<EntityUid>();
-            var query = EntityQueryEnumerator<StationDataComponent>();
-            while (query.MoveNext(out var uid, out _))
-                list.Add(uid);
-            return list;
-        }
 
         public IEnumerable<Vector2i> OpenTiles(EntityUid grid)
         {

@@ -35,34 +35,47 @@ public class SharedAudioSystem : EntitySystem
             Auxiliaries[preset.ID] = EntityManager.Spawn(null);
     }
 
-    /// <summary>Records the sound and gives back the entity that plays it, which holds its flags and effect.</summary>
-    private (EntityUid Entity, AudioComponent Component)? Play(SoundSpecifier? sound, EntityUid source, string where)
+    /// <summary>
+    /// Records the sound. One that does not loop is over at once here; a looping one plays as an entity (holding its
+    /// flags and effect) until stopped.
+    /// </summary>
+    private (EntityUid Entity, AudioComponent Component)? Play(SoundSpecifier? sound, EntityUid source, string where, AudioParams? audioParams)
     {
         if (sound == null)
             return null;
         Played.Add((sound, source));
         Log.Debug($"sound {sound} {where}");
-        var uid = EntityManager.Spawn(null);
-        return (uid, EntityManager.AddComponent<AudioComponent>(uid));
+        if (!(audioParams ?? sound.Params).Loop)
+            return null;
+        var stream = Spawn();
+        return (stream, AddComp<AudioComponent>(stream));
     }
 
     public (EntityUid Entity, AudioComponent Component)? PlayPvs(SoundSpecifier? sound, EntityUid source, AudioParams? audioParams = null)
-        => Play(sound, source, $"at {source}");
+        => Play(sound, source, $"at {source}", audioParams);
 
     public (EntityUid Entity, AudioComponent Component)? PlayPvs(SoundSpecifier? sound, EntityCoordinates coordinates, AudioParams? audioParams = null)
-        => Play(sound, coordinates.EntityId, $"at {coordinates}");
+        => Play(sound, coordinates.EntityId, $"at {coordinates}", audioParams);
 
     public (EntityUid Entity, AudioComponent Component)? PlayStatic(SoundSpecifier? sound, Filter playerFilter, EntityCoordinates coordinates, bool recordReplay, AudioParams? audioParams = null)
-        => Play(sound, coordinates.EntityId, $"at {coordinates} to {string.Join(", ", playerFilter.Recipients)}");
+        => Play(sound, coordinates.EntityId, $"at {coordinates} to {string.Join(", ", playerFilter.Recipients)}", audioParams);
 
     public (EntityUid Entity, AudioComponent Component)? PlayEntity(SoundSpecifier? sound, Filter playerFilter, EntityUid uid, bool recordReplay, AudioParams? audioParams = null)
-        => Play(sound, uid, $"at {uid} to {string.Join(", ", playerFilter.Recipients)}");
+        => Play(sound, uid, $"at {uid} to {string.Join(", ", playerFilter.Recipients)}", audioParams);
 
     /// <summary>Heard by the one player wherever they are.</summary>
     public (EntityUid Entity, AudioComponent Component)? PlayGlobal(SoundSpecifier? sound, ICommonSession recipient, AudioParams? audioParams = null)
-        => Play(sound, recipient.AttachedEntity ?? EntityUid.Invalid, $"to {recipient}");
+        => Play(sound, recipient.AttachedEntity ?? EntityUid.Invalid, $"to {recipient}", audioParams);
 
     /// <summary>Played for everyone near the source; the user's own client played it already.</summary>
     public (EntityUid Entity, AudioComponent Component)? PlayPredicted(SoundSpecifier? sound, EntityUid source, EntityUid? user, AudioParams? audioParams = null)
         => PlayPvs(sound, source, audioParams);
+
+    /// <summary>Ends a playing sound; gives null, for the caller to keep as its stream.</summary>
+    public EntityUid? Stop(EntityUid? uid, AudioComponent? component = null)
+    {
+        if (HasComp<AudioComponent>(uid))
+            QueueDel(uid);
+        return null;
+    }
 }
