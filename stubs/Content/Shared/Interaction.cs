@@ -88,11 +88,3 @@ namespace Content.Shared.Interaction.Events
         public readonly EntityUid Victim = victim;
     }
 }
-
-/// <summary>Raised on the target when a user uses a held item on it.</summary>
-public sealed class InteractUsingEvent(EntityUid user, EntityUid used, EntityUid target) : HandledEntityEventArgs
-{
-    public EntityUid User { get; } = user;
-    public EntityUid Used { get; } = used;
-    public EntityUid Target { get; } = target;
-}
