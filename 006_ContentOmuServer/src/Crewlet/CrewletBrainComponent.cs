@@ -284,8 +284,7 @@ public sealed partial class CrewletBrainComponent : Component
     [DataField] public ThirstThreshold ThirstThreshold = ThirstThreshold.Parched;
 
     /// <summary>
-    /// The default weights add up to 0.7326. Examine has a cooldown below but no weight in this
-    /// table.
+    /// The default weights add up to 0.7326. Loot has a cooldown below but no weight in this table.
     /// </summary>
     [DataField] public Dictionary<CrewletActivity, float> IdleWeights = new()
     {
@@ -293,19 +292,19 @@ public sealed partial class CrewletBrainComponent : Component
         [CrewletActivity.Glance] = 0.0156f,
         [CrewletActivity.Knock] = 0.048f,
         [CrewletActivity.Dance] = 0.0424f,
-        [CrewletActivity.Point] = 0.0055f,
+        [CrewletActivity.Hug] = 0.0055f,
         [CrewletActivity.Tag] = 0.01f,
         [CrewletActivity.Honk] = 0.04f,
         [CrewletActivity.Wander] = 0.1765f,
-        [CrewletActivity.Rotate] = 0.0183f,
-        [CrewletActivity.Gaze] = 0.0183f,
-        [CrewletActivity.Clothing] = 0.04f,
+        [CrewletActivity.Sit] = 0.0183f,
+        [CrewletActivity.Pet] = 0.0183f,
+        [CrewletActivity.Dress] = 0.04f,
         [CrewletActivity.Shadow] = 0.08f,
-        [CrewletActivity.Cast] = 0.05f,
+        [CrewletActivity.Habit] = 0.05f,
         [CrewletActivity.Rest] = 0.03f,
-        [CrewletActivity.Grin] = 0.06f,
-        [CrewletActivity.Groom] = 0.03f,
-        [CrewletActivity.Inhale] = 0.02f,
+        [CrewletActivity.Mimic] = 0.06f,
+        [CrewletActivity.Mop] = 0.03f,
+        [CrewletActivity.Hunt] = 0.02f,
     };
 
     /// <summary>
@@ -314,12 +313,12 @@ public sealed partial class CrewletBrainComponent : Component
     [DataField] public Dictionary<CrewletActivity, TimeSpan> ActivityCooldowns = new()
     {
         [CrewletActivity.Dance] = TimeSpan.FromSeconds(10),
-        [CrewletActivity.Examine] = TimeSpan.FromSeconds(20),
+        [CrewletActivity.Loot] = TimeSpan.FromSeconds(20),
         [CrewletActivity.Knock] = TimeSpan.FromMinutes(10),
-        [CrewletActivity.Point] = TimeSpan.FromSeconds(60),
+        [CrewletActivity.Hug] = TimeSpan.FromSeconds(60),
         [CrewletActivity.Tag] = TimeSpan.FromSeconds(60),
         [CrewletActivity.Honk] = TimeSpan.FromSeconds(30),
-        [CrewletActivity.Inhale] = TimeSpan.FromMinutes(10),
+        [CrewletActivity.Hunt] = TimeSpan.FromMinutes(10),
     };
 
     [DataField] public EntityWhitelist? LootBlacklist;

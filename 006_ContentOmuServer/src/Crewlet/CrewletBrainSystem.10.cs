@@ -7,6 +7,7 @@ using Content.Server.Chat.Systems;
 using Content.Server.Emoting.Systems;
 using Content.Shared.Chat;
 using Content.Shared.Damage;
+using Content.Shared.Damage.Systems;
 using Content.Shared.Hands.Components;
 using Content.Shared.Hands.EntitySystems;
 using Content.Shared.Humanoid;
@@ -97,9 +98,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
         _inventory.TryEquip(ent.Owner, used, slot);
     }
 
-    private readonly HashSet<Entity<HumanoidAppearanceComponent>> _aimed = new();
     private readonly HashSet<Entity<ItemComponent>> _fetchable = new();
-    private readonly HashSet<EntityUid> _scan = new();
     private readonly HashSet<EntityUid> _near = new();
     private readonly HashSet<Entity<HumanoidAppearanceComponent>> _earshot = new();
     private readonly List<CrewletToolChoice> _toolChoices = new();

@@ -1,7 +1,5 @@
 using System.Linq;
 using System.Numerics;
-using Content.Velrivo.Shared.CheatDeath.Components;
-using Content.Velrivo.Shared.Ghost;
 using Content.Server.Administration.Logs;
 using Content.Server.Ghost;
 using Content.Server.NPC.Components;

@@ -604,7 +604,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
 
     private void OnOwnerInteractHand(Entity<CrewletOwnerComponent> ent, ref UserInteractHandEvent args)
     {
-        Witness(ent, CrewletToolAction.Use, null, args.Target);
+        Witness(ent, CrewletToolAction.Hand, null, args.Target);
         // A rival is noticed only on bare-hand interactions, not on interactions using an item.
         NoticeRival(ent, args.Target);
     }
@@ -612,7 +612,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
     private void OnOwnerInteractUsing(Entity<CrewletOwnerComponent> ent,
         ref UserInteractUsingEvent args)
     {
-        Witness(ent, CrewletToolAction.UseOn, args.Used, args.Target);
+        Witness(ent, CrewletToolAction.Use, args.Used, args.Target);
     }
 
     /// <summary>Records an owner activating something in the world.</summary>

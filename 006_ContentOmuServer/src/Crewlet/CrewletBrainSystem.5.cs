@@ -616,7 +616,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
             PickNearest(
                 ent,
                 ent.Comp.Sleepers,
-                CrewletPick.Combat,
+                CrewletPick.Sleeper,
                 now
             ) is not { } sleeper)
         {
@@ -636,7 +636,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
             PickNearest(
                 ent,
                 ent.Comp.Edibles,
-                CrewletPick.EatTarget,
+                CrewletPick.Food,
                 now
             ) is not { } edible)
         {

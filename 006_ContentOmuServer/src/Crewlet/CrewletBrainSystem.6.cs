@@ -1,10 +1,6 @@
 using System.Linq;
 using System.Numerics;
-using Content.Velrivo.Server.Speech.Components;
-using Content.Velrivo.Shared.Crewlet;
-using Content.Omu.Server.Crewlet.CrewletCommands;
 using Content.Omu.Shared.Crewlet;
-using Content.Omu.Shared.Crewlet.CrewletCommands;
 using Content.Server.Atmos.Rotting;
 using Content.Server.Atmos.EntitySystems;
 using Content.Server.Atmos.Components;
@@ -591,7 +587,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
 
         brain.Mixup = candidate;
 
-        return AddHabitChoice(ent, candidate, HabitWeight(brain, candidate), smash: false, now);
+        return AddHabitChoice(ent, candidate, HabitWeight(brain, candidate), revisit: false, now);
     }
 
     private CrewletHabit? PickDonor(List<CrewletHabit> habits, Func<CrewletHabitKey, bool> donates)

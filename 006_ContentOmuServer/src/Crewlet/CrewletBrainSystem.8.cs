@@ -202,7 +202,7 @@ public sealed partial class CrewletBrainSystem
         }
         else if (brain.Step == CrewletStep.Start)
         {
-            if (PickNearest(ent, brain.Crewlets, CrewletPick.Tag, now) is not { } crewlet)
+            if (PickNearest(ent, brain.Crewlets, CrewletPick.Playmate, now) is not { } crewlet)
             {
                 End(ent);
                 return;

@@ -344,7 +344,7 @@ public sealed partial class CrewletBrainSystem
         {
             case CrewletToolAction.Floor:
                 if (tool is { } crayon)
-                    PickDrawing(crayon);
+                    PickDrawing(ent, crayon);
 
                 // Drawing counts as done whether or not the interaction placed anything.
                 _interaction.UserInteraction(ent, brain.ToolSpot, null);
@@ -407,7 +407,7 @@ public sealed partial class CrewletBrainSystem
     }
 
     /// Pick the drawing the next floor use will make, as the crayon's drawing state.
-    private void PickDrawing(EntityUid crayon)
+    private void PickDrawing(EntityUid crewlet, EntityUid crayon)
     {
         _drawings.Clear();
 
@@ -420,7 +420,7 @@ public sealed partial class CrewletBrainSystem
 
         // With no tagged decals, the crayon keeps its current drawing.
         if (_drawings.Count > 0)
-            RaiseLocalEvent(crayon, new CrayonSelectMessage(_random.Pick(_drawings)));
+            _ui.RaiseUiMessage(crayon, CrayonUiKey.Key, new CrayonSelectMessage(_random.Pick(_drawings)), crewlet);
     }
 
     /// Whether a paper still lacks a signature in the crewlet's own name.

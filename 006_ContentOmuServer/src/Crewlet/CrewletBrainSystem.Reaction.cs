@@ -2,6 +2,7 @@ using Content.Server.Nutrition.Components;
 using Content.Omu.Shared.Crewlet;
 using Content.Shared.Chat;
 using Content.Shared.Damage;
+using Content.Shared.Damage.Systems;
 using Content.Shared.Examine;
 using Content.Shared.Fluids.Components;
 using Content.Shared.IdentityManagement;
@@ -484,7 +485,7 @@ public sealed partial class CrewletBrainSystem
 
             case CrewletStep.Approach:
                 var move = Move(ent, now);
-                if (move == CrewletMove.Chasing)
+                if (move == CrewletMove.Moving)
                     return;
                 if (move == CrewletMove.Arrived && brain.Target is { } person && Present(person))
                 {

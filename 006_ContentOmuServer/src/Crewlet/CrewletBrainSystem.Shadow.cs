@@ -89,7 +89,7 @@ public sealed partial class CrewletBrainSystem
             case CrewletStep.Approach:
                 switch (Move(ent, now))
                 {
-                    case CrewletMove.None: return;
+                    case CrewletMove.Moving: return;
                     case CrewletMove.Arrived:
                         WaitFor(ent, _random.Next(brain.MinShadowDelay, brain.MaxShadowDelay), now);
                         return;

@@ -27,7 +27,7 @@ public sealed partial class CrewletBrainSystem
             case CrewletStep.Approach:
                 switch (Move(ent, now))
                 {
-                    case CrewletMove.None: return;
+                    case CrewletMove.Moving: return;
                     case CrewletMove.Arrived:
                         _chat.TrySendInGameICMessage(ent.Owner, Loc.GetString(brain.StareLine), InGameICChatType.Speak, true, true);
                         WaitFor(ent, _random.Next(brain.MinStareTime, brain.MaxStareTime), now);

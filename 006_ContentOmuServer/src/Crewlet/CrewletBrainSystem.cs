@@ -267,7 +267,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
                 return;
             }
 
-            if (PickNearest(ent, ent.Comp.Items, CrewletPick.Item, now) is not { } picked)
+            if (PickNearest(ent, ent.Comp.Items, CrewletPick.Loot, now) is not { } picked)
             {
                 End(ent);
                 return;
@@ -418,7 +418,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
 
                 // Unlike the other goals, the pick tick does not fall through to Reach. Walking
                 // starts on the next tick.
-                Begin(ent, PickNearest(ent, comp.Items, CrewletPick.HonkItem, now), comp.MeleeRange, now);
+                Begin(ent, PickNearest(ent, comp.Items, CrewletPick.Horn, now), comp.MeleeRange, now);
                 break;
 
             case CrewletStep.Approach:
@@ -531,6 +531,13 @@ public sealed partial class CrewletBrainSystem : EntitySystem
         WaitFor(ent, comp.MopWait, now);
     }
 
+    /// Casts it makes are let through, and casts the owner makes are watched.
+    private void InitializeCasting()
+    {
+        SubscribeLocalEvent<CrewletCastComponent, BeforeCastSpellEvent>(OnBeforeCast);
+        SubscribeLocalEvent<ActionComponent, ActionPerformedEvent>(OnActionPerformed);
+    }
+
     /// A cast it dreams up is never held back by whatever would stop one.
     private static void OnBeforeCast(Entity<CrewletCastComponent> ent, ref BeforeCastSpellEvent args)
     {
@@ -571,15 +578,15 @@ public sealed partial class CrewletBrainSystem : EntitySystem
         };
 
         // Only a world cast at a spot with no other humanoid near it gets here. It is still
-        // reported, as Wings, with the performer standing in as the one it touched.
+        // reported, as Floor, with the performer standing in as the one it touched.
         if (target is not { } resolved)
         {
             Witness(
                 (performer, owner),
-                CrewletToolAction.Wings,
+                CrewletToolAction.Floor,
                 null,
                 performer,
-                source: ent);
+                ability: ent);
 
             return;
         }
@@ -591,7 +598,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
             resolved == performer ? CrewletToolAction.Self : CrewletToolAction.Cast,
             null,
             resolved,
-            source: ent);
+            ability: ent);
     }
 
     /// Who is standing where it was aimed. Somewhere nobody is standing is

@@ -8,6 +8,14 @@ using Robust.Shared.Prototypes;
 
 namespace Content.Shared.Body.Prototypes
 {
+    /// <summary>A group reagents metabolise in, such as Medicine or Poison.</summary>
+    [Prototype("metabolismGroup")]
+    public sealed partial class MetabolismGroupPrototype : IPrototype
+    {
+        [IdDataField]
+        public string ID { get; private set; } = default!;
+    }
+
     [Prototype("body")]
     public sealed partial class BodyPrototype : IPrototype
     {
@@ -39,6 +47,19 @@ namespace Content.Shared.Body.Prototypes
 
 namespace Content.Shared.Body.Components
 {
+    /// <summary>The blood: a solution of the body's solution container, and what fresh blood is made of.</summary>
+    [RegisterComponent]
+    public sealed partial class BloodstreamComponent : Component
+    {
+        [DataField]
+        public string BloodSolutionName = "bloodstream";
+
+        public Entity<Content.Shared.Chemistry.Components.SolutionComponent>? BloodSolution;
+
+        [DataField]
+        public Content.Shared.Chemistry.Components.Solution BloodReferenceSolution = new();
+    }
+
     [RegisterComponent]
     public sealed partial class BodyComponent : Component
     {

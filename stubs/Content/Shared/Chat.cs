@@ -32,6 +32,14 @@ namespace Content.Shared.Chat.Prototypes
 
         [DataField]
         public Dictionary<ProtoId<EmotePrototype>, SoundSpecifier> Sounds = new();
+
+        /// <summary>Played for an emote with no sound of its own.</summary>
+        [DataField]
+        public SoundSpecifier? FallbackSound;
+
+        /// <summary>Audio settings for every sound of the set, over the sounds' own.</summary>
+        [DataField]
+        public AudioParams? GeneralParams;
     }
 }
 
@@ -43,5 +51,8 @@ namespace Content.Shared.Speech.Components
     {
         [DataField]
         public ProtoId<EmoteSoundsPrototype>? EmoteSounds;
+
+        [DataField]
+        public ProtoId<EmotePrototype> ScreamId = "Scream";
     }
 }

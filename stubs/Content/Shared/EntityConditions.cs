@@ -63,3 +63,15 @@ namespace Content.Shared.EntityConditions.Conditions
 {
     internal static class NamespaceMarker;
 }
+
+namespace Content.Shared.EntityConditions.Conditions.Body
+{
+    /// <summary>Holds when the target's metabolizer is one of the types.</summary>
+    public sealed partial class MetabolizerTypeCondition : EntityConditionBase<MetabolizerTypeCondition>
+    {
+        [DataField]
+        public List<string> Type = new();
+
+        public override string EntityConditionGuidebookText(IPrototypeManager prototype) => string.Join(", ", Type);
+    }
+}

@@ -10,6 +10,10 @@ namespace Content.Shared.EntityEffects
         [DataField]
         public float Probability = 1f;
 
+        /// <summary>What must hold of the target for the effect to apply.</summary>
+        [DataField]
+        public Content.Shared.EntityConditions.EntityCondition[]? Conditions;
+
         /// <summary>The effect's line in the guidebook, or null for none.</summary>
         public virtual string? EntityEffectGuidebookText(IPrototypeManager prototype, IEntitySystemManager entSys) => null;
 

@@ -88,3 +88,49 @@ namespace Content.Shared.Interaction.Events
         public readonly EntityUid Victim = victim;
     }
 }
+
+namespace Content.Shared.Interaction
+{
+    /// <summary>Raised on the target when a user activates it in the world.</summary>
+    public sealed class ActivateInWorldEvent(EntityUid user, EntityUid target, bool complex) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Target { get; } = target;
+        public bool Complex { get; } = complex;
+    }
+
+    /// <summary>Raised on the user when it interacts with a target bare-handed.</summary>
+    public sealed class UserInteractHandEvent(EntityUid user, EntityUid target) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Target { get; } = target;
+    }
+
+    /// <summary>Raised on the user when it uses a held item on a target.</summary>
+    public sealed class UserInteractUsingEvent(EntityUid user, EntityUid used, EntityUid target) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Used { get; } = used;
+        public EntityUid Target { get; } = target;
+    }
+}
+
+namespace Content.Shared.Interaction.Events
+{
+    /// <summary>Raised on both sides when one touches the other.</summary>
+    public sealed class ContactInteractionEvent(EntityUid other) : HandledEntityEventArgs
+    {
+        public EntityUid Other = other;
+    }
+}
+
+namespace Content.Shared.Interaction.Components
+{
+    /// <summary>An entity that answers a bare-hand interaction with a popup; when it last did.</summary>
+    [RegisterComponent]
+    public sealed partial class InteractionPopupComponent : Component
+    {
+        [ViewVariables]
+        public TimeSpan LastInteractTime;
+    }
+}

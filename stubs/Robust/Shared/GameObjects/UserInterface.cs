@@ -128,6 +128,10 @@ public class SharedUserInterfaceSystem : EntitySystem
     public void SetUiState(EntityUid uid, Enum key, BoundUserInterfaceState state)
         => States[(uid, key)] = state;
 
+    /// <summary>A message from the window of the actor the message names.</summary>
+    public bool RaiseUiMessage(EntityUid uid, Enum key, BoundUserInterfaceMessage message)
+        => RaiseUiMessage(uid, key, message, message.Actor);
+
     /// <summary>A message from the actor's window, as the network would bring it in: refused when an attempt handler cancels.</summary>
     public bool RaiseUiMessage(EntityUid uid, Enum key, BoundUserInterfaceMessage message, EntityUid actor)
     {
