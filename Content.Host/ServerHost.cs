@@ -1,8 +1,12 @@
 using System.Collections.Concurrent;
 using System.Reflection;
+using Content.Server.Administration.Logs;
 using Content.Server.Administration.Managers;
+using Content.Server.Chat.Managers;
+using Content.Server.GameTicking;
 using Content.Server.Database;
 using Content.Server.Maps;
+using Content.Shared.Administration.Logs;
 using Content.Velrivo.Server.Achievements;
 using Robust.Server.Player;
 using Robust.Shared.Configuration;
@@ -109,6 +113,10 @@ public sealed class ServerHost
 
         Entities.System<SharedMapSystem>().CreateMap(out var mapId);
         DefaultMap = mapId;
+
+        // The round starts with the server, with the rules of the preset that game.defaultpreset names.
+        var ticker = Entities.System<GameTicker>();
+        ticker.StartRound();
         Timing = (GameTiming) Dependencies.Resolve<IGameTiming>();
         Running = true;
 
@@ -117,7 +125,7 @@ public sealed class ServerHost
         var kinds = Prototypes.GetPrototypeKinds().Select(k => $"{k} {Prototypes.EnumeratePrototypes(Prototypes.GetKindType(k)).Count()}");
         _log.Info($"Loaded prototypes: {string.Join(", ", kinds)}");
         _log.Info($"Registered {Console.AvailableCommands.Count} commands: {string.Join(", ", Console.AvailableCommands.Keys.Order())}");
-        _log.Info($"Default map {DefaultMap} ready; ticking at {Timing.TickRate} per second.");
+        _log.Info($"Default map {DefaultMap} ready; round started with preset '{ticker.CurrentPreset?.ID}'; ticking at {Timing.TickRate} per second.");
     }
 
     private void RegisterEngine()
@@ -148,6 +156,9 @@ public sealed class ServerHost
         IoCManager.Register<UserDbDataManager>();
         IoCManager.Register<IGameMapManager, GameMapManager>();
         IoCManager.Register<AchievementManager>();
+        IoCManager.Register<IChatManager, ChatManager>();
+        IoCManager.Register<IAdminLogManager, AdminLogManager>();
+        IoCManager.Register<ISharedAdminLogManager, AdminLogManager>();
     }
 
     /// <summary>Resources/ is found from the program's folder upwards, or from the working folder.</summary>

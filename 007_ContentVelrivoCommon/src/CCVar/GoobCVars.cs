@@ -20,4 +20,12 @@ public static class GoobCVars
     /// <summary>Comma-separated map ids whose rounds give no achievement progress.</summary>
     public static readonly CVarDef<string> AchievementsExcludedMaps =
         CVarDef.Create("achievements.excluded_maps", "", CVar.SERVERONLY);
+
+    /// <summary>Seconds from a game director's first tick to its first midround event.</summary>
+    public static readonly CVarDef<float> MinimumTimeUntilFirstEvent =
+        CVarDef.Create("gamedirector.minimum_time_until_first_event", 300f, CVar.SERVERONLY);
+
+    /// <summary>Multiplies the chaos budget a game director starts the round with.</summary>
+    public static readonly CVarDef<float> RoundstartChaosScoreMultiplier =
+        CVarDef.Create("gamedirector.roundstart_chaos_score_multiplier", 1f, CVar.SERVERONLY);
 }

@@ -1,4 +1,4 @@
-// Stand-in for the base game's admin commands and admin manager: Content.Server.Administration.
+// Stand-in for the base game's admin commands, admin manager and admin logs: Content.Server.Administration.
 using Content.Shared.Administration;
 using Robust.Shared.Console;
 using Robust.Shared.Network;
@@ -37,5 +37,31 @@ namespace Content.Server.Administration.Managers
             var attr = command.GetType().GetCustomAttributes(typeof(AdminCommandAttribute), true).FirstOrDefault() as AdminCommandAttribute;
             return attr != null && HasAdminFlag(session, attr.Flags);
         }
+    }
+}
+
+namespace Content.Server.Administration.Logs
+{
+    using Content.Shared.Administration.Logs;
+    using Content.Shared.Database;
+
+    public interface IAdminLogManager : ISharedAdminLogManager;
+
+    public sealed record AdminLog(LogType Type, LogImpact Impact, string Message);
+
+    /// <summary>Keeps the round's admin logs in memory, in order, and writes them to the log.</summary>
+    public sealed class AdminLogManager : IAdminLogManager
+    {
+        [Dependency] private readonly ILogManager _log = default!;
+
+        public readonly List<AdminLog> Logs = new();
+
+        public void Add(LogType type, LogImpact impact, string message)
+        {
+            Logs.Add(new AdminLog(type, impact, message));
+            _log.GetSawmill("admin.logs").Info($"{type} {impact}: {message}");
+        }
+
+        public void Add(LogType type, string message) => Add(type, LogImpact.Medium, message);
     }
 }

@@ -1,8 +1,16 @@
-// Stand-in for the base game's round flow: Content.Server.GameTicking (the game ticker, presets and round events).
+// Stand-in for the base game's round flow: Content.Server.GameTicking (the game ticker, game rules, presets and round events).
+using System.Diagnostics.CodeAnalysis;
 using Content.Server.GameTicking.Events;
 using Content.Server.GameTicking.Presets;
+using Content.Server.Station.Components;
+using Content.Shared.CCVar;
 using Content.Shared.GameTicking;
+using Content.Shared.GameTicking.Components;
+using Robust.Server.Player;
+using Robust.Shared.Configuration;
+using Robust.Shared.Enums;
 using Robust.Shared.Prototypes;
+using Robust.Shared.Random;
 using Robust.Shared.Timing;
 
 namespace Content.Server.GameTicking
@@ -10,7 +18,75 @@ namespace Content.Server.GameTicking
     /// <summary>Runs rounds: a round starts with its preset, ends with its summary and is cleaned up on restart.</summary>
     public sealed class GameTicker : EntitySystem
     {
+        [Dependency] private readonly IConfigurationManager _cfg = default!;
+        [Dependency] private readonly IPlayerManager _players = default!;
+        [Dependency] private readonly IPrototypeManager _prototypes = default!;
         [Dependency] private readonly IGameTiming _timing = default!;
+
+        /// <summary>Every rule added this round, with the round time it was added at.</summary>
+        public readonly List<(TimeSpan Time, string RuleId)> AllPreviousGameRules = new();
+
+        public override void Initialize()
+        {
+            Subs.CVar(_cfg, CCVars.GameLobbyDefaultPreset,
+                id => Preset = _prototypes.TryIndex<GamePresetPrototype>(id, out var preset) ? preset : null, true);
+        }
+
+        /// <summary>Starts the delayed rules whose time has come.</summary>
+        public override void Update(float frameTime)
+        {
+            var query = EntityQueryEnumerator<DelayedStartRuleComponent, GameRuleComponent>();
+            while (query.MoveNext(out var uid, out var delayed, out _))
+            {
+                if (delayed.RuleStartTime == TimeSpan.Zero || _timing.CurTime < delayed.RuleStartTime)
+                    continue;
+                RemComp<DelayedStartRuleComponent>(uid);
+                StartGameRule(uid);
+            }
+        }
+
+        /// <summary>Players who have joined the game.</summary>
+        public int ReadyPlayerCount() => _players.Sessions.Count(s => s.Status == SessionStatus.InGame);
+
+        /// <summary>Spawns the rule entity and raises <see cref="GameRuleAddedEvent"/>; in a round it also starts, or waits its delay.</summary>
+        public EntityUid AddGameRule(string ruleId)
+        {
+            var uid = Spawn(ruleId);
+            EnsureComp<GameRuleComponent>(uid);
+            AllPreviousGameRules.Add((RoundDuration(), ruleId));
+            var ev = new GameRuleAddedEvent(uid, ruleId);
+            RaiseLocalEvent(uid, ref ev, true);
+
+            if (RunLevel == GameRunLevel.InRound)
+            {
+                if (TryComp<DelayedStartRuleComponent>(uid, out var delayed))
+                    delayed.RuleStartTime = _timing.CurTime + delayed.Delay;
+                else
+                    StartGameRule(uid);
+            }
+
+            return uid;
+        }
+
+        public bool StartGameRule(EntityUid uid)
+        {
+            if (!HasComp<GameRuleComponent>(uid) || HasComp<ActiveGameRuleComponent>(uid) || HasComp<EndedGameRuleComponent>(uid))
+                return false;
+            AddComp<ActiveGameRuleComponent>(uid);
+            var ev = new GameRuleStartedEvent(uid, Prototype(uid)?.ID ?? "");
+            RaiseLocalEvent(uid, ref ev, true);
+            return true;
+        }
+
+        public bool EndGameRule(EntityUid uid)
+        {
+            if (!RemComp<ActiveGameRuleComponent>(uid))
+                return false;
+            AddComp<EndedGameRuleComponent>(uid);
+            var ev = new GameRuleEndedEvent(uid, Prototype(uid)?.ID ?? "");
+            RaiseLocalEvent(uid, ref ev, true);
+            return true;
+        }
 
         public GameRunLevel RunLevel { get; private set; } = GameRunLevel.PreRoundLobby;
 
@@ -24,12 +100,15 @@ namespace Content.Server.GameTicking
 
         public TimeSpan RoundDuration() => _timing.CurTime - RoundStartTimeSpan;
 
+        /// <summary>The preset's rules are added and started once the round runs.</summary>
         public void StartRound()
         {
             CurrentPreset = Preset;
             RaiseLocalEvent(new RoundStartingEvent());
             RoundStartTimeSpan = _timing.CurTime;
             RunLevel = GameRunLevel.InRound;
+            foreach (var rule in CurrentPreset?.Rules ?? [])
+                AddGameRule(rule);
         }
 
         /// <summary>The summary is gathered before the end message goes out.</summary>
@@ -40,9 +119,17 @@ namespace Content.Server.GameTicking
             RaiseLocalEvent(new RoundEndMessageEvent());
         }
 
+        /// <summary>The round's rules go with it.</summary>
         public void RestartRound()
         {
             RaiseLocalEvent(new RoundRestartCleanupEvent());
+            var rules = new List<EntityUid>();
+            var query = EntityQueryEnumerator<GameRuleComponent>();
+            while (query.MoveNext(out var rule, out _))
+                rules.Add(rule);
+            foreach (var rule in rules)
+                Del(rule);
+            AllPreviousGameRules.Clear();
             CurrentPreset = null;
             RunLevel = GameRunLevel.PreRoundLobby;
         }
@@ -64,5 +151,73 @@ namespace Content.Server.GameTicking.Presets
     public sealed class GamePresetPrototype : IPrototype
     {
         [IdDataField] public string ID { get; private set; } = default!;
+
+        /// <summary>The game rule entities a round of this preset starts with.</summary>
+        [DataField] public List<EntProtoId> Rules = new();
     }
+}
+
+namespace Content.Server.GameTicking.Rules
+{
+    /// <summary>Calls the rule's hooks for each rule entity with <typeparamref name="T"/>: when added, started and ended, and each tick while active.</summary>
+    public abstract partial class GameRuleSystem<T> : EntitySystem where T : IComponent
+    {
+        [Dependency] protected readonly IRobustRandom RobustRandom = default!;
+        [Dependency] protected readonly GameTicker GameTicker = default!;
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            SubscribeLocalEvent<T, GameRuleAddedEvent>(OnAdded);
+            SubscribeLocalEvent<T, GameRuleStartedEvent>(OnStarted);
+            SubscribeLocalEvent<T, GameRuleEndedEvent>(OnEnded);
+        }
+
+        private void OnAdded(EntityUid uid, T component, ref GameRuleAddedEvent args)
+        {
+            if (TryComp<GameRuleComponent>(uid, out var rule))
+                Added(uid, component, rule, args);
+        }
+
+        private void OnStarted(EntityUid uid, T component, ref GameRuleStartedEvent args)
+        {
+            if (TryComp<GameRuleComponent>(uid, out var rule))
+                Started(uid, component, rule, args);
+        }
+
+        private void OnEnded(EntityUid uid, T component, ref GameRuleEndedEvent args)
+        {
+            if (TryComp<GameRuleComponent>(uid, out var rule))
+                Ended(uid, component, rule, args);
+        }
+
+        protected virtual void Added(EntityUid uid, T component, GameRuleComponent gameRule, GameRuleAddedEvent args) { }
+        protected virtual void Started(EntityUid uid, T component, GameRuleComponent gameRule, GameRuleStartedEvent args) { }
+        protected virtual void Ended(EntityUid uid, T component, GameRuleComponent gameRule, GameRuleEndedEvent args) { }
+        protected virtual void ActiveTick(EntityUid uid, T component, GameRuleComponent gameRule, float frameTime) { }
+
+        public override void Update(float frameTime)
+        {
+            base.Update(frameTime);
+            var query = EntityQueryEnumerator<ActiveGameRuleComponent, T, GameRuleComponent>();
+            while (query.MoveNext(out var uid, out _, out var component, out var rule))
+                ActiveTick(uid, component, rule, frameTime);
+        }
+
+        /// <summary>One of the stations, at random.</summary>
+        protected bool TryGetRandomStation([NotNullWhen(true)] out EntityUid? station)
+        {
+            var stations = new List<EntityUid>();
+            var query = EntityQueryEnumerator<StationDataComponent>();
+            while (query.MoveNext(out var uid, out _))
+                stations.Add(uid);
+            station = stations.Count == 0 ? null : RobustRandom.Pick(stations);
+            return station != null;
+        }
+    }
+}
+
+namespace Content.Server.GameTicking.Rules.Components
+{
+    internal static class NamespaceMarker;
 }

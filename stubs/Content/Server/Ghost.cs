@@ -1,5 +1,16 @@
-// Stand-in for the base game's server ghosts: Content.Server.Ghost (named in using directives only).
+// Stand-in for the base game's server ghosts: Content.Server.Ghost.
+using Content.Shared.Ghost;
+
 namespace Content.Server.Ghost
 {
-    internal static class NamespaceMarker;
+    public sealed class GhostSystem : EntitySystem
+    {
+        /// <summary>Spooks the entity; true when something on it reacted.</summary>
+        public bool DoGhostBooEvent(EntityUid target)
+        {
+            var ev = new GhostBooEvent();
+            RaiseLocalEvent(target, ev);
+            return ev.Handled;
+        }
+    }
 }

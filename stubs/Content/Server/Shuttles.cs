@@ -1,5 +1,7 @@
-// Stand-in for the base game's server shuttles: Content.Server.Shuttles.Components (named in using directives only).
+// Stand-in for the base game's server shuttles: Content.Server.Shuttles.Components.
 namespace Content.Server.Shuttles.Components
 {
-    internal static class NamespaceMarker;
+    /// <summary>On the central command grid, which is no part of a station proper.</summary>
+    [RegisterComponent]
+    public sealed partial class StationCentcommComponent : Component;
 }

@@ -3,9 +3,13 @@ using Robust.Shared.Prototypes;
 
 namespace Content.Shared.Dataset;
 
+/// <summary>Localization ids of lines to pick from.</summary>
 [Prototype]
 public sealed partial class LocalizedDatasetPrototype : IPrototype
 {
     [IdDataField]
     public string ID { get; private set; } = default!;
+
+    [DataField]
+    public List<string> Values = new();
 }

@@ -24,3 +24,44 @@ namespace Content.Shared.GameTicking
         public bool LateJoin { get; } = lateJoin;
     }
 }
+
+namespace Content.Shared.GameTicking.Components
+{
+    /// <summary>On every game rule entity: what the rule costs the game director and how many players it needs.</summary>
+    [RegisterComponent]
+    public sealed partial class GameRuleComponent : Component
+    {
+        [DataField]
+        public float? ChaosScore;
+
+        [DataField]
+        public int MinPlayers;
+    }
+
+    /// <summary>On a rule that has started and not ended.</summary>
+    [RegisterComponent]
+    public sealed partial class ActiveGameRuleComponent : Component;
+
+    [RegisterComponent]
+    public sealed partial class EndedGameRuleComponent : Component;
+
+    /// <summary>A rule added in a round starts only this long after it was added.</summary>
+    [RegisterComponent]
+    public sealed partial class DelayedStartRuleComponent : Component
+    {
+        [DataField]
+        public TimeSpan Delay;
+
+        [ViewVariables]
+        public TimeSpan RuleStartTime;
+    }
+
+    [ByRefEvent]
+    public readonly record struct GameRuleAddedEvent(EntityUid RuleEntity, string RuleId);
+
+    [ByRefEvent]
+    public readonly record struct GameRuleStartedEvent(EntityUid RuleEntity, string RuleId);
+
+    [ByRefEvent]
+    public readonly record struct GameRuleEndedEvent(EntityUid RuleEntity, string RuleId);
+}

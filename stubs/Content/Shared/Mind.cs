@@ -12,6 +12,9 @@ namespace Content.Shared.Mind
         public EntityUid? OwnedEntity;
         public EntityUid? VisitingEntity;
         public EntityUid? CurrentEntity => VisitingEntity ?? OwnedEntity;
+
+        /// <summary>The mind's objective entities.</summary>
+        public List<EntityUid> Objectives = new();
     }
 
     public abstract class SharedMindSystem : EntitySystem

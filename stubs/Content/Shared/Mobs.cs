@@ -45,6 +45,19 @@ namespace Content.Shared.Mobs.Systems
         /// <summary>Critical or dead.</summary>
         public bool IsIncapacitated(EntityUid target, MobStateComponent? component = null)
             => Resolve(target, ref component, false) && component.CurrentState is MobState.Critical or MobState.Dead;
+
+        public bool IsInvalidState(EntityUid target, MobStateComponent? component = null)
+            => Resolve(target, ref component, false) && component.CurrentState == MobState.Invalid;
+
+        /// <summary>Sets the state and raises <see cref="MobStateChangedEvent"/> on the mob, and broadcast, when it changes.</summary>
+        public void ChangeMobState(EntityUid entity, MobState mobState, MobStateComponent? component = null, EntityUid? origin = null)
+        {
+            if (!Resolve(entity, ref component, false) || component.CurrentState == mobState)
+                return;
+            var old = component.CurrentState;
+            component.CurrentState = mobState;
+            RaiseLocalEvent(entity, new MobStateChangedEvent(entity, component, old, mobState, origin), true);
+        }
     }
 }
 

@@ -1,14 +1,51 @@
-// Stand-in for the base game's random helpers: Content.Shared.Random.Helpers.
-namespace Content.Shared.Random.Helpers;
+// Stand-in for the base game's random helpers and weighted tables: Content.Shared.Random.
+using Content.Shared.Dataset;
+using Robust.Shared.Prototypes;
+using Robust.Shared.Random;
 
-public static class SharedRandomExtensions
+namespace Content.Shared.Random
 {
-    /// <summary>One seed from several numbers, the same on every machine (unlike HashCode).</summary>
-    public static int HashCodeCombine(params int[] values)
+    /// <summary>Ids with weights.</summary>
+    [Prototype]
+    public sealed partial class WeightedRandomPrototype : IPrototype
     {
-        var hash = 17;
-        foreach (var value in values)
-            hash = unchecked(hash * 31 + value);
-        return hash;
+        [IdDataField]
+        public string ID { get; private set; } = default!;
+
+        [DataField]
+        public Dictionary<string, float> Weights = new();
+    }
+}
+
+namespace Content.Shared.Random.Helpers
+{
+    public static class SharedRandomExtensions
+    {
+        /// <summary>One seed from several numbers, the same on every machine (unlike HashCode).</summary>
+        public static int HashCodeCombine(params int[] values)
+        {
+            var hash = 17;
+            foreach (var value in values)
+                hash = unchecked(hash * 31 + value);
+            return hash;
+        }
+
+        /// <summary>A key, each as likely as its share of the weights' sum.</summary>
+        public static T Pick<T>(this IRobustRandom random, Dictionary<T, float> weights) where T : notnull
+        {
+            var roll = random.NextFloat() * weights.Values.Sum();
+            foreach (var (key, weight) in weights)
+            {
+                if (roll < weight)
+                    return key;
+                roll -= weight;
+            }
+
+            return weights.Last(w => w.Value > 0).Key;
+        }
+
+        /// <summary>One of the dataset's lines, localized.</summary>
+        public static string Pick(this IRobustRandom random, LocalizedDatasetPrototype dataset)
+            => Loc.GetString(random.Pick(dataset.Values));
     }
 }

@@ -31,7 +31,17 @@ namespace Content.Shared.Roles
 
         public bool MindIsAntagonist(EntityUid? mindId)
             => mindId is { } mind && EntityManager.GetComponents(mind).Any(c => c is Components.BaseMindRoleComponent { Antag: true });
+
+        /// <summary>Each role the mind holds, by its antag or job prototype.</summary>
+        public List<RoleInfo> MindGetAllRoleInfo(Entity<Mind.MindComponent> mind)
+            => EntityManager.GetComponents(mind.Owner).OfType<Components.BaseMindRoleComponent>()
+                .Select(r => r.AntagPrototype?.Id ?? r.JobPrototype?.Id)
+                .OfType<string>()
+                .Select(id => new RoleInfo(id))
+                .ToList();
     }
+
+    public readonly record struct RoleInfo(string Prototype);
 
     /// <summary>Another name a job may go by.</summary>
     [DataDefinition, Serializable]
@@ -47,6 +57,7 @@ namespace Content.Shared.Roles.Components
     public abstract partial class BaseMindRoleComponent : Component
     {
         [DataField] public ProtoId<JobPrototype>? JobPrototype;
+        [DataField] public ProtoId<AntagPrototype>? AntagPrototype;
         [DataField] public bool Antag;
     }
 

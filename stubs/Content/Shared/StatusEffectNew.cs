@@ -9,14 +9,49 @@ namespace Content.Shared.StatusEffectNew.Components
     {
         public readonly HashSet<EntityUid> ActiveStatusEffects = new();
     }
+
+    /// <summary>On a status effect entity: when it ends, if it does.</summary>
+    [RegisterComponent]
+    public sealed partial class StatusEffectComponent : Component
+    {
+        [ViewVariables]
+        public TimeSpan? EndEffectTime;
+    }
 }
 
 namespace Content.Shared.StatusEffectNew
 {
     public sealed class StatusEffectsSystem : EntitySystem
     {
+        [Dependency] private readonly Robust.Shared.Timing.IGameTiming _timing = default!;
+
         /// <summary>Whether one of the entity's status effects was spawned from the prototype.</summary>
         public bool HasStatusEffect(EntityUid uid, EntProtoId effectProto, StatusEffectContainerComponent? container = null)
             => Resolve(uid, ref container, false) && container.ActiveStatusEffects.Any(e => Prototype(e)?.ID == effectProto.Id);
+
+        /// <summary>The entity's effect of that prototype and when it ends.</summary>
+        public bool TryGetTime(EntityUid uid, EntProtoId effectProto, out (EntityUid EffectEnt, TimeSpan? EndEffectTime) time)
+        {
+            time = default;
+            if (!TryComp<StatusEffectContainerComponent>(uid, out var container)
+                || container.ActiveStatusEffects.FirstOrDefault(e => Prototype(e)?.ID == effectProto.Id) is not { Valid: true } effect)
+                return false;
+            time = (effect, CompOrNull<StatusEffectComponent>(effect)?.EndEffectTime);
+            return true;
+        }
+
+        /// <summary>Gives the entity the effect, spawned from its prototype if it has none, ending the duration from now.</summary>
+        public bool TrySetStatusEffectDuration(EntityUid uid, EntProtoId effectProto, TimeSpan duration)
+        {
+            var container = EnsureComp<StatusEffectContainerComponent>(uid);
+            if (!TryGetTime(uid, effectProto, out var time))
+            {
+                time.EffectEnt = Spawn(effectProto);
+                container.ActiveStatusEffects.Add(time.EffectEnt);
+            }
+
+            EnsureComp<StatusEffectComponent>(time.EffectEnt).EndEffectTime = _timing.CurTime + duration;
+            return true;
+        }
     }
 }

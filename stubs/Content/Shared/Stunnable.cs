@@ -4,8 +4,13 @@ using Robust.Shared.Timing;
 
 namespace Content.Shared.Stunnable
 {
+    /// <summary>Someone stunned stays so until <see cref="Until"/>.</summary>
     [RegisterComponent]
-    public sealed partial class StunnedComponent : Component;
+    public sealed partial class StunnedComponent : Component
+    {
+        [ViewVariables]
+        public TimeSpan Until;
+    }
 
     /// <summary>Someone knocked down lies until <see cref="Until"/>.</summary>
     [RegisterComponent]
@@ -33,6 +38,22 @@ namespace Content.Shared.Stunnable
                 if (_timing.CurTime >= down.Until)
                     RemCompDeferred<KnockedDownComponent>(uid);
             }
+
+            var stuns = EntityQueryEnumerator<StunnedComponent>();
+            while (stuns.MoveNext(out var uid, out var stun))
+            {
+                if (_timing.CurTime >= stun.Until)
+                    RemCompDeferred<StunnedComponent>(uid);
+            }
+        }
+
+        /// <summary>Stuns the entity until the time from now, or longer if it already is.</summary>
+        public bool TryUpdateStunDuration(EntityUid uid, TimeSpan duration)
+        {
+            var stun = EnsureComp<StunnedComponent>(uid);
+            if (_timing.CurTime + duration > stun.Until)
+                stun.Until = _timing.CurTime + duration;
+            return true;
         }
 
         /// <summary>Knocks the entity down for the time, unless something refuses; refresh adds to a knockdown already running.</summary>

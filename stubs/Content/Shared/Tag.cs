@@ -9,3 +9,15 @@ public sealed partial class TagPrototype : IPrototype
     [IdDataField]
     public string ID { get; private set; } = default!;
 }
+
+[RegisterComponent]
+public sealed partial class TagComponent : Component
+{
+    [DataField]
+    public HashSet<ProtoId<TagPrototype>> Tags = new();
+}
+
+public sealed class TagSystem : EntitySystem
+{
+    public bool HasTag(TagComponent component, ProtoId<TagPrototype> tag) => component.Tags.Contains(tag);
+}

@@ -100,4 +100,15 @@ namespace Content.Shared.Weapons.Melee.Events
     /// <summary>Raised on the attacker when a melee attack is made.</summary>
     [ByRefEvent]
     public record struct MeleeAttackEvent(EntityUid Weapon);
+
+    /// <summary>Raised on the weapon when a melee swing lands, with what it hit.</summary>
+    public sealed class MeleeHitEvent(List<EntityUid> hitEntities, EntityUid user, EntityUid weapon) : HandledEntityEventArgs
+    {
+        public readonly IReadOnlyList<EntityUid> HitEntities = hitEntities;
+        public readonly EntityUid User = user;
+        public readonly EntityUid Weapon = weapon;
+
+        /// <summary>Whether the swing hit anything.</summary>
+        public bool IsHit => HitEntities.Count > 0;
+    }
 }

@@ -29,7 +29,7 @@ namespace Robust.Server.Player
 
         private readonly Dictionary<NetUserId, Session> _sessions = new();
 
-        public IEnumerable<ICommonSession> Sessions => _sessions.Values.ToArray();
+        public ICommonSession[] Sessions => _sessions.Values.ToArray();
         public int PlayerCount => _sessions.Count;
         public event EventHandler<SessionStatusEventArgs>? PlayerStatusChanged;
 

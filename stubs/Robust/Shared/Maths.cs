@@ -76,3 +76,9 @@ public readonly record struct Angle(double Theta)
     public static implicit operator Angle(double theta) => new(theta);
     public static implicit operator double(Angle angle) => angle.Theta;
 }
+
+public static class MathHelper
+{
+    /// <summary>The value a fraction of the way from a to b.</summary>
+    public static float Lerp(float a, float b, float blend) => a + (b - a) * blend;
+}

@@ -29,6 +29,10 @@ public class SharedAudioSystem : EntitySystem
         Log.Debug($"sound {sound} at {source}");
     }
 
+    /// <summary>Played for the recipient's player alone, wherever they are.</summary>
+    public void PlayGlobal(SoundSpecifier? sound, EntityUid recipient, AudioParams? audioParams = null)
+        => PlayPvs(sound, recipient, audioParams);
+
     /// <summary>Played for everyone near the source; the user's own client played it already.</summary>
     public void PlayPredicted(SoundSpecifier? sound, EntityUid source, EntityUid? user, AudioParams? audioParams = null)
         => PlayPvs(sound, source, audioParams);

@@ -48,6 +48,7 @@ public interface IEntityManager
     bool TryGetComponent<T>([NotNullWhen(true)] EntityUid? uid, [NotNullWhen(true)] out T? component) where T : IComponent;
     bool TryGetComponent([NotNullWhen(true)] EntityUid? uid, Type type, [NotNullWhen(true)] out IComponent? component);
     IEnumerable<IComponent> GetComponents(EntityUid uid);
+    IEnumerable<(EntityUid Uid, IComponent Component)> GetAllComponents(Type type, bool includePaused = false);
     EntityQuery<T> GetEntityQuery<T>() where T : IComponent;
     IEnumerable<T> EntityQuery<T>(bool includePaused = false) where T : IComponent;
     IEnumerable<(T1, T2)> EntityQuery<T1, T2>(bool includePaused = false) where T1 : IComponent where T2 : IComponent;
@@ -421,6 +422,8 @@ public sealed class EntityManager : IEntityManager
     }
 
     public IEnumerable<IComponent> GetComponents(EntityUid uid) => _entities.TryGetValue(uid, out var comps) ? comps.Values.ToArray() : [];
+
+    public IEnumerable<(EntityUid Uid, IComponent Component)> GetAllComponents(Type type, bool includePaused = false) => AllOfType(type);
 
     internal IEnumerable<(EntityUid Uid, IComponent Comp)> AllOfType(Type type)
     {

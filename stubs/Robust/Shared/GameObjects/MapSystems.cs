@@ -80,15 +80,17 @@ public class SharedTransformSystem : EntitySystem
         xform.ParentUid = coordinates.EntityId;
         xform.LocalPosition = coordinates.Position;
         parent.Children.Add(uid);
-        SetMap(uid, xform, parent.MapID, parent.MapUid);
+        SetMap(uid, xform, parent.MapID, parent.MapUid, HasComp<Robust.Shared.Map.Components.MapGridComponent>(coordinates.EntityId) ? coordinates.EntityId : parent.GridUid);
     }
 
-    private void SetMap(EntityUid uid, TransformComponent xform, MapId mapId, EntityUid? mapUid)
+    /// <summary>The map and the grid an entity stands on follow its parent's; a grid is its own.</summary>
+    private void SetMap(EntityUid uid, TransformComponent xform, MapId mapId, EntityUid? mapUid, EntityUid? gridUid = null)
     {
         xform.MapID = mapId;
         xform.MapUid = mapUid;
+        xform.GridUid = HasComp<Robust.Shared.Map.Components.MapGridComponent>(uid) ? uid : gridUid;
         foreach (var child in xform.Children)
-            SetMap(child, Transform(child), mapId, mapUid);
+            SetMap(child, Transform(child), mapId, mapUid, xform.GridUid);
     }
 
     /// <summary>Takes the entity off its parent, into nullspace.</summary>

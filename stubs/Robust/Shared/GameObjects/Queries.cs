@@ -111,5 +111,8 @@ public struct EntityQueryEnumerator<T1, T2, T3>(EntityManager entities, List<Ent
         return false;
     }
 
+    public bool MoveNext([NotNullWhen(true)] out T1? comp1, [NotNullWhen(true)] out T2? comp2, [NotNullWhen(true)] out T3? comp3)
+        => MoveNext(out _, out comp1, out comp2, out comp3);
+
     public void Dispose() { }
 }

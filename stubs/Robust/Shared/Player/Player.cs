@@ -50,7 +50,7 @@ namespace Robust.Shared.Player
 
     public interface ISharedPlayerManager
     {
-        IEnumerable<ICommonSession> Sessions { get; }
+        ICommonSession[] Sessions { get; }
         int PlayerCount { get; }
         event EventHandler<SessionStatusEventArgs>? PlayerStatusChanged;
         bool TryGetSessionById(NetUserId? user, [System.Diagnostics.CodeAnalysis.NotNullWhen(true)] out ICommonSession? session);

@@ -28,6 +28,16 @@ public sealed class EntityPrototype : IPrototype, IInheritingPrototype
 
     public override string ToString() => $"EntityPrototype({ID})";
 
+    /// <summary>The component as the prototype's YAML gives it, read anew on each call.</summary>
+    public bool TryGetComponent<T>([System.Diagnostics.CodeAnalysis.NotNullWhen(true)] out T? component, GameObjects.IComponentFactory factory) where T : GameObjects.IComponent
+    {
+        component = default;
+        if (!Components.TryGetValue(factory.GetComponentName(typeof(T)), out var entry))
+            return false;
+        component = (T) IoC.IoCManager.Resolve<Serialization.Manager.ISerializationManager>().Read(typeof(T), entry.Mapping)!;
+        return true;
+    }
+
     /// <param name="Mapping">The component's YAML mapping (with its <c>type</c> key), merged with the parents'.</param>
     public sealed record ComponentRegistryEntry(YamlMappingNode Mapping);
 }

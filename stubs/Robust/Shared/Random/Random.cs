@@ -19,7 +19,6 @@ public interface IRobustRandom
     bool Prob(float chance);
     T Pick<T>(IReadOnlyList<T> list);
     T Pick<T>(List<T> list);
-    T Pick<T>(ICollection<T> collection);
     T PickAndTake<T>(IList<T> list);
     void Shuffle<T>(IList<T> list);
     Angle NextAngle();
@@ -43,7 +42,6 @@ public sealed class RobustRandom : IRobustRandom
     public bool Prob(float chance) => _random.NextDouble() < chance;
     public T Pick<T>(IReadOnlyList<T> list) => list[_random.Next(list.Count)];
     public T Pick<T>(List<T> list) => list[_random.Next(list.Count)];
-    public T Pick<T>(ICollection<T> collection) => collection.ElementAt(_random.Next(collection.Count));
 
     public T PickAndTake<T>(IList<T> list)
     {
@@ -69,6 +67,11 @@ public sealed class RobustRandom : IRobustRandom
 
 public static class RandomExtensions
 {
+    public static T Pick<T>(this IRobustRandom random, ICollection<T> collection) => collection.ElementAt(random.Next(collection.Count));
+
+    public static double NextDouble(this IRobustRandom random, double minValue, double maxValue)
+        => minValue + (maxValue - minValue) * random.NextDouble();
+
     public static float NextFloat(this System.Random random, float minValue, float maxValue)
         => minValue + (maxValue - minValue) * random.NextSingle();
 

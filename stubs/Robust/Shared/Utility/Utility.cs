@@ -13,3 +13,14 @@ public static class FormattedMessage
     /// <summary>Escapes markup brackets so the text shows as typed.</summary>
     public static string EscapeText(string text) => text.Replace("\\", "\\\\").Replace("[", "\\[");
 }
+
+public static class EnumerableExtensions
+{
+    /// <summary>The first element, or null when there is none.</summary>
+    public static T? FirstOrNull<T>(this IEnumerable<T> source) where T : struct
+    {
+        foreach (var item in source)
+            return item;
+        return null;
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the base game's config vars: Content.Shared.CCVar.
+using Robust.Shared.Configuration;
+
+namespace Content.Shared.CCVar;
+
+[CVarDefs]
+public static class CCVars
+{
+    /// <summary>The game preset whose rules the round the server starts with runs.</summary>
+    public static readonly CVarDef<string> GameLobbyDefaultPreset =
+        CVarDef.Create("game.defaultpreset", "", CVar.SERVERONLY);
+}
