@@ -31,7 +31,7 @@ public sealed class SmiteOnMeleeHit : EntitySystem
         // Ordered to run after ItemSwitchSystem's MeleeHitEvent handler.
         SubscribeLocalEvent<SmiteOnMeleeHitComponent, MeleeHitEvent>(
             OnHit,
-            new[] { typeof(ItemSwitchSystem) });
+            after: new[] { typeof(ItemSwitchSystem) });
     }
 
     private void OnHit(Entity<SmiteOnMeleeHitComponent> ent, ref MeleeHitEvent args)

@@ -1,0 +1,208 @@
+using Content.Host;
+using Content.Omu.Server.StationEvents.SecretDoublePlus;
+using Content.Server.Administration.Logs;
+using Content.Server.Administration.Managers;
+using Content.Server.Antag.Components;
+using Content.Server.Chat.Managers;
+using Content.Server.GameTicking;
+using Content.Shared.Administration;
+using Content.Shared.GameTicking.Components;
+using Robust.Server.Player;
+using Robust.Shared.GameObjects;
+using Robust.Shared.Network;
+using Robust.Shared.Player;
+
+namespace Content.Tests;
+
+/// <summary>The SecretDoublePlus game director (006), started with the server by its preset.</summary>
+public sealed class SecretDoublePlusTests : IDisposable
+{
+    private readonly ServerHost _server = ServerHost.Boot(["--cvar", "game.defaultpreset=SecretDoublePlus",
+        "--cvar", "gamedirector.minimum_time_until_first_event=1"]);
+
+    public void Dispose() => _server.Shutdown();
+
+    private EntityManager Ents => _server.Entities;
+    private GameTicker Ticker => _server.Systems.GetEntitySystem<GameTicker>();
+    private PlayerManager Players => (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
+    private List<string> Announcements => ((ChatManager) _server.Dependencies.Resolve<IChatManager>()).AdminAnnouncements;
+    private List<AdminLog> Logs => ((AdminLogManager) _server.Dependencies.Resolve<IAdminLogManager>()).Logs;
+
+    private SecretDoublePlusComponent Director()
+    {
+        var query = Ents.EntityQueryEnumerator<SecretDoublePlusComponent>();
+        Assert.True(query.MoveNext(out var director));
+        return director;
+    }
+
+    /// <summary>The rules of the round by prototype, with whether each has started.</summary>
+    private List<(string Id, bool Active, EntityUid Uid)> Rules()
+    {
+        var rules = new List<(string, bool, EntityUid)>();
+        var query = Ents.EntityQueryEnumerator<GameRuleComponent>();
+        while (query.MoveNext(out var uid, out _))
+            rules.Add((Ents.GetComponent<MetaDataComponent>(uid).EntityPrototype!.ID, Ents.HasComponent<ActiveGameRuleComponent>(uid), uid));
+        return rules;
+    }
+
+    private void Ticks(int count)
+    {
+        for (var i = 0; i < count; i++)
+            _server.Tick();
+    }
+
+    private ICommonSession Join(string name)
+    {
+        var session = Players.Connect(new NetUserId(Guid.NewGuid()), name);
+        Players.JoinGame(session);
+        return session;
+    }
+
+    private string Run(string command, ICommonSession? player = null)
+    {
+        var before = _server.Console.Output.Count;
+        _server.Console.ExecuteCommand(player, command);
+        return string.Join("\n", _server.Console.Output.Skip(before).Select(o => o.Text));
+    }
+
+    [Fact]
+    public void RoundStartBudgetsByPlayersAndStartsAPrimaryAntagRuleScaledToIt()
+    {
+        for (var i = 0; i < 30; i++)
+            Join($"player{i}");
+        Ticker.RestartRound();
+        Ticker.StartRound();
+
+        var initial = Logs.Select(l => l.Message).Last(m => m.StartsWith("Initial chaos score: "));
+        Assert.EndsWith("(based on 30 total players)", initial);
+        var start = float.Parse(initial.Split(' ')[3]);
+        Assert.InRange(start, -60f, -30f);
+        Assert.Contains("SecretDoublePlus " + initial, Announcements);
+
+        // Every primary overshoots a budget of 30 to 60, so its antag counts are scaled down.
+        var primary = Rules().First(r => r.Id is "Traitor" or "Nukeops");
+        Assert.True(primary.Active);
+        var max = Ents.GetComponent<AntagSelectionComponent>(primary.Uid).Definitions[0].Max;
+        Assert.True(max < (primary.Id == "Traitor" ? 8 : 5));
+        Assert.True(Director().ChaosScore > start);
+    }
+
+    [Fact]
+    public void DirectorTickedThroughAnIntervalPicksAndStartsAnEventAndSetsItsMetrics()
+    {
+        var director = Director();
+        director.ChaosScore = -50f;
+        director.EventIntervalMin = director.EventIntervalMax = TimeSpan.FromSeconds(2);
+        director.MidRoundSkipChance = 1f;
+        director.IgnoreTimings = true;
+        var selected = SecretDoublePlusMetrics.EventSelected.WithLabels("LightsOutMinor").Value;
+        var skipped = SecretDoublePlusMetrics.SkippedEvents.Value;
+
+        // The first tick schedules the first event a second later; that one is skipped.
+        Ticks(40);
+        Assert.Equal(skipped + 1, SecretDoublePlusMetrics.SkippedEvents.Value);
+        Assert.DoesNotContain(Rules(), r => r.Id.StartsWith("LightsOut"));
+
+        // Two seconds on, the next one is picked; the major one needs 10 players.
+        director.MidRoundSkipChance = 0f;
+        Ticks(62);
+
+        var events = Rules().Where(r => r.Id.StartsWith("LightsOut")).ToList();
+        Assert.Equal(("LightsOutMinor", true), events.Select(r => (r.Id, r.Active)).Single());
+        Assert.Equal(-35f, director.ChaosScore);
+        Assert.Equal(selected + 1, SecretDoublePlusMetrics.EventSelected.WithLabels("LightsOutMinor").Value);
+        Assert.Equal(-35, SecretDoublePlusMetrics.ChaosScore.Value);
+
+        Ticker.RestartRound();
+        Assert.Equal(0, SecretDoublePlusMetrics.ChaosScore.Value);
+    }
+
+    [Fact]
+    public void RoundstartSelectionDropsIncompatibleRulesAndEndsAtALoneRunRule()
+    {
+        _server.Prototypes.LoadString("""
+            - type: entity
+              id: CheapPrimary
+              components:
+              - type: GameRule
+                chaosScore: 5
+            - type: entity
+              id: CheapLoneRun
+              components:
+              - type: GameRule
+                chaosScore: 5
+              - type: Tag
+                tags: [LoneRunRule]
+            - type: incompatibleGameModes
+              id: CheapPrimary
+              modes: [Thief]
+            - type: weightedRandom
+              id: CheapPrimaries
+              weights: {CheapPrimary: 1}
+            - type: weightedRandom
+              id: CheapLoneRuns
+              weights: {CheapLoneRun: 1}
+            - type: weightedRandom
+              id: Secondaries
+              weights: {Thief: 100, Traitor: 1}
+            - type: entity
+              id: CheapDirector
+              components:
+              - type: GameRule
+              - type: SecretDoublePlus
+                primaryAntagsWeightTable: CheapPrimaries
+                roundStartAntagsWeightTable: Secondaries
+            - type: entity
+              id: CheapLoneDirector
+              components:
+              - type: GameRule
+              - type: SecretDoublePlus
+                primaryAntagsWeightTable: CheapLoneRuns
+                roundStartAntagsWeightTable: Secondaries
+            """);
+        Ticker.RestartRound();
+        for (var i = 0; i < 30; i++)
+            Join($"player{i}");
+        Ticker.Preset = null;
+        Ticker.StartRound();
+
+        Ticker.AddGameRule("CheapDirector");
+        Assert.Equal(["CheapDirector", "CheapPrimary", "Traitor"], Rules().Select(r => r.Id).Order());
+
+        Ticker.RestartRound();
+        Ticker.StartRound();
+        Ticker.AddGameRule("CheapLoneDirector");
+        Assert.Equal(["CheapLoneDirector", "CheapLoneRun"], Rules().Select(r => r.Id).Order());
+        Assert.True(Director().ChaosScore < 0);
+    }
+
+    [Fact]
+    public void ChaosCommandsQueueOnTheDirectorAndPrintTheScore()
+    {
+        Assert.Equal("", Run("addchaos 5"));
+        Assert.Equal(0f, Director().ChaosScore, 0f);
+        Ticks(1);
+        Assert.Equal("Current secret double plus chaos score: 5", Run("getchaos"));
+        Assert.Contains(Logs, l => l.Message == "Server added 5 chaos score");
+        Assert.Contains("SecretDoublePlus Server added 5 chaos score", Announcements);
+
+        // Queued in order: a set drops the add before it.
+        Run("addchaos 3");
+        Run("setchaos -20");
+        Ticks(1);
+        Assert.Equal(-20f, Director().ChaosScore);
+
+        Assert.Equal("Incorrect number of arguments, pass one value", Run("addchaos"));
+        Assert.Equal("Incorrect number of arguments, pass one value", Run("setchaos 1 2"));
+        Assert.Equal("Unparseable chaos value", Run("setchaos lots"));
+
+        var player = Join("alice");
+        Assert.Equal("You do not have permission to execute 'addchaos'.", Run("addchaos 1", player));
+        _server.Dependencies.Resolve<IAdminManager>().SetAdminFlags(player, AdminFlags.Fun);
+        Run("addchaos 1", player);
+        Assert.Contains(Logs, l => l.Message == "alice added 1 chaos score");
+
+        Ticker.RestartRound();
+        Assert.Equal("SecretDoublePlus component not found", Run("getchaos"));
+    }
+}
