@@ -8,6 +8,7 @@ using Content.Server.Database;
 using Content.Server.Maps;
 using Content.Shared.Administration.Logs;
 using Content.Velrivo.Server.Achievements;
+using Content.Velrivo.Server.Redial;
 using Robust.Server.Player;
 using Robust.Shared.Configuration;
 using Robust.Shared.Console;
@@ -156,6 +157,7 @@ public sealed class ServerHost
         IoCManager.Register<UserDbDataManager>();
         IoCManager.Register<IGameMapManager, GameMapManager>();
         IoCManager.Register<AchievementManager>();
+        IoCManager.Register<RedialManager>();
         IoCManager.Register<IChatManager, ChatManager>();
         IoCManager.Register<IAdminLogManager, AdminLogManager>();
         IoCManager.Register<ISharedAdminLogManager, AdminLogManager>();
