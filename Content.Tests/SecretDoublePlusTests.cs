@@ -7,6 +7,10 @@ using Content.Server.Chat.Managers;
 using Content.Server.GameTicking;
 using Content.Shared.Administration;
 using Content.Shared.GameTicking.Components;
+using Content.Shared.Ghost;
+using Content.Shared.Humanoid;
+using Content.Shared.Mind;
+using Content.Shared.Roles.Components;
 using Robust.Server.Player;
 using Robust.Shared.GameObjects;
 using Robust.Shared.Network;
@@ -174,6 +178,50 @@ public sealed class SecretDoublePlusTests : IDisposable
         Ticker.AddGameRule("CheapLoneDirector");
         Assert.Equal(["CheapLoneDirector", "CheapLoneRun"], Rules().Select(r => r.Id).Order());
         Assert.True(Director().ChaosScore < 0);
+    }
+
+    [Fact]
+    public void ChaosFactorsCountLivingAndDeadPlayersLivingAntagsAndPendingRules()
+    {
+        _server.Prototypes.LoadString("""
+            - type: entity
+              id: PendingTraitor
+              components:
+              - type: GameRule
+                chaosScore: 1200
+              - type: DelayedStartRule
+                delay: 1h
+              - type: AntagSelection
+            """);
+        Ticker.AddGameRule("PendingTraitor");
+        EntityUid Attach(string name)
+        {
+            var mob = Ents.Spawn();
+            Players.SetAttachedEntity(Join(name), mob);
+            return mob;
+        }
+
+        Ents.AddComponent<HumanoidAppearanceComponent>(Attach("alice"));
+        var antag = Attach("bob");
+        Ents.AddComponent<HumanoidAppearanceComponent>(antag);
+        Ents.AddComponent<GhostComponent>(Attach("carol")).CanReturnToBody = true;
+        var mind = Ents.Spawn();
+        Ents.AddComponent<MindComponent>(mind).OwnedEntity = antag;
+        var role = Ents.AddComponent<JobRoleComponent>(mind);
+        (role.Antag, role.AntagPrototype) = (true, "Traitor");
+
+        double Chaos(string factor, string sign) => SecretDoublePlusMetrics.ChaosFactor.WithLabels(factor, sign).Value;
+        var before = new[] { Chaos("LivingPlayersFactor", "negative"), Chaos("DeadPlayersFactor", "positive"),
+            Chaos("AntagAmbientFactor", "positive"), Chaos("PendingRuleFactor", "positive") };
+        Director().SpeedRamping = 0f;
+        Ticks(331);
+
+        // Per second over 11 s: two living players at -0.005 and a ghost at 0.01; every 5 s, a traitor at 0.02 and
+        // 1200 pending over 1200 s.
+        Assert.Equal(0.11, Chaos("LivingPlayersFactor", "negative") - before[0], 0.005);
+        Assert.Equal(0.11, Chaos("DeadPlayersFactor", "positive") - before[1], 0.005);
+        Assert.Equal(0.2, Chaos("AntagAmbientFactor", "positive") - before[2], 0.01);
+        Assert.Equal(10, Chaos("PendingRuleFactor", "positive") - before[3], 0.5);
     }
 
     [Fact]
