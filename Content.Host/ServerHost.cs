@@ -6,6 +6,7 @@ using Content.Server.Chat.Managers;
 using Content.Server.GameTicking;
 using Content.Server.Database;
 using Content.Server.Maps;
+using Content.Server.Players.PlayTimeTracking;
 using Content.Shared.Administration.Logs;
 using Content.Velrivo.Server.Achievements;
 using Content.Velrivo.Server.Redial;
@@ -45,6 +46,7 @@ public sealed class ServerHost
 
     private readonly ConcurrentQueue<string> _input = new();
     private ISawmill _log = default!;
+    private PlayTimeTrackingManager _playTime = default!;
 
     /// <summary>The assemblies that hold game code: the engine's own and the content's.</summary>
     public static readonly Assembly[] Assemblies =
@@ -119,6 +121,7 @@ public sealed class ServerHost
         var ticker = Entities.System<GameTicker>();
         ticker.StartRound();
         Timing = (GameTiming) Dependencies.Resolve<IGameTiming>();
+        _playTime = Dependencies.Resolve<PlayTimeTrackingManager>();
         Running = true;
 
         _log.Info($"Loaded {Mods.EntryPoints.Count} entry points: {string.Join(", ", Mods.EntryPoints.Select(e => e.GetType().FullName))}");
@@ -143,6 +146,7 @@ public sealed class ServerHost
         IoCManager.Register<IPrototypeManager, PrototypeManager>();
         IoCManager.Register<IEntityManager, EntityManager>();
         IoCManager.Register<IEntitySystemManager, EntitySystemManager>();
+        IoCManager.Register<ITileDefinitionManager, TileDefinitionManager>();
         IoCManager.Register<IConsoleHost, ConsoleHost>();
         IoCManager.Register<IPlayerManager, PlayerManager>();
         IoCManager.Register<ISharedPlayerManager, PlayerManager>();
@@ -157,6 +161,7 @@ public sealed class ServerHost
         IoCManager.Register<UserDbDataManager>();
         IoCManager.Register<IGameMapManager, GameMapManager>();
         IoCManager.Register<AchievementManager>();
+        IoCManager.Register<PlayTimeTrackingManager>();
         IoCManager.Register<RedialManager>();
         IoCManager.Register<IChatManager, ChatManager>();
         IoCManager.Register<IAdminLogManager, AdminLogManager>();
@@ -179,10 +184,11 @@ public sealed class ServerHost
         throw new DirectoryNotFoundException($"Resources/{sub} not found above {AppContext.BaseDirectory}");
     }
 
-    /// <summary>One tick: time advances, systems update, queued deletions happen, typed commands run.</summary>
+    /// <summary>One tick: time advances, play time grows, systems update, queued deletions happen, typed commands run.</summary>
     public void Tick()
     {
         Timing.AdvanceTick();
+        _playTime.Update(Timing.TickPeriod);
         Mods.BroadcastUpdate(ModUpdateLevel.PreEngine, Timing.FrameTime);
         Systems.TickUpdate(Timing.FrameTime);
         Mods.BroadcastUpdate(ModUpdateLevel.PostEngine, Timing.FrameTime);

@@ -62,14 +62,17 @@ public sealed class OmuServerTests : IDisposable
         return (station, Grid(station));
     }
 
-    /// <summary>A grid, a member of the station when one is given.</summary>
+    /// <summary>A grid, a member of the station when one is given (the station lists it, and it names the station).</summary>
     private EntityUid Grid(EntityUid? station)
     {
         var grid = Spawn();
         Ents.AddComponent<MapGridComponent>(grid);
         Ents.AddComponent<BecomesStationComponent>(grid);
-        if (station != null)
-            Ents.AddComponent<StationMemberComponent>(grid).Station = station.Value;
+        if (station is { } member)
+        {
+            Ents.AddComponent<StationMemberComponent>(grid).Station = member;
+            Ents.GetComponent<StationDataComponent>(member).Grids.Add(grid);
+        }
         return grid;
     }
 

@@ -83,11 +83,12 @@ public sealed class SecretDoublePlusTests : IDisposable
         Assert.InRange(start, -60f, -30f);
         Assert.Contains("SecretDoublePlus " + initial, Announcements);
 
-        // Every primary overshoots a budget of 30 to 60, so its antag counts are scaled down.
+        // Every primary overshoots a budget of 30 to 60 (3 traitors at 20, 3 operatives at 40), so its antag
+        // counts are scaled by the share of it that the budget covers.
         var primary = Rules().First(r => r.Id is "Traitor" or "Nukeops");
         Assert.True(primary.Active);
-        var max = Ents.GetComponent<AntagSelectionComponent>(primary.Uid).Definitions[0].Max;
-        Assert.True(max < (primary.Id == "Traitor" ? 8 : 5));
+        var (max, chaos) = primary.Id == "Traitor" ? (8, 60f) : (5, 120f);
+        Assert.Equal((int) MathF.Round(max * -start / chaos), Ents.GetComponent<AntagSelectionComponent>(primary.Uid).Definitions[0].Max);
         Assert.True(Director().ChaosScore > start);
     }
 

@@ -38,7 +38,7 @@ namespace Content.Shared.GameTicking.Components
         public int MinPlayers;
     }
 
-    /// <summary>On a rule that has started and not ended.</summary>
+    /// <summary>On a game rule while it runs.</summary>
     [RegisterComponent]
     public sealed partial class ActiveGameRuleComponent : Component;
 

@@ -4,11 +4,22 @@ using Robust.Shared.Prototypes;
 
 namespace Content.Shared.Item
 {
+    /// <summary>Something that can be picked up.</summary>
+    [RegisterComponent]
+    public sealed partial class ItemComponent : Component;
+
     [Prototype]
     public sealed partial class ItemSizePrototype : IPrototype
     {
         [IdDataField]
         public string ID { get; private set; } = default!;
+    }
+
+    /// <summary>Raised on a user that tries to pick an item up.</summary>
+    public sealed class PickupAttemptEvent(EntityUid user, EntityUid item) : CancellableEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Item { get; } = item;
     }
 }
 

@@ -1,4 +1,4 @@
-// Stand-in for the base game's silicons: Content.Shared.Silicons.StationAi (the AI held in a core, and the core's eye) and .Borgs.Components.
+// Stand-in for the base game's silicons: Content.Shared.Silicons.StationAi (the AI held in a core, and the core's eye) and .Borgs.Components (borgs, MMIs).
 namespace Content.Shared.Silicons.StationAi
 {
     /// <summary>On the AI's own entity, held inside its core.</summary>
@@ -18,4 +18,8 @@ namespace Content.Shared.Silicons.Borgs.Components
 {
     [RegisterComponent]
     public sealed partial class BorgChassisComponent : Component;
+
+    /// <summary>A man-machine interface: a brain put in it drives a borg.</summary>
+    [RegisterComponent]
+    public sealed partial class MMIComponent : Component;
 }

@@ -20,4 +20,5 @@ public sealed partial class TagComponent : Component
 public sealed class TagSystem : EntitySystem
 {
     public bool HasTag(TagComponent component, ProtoId<TagPrototype> tag) => component.Tags.Contains(tag);
+    public bool HasTag(EntityUid uid, ProtoId<TagPrototype> tag) => TryComp<TagComponent>(uid, out var tags) && tags.Tags.Contains(tag);
 }

@@ -82,3 +82,18 @@ public static class MathHelper
     /// <summary>The value a fraction of the way from a to b.</summary>
     public static float Lerp(float a, float b, float blend) => a + (b - a) * blend;
 }
+
+/// <summary>An axis-aligned box.</summary>
+[Serializable]
+public readonly record struct Box2(Vector2 BottomLeft, Vector2 TopRight)
+{
+    public Vector2 Center => (BottomLeft + TopRight) / 2f;
+
+    public static Box2 CenteredAround(Vector2 center, Vector2 size) => new(center - size / 2f, center + size / 2f);
+}
+
+public static class Vector2Helpers
+{
+    /// <summary>The vector scaled to length 1; the zero vector stays zero.</summary>
+    public static Vector2 Normalized(this Vector2 vec) => vec == Vector2.Zero ? vec : Vector2.Normalize(vec);
+}
