@@ -6,6 +6,7 @@ using Content.Server.Chat.Managers;
 using Content.Server.GameTicking;
 using Content.Server.Database;
 using Content.Server.Maps;
+using Content.Shared.Maps;
 using Content.Server.Players.PlayTimeTracking;
 using Content.Shared.Administration.Logs;
 using Content.Velrivo.Server.Achievements;
@@ -94,6 +95,9 @@ public sealed class ServerHost
         Prototypes = Dependencies.Resolve<IPrototypeManager>();
         ((PrototypeManager) Prototypes).Initialize(Assemblies);
         ((PrototypeManager) Prototypes).LoadDirectory(FindResources("Prototypes"));
+        var tiles = Dependencies.Resolve<ITileDefinitionManager>();
+        foreach (var tile in Prototypes.EnumeratePrototypes<ContentTileDefinition>())
+            tiles.Register(tile);
 
         Mods.BroadcastRunLevel(ModRunLevel.Init);
 
@@ -151,6 +155,7 @@ public sealed class ServerHost
         IoCManager.Register<IPlayerManager, PlayerManager>();
         IoCManager.Register<ISharedPlayerManager, PlayerManager>();
         IoCManager.Register<INetworkOutbox, PlayerManager>();
+        IoCManager.Register<IHttpClientHolder, HttpClientHolder>();
     }
 
     /// <summary>The base game's and the forks' server managers.</summary>
@@ -161,10 +166,10 @@ public sealed class ServerHost
         IoCManager.Register<UserDbDataManager>();
         IoCManager.Register<IGameMapManager, GameMapManager>();
         IoCManager.Register<AchievementManager>();
+        IoCManager.Register<IAdminLogManager, AdminLogManager>();
         IoCManager.Register<PlayTimeTrackingManager>();
         IoCManager.Register<RedialManager>();
         IoCManager.Register<IChatManager, ChatManager>();
-        IoCManager.Register<IAdminLogManager, AdminLogManager>();
         IoCManager.Register<ISharedAdminLogManager, AdminLogManager>();
     }
 

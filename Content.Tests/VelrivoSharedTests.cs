@@ -33,6 +33,7 @@ using Content.Velrivo.Shared.EntityEffects;
 using Content.Velrivo.Shared.Light;
 using Content.Velrivo.Shared.LimbGnawing;
 using Content.Velrivo.Shared.Nullspace;
+using Content.Velrivo.Server.Paint;
 using Content.Velrivo.Shared.Paint;
 using Content.Velrivo.Shared.Redial;
 using Content.Velrivo.Shared.Wraith.Components;

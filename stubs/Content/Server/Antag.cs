@@ -11,6 +11,9 @@ namespace Content.Server.Antag.Components
         [DataField]
         public List<AntagSelectionDefinition> Definitions = new();
 
+        /// <summary>The minds it made antagonists, with their names.</summary>
+        public List<(EntityUid, string)> AssignedMinds = new();
+
         /// <summary>Sessions chosen for each definition before the rule starts.</summary>
         [ViewVariables]
         public Dictionary<AntagSelectionDefinition, HashSet<ICommonSession>> PreSelectedSessions = new();

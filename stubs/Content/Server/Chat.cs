@@ -1,4 +1,5 @@
-// Stand-in for the base game's chat: Content.Server.Chat (admin chat and station announcements; suicide named for event order only). Nothing is sent; each message is recorded and logged.
+// Stand-in for the base game's server chat: Content.Server.Chat (admin chat, station announcements; suicide named for event order only). Nothing is sent; each message is recorded and logged.
+using Content.Shared.Chat;
 using Robust.Shared.Audio;
 
 namespace Content.Server.Chat.Managers
@@ -34,7 +35,7 @@ namespace Content.Server.Chat.Systems
 {
     public sealed record StationAnnouncement(EntityUid Station, string Message, string? Sender, Color? Color);
 
-    public sealed class ChatSystem : EntitySystem
+    public sealed class ChatSystem : SharedChatSystem
     {
         public readonly List<StationAnnouncement> Announcements = new();
 

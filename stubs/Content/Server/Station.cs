@@ -1,6 +1,4 @@
-// Stand-in for the base game's server stations: Content.Server.Station (stations are in Content.Shared.Station).
-using Content.Shared.Station;
-
+// Stand-in for the base game's server stations: Content.Server.Station (stations themselves are in Content.Shared.Station).
 namespace Content.Server.Station.Components
 {
     /// <summary>On a grid that is part of a station proper.</summary>
@@ -10,5 +8,20 @@ namespace Content.Server.Station.Components
 
 namespace Content.Server.Station.Systems
 {
-    public sealed class StationSystem : SharedStationSystem;
+    using Content.Shared.Maps;
+    using Content.Shared.Physics;
+    using Robust.Shared.Map.Components;
+
+    /// <summary>The server's stations: their open tiles.</summary>
+    public sealed class StationSystem : Content.Shared.Station.SharedStationSystem
+    {
+        [Dependency] private readonly TurfSystem _turf = default!;
+
+        public IEnumerable<Vector2i> OpenTiles(EntityUid grid)
+        {
+            var comp = Comp<MapGridComponent>(grid);
+            return comp.Tiles.Where(t => !t.Value.IsEmpty && !_turf.IsTileBlocked(grid, t.Key, CollisionGroup.Impassable, comp))
+                .Select(t => t.Key).ToList();
+        }
+    }
 }

@@ -1,11 +1,13 @@
 // Stand-in for the base game's station events: Content.Server.StationEvents (the event manager, the station event rule base and its component).
 using System.Diagnostics.CodeAnalysis;
 using Content.Server.GameTicking;
-using Content.Server.GameTicking.Rules;
+using Content.Server.Station.Systems;
 using Content.Server.StationEvents.Components;
 using Content.Shared.EntityTable.EntitySelectors;
 using Content.Shared.GameTicking.Components;
+using Content.Shared.Station.Components;
 using Robust.Server.Player;
+using Robust.Shared.Map;
 using Robust.Shared.Prototypes;
 
 namespace Content.Server.StationEvents.Components
@@ -102,6 +104,36 @@ namespace Content.Server.StationEvents
 
 namespace Content.Server.StationEvents.Events
 {
-    /// <summary>A game rule that happens to a station.</summary>
-    public abstract class StationEventSystem<T> : GameRuleSystem<T> where T : IComponent;
+    using Content.Server.GameTicking.Rules;
+
+    /// <summary>A game rule that happens to a station: finds the station and places on it.</summary>
+    public abstract class StationEventSystem<T> : GameRuleSystem<T> where T : IComponent
+    {
+        [Dependency] private readonly StationSystem _station = default!;
+
+        protected bool TryGetRandomStation([NotNullWhen(true)] out EntityUid? station, Func<EntityUid, bool>? filter = null)
+        {
+            var stations = _station.GetStations().Where(s => filter?.Invoke(s) ?? true).ToList();
+            station = stations.Count > 0 ? RobustRandom.Pick(stations) : null;
+            return station != null;
+        }
+
+        /// <summary>A random floor tile on one of the station's grids that nothing impassable stands on.</summary>
+        protected bool TryFindRandomTileOnStation(Entity<StationDataComponent> station, out Vector2i tile, out EntityUid targetGrid, out EntityCoordinates targetCoords)
+        {
+            tile = default;
+            targetGrid = EntityUid.Invalid;
+            targetCoords = EntityCoordinates.Invalid;
+            var candidates = station.Comp.Grids
+                .Where(g => TryComp(g, out Robust.Shared.Map.Components.MapGridComponent? _))
+                .SelectMany(g => _station.OpenTiles(g).Select(t => (Grid: g, Tile: t)))
+                .ToList();
+            if (candidates.Count == 0)
+                return false;
+
+            (targetGrid, tile) = RobustRandom.Pick(candidates);
+            targetCoords = new EntityCoordinates(targetGrid, tile.X + 0.5f, tile.Y + 0.5f);
+            return true;
+        }
+    }
 }

@@ -33,6 +33,12 @@ namespace Robust.Shared.Physics.Components
         public bool Predict;
         public BodyStatus BodyStatus;
 
+        /// <summary>The collision layers the body is on (the content's collision group flags).</summary>
+        [DataField]
+        public int CollisionLayer;
+
+        [DataField]
+        public bool CanCollide = true;
         [DataField]
         public BodyType BodyType = BodyType.Dynamic;
 
