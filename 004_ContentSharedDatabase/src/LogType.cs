@@ -4,6 +4,9 @@ namespace Content.Shared.Database;
 public enum LogType
 {
     Painting,
+    Chaos,
+    ForceFeed,
+    SecretDoublePlus,
 }
 
 /// <summary>How much an admin log entry matters.</summary>

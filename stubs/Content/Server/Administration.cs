@@ -58,8 +58,6 @@ namespace Content.Server.Administration.Logs
 
     public interface IAdminLogManager : ISharedAdminLogManager
     {
-        void Add(LogType type, LogImpact impact, ref LogStringHandler handler);
-
         /// <summary>The matching entries, newest first, each as its JSON document (the message and its values).</summary>
         IAsyncEnumerable<JsonDocument> AllJson(LogFilter? filter = null, List<JsonDocument>? list = null);
     }
@@ -77,6 +75,8 @@ namespace Content.Server.Administration.Logs
         public bool Enabled { get; set; } = true;
 
         private int CurrentRound => _systems.TryGetEntitySystem<GameTicker>(out var ticker) ? ticker.RoundId : 0;
+
+        public void Add(LogType type, ref LogStringHandler handler) => Add(type, LogImpact.Medium, ref handler);
 
         public void Add(LogType type, LogImpact impact, ref LogStringHandler handler)
         {

@@ -19,6 +19,11 @@ namespace Content.Shared.Administration.Logs
     public interface ISharedAdminLogManager
     {
         bool Enabled { get; }
+
+        void Add(Database.LogType type, Database.LogImpact impact, [InterpolatedStringHandlerArgument("")] ref LogStringHandler handler);
+
+        /// <summary>At medium impact.</summary>
+        void Add(Database.LogType type, [InterpolatedStringHandlerArgument("")] ref LogStringHandler handler);
     }
 
     /// <summary>Builds an admin log message, keeping each formatted value under its name.</summary>
@@ -43,6 +48,10 @@ namespace Content.Shared.Administration.Logs
                 Values[argument] = value;
             _builder.Append(value?.ToString() ?? "null");
         }
+
+        /// <summary>A format names the value's key, as in <c>{player:Player}</c>.</summary>
+        public void AppendFormatted<T>(T value, string? format, [CallerArgumentExpression(nameof(value))] string? argument = null)
+            => AppendFormatted(value, format ?? argument);
 
         public string ToStringAndClear()
         {

@@ -40,19 +40,53 @@ namespace Content.Shared.GameTicking
 
 namespace Content.Shared.GameTicking.Components
 {
-    /// <summary>A game rule's entity.</summary>
+    /// <summary>A game rule's entity: when it started, what it costs the game director and how many players it needs.</summary>
     [RegisterComponent]
     public sealed partial class GameRuleComponent : Component
     {
         public TimeSpan ActivatedAt;
+
+        [DataField]
+        public float? ChaosScore;
+
+        [DataField]
+        public int MinPlayers;
     }
 
     /// <summary>On a game rule's entity while the rule runs.</summary>
     [RegisterComponent]
     public sealed partial class ActiveGameRuleComponent : Component;
 
-    /// <summary>Raised on a game rule's entity when it starts.</summary>
+    [RegisterComponent]
+    public sealed partial class EndedGameRuleComponent : Component;
+
+    /// <summary>A rule added in a round starts only this long after it was added.</summary>
+    [RegisterComponent]
+    public sealed partial class DelayedStartRuleComponent : Component
+    {
+        [DataField]
+        public TimeSpan Delay;
+
+        [ViewVariables]
+        public TimeSpan RuleStartTime;
+    }
+
+    /// <summary>Raised on a game rule's entity, and broadcast, when it is added.</summary>
+    public sealed class GameRuleAddedEvent(EntityUid ruleEntity, string ruleId) : EntityEventArgs
+    {
+        public EntityUid RuleEntity { get; } = ruleEntity;
+        public string RuleId { get; } = ruleId;
+    }
+
+    /// <summary>Raised on a game rule's entity, and broadcast, when it starts.</summary>
     public sealed class GameRuleStartedEvent(EntityUid ruleEntity, string ruleId) : EntityEventArgs
+    {
+        public EntityUid RuleEntity { get; } = ruleEntity;
+        public string RuleId { get; } = ruleId;
+    }
+
+    /// <summary>Raised on a game rule's entity, and broadcast, when it ends.</summary>
+    public sealed class GameRuleEndedEvent(EntityUid ruleEntity, string ruleId) : EntityEventArgs
     {
         public EntityUid RuleEntity { get; } = ruleEntity;
         public string RuleId { get; } = ruleId;
