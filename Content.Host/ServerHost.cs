@@ -151,6 +151,7 @@ public sealed class ServerHost
         IoCManager.Register<IEntityManager, EntityManager>();
         IoCManager.Register<IEntitySystemManager, EntitySystemManager>();
         IoCManager.Register<ITileDefinitionManager, TileDefinitionManager>();
+        IoCManager.Register<IMapManager, MapManager>();
         IoCManager.Register<IConsoleHost, ConsoleHost>();
         IoCManager.Register<IPlayerManager, PlayerManager>();
         IoCManager.Register<ISharedPlayerManager, PlayerManager>();

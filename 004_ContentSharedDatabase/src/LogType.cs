@@ -7,6 +7,9 @@ public enum LogType
     Chaos,
     ForceFeed,
     SecretDoublePlus,
+    Action,
+    Chat,
+    EntitySpawn,
 }
 
 /// <summary>How much an admin log entry matters.</summary>

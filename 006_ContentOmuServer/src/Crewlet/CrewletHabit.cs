@@ -10,13 +10,13 @@ namespace Content.Omu.Server.Crewlet;
 [DataRecord]
 public partial record struct CrewletHabitKey(
     CrewletToolAction Action,
-    EntProtoId? Tool,
-    EntProtoId? Target,
-    string? VerbType,
-    string? Verb,
-    string? Group,
-    string? ToolGroup,
-    EntProtoId? Ability
+    EntProtoId? Tool = null,
+    EntProtoId? Target = null,
+    string? VerbType = null,
+    string? Verb = null,
+    string? Group = null,
+    string? ToolGroup = null,
+    EntProtoId? Ability = null
     );
 
 /// <summary>

@@ -1,6 +1,12 @@
 // Stand-in for the base game's server chat: Content.Server.Chat (admin chat, station announcements; suicide named for event order only). Nothing is sent; each message is recorded and logged.
 using Content.Shared.Chat;
 using Robust.Shared.Audio;
+using Content.Shared.Chat.Prototypes;
+using Robust.Shared.Prototypes;
+using Content.Server.Chat.Systems;
+using Content.Shared.Damage.Systems;
+using Robust.Shared.Random;
+using Robust.Shared.Timing;
 
 namespace Content.Server.Chat.Managers
 {
@@ -8,6 +14,8 @@ namespace Content.Server.Chat.Managers
     {
         void SendAdminAnnouncement(string message);
         void SendAdminAlert(string message);
+        void ChatMessageToOne(ChatChannel channel, string message, string wrappedMessage, EntityUid source, bool hideChat,
+            Robust.Shared.Network.INetChannel client, Color? colorOverride = null, bool recordReplay = false, string? audioPath = null, float audioVolume = 0, Robust.Shared.Network.NetUserId? author = null);
     }
 
     public sealed class ChatManager : IChatManager
@@ -16,6 +24,16 @@ namespace Content.Server.Chat.Managers
 
         public readonly List<string> AdminAnnouncements = new();
         public readonly List<string> AdminAlerts = new();
+
+        /// <summary>Private lines sent to one player, with the channel they went to.</summary>
+        public readonly List<(Robust.Shared.Network.INetChannel Client, ChatChannel Channel, string Message, Color? Color)> Private = new();
+
+        public void ChatMessageToOne(ChatChannel channel, string message, string wrappedMessage, EntityUid source, bool hideChat,
+            Robust.Shared.Network.INetChannel client, Color? colorOverride = null, bool recordReplay = false, string? audioPath = null, float audioVolume = 0, Robust.Shared.Network.NetUserId? author = null)
+        {
+            Private.Add((client, channel, message, colorOverride));
+            _log.GetSawmill("chat").Info($"to one ({channel}): {wrappedMessage}");
+        }
 
         public void SendAdminAnnouncement(string message)
         {
@@ -37,7 +55,58 @@ namespace Content.Server.Chat.Systems
 
     public sealed class ChatSystem : SharedChatSystem
     {
+        [Dependency] private readonly IPrototypeManager _proto = default!;
+        [Dependency] private readonly EntityLookupSystem _lookup = default!;
+        [Dependency] private readonly SharedTransformSystem _transform = default!;
+
+        /// <summary>How far a spoken line is heard.</summary>
+        public const float VoiceRange = 10f;
+
         public readonly List<StationAnnouncement> Announcements = new();
+
+        /// <summary>What was said or emoted in game, after accents: speaker, kind, text.</summary>
+        public readonly List<(EntityUid Source, InGameICChatType Type, string Message)> Said = new();
+
+        /// <summary>Says or emotes a line; a spoken line takes the speaker's accent and is heard by everyone in voice range.</summary>
+        public void TrySendInGameICMessage(EntityUid source, string message, InGameICChatType desiredType, bool hideChat,
+            bool hideLog = false, Robust.Shared.Console.IConsoleShell? shell = null, Robust.Shared.Player.ICommonSession? player = null,
+            string? nameOverride = null, bool checkRadioPrefix = true, bool ignoreActionBlocker = false)
+        {
+            if (desiredType == InGameICChatType.Speak)
+            {
+                var accent = new Content.Shared.Speech.AccentGetEvent(source, message);
+                RaiseLocalEvent(source, accent);
+                message = accent.Message;
+            }
+            Said.Add((source, desiredType, message));
+            Log.Info($"{ToPrettyString(source)} {desiredType}: {message}");
+            if (desiredType != InGameICChatType.Speak)
+                return;
+            foreach (var listener in _lookup.GetEntitiesInRange(_transform.GetMapCoordinates(source), VoiceRange))
+            {
+                if (listener != source)
+                    RaiseLocalEvent(listener, new Content.Shared.Speech.ListenEvent(message, source));
+            }
+        }
+
+        /// <summary>Emotes with a chat line: a cancellable <see cref="BeforeEmoteEvent"/>, then <see cref="EmoteEvent"/>.</summary>
+        public bool TryEmoteWithChat(EntityUid source, ProtoId<EmotePrototype> emote, ChatTransmitRange range = ChatTransmitRange.Normal,
+            bool hideLog = false, string? nameOverride = null, bool ignoreActionBlocker = false, bool forceEmote = false)
+        {
+            if (!_proto.TryIndex(emote, out var proto))
+                return false;
+            var before = new BeforeEmoteEvent(source, proto);
+            RaiseLocalEvent(source, before);
+            if (before.Cancelled)
+                return false;
+            Said.Add((source, InGameICChatType.Emote, proto.ID));
+            var ev = new EmoteEvent(proto);
+            RaiseLocalEvent(source, ref ev);
+            return true;
+        }
+
+        public bool TryEmoteWithoutChat(EntityUid uid, ProtoId<EmotePrototype> emote, bool ignoreActionBlocker = false)
+            => TryEmoteWithChat(uid, emote, ChatTransmitRange.HideChat, true, null, ignoreActionBlocker);
 
         public void DispatchStationAnnouncement(EntityUid source, string message, string? sender = null,
             bool playDefaultSound = true, SoundSpecifier? announcementSound = null, Color? colorOverride = null)
@@ -51,4 +120,44 @@ namespace Content.Server.Chat.Systems
 namespace Content.Server.Chat
 {
     public sealed class SuicideSystem : EntitySystem;
+
+
+    /// <summary>Emotes, such as a scream, when hurt.</summary>
+    [RegisterComponent]
+    public sealed partial class EmoteOnDamageComponent : Component
+    {
+        [DataField]
+        public float EmoteChance = 0.5f;
+
+        [DataField]
+        public TimeSpan EmoteCooldown = TimeSpan.FromSeconds(2);
+
+        [DataField]
+        public HashSet<ProtoId<EmotePrototype>> Emotes = new();
+
+        [ViewVariables]
+        public TimeSpan LastEmoteTime = TimeSpan.Zero;
+    }
+
+    public sealed class EmoteOnDamageSystem : EntitySystem
+    {
+        [Dependency] private readonly IGameTiming _timing = default!;
+        [Dependency] private readonly IRobustRandom _random = default!;
+        [Dependency] private readonly ChatSystem _chat = default!;
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            SubscribeLocalEvent<EmoteOnDamageComponent, DamageChangedEvent>(OnDamage);
+        }
+
+        private void OnDamage(Entity<EmoteOnDamageComponent> ent, ref DamageChangedEvent args)
+        {
+            var now = _timing.CurTime;
+            if (!args.DamageIncreased || ent.Comp.Emotes.Count == 0 || now < ent.Comp.LastEmoteTime + ent.Comp.EmoteCooldown || !_random.Prob(ent.Comp.EmoteChance))
+                return;
+            if (_chat.TryEmoteWithChat(ent, _random.Pick(ent.Comp.Emotes.ToList())))
+                ent.Comp.LastEmoteTime = now;
+        }
+    }
 }

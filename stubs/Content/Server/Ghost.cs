@@ -14,3 +14,13 @@ namespace Content.Server.Ghost
         }
     }
 }
+
+namespace Content.Server.Ghost.Roles.Components
+{
+    /// <summary>A body a ghost may take.</summary>
+    [RegisterComponent]
+    public sealed partial class GhostRoleComponent : Component;
+
+    [RegisterComponent]
+    public sealed partial class GhostTakeoverAvailableComponent : Component;
+}

@@ -15,3 +15,7 @@ public sealed partial class InstrumentComponent : Component
     [ViewVariables]
     public EntityUid? InstrumentPlayer;
 }
+
+/// <summary>An instrument being played now.</summary>
+[RegisterComponent]
+public sealed partial class ActiveInstrumentComponent : Component;

@@ -49,12 +49,24 @@ namespace Content.Server.NPC
 
 namespace Content.Server.NPC.Components
 {
-    /// <summary>Where an NPC is steering to.</summary>
+    /// <summary>Where an NPC is steering to, and how it goes.</summary>
     [RegisterComponent]
     public sealed partial class NPCSteeringComponent : Component
     {
         public EntityCoordinates Coordinates;
         public float Range;
+        public SteeringStatus Status = SteeringStatus.Moving;
+
+        /// <summary>The breadcrumbs of the route ahead; walking straight, there are none.</summary>
+        public readonly Queue<Pathfinding.PathPoly> CurrentPath = new();
+    }
+
+    public enum SteeringStatus : byte
+    {
+        /// <summary>The destination cannot be reached: another map, or no floor there.</summary>
+        NoPath,
+        Moving,
+        InRange,
     }
 }
 
@@ -62,9 +74,21 @@ namespace Content.Server.NPC.Systems
 {
     using Content.Server.NPC.Components;
 
-    /// <summary>Sets blackboard values from outside the plan.</summary>
+    /// <summary>Sets blackboard values from outside the plan; an NPC is awake from map init.</summary>
     public sealed class NPCSystem : EntitySystem
     {
+        public override void Initialize()
+        {
+            base.Initialize();
+            SubscribeLocalEvent<HTNComponent, MapInitEvent>((uid, _, _) => WakeNPC(uid));
+        }
+
+        public void WakeNPC(EntityUid uid, HTNComponent? component = null)
+        {
+            if (Resolve(uid, ref component, false))
+                EnsureComp<Content.Shared.NPC.ActiveNPCComponent>(uid);
+        }
+
         public void SetBlackboard(EntityUid uid, string key, object value, HTNComponent? component = null)
         {
             if (Resolve(uid, ref component, false))
@@ -77,14 +101,15 @@ namespace Content.Server.NPC.Systems
     {
         [Dependency] private readonly SharedTransformSystem _transform = default!;
 
-        public NPCSteeringComponent Register(EntityUid uid, EntityCoordinates coordinates)
+        public NPCSteeringComponent Register(EntityUid uid, EntityCoordinates coordinates, NPCSteeringComponent? component = null)
         {
-            var steering = EnsureComp<NPCSteeringComponent>(uid);
+            var steering = component ?? EnsureComp<NPCSteeringComponent>(uid);
             steering.Coordinates = coordinates;
+            steering.Status = SteeringStatus.Moving;
             return steering;
         }
 
-        public void Unregister(EntityUid uid)
+        public void Unregister(EntityUid uid, NPCSteeringComponent? component = null)
         {
             if (TryComp(uid, out PhysicsComponent? body))
                 body.LinearVelocity = Vector2.Zero;
@@ -102,10 +127,20 @@ namespace Content.Server.NPC.Systems
                     continue;
                 }
 
-                var target = _transform.ToMapCoordinates(steering.Coordinates).Position;
+                var destination = _transform.ToMapCoordinates(steering.Coordinates);
+                if (destination.MapId != Transform(uid).MapID)
+                {
+                    steering.Status = SteeringStatus.NoPath;
+                    body.LinearVelocity = Vector2.Zero;
+                    continue;
+                }
+
+                var target = destination.Position;
                 var offset = target - _transform.GetWorldPosition(uid);
                 var speed = CompOrNull<MovementSpeedModifierComponent>(uid)?.BaseWalkSpeed ?? 0f;
-                body.LinearVelocity = offset.Length() <= MathF.Max(steering.Range, 0.05f) || speed <= 0f
+                var arrived = offset.Length() <= MathF.Max(steering.Range, 0.05f);
+                steering.Status = arrived ? SteeringStatus.InRange : SteeringStatus.Moving;
+                body.LinearVelocity = arrived || speed <= 0f
                     ? Vector2.Zero
                     : Vector2.Normalize(offset) * MathF.Min(speed, offset.Length() / frameTime);
             }
@@ -324,4 +359,25 @@ namespace Content.Server.NPC.HTN.PrimitiveTasks.Operators
 namespace Content.Server.NPC.HTN.PrimitiveTasks.Operators.Specific
 {
     internal static class NamespaceMarker;
+}
+
+namespace Content.Server.NPC.Pathfinding
+{
+    [Flags]
+    public enum PathfindingBreadcrumbFlag : ushort
+    {
+        None = 0,
+        Door = 1 << 0,
+        Access = 1 << 1,
+    }
+
+    public readonly record struct PathfindingData(PathfindingBreadcrumbFlag Flags);
+
+    /// <summary>One step of a route: an area of a grid.</summary>
+    public sealed class PathPoly(EntityUid graphUid, Box2 box, PathfindingData data)
+    {
+        public readonly EntityUid GraphUid = graphUid;
+        public readonly Box2 Box = box;
+        public readonly PathfindingData Data = data;
+    }
 }

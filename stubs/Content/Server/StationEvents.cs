@@ -111,6 +111,8 @@ namespace Content.Server.StationEvents.Events
     {
         [Dependency] private readonly StationSystem _station = default!;
 
+        protected StationSystem StationSystem => _station;
+
         protected bool TryGetRandomStation([NotNullWhen(true)] out EntityUid? station, Func<EntityUid, bool>? filter = null)
         {
             var stations = _station.GetStations().Where(s => filter?.Invoke(s) ?? true).ToList();

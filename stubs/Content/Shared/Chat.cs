@@ -1,4 +1,4 @@
-// Stand-in for the base game's chat: Content.Shared.Chat (emote sounds) and Content.Shared.Speech.Components.
+// Stand-in for the base game's chat: Content.Shared.Chat (chat kinds, emote events and sounds) and Content.Shared.Speech.Components.
 using Content.Shared.Chat.Prototypes;
 using Robust.Shared.Audio;
 using Robust.Shared.Audio.Systems;
@@ -18,6 +18,40 @@ namespace Content.Shared.Chat
             _audio.PlayPvs(sound, uid);
             return true;
         }
+    }
+
+    public enum InGameICChatType : byte
+    {
+        Speak,
+        Emote,
+        Whisper,
+    }
+
+    public enum ChatTransmitRange : byte
+    {
+        Normal,
+        GhostRangeLimit,
+        HideChat,
+        NoGhosts,
+    }
+
+    public enum ChatChannel : ushort
+    {
+        Local,
+        Whisper,
+        Emotes,
+        Server,
+    }
+
+    /// <summary>Raised on an entity that emoted.</summary>
+    [ByRefEvent]
+    public readonly record struct EmoteEvent(Content.Shared.Chat.Prototypes.EmotePrototype Emote);
+
+    /// <summary>Raised on an entity about to emote; cancelling stops the emote.</summary>
+    public sealed class BeforeEmoteEvent(EntityUid source, Content.Shared.Chat.Prototypes.EmotePrototype emote) : CancellableEntityEventArgs
+    {
+        public readonly EntityUid Source = source;
+        public readonly Content.Shared.Chat.Prototypes.EmotePrototype Emote = emote;
     }
 }
 
@@ -54,5 +88,20 @@ namespace Content.Shared.Speech.Components
 
         [DataField]
         public ProtoId<EmotePrototype> ScreamId = "Scream";
+    }
+}
+
+namespace Content.Shared.Chat.TypingIndicator
+{
+    public enum TypingIndicatorVisuals : byte
+    {
+        State,
+    }
+
+    public enum TypingIndicatorState : byte
+    {
+        None,
+        Idle,
+        Typing,
     }
 }

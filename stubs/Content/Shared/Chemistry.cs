@@ -28,6 +28,12 @@ namespace Content.Shared.Chemistry.Components
 
         public Solution Clone() => new() { Reagents = new(Reagents) };
 
+        public Solution() { }
+
+        public Solution(Solution solution) => Reagents = new(solution.Reagents);
+
+        public Solution(string prototype, FixedPoint2 quantity) => Reagents[prototype] = quantity;
+
         /// <summary>The reagents' colours mixed by quantity.</summary>
         public Color GetColor(IPrototypeManager prototypes)
         {
@@ -69,6 +75,9 @@ namespace Content.Shared.Chemistry.Reagent
         [IdDataField] public string ID { get; private set; } = default!;
         [DataField] public Color SubstanceColor = Color.White;
 
+        /// <summary>Whether a puddle of it dries up by itself.</summary>
+        [DataField] public bool Evaporates;
+
         /// <summary>What the reagent does in a body, by metabolism group.</summary>
         [DataField]
         public Dictionary<ProtoId<MetabolismGroupPrototype>, ReagentEffectsEntry>? Metabolisms;
@@ -105,6 +114,9 @@ namespace Content.Shared.Chemistry
     {
         public readonly ReactionMethod Method = method;
         public readonly Solution Source = source;
+
+        /// <summary>The reagent that reacts; one event for each reagent of the source.</summary>
+        public Content.Shared.Chemistry.Reagent.ReagentPrototype Reagent { get; init; } = default!;
     }
 }
 

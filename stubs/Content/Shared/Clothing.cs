@@ -11,6 +11,10 @@ namespace Content.Shared.Clothing.Components
         [DataField]
         public SlotFlags Slots = SlotFlags.NONE;
 
+        /// <summary>Whether it may be put on straight from the hand onto someone.</summary>
+        [DataField]
+        public bool QuickEquip = true;
+
         [ViewVariables]
         public string? InSlot;
 

@@ -6,8 +6,9 @@ using Robust.Shared.Prototypes;
 
 namespace Content.Shared.Damage.Prototypes
 {
+    /// <summary>A named set of damage modifiers.</summary>
     [Prototype]
-    public sealed partial class DamageModifierSetPrototype : IPrototype
+    public sealed partial class DamageModifierSetPrototype : DamageModifierSet, IPrototype
     {
         [IdDataField]
         public string ID { get; private set; } = default!;
@@ -75,7 +76,7 @@ namespace Content.Shared.Damage
 
     /// <summary>Resistances: damage types multiplied by a coefficient after a flat reduction.</summary>
     [DataDefinition]
-    public sealed partial class DamageModifierSet
+    public partial class DamageModifierSet
     {
         [DataField]
         public Dictionary<ProtoId<DamageTypePrototype>, float> Coefficients = new();
@@ -92,6 +93,8 @@ namespace Content.Shared.Damage
     {
         [DataField]
         public DamageSpecifier Damage = new();
+
+        public FixedPoint2 TotalDamage => Damage.GetTotal();
     }
 
     public sealed class DamageableSystem : EntitySystem
@@ -103,7 +106,9 @@ namespace Content.Shared.Damage
             bool interruptsDoAfters = true,
             DamageableComponent? damageable = null,
             EntityUid? origin = null,
-            bool ignoreGlobalModifiers = false)
+            bool ignoreGlobalModifiers = false,
+            Content.Shared._Shitmed.Targeting.TargetBodyPart? targetPart = null,
+            Content.Shared._Shitmed.Damage.SplitDamageBehavior splitDamage = Content.Shared._Shitmed.Damage.SplitDamageBehavior.Split)
         {
             if (uid is not { } target || !Resolve(target, ref damageable, false))
                 return null;
@@ -183,5 +188,36 @@ namespace Content.Shared.Damage.Components
 
         [ViewVariables]
         public bool Critical;
+    }
+
+
+    /// <summary>Modifier sets that scale the damage the entity takes, by set id.</summary>
+    [RegisterComponent]
+    public sealed partial class DamageProtectionBuffComponent : Component
+    {
+        public Dictionary<ProtoId<DamageModifierSetPrototype>, DamageModifierSetPrototype> Modifiers = new();
+    }
+
+    /// <summary>Damage dealt to the entity over time.</summary>
+    [RegisterComponent]
+    public sealed partial class PassiveDamageComponent : Component
+    {
+        [DataField]
+        public DamageSpecifier Damage = new();
+    }
+
+    public sealed class DamageProtectionBuffSystem : EntitySystem
+    {
+        public override void Initialize()
+        {
+            base.Initialize();
+            SubscribeLocalEvent<DamageProtectionBuffComponent, Content.Shared.Damage.Systems.DamageModifyEvent>(OnDamageModify);
+        }
+
+        private void OnDamageModify(Entity<DamageProtectionBuffComponent> ent, ref Content.Shared.Damage.Systems.DamageModifyEvent args)
+        {
+            foreach (var modifier in ent.Comp.Modifiers.Values)
+                args.Damage = DamageSpecifier.ApplyModifierSet(args.Damage, modifier);
+        }
     }
 }

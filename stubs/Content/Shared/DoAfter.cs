@@ -26,6 +26,7 @@ public sealed class DoAfterArgs(IEntityManager entManager, EntityUid user, TimeS
 
     public bool BreakOnDamage;
     public bool NeedHand;
+    public bool MultiplyDelay = true;
     public float? DistanceThreshold;
 }
 
@@ -36,6 +37,7 @@ public sealed class DoAfter(DoAfterId id, DoAfterArgs args, TimeSpan startTime, 
     public readonly TimeSpan StartTime = startTime;
     public readonly EntityCoordinates UserPosition = userPosition;
     public bool Cancelled;
+    public bool Completed;
 }
 
 [ImplicitDataDefinitionForInheritors, Serializable]
@@ -52,6 +54,18 @@ public abstract partial class DoAfterEvent : HandledEntityEventArgs
 
 [Serializable]
 public abstract partial class SimpleDoAfterEvent : DoAfterEvent;
+
+public enum DoAfterStatus : byte
+{
+    Invalid,
+    Running,
+    Cancelled,
+    Finished,
+}
+
+/// <summary>Someone with a do-after under way.</summary>
+[RegisterComponent]
+public sealed partial class ActiveDoAfterComponent : Component;
 
 [RegisterComponent]
 public sealed partial class DoAfterComponent : Component
@@ -81,8 +95,24 @@ public class SharedDoAfterSystem : EntitySystem
 
         var doAfterId = new DoAfterId(args.User, comp.NextId++);
         comp.DoAfters[doAfterId.Index] = new DoAfter(doAfterId, args, _timing.CurTime, Transform(args.User).Coordinates);
+        EnsureComp<ActiveDoAfterComponent>(args.User);
         id = doAfterId;
         return true;
+    }
+
+    /// <summary>Running while under way; a finished or cancelled one is gone.</summary>
+    public DoAfterStatus GetStatus(DoAfterId? id, DoAfterComponent? comp = null)
+    {
+        if (id is not { } doAfterId || !Resolve(doAfterId.Uid, ref comp, false) || !comp.DoAfters.TryGetValue(doAfterId.Index, out var doAfter))
+            return DoAfterStatus.Invalid;
+        return doAfter.Cancelled ? DoAfterStatus.Cancelled : doAfter.Completed ? DoAfterStatus.Finished : DoAfterStatus.Running;
+    }
+
+    /// <summary>Cancels it; its event is raised as cancelled on the next update.</summary>
+    public void Cancel(DoAfterId? id, DoAfterComponent? comp = null)
+    {
+        if (id is { } doAfterId && Resolve(doAfterId.Uid, ref comp, false) && comp.DoAfters.TryGetValue(doAfterId.Index, out var doAfter))
+            doAfter.Cancelled = true;
     }
 
     public override void Update(float frameTime)
@@ -95,8 +125,10 @@ public class SharedDoAfterSystem : EntitySystem
             {
                 if (doAfter.Args.BreakOnMove && Transform(uid).Coordinates != doAfter.UserPosition)
                     doAfter.Cancelled = true;
-                else if (_timing.CurTime < doAfter.StartTime + doAfter.Args.Delay)
+                else if (!doAfter.Cancelled && _timing.CurTime < doAfter.StartTime + doAfter.Args.Delay)
                     continue;
+
+                doAfter.Completed = !doAfter.Cancelled;
 
                 comp.DoAfters.Remove(doAfter.Id.Index);
                 var ev = doAfter.Args.Event;
@@ -104,6 +136,9 @@ public class SharedDoAfterSystem : EntitySystem
                 if (doAfter.Args.EventTarget is { } target)
                     RaiseLocalEvent(target, (object) ev);
             }
+
+            if (comp.DoAfters.Count == 0)
+                RemComp<ActiveDoAfterComponent>(uid);
         }
     }
 }

@@ -2,7 +2,20 @@
 namespace Content.Shared.Doors.Components
 {
     [RegisterComponent]
-    public sealed partial class DoorComponent : Component;
+    public sealed partial class DoorComponent : Component
+    {
+        [DataField]
+        public DoorState State = DoorState.Closed;
+    }
+
+    public enum DoorState : byte
+    {
+        Closed,
+        Open,
+    }
+
+    /// <summary>The do-after of prying a door open.</summary>
+    public sealed partial class DoorPryDoAfterEvent : Content.Shared.DoAfter.SimpleDoAfterEvent;
 
     [RegisterComponent]
     public sealed partial class AirlockComponent : Component;

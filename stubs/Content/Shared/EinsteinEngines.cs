@@ -16,3 +16,21 @@ namespace Content.Shared._EinsteinEngines.Language
         public string ID { get; private set; } = default!;
     }
 }
+
+namespace Content.Shared._EinsteinEngines.Language.Components
+{
+    using Robust.Shared.Prototypes;
+
+    [RegisterComponent]
+    public sealed partial class LanguageSpeakerComponent : Component
+    {
+        [DataField]
+        public ProtoId<LanguagePrototype>? CurrentLanguage;
+
+        [DataField]
+        public List<ProtoId<LanguagePrototype>> SpokenLanguages = new();
+
+        [DataField]
+        public List<ProtoId<LanguagePrototype>> UnderstoodLanguages = new();
+    }
+}

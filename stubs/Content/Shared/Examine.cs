@@ -16,6 +16,8 @@ public sealed class ExaminedEvent(EntityUid examined, EntityUid examiner, bool i
 
     public void PushMarkup(string markup, int priority = 0) => Markup.Add(markup);
 
+    public void PushMessage(Robust.Shared.Utility.FormattedMessage message, int priority = 0) => Markup.Add(message.ToMarkup());
+
     /// <summary>Starts a group of lines under the name; its lines follow in <see cref="Markup"/>.</summary>
     public IDisposable PushGroup(string groupName, int priority = 0)
     {

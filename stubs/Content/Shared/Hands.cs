@@ -56,6 +56,32 @@ namespace Content.Shared.Hands.EntitySystems
             }
         }
 
+        public bool IsHolding(Entity<HandsComponent?> ent, EntityUid? entity) => IsHolding(ent, entity, out _);
+
+        /// <summary>Drops what the active hand holds where the holder stands.</summary>
+        public bool TryDrop(Entity<HandsComponent?> ent, EntityCoordinates? targetDropLocation = null, bool checkActionBlocker = true)
+            => GetActiveItem(ent) is { } held && TryDrop(ent, held, targetDropLocation, checkActionBlocker);
+
+        /// <summary>Drops the held entity, where the holder stands or at the location.</summary>
+        public bool TryDrop(Entity<HandsComponent?> ent, EntityUid entity, EntityCoordinates? targetDropLocation = null, bool checkActionBlocker = true)
+        {
+            if (!IsHolding(ent, entity, out var hand))
+                return false;
+            ent.Comp ??= Comp<HandsComponent>(ent);
+            ent.Comp.Hands[hand!] = null;
+            _transform.SetCoordinates(entity, targetDropLocation ?? _transform.GetMoverCoordinates(ent));
+            Dirty(ent, ent.Comp);
+            return true;
+        }
+
+        /// <summary>Drops what the named hand holds.</summary>
+        public bool TryDrop(Entity<HandsComponent?> ent, string handId, EntityCoordinates? targetDropLocation = null, bool checkActionBlocker = true)
+            => GetHeldItem(ent, handId) is { } held && TryDrop(ent, held, targetDropLocation, checkActionBlocker);
+
+        /// <summary>Picks the entity up into a free hand.</summary>
+        public bool TryPickup(EntityUid uid, EntityUid entity, string? handId = null, bool checkActionBlocker = true, bool animateUser = false, bool animate = true, HandsComponent? handsComp = null)
+            => TryPickupAnyHand(uid, entity, checkActionBlocker, animateUser, animate, handsComp);
+
         public bool IsHolding(Entity<HandsComponent?> ent, EntityUid? entity, out string? inHand)
         {
             inHand = null;

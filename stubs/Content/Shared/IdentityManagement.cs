@@ -7,5 +7,5 @@ public static class Identity
         => ent.GetComponent<MetaDataComponent>(uid).EntityName;
 
     /// <summary>The entity that stands for the uid's identity: itself, since nobody is disguised.</summary>
-    public static EntityUid Entity(EntityUid uid, IEntityManager ent) => uid;
+    public static EntityUid Entity(EntityUid uid, IEntityManager ent, EntityUid? viewer = null) => uid;
 }

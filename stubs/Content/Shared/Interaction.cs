@@ -13,6 +13,7 @@ namespace Content.Shared.Interaction
     public class SharedInteractionSystem : EntitySystem
     {
         [Dependency] private readonly SharedTransformSystem _transform = default!;
+        [Dependency] private readonly Robust.Shared.Timing.IGameTiming _timing = default!;
 
         public bool InRangeUnobstructed(Entity<TransformComponent?> origin, Entity<TransformComponent?> other, float range,
             Content.Shared.Physics.CollisionGroup collisionMask)
@@ -24,6 +25,71 @@ namespace Content.Shared.Interaction
             var a = _transform.GetMapCoordinates(origin);
             var b = _transform.GetMapCoordinates(other);
             return a.MapId == b.MapId && (a.Position - b.Position).Length() <= range;
+        }
+
+        public bool InRangeAndAccessible(Entity<TransformComponent?> user, Entity<TransformComponent?> target, float range = 1.5f)
+            => InRangeUnobstructed(user.Owner, target.Owner, range);
+
+        /// <summary>
+        /// A click on the world: with a held item, it is used on the target (then after-interacted at the spot);
+        /// bare-handed, the target is touched, and one with an interaction popup counts it as a friendly interaction.
+        /// </summary>
+        public void UserInteraction(EntityUid user, EntityCoordinates coordinates, EntityUid? target, bool checkCanInteract = true, bool checkAccess = true)
+        {
+            var used = EntityManager.System<Content.Shared.Hands.EntitySystems.SharedHandsSystem>().GetActiveItem(user);
+            if (used is { } item)
+            {
+                if (target is { } t)
+                {
+                    RaiseLocalEvent(user, new UserInteractUsingEvent(user, item, t));
+                    var interact = new InteractUsingEvent(user, item, t);
+                    RaiseLocalEvent(t, interact);
+                    if (interact.Handled)
+                        return;
+                }
+                RaiseLocalEvent(item, new AfterInteractEvent(user, item, target, coordinates, target == null || InRangeUnobstructed(user, target.Value)));
+                return;
+            }
+
+            if (target is not { } touched)
+                return;
+            RaiseLocalEvent(user, new UserInteractHandEvent(user, touched));
+            RaiseLocalEvent(touched, new Content.Shared.Interaction.Events.ContactInteractionEvent(user));
+            RaiseLocalEvent(user, new Content.Shared.Interaction.Events.ContactInteractionEvent(touched));
+            if (TryComp<Content.Shared.Interaction.Components.InteractionPopupComponent>(touched, out var popup))
+            {
+                popup.LastInteractTime = _timing.CurTime;
+                var success = new Content.Shared.Interaction.Events.InteractionSuccessEvent(user);
+                RaiseLocalEvent(touched, ref success);
+            }
+        }
+
+        /// <summary>Activates the target, as a use key press on it.</summary>
+        public bool InteractionActivate(EntityUid user, EntityUid used, bool checkCanInteract = true, bool checkUseDelay = true,
+            bool checkCanUse = true, bool? complexInteractions = null, bool checkDeletion = false)
+        {
+            var ev = new ActivateInWorldEvent(user, used, complexInteractions ?? true);
+            RaiseLocalEvent(used, ev, true);
+            return ev.Handled;
+        }
+
+        /// <summary>Uses the held item in hand.</summary>
+        public bool UseInHandInteraction(EntityUid user, EntityUid used, bool checkCanUse = true, bool checkCanInteract = true, bool checkUseDelay = true)
+        {
+            var ev = new Content.Shared.Interaction.Events.UseInHandEvent(user);
+            RaiseLocalEvent(used, ev, true);
+            return ev.Handled;
+        }
+
+        /// <summary>Runs the target's first alternative verb.</summary>
+        public bool AltInteract(EntityUid user, EntityUid target)
+        {
+            var ev = new Content.Shared.Verbs.GetVerbsEvent<Content.Shared.Verbs.AlternativeVerb>(user, target, null, true, true);
+            RaiseLocalEvent(target, ev);
+            if (ev.Verbs.Min is not { Disabled: false } verb)
+                return false;
+            verb.Act?.Invoke();
+            return true;
         }
     }
 
@@ -43,6 +109,24 @@ namespace Content.Shared.Interaction
         public EntityUid User { get; } = user;
         public EntityUid Used { get; } = used;
         public EntityUid Target { get; } = target;
+    }
+
+    /// <summary>Turns entities to face a direction or a point.</summary>
+    public sealed class RotateToFaceSystem : EntitySystem
+    {
+        [Dependency] private readonly SharedTransformSystem _transform = default!;
+
+        public bool TryFaceAngle(EntityUid user, Angle diffAngle, TransformComponent? xform = null)
+        {
+            _transform.SetWorldRotation(user, diffAngle);
+            return true;
+        }
+
+        public bool TryFaceCoordinates(EntityUid user, System.Numerics.Vector2 coordinates, TransformComponent? xform = null)
+        {
+            var diff = coordinates - _transform.GetWorldPosition(user);
+            return diff.LengthSquared() <= 0.01f || TryFaceAngle(user, new Angle(Math.Atan2(diff.Y, diff.X)));
+        }
     }
 }
 
@@ -133,4 +217,8 @@ namespace Content.Shared.Interaction.Components
         [ViewVariables]
         public TimeSpan LastInteractTime;
     }
+
+    /// <summary>Cannot be let go of.</summary>
+    [RegisterComponent]
+    public sealed partial class UnremoveableComponent : Component;
 }

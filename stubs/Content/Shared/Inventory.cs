@@ -149,6 +149,27 @@ namespace Content.Shared.Inventory
             return entity != null;
         }
 
+        public bool HasSlot(EntityUid uid, string slot, InventoryComponent? component = null) => TryGetSlot(uid, slot, out _, component);
+
+        public bool TryUnequip(EntityUid uid, string slot, bool silent, bool force, bool predicted, InventoryComponent? inventory, Content.Shared.Clothing.Components.ClothingComponent? clothing, bool reparent)
+            => TryUnequip(uid, uid, slot, out _, silent, force, predicted);
+
+        /// <summary>The containers of the entity's slots.</summary>
+        public bool TryGetContainerSlotEnumerator(Entity<InventoryComponent?> entity, out ContainerSlotEnumerator containerSlotEnumerator, SlotFlags flags = (SlotFlags) ~0)
+        {
+            var slots = new List<Robust.Shared.Containers.ContainerSlot>();
+            if (Resolve(entity, ref entity.Comp, false))
+            {
+                foreach (var slot in entity.Comp.Slots)
+                {
+                    if ((slot.SlotFlags & flags) != 0 && _container.TryGetContainer(entity, slot.Name, out var container) && container is Robust.Shared.Containers.ContainerSlot containerSlot)
+                        slots.Add(containerSlot);
+                }
+            }
+            containerSlotEnumerator = new ContainerSlotEnumerator(slots);
+            return entity.Comp != null;
+        }
+
         public InventorySlotEnumerator GetSlotEnumerator(Entity<InventoryComponent?> ent)
         {
             var items = new List<EntityUid>();
@@ -172,6 +193,17 @@ namespace Content.Shared.Inventory
             var slots = GetSlotEnumerator(user);
             while (slots.NextItem(out var item))
                 yield return item;
+        }
+    }
+
+    public struct ContainerSlotEnumerator(List<Robust.Shared.Containers.ContainerSlot> slots)
+    {
+        private int _next;
+
+        public bool MoveNext([NotNullWhen(true)] out Robust.Shared.Containers.ContainerSlot? container)
+        {
+            container = _next < slots.Count ? slots[_next] : null;
+            return _next++ < slots.Count;
         }
     }
 
@@ -229,5 +261,15 @@ namespace Content.Shared.Inventory.Events
         public readonly EntityUid Equipment = equipment;
         public readonly string Slot = slot;
         public string? Reason;
+    }
+}
+
+namespace Content.Shared.Inventory.VirtualItem
+{
+    /// <summary>A placeholder in a hand that holds something else, such as what is pulled.</summary>
+    [RegisterComponent]
+    public sealed partial class VirtualItemComponent : Component
+    {
+        public EntityUid BlockingEntity;
     }
 }

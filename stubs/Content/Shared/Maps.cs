@@ -39,4 +39,39 @@ public sealed class TurfSystem : EntitySystem
 
         return false;
     }
+
+    public bool IsTileBlocked(TileRef turf, CollisionGroup mask, float minIntersectionArea = 0.1f)
+        => IsTileBlocked(turf.GridUid, turf.GridIndices, mask);
+
+    /// <summary>No floor there.</summary>
+    public bool IsSpace(TileRef tile) => tile.Tile.IsEmpty;
+
+    /// <summary>The grid tile under the coordinates; null off any grid.</summary>
+    public TileRef? GetTileRef(EntityCoordinates coordinates)
+    {
+        var gridUid = coordinates.EntityId;
+        if (!TryComp<MapGridComponent>(gridUid, out var grid))
+        {
+            if (_transform.GetGrid(coordinates) is not { } found || !TryComp(found, out grid))
+                return null;
+            gridUid = found;
+        }
+        return EntityManager.System<SharedMapSystem>().GetTileRef(gridUid, grid, coordinates);
+    }
+
 }
+
+public sealed class TileSystem : EntitySystem
+{
+    [Dependency] private readonly SharedMapSystem _map = default!;
+
+    /// <summary>Lays a tile of the given kind in place of the one there.</summary>
+    public bool ReplaceTile(TileRef tileref, ContentTileDefinition replacementTile)
+    {
+        if (!TryComp<MapGridComponent>(tileref.GridUid, out var grid))
+            return false;
+        _map.SetTiles(tileref.GridUid, grid, [(tileref.GridIndices, new Tile(replacementTile.TileId))]);
+        return true;
+    }
+}
+

@@ -20,6 +20,9 @@ namespace Content.Shared.Mind
     public abstract class SharedMindSystem : EntitySystem
     {
         /// <summary>The mind that the entity holds.</summary>
+        public bool TryGetMind(EntityUid uid, out EntityUid mindId, [NotNullWhen(true)] out MindComponent? mind, MindContainerComponent? container, MetaDataComponent? meta)
+            => TryGetMind(uid, out mindId, out mind);
+
         public bool TryGetMind(EntityUid uid, out EntityUid mindId, [NotNullWhen(true)] out MindComponent? mind)
         {
             mindId = default;

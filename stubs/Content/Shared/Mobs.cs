@@ -39,6 +39,9 @@ namespace Content.Shared.Mobs.Systems
         public bool IsDead(EntityUid uid, MobStateComponent? state = null)
             => Resolve(uid, ref state, false) && state.CurrentState == MobState.Dead;
 
+        public bool IsCritical(EntityUid target, MobStateComponent? component = null)
+            => Resolve(target, ref component, false) && component.CurrentState == MobState.Critical;
+
         public bool IsAlive(EntityUid target, MobStateComponent? component = null)
             => Resolve(target, ref component, false) && component.CurrentState == MobState.Alive;
 

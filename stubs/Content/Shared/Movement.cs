@@ -20,7 +20,15 @@ namespace Content.Shared.Movement.Components
     {
         public MoveButtons HeldMoveButtons = MoveButtons.None;
         public bool CanMove = true;
+
+        /// <summary>Running rather than walking.</summary>
+        public bool Sprinting = true;
+
+        public System.Numerics.Vector2 CurTickWalkMovement;
+        public System.Numerics.Vector2 CurTickSprintMovement;
     }
+
+
 }
 
 namespace Content.Shared.Movement.Events
@@ -28,6 +36,12 @@ namespace Content.Shared.Movement.Events
     /// <summary>Raised on a body to scale the friction of the tile it stands on.</summary>
     [ByRefEvent]
     public record struct TileFrictionEvent(float Modifier);
+
+    /// <summary>Raised on one about to speak; cancelling keeps it quiet.</summary>
+    public sealed class SpeakAttemptEvent(EntityUid uid) : CancellableEntityEventArgs
+    {
+        public EntityUid Uid { get; } = uid;
+    }
 
     /// <summary>Raised on a mover to ask whether it may move.</summary>
     public sealed class UpdateCanMoveEvent(EntityUid uid) : CancellableEntityEventArgs
@@ -72,6 +86,8 @@ namespace Content.Shared.Movement.Systems
             Dirty(uid, move);
         }
 
+        public void RefreshMovementSpeedModifiers(EntityUid uid, MovementSpeedModifierComponent? move) => RefreshMovementSpeedModifiers(uid);
+
         public void RefreshMovementSpeedModifiers(EntityUid uid)
         {
             var ev = new RefreshMovementSpeedModifiersEvent();
@@ -80,6 +96,13 @@ namespace Content.Shared.Movement.Systems
             move.WalkSpeedModifier = ev.WalkSpeedModifier;
             move.SprintSpeedModifier = ev.SprintSpeedModifier;
         }
+    }
+
+    /// <summary>Moves mobs by their input; here it only keeps whether they walk or run.</summary>
+    public sealed class SharedMoverController : EntitySystem
+    {
+        public void SetSprinting(Entity<Content.Shared.Movement.Components.InputMoverComponent> entity, ushort subTick, bool walking)
+            => entity.Comp.Sprinting = !walking;
     }
 }
 
@@ -121,6 +144,10 @@ namespace Content.Shared.Movement.Pulling.Systems
             return true;
         }
 
+        public bool IsPulled(EntityUid uid, PullableComponent? component = null) => Resolve(uid, ref component, false) && component.BeingPulled;
+
+        public bool TryStopPull(EntityUid pullableUid, PullableComponent pullable, EntityUid? user, bool ignoreGrab) => TryStopPull(pullableUid, pullable, user);
+
         public bool TryStopPull(EntityUid pullableUid, PullableComponent pullable, EntityUid? user = null)
         {
             if (pullable.Puller is not { } puller)
@@ -154,6 +181,14 @@ namespace Content.Shared.ActionBlocker
     public sealed class ActionBlockerSystem : EntitySystem
     {
         /// <summary>Asks the user whether it may interact, with the target if there is one.</summary>
+        /// <summary>Whether it may speak: asked with <see cref="SpeakAttemptEvent"/>.</summary>
+        public bool CanSpeak(EntityUid uid)
+        {
+            var ev = new Content.Shared.Movement.Events.SpeakAttemptEvent(uid);
+            RaiseLocalEvent(uid, ev);
+            return !ev.Cancelled;
+        }
+
         public bool CanInteract(EntityUid user, EntityUid? target)
         {
             var ev = new Content.Shared.Interaction.Events.InteractionAttemptEvent(user, target);

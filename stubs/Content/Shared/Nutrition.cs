@@ -107,6 +107,8 @@ namespace Content.Shared.Nutrition.EntitySystems
     public sealed class IngestionSystem : EntitySystem
     {
         /// <summary>Whether the eater could eat the food now: it is edible and the eater is not full up.</summary>
+        public bool CanConsume(EntityUid user, EntityUid food) => CanConsume(user, user, food, out _);
+
         public bool CanConsume(EntityUid user, EntityUid target, EntityUid food, out bool hand)
         {
             hand = false;

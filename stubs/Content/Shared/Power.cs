@@ -102,6 +102,12 @@ namespace Content.Shared.Power.EntitySystems
             ent.Comp.ChargeRate = ev.NewChargeRate;
         }
     }
+
+    /// <summary>Whether a machine is powered: a powered receiver on it.</summary>
+    public sealed class SharedPowerReceiverSystem : EntitySystem
+    {
+        public bool IsPowered(EntityUid uid) => TryComp<Content.Server.Power.Components.ApcPowerReceiverComponent>(uid, out var receiver) && receiver.Powered;
+    }
 }
 
 namespace Content.Shared.PowerCell.Components

@@ -40,4 +40,12 @@ namespace Content.Shared.Research.Components
     /// <summary>Raised on a database when what it knows changes.</summary>
     [ByRefEvent]
     public readonly record struct TechnologyDatabaseModifiedEvent;
+
+    /// <summary>A machine that feeds a research server.</summary>
+    [RegisterComponent]
+    public sealed partial class ResearchClientComponent : Component;
+
+    /// <summary>Raised on each research client to sum the points a second it gives.</summary>
+    [ByRefEvent]
+    public record struct ResearchServerGetPointsPerSecondEvent(EntityUid Server, int Points);
 }

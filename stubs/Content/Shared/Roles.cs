@@ -117,5 +117,15 @@ namespace Content.Shared.Mind.Components
     public sealed partial class MindContainerComponent : Component
     {
         public EntityUid? Mind;
+
+        public bool HasMind => Mind != null;
     }
+
+    /// <summary>Raised on a body when a mind enters it.</summary>
+    [ByRefEvent]
+    public readonly record struct MindAddedMessage(EntityUid Container, EntityUid Mind);
+
+    /// <summary>Examining shows whether the mind is there.</summary>
+    [RegisterComponent]
+    public sealed partial class MindExaminableComponent : Component;
 }

@@ -65,3 +65,27 @@ namespace Content.Shared._Shitmed.Medical.Surgery.Wounds.Systems
         }
     }
 }
+
+namespace Content.Shared._Shitmed.Targeting
+{
+    /// <summary>Which body part an attack aims at.</summary>
+    public enum TargetBodyPart : ushort
+    {
+        Head,
+        Torso,
+        Arms,
+        Legs,
+        All,
+    }
+}
+
+namespace Content.Shared._Shitmed.Damage
+{
+    /// <summary>How damage to several parts is shared out.</summary>
+    public enum SplitDamageBehavior : byte
+    {
+        None,
+        Split,
+        SplitEnsureAll,
+    }
+}

@@ -17,9 +17,57 @@ namespace Content.Shared.Silicons.StationAi
 namespace Content.Shared.Silicons.Borgs.Components
 {
     [RegisterComponent]
-    public sealed partial class BorgChassisComponent : Component;
+    public sealed partial class BorgChassisComponent : Component
+    {
+        public const string BrainContainerId = "borg_brain";
+        public const string ModuleContainerId = "borg_module";
+
+        public Robust.Shared.Containers.BaseContainer BrainContainer = default!;
+        public Robust.Shared.Containers.BaseContainer ModuleContainer = default!;
+    }
+
+    [RegisterComponent]
+    public sealed partial class BorgSwitchableTypeComponent : Component
+    {
+        [DataField]
+        public string? SelectedBorgType;
+    }
+
+    [RegisterComponent]
+    public sealed partial class BorgSwitchableSubtypeComponent : Component
+    {
+        [DataField]
+        public string? BorgSubtype;
+    }
+
+    [RegisterComponent]
+    public sealed partial class BorgTransponderComponent : Component;
 
     /// <summary>A man-machine interface: a brain put in it drives a borg.</summary>
     [RegisterComponent]
     public sealed partial class MMIComponent : Component;
+}
+
+namespace Content.Shared.Silicons.Borgs
+{
+    using Content.Shared.Silicons.Borgs.Components;
+    using Robust.Shared.Containers;
+
+    /// <summary>A chassis holds its brain and modules in containers of its own.</summary>
+    public sealed class SharedBorgSystem : EntitySystem
+    {
+        [Dependency] private readonly SharedContainerSystem _container = default!;
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            SubscribeLocalEvent<BorgChassisComponent, ComponentInit>(OnInit);
+        }
+
+        private void OnInit(Entity<BorgChassisComponent> ent, ref ComponentInit args)
+        {
+            ent.Comp.BrainContainer = _container.EnsureContainer<Container>(ent, BorgChassisComponent.BrainContainerId);
+            ent.Comp.ModuleContainer = _container.EnsureContainer<Container>(ent, BorgChassisComponent.ModuleContainerId);
+        }
+    }
 }

@@ -23,6 +23,10 @@ namespace Content.Shared.Speech
     {
         [DataField]
         public ProtoId<SpeechSoundsPrototype>? SpeechSounds;
+
+        /// <summary>The word for how it speaks ("says", "chirps").</summary>
+        [DataField]
+        public string SpeechVerb = "Default";
     }
 
     [Prototype("speechSounds")]
@@ -44,6 +48,20 @@ namespace Content.Shared.Animals.Components
 
         [DataField]
         public int MaxSpeechMemory = 50;
+
+        [DataField]
+        public float LearnChance = 0.6f;
+
+        [DataField]
+        public TimeSpan LearnCooldown = TimeSpan.FromMinutes(1);
+
+        [DataField]
+        public int MinEntryLength = 4;
+
+        [DataField]
+        public int MaxEntryLength = 50;
+
+        public TimeSpan NextLearnInterval = TimeSpan.Zero;
     }
 
     public record struct SpeechMemory(NetUserId? NetUserId, string Message);

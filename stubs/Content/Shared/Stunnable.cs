@@ -21,6 +21,10 @@ namespace Content.Shared.Stunnable
     {
         [ViewVariables]
         public TimeSpan Until;
+
+        /// <summary>Whether it gets up by itself when the time is over.</summary>
+        [ViewVariables]
+        public bool AutoStand = true;
     }
 
     [ByRefEvent]
@@ -38,7 +42,7 @@ namespace Content.Shared.Stunnable
             var query = EntityQueryEnumerator<KnockedDownComponent>();
             while (query.MoveNext(out var uid, out var down))
             {
-                if (_timing.CurTime >= down.Until)
+                if (_timing.CurTime >= down.Until && down.AutoStand)
                     RemCompDeferred<KnockedDownComponent>(uid);
             }
 
@@ -60,6 +64,27 @@ namespace Content.Shared.Stunnable
         }
 
         /// <summary>Knocks the entity down for the time, unless something refuses; refresh adds to a knockdown already running.</summary>
+        public bool TryKnockdown(EntityUid uid, TimeSpan time, bool refresh, bool autoStand, bool drop, bool force)
+            => TryKnockdown(uid, time, refresh, autoStand, drop);
+
+        /// <summary>Gets up now.</summary>
+        public bool TryStanding(EntityUid uid) => RemComp<KnockedDownComponent>(uid);
+
+        /// <summary>Lies down to crawl, with no time limit, until it stands.</summary>
+        public bool TryCrawling(EntityUid uid, bool refresh, bool autoStand, bool drop, bool force)
+        {
+            var down = EnsureComp<KnockedDownComponent>(uid);
+            down.Until = TimeSpan.MaxValue;
+            down.AutoStand = autoStand;
+            return true;
+        }
+
+        public void SetAutoStand(EntityUid uid, bool autoStand)
+        {
+            if (TryComp<KnockedDownComponent>(uid, out var down))
+                down.AutoStand = autoStand;
+        }
+
         public bool TryKnockdown(EntityUid uid, TimeSpan time, bool refresh = true, bool autoStand = true, bool drop = true)
         {
             var attempt = new KnockDownAttemptEvent(time);
@@ -69,6 +94,7 @@ namespace Content.Shared.Stunnable
             var down = EnsureComp<KnockedDownComponent>(uid);
             var from = refresh && down.Until > _timing.CurTime ? down.Until : _timing.CurTime;
             down.Until = from + time;
+            down.AutoStand = autoStand;
             return true;
         }
     }
@@ -118,6 +144,15 @@ namespace Content.Shared.Buckle.Components
     {
         [ViewVariables]
         public bool Buckled;
+
+        /// <summary>The strap it is buckled to.</summary>
+        public EntityUid? BuckledTo;
+    }
+
+    [RegisterComponent]
+    public sealed partial class StrapComponent : Component
+    {
+        public HashSet<EntityUid> BuckledEntities = new();
     }
 }
 

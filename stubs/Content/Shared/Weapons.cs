@@ -119,3 +119,49 @@ namespace Content.Shared.Weapons.Melee.Events
         public readonly EntityUid User = user;
     }
 }
+
+namespace Content.Shared.Weapons.Melee
+{
+    using System.Diagnostics.CodeAnalysis;
+    using Content.Shared.CombatMode;
+    using Content.Shared.Damage;
+    using Content.Shared.Hands.EntitySystems;
+    using Content.Shared.Weapons.Melee.Events;
+
+    /// <summary>What a weapon, or a bare-handed mob, deals on a light attack.</summary>
+    [RegisterComponent]
+    public sealed partial class MeleeWeaponComponent : Component
+    {
+        [DataField]
+        public DamageSpecifier Damage = new();
+    }
+
+    public sealed class SharedMeleeWeaponSystem : EntitySystem
+    {
+        [Dependency] private readonly SharedHandsSystem _hands = default!;
+        [Dependency] private readonly DamageableSystem _damageable = default!;
+
+        /// <summary>The active held weapon, else the mob's own.</summary>
+        public bool TryGetWeapon(EntityUid entity, out EntityUid weaponUid, [NotNullWhen(true)] out MeleeWeaponComponent? melee)
+        {
+            weaponUid = _hands.GetActiveItem(entity) is { } held && HasComp<MeleeWeaponComponent>(held) ? held : entity;
+            return TryComp(weaponUid, out melee);
+        }
+
+        /// <summary>Hits the target with the weapon's damage.</summary>
+        public bool AttemptLightAttack(EntityUid user, EntityUid weaponUid, MeleeWeaponComponent weapon, EntityUid target)
+        {
+            _damageable.TryChangeDamage(target, weapon.Damage, origin: user);
+            RaiseLocalEvent(weaponUid, new MeleeHitEvent([target], user, weaponUid));
+            RaiseLocalEvent(target, new AttackedEvent(weaponUid, user));
+            return true;
+        }
+
+        /// <summary>Shoves the target.</summary>
+        public bool AttemptDisarmAttack(EntityUid user, EntityUid weaponUid, MeleeWeaponComponent weapon, EntityUid target)
+        {
+            RaiseLocalEvent(target, new DisarmedEvent(target, user));
+            return true;
+        }
+    }
+}

@@ -9,6 +9,13 @@ public sealed class PvsOverrideSystem : EntitySystem
 {
     public readonly Dictionary<ICommonSession, HashSet<EntityUid>> SessionOverrides = new();
 
+    /// <summary>Entities every player receives.</summary>
+    public readonly HashSet<EntityUid> GlobalOverrides = new();
+
+    public void AddGlobalOverride(EntityUid uid) => GlobalOverrides.Add(uid);
+
+    public void RemoveGlobalOverride(EntityUid uid) => GlobalOverrides.Remove(uid);
+
     public void AddSessionOverride(EntityUid uid, ICommonSession session)
     {
         if (!SessionOverrides.TryGetValue(session, out var set))

@@ -7,6 +7,8 @@ namespace Robust.Shared.Maths;
 [Serializable]
 public readonly record struct Vector2i(int X, int Y)
 {
+    public float Length => MathF.Sqrt(X * X + Y * Y);
+
     public static readonly Vector2i Zero = new(0, 0);
     public static Vector2i operator +(Vector2i a, Vector2i b) => new(a.X + b.X, a.Y + b.Y);
     public static Vector2i operator -(Vector2i a, Vector2i b) => new(a.X - b.X, a.Y - b.Y);
@@ -109,3 +111,6 @@ public static class Vector2Helpers
     /// <summary>The vector scaled to length 1; the zero vector stays zero.</summary>
     public static Vector2 Normalized(this Vector2 vec) => vec == Vector2.Zero ? vec : Vector2.Normalize(vec);
 }
+
+/// <summary>A circle in world space.</summary>
+public readonly record struct Circle(System.Numerics.Vector2 Position, float Radius);

@@ -13,3 +13,4 @@ namespace Robust.Shared.Reflection { internal static class NamespaceMarker; }
 namespace Robust.Shared.Toolshed { internal static class NamespaceMarker; }
 namespace Robust.Shared.Serialization.Manager.Result { internal static class NamespaceMarker; }
 namespace Robust.Shared.Serialization.TypeSerializers.Implementations { internal static class NamespaceMarker; }
+namespace Robust.Shared.Threading { internal static class NamespaceMarker; }

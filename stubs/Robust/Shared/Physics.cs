@@ -28,6 +28,9 @@ namespace Robust.Shared.Physics.Components
     [RegisterComponent]
     public sealed partial class PhysicsComponent : Component
     {
+        /// <summary>How much the body's shapes are scaled from their prototype.</summary>
+        public float FixtureScale = 1f;
+
         public Vector2 LinearVelocity;
         public float AngularVelocity;
         public bool Predict;
@@ -54,6 +57,13 @@ namespace Robust.Shared.Physics.Systems
         public override void Initialize()
         {
             UpdatesAfter.Add(typeof(VirtualController));
+        }
+
+        /// <summary>Scales the body's shapes.</summary>
+        public void ScaleFixtures(EntityUid uid, float factor)
+        {
+            if (TryComp(uid, out PhysicsComponent? body))
+                body.FixtureScale *= factor;
         }
 
         public void SetLinearVelocity(EntityUid uid, Vector2 velocity, bool dirty = true, bool wakeBody = true, object? manager = null, PhysicsComponent? body = null)

@@ -17,6 +17,9 @@ namespace Robust.Shared.Audio.Components
     {
         public AudioFlags Flags;
 
+        /// <summary>How it was played.</summary>
+        public AudioParams Params;
+
         /// <summary>The auxiliary effect entity the sound goes through.</summary>
         public EntityUid? Auxiliary;
     }

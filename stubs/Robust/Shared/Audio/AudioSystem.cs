@@ -48,7 +48,9 @@ public class SharedAudioSystem : EntitySystem
         if (!(audioParams ?? sound.Params).Loop)
             return null;
         var stream = Spawn();
-        return (stream, AddComp<AudioComponent>(stream));
+        var audio = AddComp<AudioComponent>(stream);
+        audio.Params = audioParams ?? sound.Params;
+        return (stream, audio);
     }
 
     public (EntityUid Entity, AudioComponent Component)? PlayPvs(SoundSpecifier? sound, EntityUid source, AudioParams? audioParams = null)

@@ -32,6 +32,7 @@ public partial record struct AudioParams
     [DataField] public bool Loop { get; set; }
 
     public AudioParams WithPitchScale(float pitch) => this with { Pitch = pitch };
+    public AudioParams AddVolume(float volume) => this with { Volume = Volume + volume };
     public AudioParams WithReferenceDistance(float distance) => this with { ReferenceDistance = distance };
     public AudioParams WithRolloffFactor(float rolloff) => this with { RolloffFactor = rolloff };
     public AudioParams WithMaxDistance(float distance) => this with { MaxDistance = distance };

@@ -100,6 +100,13 @@ public class SharedContainerSystem : EntitySystem
     public bool TryRemoveFromContainer(EntityUid uid, bool force = false)
         => TryGetContainingContainer(uid, out var container) && Remove(uid, container, force: force);
 
+    /// <summary>Deletes everything inside.</summary>
+    public void CleanContainer(BaseContainer container)
+    {
+        foreach (var uid in container.ContainedEntities.ToArray())
+            EntityManager.DeleteEntity(uid);
+    }
+
     public List<EntityUid> EmptyContainer(BaseContainer container, bool force = false, EntityCoordinates? destination = null, bool reparent = true)
     {
         var removed = new List<EntityUid>();

@@ -43,6 +43,10 @@ public interface IEntityManager
     bool RemoveComponentDeferred<T>(EntityUid uid) where T : IComponent;
     bool RemoveComponentDeferred(EntityUid uid, IComponent component);
     void AddComponents(EntityUid target, ComponentRegistry registry, bool removeExisting = true);
+    void AddComponents(EntityUid target, EntityPrototype prototype, bool removeExisting = true);
+
+    /// <summary>Raised after an entity is initialized.</summary>
+    event Action<Entity<MetaDataComponent>>? EntityInitialized;
     void RemoveComponents(EntityUid target, ComponentRegistry registry);
     bool HasComponent<T>([NotNullWhen(true)] EntityUid? uid) where T : IComponent;
     bool HasComponent([NotNullWhen(true)] EntityUid? uid, Type type);
@@ -164,6 +168,7 @@ public sealed class EntityManager : IEntityManager
         foreach (var comp in _entities[uid].Values.ToArray())
             InitComponent(uid, comp);
         meta.EntityLifeStage = EntityLifeStage.Initialized;
+        EntityInitialized?.Invoke((uid, meta));
         foreach (var comp in _entities[uid].Values.ToArray())
             StartComponent(uid, comp);
 
@@ -381,6 +386,12 @@ public sealed class EntityManager : IEntityManager
     }
 
     /// <summary>Adds each component of the registry, read from its YAML; an existing one is replaced, or kept when not removeExisting.</summary>
+    public event Action<Entity<MetaDataComponent>>? EntityInitialized;
+
+    /// <summary>The prototype's components, as from its registry.</summary>
+    public void AddComponents(EntityUid target, EntityPrototype prototype, bool removeExisting = true)
+        => AddComponents(target, prototype.Components, removeExisting);
+
     public void AddComponents(EntityUid target, ComponentRegistry registry, bool removeExisting = true)
     {
         foreach (var (name, entry) in registry)
@@ -513,6 +524,9 @@ public sealed class EntityManager : IEntityManager
         => new(this, Matching(false, typeof(T1), typeof(T2), typeof(T3)));
 
     public AllEntityQueryEnumerator<T> AllEntityQueryEnumerator<T>() where T : IComponent => new(this, Matching(true, typeof(T)));
+
+    /// <summary>The unpaused entities with all the component types.</summary>
+    public List<EntityUid> EntitiesWith(params Type[] types) => Matching(false, types);
 
     #endregion
 

@@ -234,6 +234,8 @@ public abstract partial class EntitySystem : IEntitySystem
     protected EntityQueryEnumerator<T> EntityQueryEnumerator<T>() where T : IComponent => EntityManager.EntityQueryEnumerator<T>();
     protected EntityQueryEnumerator<T1, T2> EntityQueryEnumerator<T1, T2>() where T1 : IComponent where T2 : IComponent => EntityManager.EntityQueryEnumerator<T1, T2>();
     protected EntityQueryEnumerator<T1, T2, T3> EntityQueryEnumerator<T1, T2, T3>() where T1 : IComponent where T2 : IComponent where T3 : IComponent => EntityManager.EntityQueryEnumerator<T1, T2, T3>();
+    protected EntityQueryEnumerator<T1, T2, T3, T4> EntityQueryEnumerator<T1, T2, T3, T4>() where T1 : IComponent where T2 : IComponent where T3 : IComponent where T4 : IComponent
+        => new((EntityManager) EntityManager, ((EntityManager) EntityManager).EntitiesWith(typeof(T1), typeof(T2), typeof(T3), typeof(T4)));
     protected AllEntityQueryEnumerator<T> AllEntityQuery<T>() where T : IComponent => EntityManager.AllEntityQueryEnumerator<T>();
     protected IEnumerable<T> EntityQuery<T>(bool includePaused = false) where T : IComponent => EntityManager.EntityQuery<T>(includePaused);
 
@@ -251,6 +253,15 @@ public abstract partial class EntitySystem : IEntitySystem
     protected EntityUid Spawn(string? prototype, EntityCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
     protected EntityUid Spawn(string? prototype, MapCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
     protected EntityUid SpawnAtPosition(string? prototype, EntityCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
+    protected EntityUid SpawnAttachedTo(string? prototype, EntityCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
+
+    /// <summary>Gives the target a copy of the component.</summary>
+    protected T CopyComp<T>(EntityUid source, EntityUid target, T sourceComponent) where T : IComponent
+    {
+        var copy = IoCManager.Resolve<Robust.Shared.Serialization.Manager.ISerializationManager>().CreateCopy(sourceComponent);
+        EntityManager.AddComponent(target, copy, overwrite: true);
+        return copy;
+    }
     protected void Del(EntityUid? uid) => EntityManager.DeleteEntity(uid);
     protected void QueueDel(EntityUid? uid) => EntityManager.QueueDeleteEntity(uid);
     protected bool PredictedQueueDel(EntityUid? uid) { EntityManager.QueueDeleteEntity(uid); return true; }

@@ -67,3 +67,7 @@ public static class EntityUidExtensions
 {
     public static bool IsValid([NotNullWhen(true)] this EntityUid? uid) => uid is { } u && u.IsValid();
 }
+
+/// <summary>Raised on an entity when its map is unpaused, with how long it was paused.</summary>
+[ByRefEvent]
+public readonly record struct EntityUnpausedEvent(TimeSpan PausedTime);

@@ -45,6 +45,25 @@ public class SharedMapSystem : EntitySystem
     public EntityUid GetMap(MapId mapId) => TryGetMap(mapId, out var uid) ? uid.Value : throw new ArgumentException($"No map {mapId}");
 
     /// <summary>Nullspace counts as initialised: what spawns there is map-initialised at once.</summary>
+    /// <summary>Pauses or unpauses the map.</summary>
+    public void SetPaused(EntityUid mapUid, bool paused)
+    {
+        if (TryComp(mapUid, out MapComponent? map))
+            map.MapPaused = paused;
+    }
+
+    /// <summary>The entities anchored on the grid's tiles inside the box, in grid space.</summary>
+    public IEnumerable<EntityUid> GetLocalAnchoredEntities(EntityUid uid, MapGridComponent grid, Box2 localAABB)
+    {
+        foreach (var child in Transform(uid).Children.ToList())
+        {
+            var xform = Transform(child);
+            var p = xform.LocalPosition;
+            if (xform.Anchored && p.X >= localAABB.BottomLeft.X && p.Y >= localAABB.BottomLeft.Y && p.X <= localAABB.TopRight.X && p.Y <= localAABB.TopRight.Y)
+                yield return child;
+        }
+    }
+
     public bool IsInitialized(MapId mapId)
         => mapId == MapId.Nullspace || TryGetMap(mapId, out var uid) && Comp<MapComponent>(uid.Value).MapInitialized;
 
@@ -103,6 +122,18 @@ public class SharedMapSystem : EntitySystem
         var indices = new Vector2i((int) MathF.Floor(local.X), (int) MathF.Floor(local.Y));
         return new TileRef(gridUid, indices, grid.Tiles.GetValueOrDefault(indices, Tile.Empty));
     }
+
+    /// <summary>The set tiles whose centres lie in the circle.</summary>
+    public IEnumerable<TileRef> GetTilesIntersecting(EntityUid uid, MapGridComponent grid, Circle circle)
+    {
+        foreach (var (indices, tile) in grid.Tiles.ToList())
+        {
+            if ((GridTileToWorldPos(uid, grid, indices) - circle.Position).Length() <= circle.Radius)
+                yield return new TileRef(uid, indices, tile);
+        }
+    }
+
+    public EntityCoordinates ToCenterCoordinates(TileRef tile, MapGridComponent? grid = null) => GridTileToLocal(tile.GridUid, grid!, tile.GridIndices);
 
     /// <summary>The entities anchored on the grid's tile.</summary>
     public AnchoredEntitiesEnumerator GetAnchoredEntities(Entity<Robust.Shared.Map.Components.MapGridComponent> grid, Vector2i indices)
@@ -181,6 +212,19 @@ public class SharedTransformSystem : EntitySystem
     }
 
     /// <summary>Map coordinates as coordinates on their map.</summary>
+    /// <summary>The map position relative to the entity.</summary>
+    public EntityCoordinates ToCoordinates(Entity<TransformComponent?> entity, MapCoordinates coordinates)
+        => new(entity.Owner, coordinates.Position - GetWorldPosition(entity.Owner));
+
+    /// <summary>Parents the entity to the grid under it, or else its map.</summary>
+    public void AttachToGridOrMap(EntityUid uid, TransformComponent? xform = null)
+    {
+        var coordinates = GetMapCoordinates(uid);
+        SetCoordinates(uid, ToCoordinates(coordinates));
+        if (IoCManager.Resolve<IMapManager>().TryFindGridAt(coordinates, out var grid, out _))
+            SetCoordinates(uid, ToCoordinates(grid, coordinates));
+    }
+
     public EntityCoordinates ToCoordinates(MapCoordinates coordinates)
         => EntityManager.System<SharedMapSystem>().TryGetMap(coordinates.MapId, out var map)
             ? new EntityCoordinates(map.Value, coordinates.Position)
@@ -285,4 +329,19 @@ public sealed class MetaDataSystem : EntitySystem
 
     public void SetEntityDescription(EntityUid uid, string description, MetaDataComponent? meta = null)
         => (meta ?? MetaData(uid)).EntityDescription = description;
+}
+
+public static class CoordinatesExtensions
+{
+    /// <summary>Within range of the other position on the same map.</summary>
+    public static bool InRange(this MapCoordinates a, MapCoordinates b, float range)
+        => a.MapId == b.MapId && (a.Position - b.Position).Length() <= range;
+
+    /// <summary>The distance between positions on the same map.</summary>
+    public static bool TryDistance(this EntityCoordinates a, IEntityManager entMan, SharedTransformSystem transform, EntityCoordinates b, out float distance)
+    {
+        var (ma, mb) = (transform.ToMapCoordinates(a), transform.ToMapCoordinates(b));
+        distance = (ma.Position - mb.Position).Length();
+        return ma.MapId == mb.MapId;
+    }
 }

@@ -116,3 +116,24 @@ public struct EntityQueryEnumerator<T1, T2, T3>(EntityManager entities, List<Ent
 
     public void Dispose() { }
 }
+
+public struct EntityQueryEnumerator<T1, T2, T3, T4>(EntityManager entities, List<EntityUid> uids) : IDisposable
+    where T1 : IComponent where T2 : IComponent where T3 : IComponent where T4 : IComponent
+{
+    private int _index;
+
+    public bool MoveNext(out EntityUid uid, [NotNullWhen(true)] out T1? comp1, [NotNullWhen(true)] out T2? comp2, [NotNullWhen(true)] out T3? comp3, [NotNullWhen(true)] out T4? comp4)
+    {
+        while (_index < uids.Count)
+        {
+            uid = uids[_index++];
+            if (entities.TryGetComponent(uid, out comp1) && entities.TryGetComponent(uid, out comp2) && entities.TryGetComponent(uid, out comp3) && entities.TryGetComponent(uid, out comp4))
+                return true;
+        }
+
+        (uid, comp1, comp2, comp3, comp4) = (default, default, default, default, default);
+        return false;
+    }
+
+    public void Dispose() { }
+}

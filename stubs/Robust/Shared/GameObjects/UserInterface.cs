@@ -135,8 +135,8 @@ public class SharedUserInterfaceSystem : EntitySystem
     /// <summary>A message from the actor's window, as the network would bring it in: refused when an attempt handler cancels.</summary>
     public bool RaiseUiMessage(EntityUid uid, Enum key, BoundUserInterfaceMessage message, EntityUid actor)
     {
-        var attempt = new BoundUserInterfaceMessageAttempt(actor, message, key);
-        RaiseLocalEvent(uid, attempt);
+        var attempt = new BoundUserInterfaceMessageAttempt(actor, message, key) { Target = uid };
+        RaiseLocalEvent(uid, attempt, true);
         if (attempt.Cancelled)
             return false;
         message.UiKey = key;
@@ -172,6 +172,9 @@ public sealed class BoundUserInterfaceMessageAttempt(EntityUid actor, BoundUserI
     public readonly EntityUid Actor = actor;
     public readonly BoundUserInterfaceMessage Message = message;
     public readonly Enum UiKey = uiKey;
+
+    /// <summary>The entity whose window it is.</summary>
+    public EntityUid Target { get; init; }
 }
 
 /// <summary>Visual data an entity keeps by key for its client to draw.</summary>
@@ -256,6 +259,30 @@ public class EntityLookupSystem : EntitySystem
         if ((flags & LookupFlags.Uncontained) == LookupFlags.Dynamic)
             return !isStatic;
         return true;
+    }
+
+    /// <summary>The entities within range of the entity, not the entity itself.</summary>
+    public void GetEntitiesInRange(EntityUid uid, float range, HashSet<EntityUid> entities, LookupFlags flags = LookupFlags.Uncontained)
+    {
+        foreach (var found in GetEntitiesInRange(_transform.GetMapCoordinates(uid), range))
+        {
+            if (found != uid && Matches(found, flags))
+                entities.Add(found);
+        }
+    }
+
+    public HashSet<Entity<T>> GetEntitiesInRange<T>(Robust.Shared.Map.MapCoordinates coordinates, float range, LookupFlags flags = LookupFlags.Uncontained) where T : IComponent
+    {
+        var entities = new HashSet<Entity<T>>();
+        GetEntitiesInRange(coordinates, range, entities, flags);
+        return entities;
+    }
+
+    public HashSet<Entity<T>> GetEntitiesInRange<T>(Robust.Shared.Map.EntityCoordinates coordinates, float range, LookupFlags flags = LookupFlags.Uncontained) where T : IComponent
+    {
+        var entities = new HashSet<Entity<T>>();
+        GetEntitiesInRange(coordinates, range, entities, flags);
+        return entities;
     }
 
     public Box2 GetWorldAABB(EntityUid uid)

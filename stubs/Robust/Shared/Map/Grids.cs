@@ -1,4 +1,5 @@
 // Stand-in for the engine's grids and tiles: Robust.Shared.Map (+ .Components). A grid keeps its tiles by index, one unit a tile; tile kinds are numbered as they are registered.
+using Robust.Shared.IoC;
 using Robust.Shared.GameObjects;
 using Robust.Shared.Maths;
 
@@ -48,6 +49,37 @@ namespace Robust.Shared.Map
         {
             _definitions.Add(definition);
             definition.TileId = (ushort) _definitions.Count;
+        }
+    }
+}
+
+namespace Robust.Shared.Map
+{
+    /// <summary>Finds grids by position.</summary>
+    public interface IMapManager
+    {
+        /// <summary>The grid with a tile under the map position.</summary>
+        bool TryFindGridAt(MapCoordinates coordinates, out EntityUid gridUid, [System.Diagnostics.CodeAnalysis.NotNullWhen(true)] out Components.MapGridComponent? grid);
+    }
+
+    public sealed class MapManager : IMapManager
+    {
+        [Dependency] private readonly IEntityManager _entities = default!;
+
+        public bool TryFindGridAt(MapCoordinates coordinates, out EntityUid gridUid, [System.Diagnostics.CodeAnalysis.NotNullWhen(true)] out Components.MapGridComponent? grid)
+        {
+            var maps = _entities.System<SharedMapSystem>();
+            var query = _entities.EntityQueryEnumerator<Components.MapGridComponent, TransformComponent>();
+            while (query.MoveNext(out var uid, out var candidate, out var xform))
+            {
+                if (xform.MapID == coordinates.MapId && candidate.Tiles.ContainsKey(maps.TileIndicesFor(uid, candidate, coordinates)))
+                {
+                    (gridUid, grid) = (uid, candidate);
+                    return true;
+                }
+            }
+            (gridUid, grid) = (EntityUid.Invalid, null);
+            return false;
         }
     }
 }

@@ -33,6 +33,10 @@ public interface IPrototypeManager
     bool TryIndex(EntProtoId id, [NotNullWhen(true)] out EntityPrototype? prototype);
     bool TryIndex([NotNullWhen(true)] EntProtoId? id, [NotNullWhen(true)] out EntityPrototype? prototype);
 
+    /// <summary>TryIndex for an id that may be unset.</summary>
+    bool Resolve<T>(ProtoId<T>? id, [NotNullWhen(true)] out T? prototype) where T : class, IPrototype;
+    bool Resolve<T>(ProtoId<T> id, [NotNullWhen(true)] out T? prototype) where T : class, IPrototype;
+
     bool HasIndex<T>(string id) where T : class, IPrototype;
     bool HasIndex<T>(ProtoId<T> id) where T : class, IPrototype;
     bool HasIndex(EntProtoId id);
@@ -332,6 +336,12 @@ public sealed class PrototypeManager : IPrototypeManager
     }
 
     private static bool Indexable(IPrototype prototype) => prototype is not IInheritingPrototype { Abstract: true };
+
+    public bool Resolve<T>(ProtoId<T>? id, [NotNullWhen(true)] out T? prototype) where T : class, IPrototype
+        => TryIndex(id, out prototype);
+
+    public bool Resolve<T>(ProtoId<T> id, [NotNullWhen(true)] out T? prototype) where T : class, IPrototype
+        => TryIndex(id, out prototype);
 
     public bool TryIndex<T>(string id, [NotNullWhen(true)] out T? prototype) where T : class, IPrototype
     {

@@ -16,6 +16,7 @@ public interface IRobustRandom
     int Next(int maxValue);
     int Next(int minValue, int maxValue);
     TimeSpan Next(TimeSpan minTime, TimeSpan maxTime);
+    TimeSpan Next(TimeSpan maxTime);
     bool Prob(float chance);
     T Pick<T>(IReadOnlyList<T> list);
     T Pick<T>(List<T> list);
@@ -39,6 +40,7 @@ public sealed class RobustRandom : IRobustRandom
     public int Next(int maxValue) => _random.Next(maxValue);
     public int Next(int minValue, int maxValue) => _random.Next(minValue, maxValue);
     public TimeSpan Next(TimeSpan minTime, TimeSpan maxTime) => minTime + (maxTime - minTime) * _random.NextDouble();
+    public TimeSpan Next(TimeSpan maxTime) => maxTime * _random.NextDouble();
     public bool Prob(float chance) => _random.NextDouble() < chance;
     public T Pick<T>(IReadOnlyList<T> list) => list[_random.Next(list.Count)];
     public T Pick<T>(List<T> list) => list[_random.Next(list.Count)];
