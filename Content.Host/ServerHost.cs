@@ -4,6 +4,7 @@ using Content.Server.Administration.Managers;
 using Content.Server.Database;
 using Content.Server.Maps;
 using Content.Server.Players.PlayTimeTracking;
+using Content.Shared.Maps;
 using Content.Velrivo.Server.Achievements;
 using Content.Velrivo.Server.Redial;
 using Robust.Server.Player;
@@ -90,6 +91,9 @@ public sealed class ServerHost
         Prototypes = Dependencies.Resolve<IPrototypeManager>();
         ((PrototypeManager) Prototypes).Initialize(Assemblies);
         ((PrototypeManager) Prototypes).LoadDirectory(FindResources("Prototypes"));
+        var tiles = Dependencies.Resolve<ITileDefinitionManager>();
+        foreach (var tile in Prototypes.EnumeratePrototypes<ContentTileDefinition>())
+            tiles.Register(tile);
 
         Mods.BroadcastRunLevel(ModRunLevel.Init);
 

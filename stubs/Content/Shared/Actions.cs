@@ -114,6 +114,13 @@ public sealed partial class InstantActionComponent : Component
 }
 
 [RegisterComponent]
+public sealed partial class WorldTargetActionComponent : Component
+{
+    [DataField]
+    public WorldTargetActionEvent? Event;
+}
+
+[RegisterComponent]
 public sealed partial class ActionsComponent : Component
 {
     [ViewVariables]
@@ -209,7 +216,7 @@ public class SharedActionsSystem : EntitySystem
     /// <summary>Raises the action's event as from the performer, on the entity that provides it.</summary>
     public void PerformAction(EntityUid performer, Entity<ActionComponent> action, BaseActionEvent? actionEvent = null, bool predicted = true)
     {
-        actionEvent ??= CompOrNull<InstantActionComponent>(action)?.Event;
+        actionEvent ??= (BaseActionEvent?) CompOrNull<InstantActionComponent>(action)?.Event ?? CompOrNull<WorldTargetActionComponent>(action)?.Event;
         if (actionEvent == null)
             return;
         actionEvent.Performer = performer;

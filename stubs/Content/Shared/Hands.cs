@@ -1,4 +1,4 @@
-// Stand-in for the base game's hands: Content.Shared.Hands.
+// Stand-in for the base game's hands: Content.Shared.Hands. What is picked up leaves the container it was in.
 using Content.Shared.Hands.Components;
 using Robust.Shared.Map;
 
@@ -25,6 +25,7 @@ namespace Content.Shared.Hands.EntitySystems
     public class SharedHandsSystem : EntitySystem
     {
         [Dependency] private readonly SharedTransformSystem _transform = default!;
+        [Dependency] private readonly Robust.Shared.Containers.SharedContainerSystem _container = default!;
 
         public override void Initialize()
         {
@@ -125,7 +126,8 @@ namespace Content.Shared.Hands.EntitySystems
             bool animateUser = false, bool animate = true, HandsComponent? handsComp = null)
         {
             if (!Resolve(uid, ref handsComp, false) || !Exists(entity) ||
-                !TryGetEmptyHand((uid, handsComp), out var hand))
+                !TryGetEmptyHand((uid, handsComp), out var hand) ||
+                _container.TryGetContainingContainer(entity, out var from) && !_container.Remove(entity, from, reparent: false))
                 return false;
             handsComp.Hands[hand!] = entity;
             _transform.SetCoordinates(entity, new EntityCoordinates(uid, System.Numerics.Vector2.Zero));

@@ -1,10 +1,12 @@
-// Stand-in for the engine's physics: Robust.Shared.Physics.*. Bodies keep a velocity that is integrated into their position each tick, after the virtual controllers.
+// Stand-in for the engine's physics: Robust.Shared.Physics.*. Bodies keep a velocity that is integrated into their position each tick, between the virtual controllers' before- and after-solve, and stop at static bodies.
 using System.Numerics;
 using Robust.Shared.GameObjects;
 using Robust.Shared.IoC;
 using Robust.Shared.Serialization.Manager.Attributes;
 using Robust.Shared.Physics.Components;
 using Robust.Shared.Physics.Controllers;
+using Robust.Shared.Physics.Events;
+using Robust.Shared.Map;
 
 namespace Robust.Shared.Physics
 {
@@ -86,15 +88,50 @@ namespace Robust.Shared.Physics.Systems
             return velocity;
         }
 
+        /// <summary>Moves each body by its velocity unless it would run into a static body, then runs the controllers' after-solve.</summary>
         public override void Update(float frameTime)
         {
             var xforms = GetEntityQuery<TransformComponent>();
             var query = EntityQueryEnumerator<PhysicsComponent>();
             while (query.MoveNext(out var uid, out var body))
             {
-                if (body.LinearVelocity != Vector2.Zero && body.BodyType != BodyType.Static && xforms.TryGetComponent(uid, out var xform) && !xform.Anchored)
+                if (body.LinearVelocity == Vector2.Zero || body.BodyType == BodyType.Static || !xforms.TryGetComponent(uid, out var xform) || xform.Anchored)
+                    continue;
+                if (Collides(uid, xform, body.LinearVelocity * frameTime))
+                    body.LinearVelocity = Vector2.Zero;
+                else
                     xform.LocalPosition += body.LinearVelocity * frameTime;
             }
+
+            foreach (var controller in EntityManager.EntitySysManager.AllSystems.OfType<VirtualController>())
+                controller.UpdateAfterSolve(false, frameTime);
+        }
+
+        /// <summary>Whether the step brings the body's tile-sized box onto a static body's it was clear of; either side may prevent the touch.</summary>
+        private bool Collides(EntityUid uid, TransformComponent xform, Vector2 step)
+        {
+            if (xform.MapUid is not { } map || !TryComp(map, out MapComponent? mapComp))
+                return false;
+            var transform = EntityManager.System<SharedTransformSystem>();
+            var from = transform.GetWorldPosition(uid);
+            static bool Overlap(Vector2 a, Vector2 b) => MathF.Abs(a.X - b.X) < 1f && MathF.Abs(a.Y - b.Y) < 1f;
+            var statics = EntityQueryEnumerator<PhysicsComponent, TransformComponent>();
+            while (statics.MoveNext(out var other, out var body, out var otherXform))
+            {
+                if (body.BodyType != BodyType.Static || other == uid || otherXform.MapID != mapComp.MapId)
+                    continue;
+                var at = transform.GetWorldPosition(other);
+                if (!Overlap(from + step, at) || Overlap(from, at))
+                    continue;
+                var ours = new PreventCollideEvent(uid, other);
+                RaiseLocalEvent(uid, ref ours);
+                var theirs = new PreventCollideEvent(other, uid);
+                RaiseLocalEvent(other, ref theirs);
+                if (!ours.Cancelled && !theirs.Cancelled)
+                    return true;
+            }
+
+            return false;
         }
     }
 }
