@@ -6,6 +6,7 @@ using Content.Server.Chat.Managers;
 using Content.Server.GameTicking;
 using Content.Server.Database;
 using Content.Server.Maps;
+using Content.Shared.Maps;
 using Content.Shared.Administration.Logs;
 using Content.Velrivo.Server.Achievements;
 using Content.Velrivo.Server.Redial;
@@ -92,6 +93,9 @@ public sealed class ServerHost
         Prototypes = Dependencies.Resolve<IPrototypeManager>();
         ((PrototypeManager) Prototypes).Initialize(Assemblies);
         ((PrototypeManager) Prototypes).LoadDirectory(FindResources("Prototypes"));
+        var tiles = Dependencies.Resolve<ITileDefinitionManager>();
+        foreach (var tile in Prototypes.EnumeratePrototypes<ContentTileDefinition>())
+            tiles.Register(tile);
 
         Mods.BroadcastRunLevel(ModRunLevel.Init);
 
@@ -143,6 +147,7 @@ public sealed class ServerHost
         IoCManager.Register<IPrototypeManager, PrototypeManager>();
         IoCManager.Register<IEntityManager, EntityManager>();
         IoCManager.Register<IEntitySystemManager, EntitySystemManager>();
+        IoCManager.Register<ITileDefinitionManager, TileDefinitionManager>();
         IoCManager.Register<IConsoleHost, ConsoleHost>();
         IoCManager.Register<IPlayerManager, PlayerManager>();
         IoCManager.Register<ISharedPlayerManager, PlayerManager>();

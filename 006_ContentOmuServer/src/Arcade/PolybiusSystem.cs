@@ -88,12 +88,12 @@ public sealed class PolybiusSystem : EntitySystem
     private string PickForgottenWord(PolybiusForgottenComponent forgotten)
     {
         // This is an even chance between a name and a trail-off. The previous pick is excluded so
-        // the same word doesn't come up twice in a row.
+        // the same word doesn't come up twice in a row, unless it is the dataset's only word.
         var dataset = _random.Prob(0.5f) ? forgotten.Names : forgotten.TrailOffs;
         var words = _prototype.Index(dataset).Values
             .Where(word => word != forgotten.LastWord)
             .ToList();
-        forgotten.LastWord = _random.Pick(words);
+        forgotten.LastWord = _random.Pick(words.Count > 0 ? words : _prototype.Index(dataset).Values);
         return Loc.GetString(forgotten.LastWord);
     }
 
@@ -143,7 +143,7 @@ public sealed class PolybiusSystem : EntitySystem
             // Only components the target lacks are recorded, so removal strips what this effect
             // added and leaves earlier ones in place.
             if (!HasComp(args.Target, entry.Component.GetType()))
-                ent.Comp.Granted.Add(name, entry);
+                ent.Comp.Granted[name] = entry;
         }
 
         EntityManager.AddComponents(args.Target, ent.Comp.Granted);

@@ -1,4 +1,4 @@
-// Stand-in for the base game's chat: Content.Server.Chat (admin chat and station announcements). Nothing is sent; each message is recorded and logged.
+// Stand-in for the base game's chat: Content.Server.Chat (admin chat, station announcements, the server's chat system). Nothing is sent; each message is recorded and logged.
 using Robust.Shared.Audio;
 
 namespace Content.Server.Chat.Managers
@@ -34,7 +34,7 @@ namespace Content.Server.Chat.Systems
 {
     public sealed record StationAnnouncement(EntityUid Station, string Message, string? Sender, Color? Color);
 
-    public sealed class ChatSystem : EntitySystem
+    public sealed class ChatSystem : Content.Shared.Chat.SharedChatSystem
     {
         public readonly List<StationAnnouncement> Announcements = new();
 

@@ -2,7 +2,7 @@
 using System.Diagnostics.CodeAnalysis;
 using Content.Server.GameTicking.Events;
 using Content.Server.GameTicking.Presets;
-using Content.Server.Station.Components;
+using Content.Shared.Station.Components;
 using Content.Shared.CCVar;
 using Content.Shared.GameTicking;
 using Content.Shared.GameTicking.Components;

@@ -3,10 +3,6 @@ using Content.Shared.Station.Components;
 
 namespace Content.Server.Station.Components
 {
-    /// <summary>On a station entity.</summary>
-    [RegisterComponent]
-    public sealed partial class StationDataComponent : Component;
-
     /// <summary>On a grid that is part of a station proper.</summary>
     [RegisterComponent]
     public sealed partial class BecomesStationComponent : Component;
@@ -14,12 +10,10 @@ namespace Content.Server.Station.Components
 
 namespace Content.Server.Station.Systems
 {
-    using Content.Server.Station.Components;
-
     public sealed class StationSystem : EntitySystem
     {
         /// <summary>The station itself, or the station whose member the entity's grid is.</summary>
-        public EntityUid? GetOwningStation(EntityUid? entity)
+        public EntityUid? GetOwningStation(EntityUid? entity, TransformComponent? xform = null)
         {
             if (entity is not { } uid || !Exists(uid))
                 return null;

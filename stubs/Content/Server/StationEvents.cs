@@ -103,5 +103,10 @@ namespace Content.Server.StationEvents
 namespace Content.Server.StationEvents.Events
 {
     /// <summary>A game rule that happens to a station.</summary>
-    public abstract class StationEventSystem<T> : GameRuleSystem<T> where T : IComponent;
+    public abstract class StationEventSystem<T> : GameRuleSystem<T> where T : IComponent
+    {
+        [Dependency] protected readonly Robust.Shared.Audio.Systems.SharedAudioSystem Audio = default!;
+        [Dependency] protected readonly IPrototypeManager PrototypeManager = default!;
+        [Dependency] protected readonly Content.Server.Station.Systems.StationSystem StationSystem = default!;
+    }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the base game's interaction events: Content.Shared.Interaction (activating in the world, using an item on an entity, using it in hand).
+// Stand-in for the base game's interaction events: Content.Shared.Interaction (activating in the world, using an item on an entity, using it in hand, turning to face).
 namespace Content.Shared.Interaction
 {
     /// <summary>Raised on a user that activates something in the world, such as a bot's click on a target.</summary>
@@ -19,6 +19,21 @@ namespace Content.Shared.Interaction
             var a = _transform.GetMapCoordinates(origin);
             var b = _transform.GetMapCoordinates(other);
             return a.MapId == b.MapId && (a.Position - b.Position).Length() <= range;
+        }
+    }
+
+    public sealed class RotateToFaceSystem : EntitySystem
+    {
+        [Dependency] private readonly SharedTransformSystem _transform = default!;
+
+        /// <summary>Turns the user so that its rotation's <see cref="Angle.ToVec"/> points at the map position.</summary>
+        public bool TryFaceCoordinates(EntityUid user, System.Numerics.Vector2 coordinates, TransformComponent? xform = null)
+        {
+            var diff = coordinates - _transform.GetWorldPosition(user);
+            if (diff.LengthSquared() <= 0.0001f)
+                return false;
+            (xform ?? Transform(user)).LocalRotation = new Angle(Math.Atan2(diff.Y, diff.X));
+            return true;
         }
     }
 

@@ -15,6 +15,10 @@ namespace Content.Shared.Movement.Components
         Walk = 16,
     }
 
+    /// <summary>A mover that keeps its facing as it moves.</summary>
+    [RegisterComponent]
+    public sealed partial class NoRotateOnMoveComponent : Component;
+
     [RegisterComponent]
     public sealed partial class InputMoverComponent : Component
     {

@@ -1,7 +1,8 @@
-// Stand-in for base-game namespaces that content imports and uses nothing from: Content.Shared.Research.Prototypes, .Effects, .Audio, .Actions.Components, .StationEvents.Components, .Chat.
+// Stand-in for base-game namespaces that content imports and uses nothing from: Content.Shared.Research.Prototypes, .Effects, .Audio, .Actions.Components, .StationEvents.Components, .StatusEffect, .Arcade.
 namespace Content.Shared.Research.Prototypes { internal static class NamespaceMarker; }
 namespace Content.Shared.Effects { internal static class NamespaceMarker; }
 namespace Content.Shared.Audio { internal static class NamespaceMarker; }
 namespace Content.Shared.Actions.Components { internal static class NamespaceMarker; }
 namespace Content.Shared.StationEvents.Components { internal static class NamespaceMarker; }
-namespace Content.Shared.Chat { internal static class NamespaceMarker; }
+namespace Content.Shared.StatusEffect { internal static class NamespaceMarker; }
+namespace Content.Shared.Arcade { internal static class NamespaceMarker; }

@@ -13,4 +13,6 @@ public enum CollisionGroup
     GhostImpassable = 1 << 5,
     BulletImpassable = 1 << 6,
     InteractImpassable = 1 << 7,
+
+    MobMask = Impassable | MidImpassable | HighImpassable | LowImpassable,
 }

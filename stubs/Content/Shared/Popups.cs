@@ -40,6 +40,10 @@ public class SharedPopupSystem : EntitySystem
     public void PopupEntity(string? message, EntityUid uid, PopupType type = PopupType.Small)
         => PopupEntity(message, uid, Filter.Pvs(uid), true, type);
 
+    /// <summary>Shown to everyone on the coordinates' map.</summary>
+    public void PopupCoordinates(string? message, Robust.Shared.Map.EntityCoordinates coordinates, PopupType type = PopupType.Small)
+        => PopupEntity(message, coordinates.EntityId, type);
+
     private void Show(string? message, EntityUid uid, EntityUid[] recipients, PopupType type)
     {
         if (message == null)

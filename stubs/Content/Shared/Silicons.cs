@@ -1,4 +1,4 @@
-// Stand-in for the base game's silicons: Content.Shared.Silicons.StationAi (the AI held in a core, and the core's eye) and .Borgs.Components.
+// Stand-in for the base game's silicons: Content.Shared.Silicons.StationAi (the AI held in a core, and the core's eye), .Borgs.Components and .Laws.Components.
 namespace Content.Shared.Silicons.StationAi
 {
     /// <summary>On the AI's own entity, held inside its core.</summary>
@@ -18,4 +18,19 @@ namespace Content.Shared.Silicons.Borgs.Components
 {
     [RegisterComponent]
     public sealed partial class BorgChassisComponent : Component;
+}
+
+namespace Content.Shared.Silicons.Laws.Components
+{
+    /// <summary>On something bound by silicon laws.</summary>
+    [RegisterComponent]
+    public sealed partial class SiliconLawBoundComponent : Component;
+
+    /// <summary>On what gives an entity its laws: the sound of a law upload.</summary>
+    [RegisterComponent]
+    public sealed partial class SiliconLawProviderComponent : Component
+    {
+        [DataField]
+        public Robust.Shared.Audio.SoundSpecifier? LawUploadSound;
+    }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the base game's status effects: Content.Shared.StatusEffectNew. A status effect is an entity held by the container component.
+// Stand-in for the base game's status effects: Content.Shared.StatusEffectNew. A status effect is an entity held by the container component; it is applied when spawned and removed once its time ends.
 using Content.Shared.StatusEffectNew.Components;
 using Robust.Shared.Prototypes;
 
@@ -21,9 +21,35 @@ namespace Content.Shared.StatusEffectNew.Components
 
 namespace Content.Shared.StatusEffectNew
 {
+    /// <summary>Raised on a status effect entity when it is applied to Target.</summary>
+    [ByRefEvent]
+    public record struct StatusEffectAppliedEvent(EntityUid Target);
+
+    /// <summary>Raised on a status effect entity when it leaves Target.</summary>
+    [ByRefEvent]
+    public record struct StatusEffectRemovedEvent(EntityUid Target);
+
     public sealed class StatusEffectsSystem : EntitySystem
     {
         [Dependency] private readonly Robust.Shared.Timing.IGameTiming _timing = default!;
+
+        /// <summary>Effects whose time has ended are removed and deleted.</summary>
+        public override void Update(float frameTime)
+        {
+            var query = EntityQueryEnumerator<StatusEffectContainerComponent>();
+            while (query.MoveNext(out var uid, out var container))
+            {
+                foreach (var effect in container.ActiveStatusEffects.ToList())
+                {
+                    if (CompOrNull<StatusEffectComponent>(effect)?.EndEffectTime is not { } end || end > _timing.CurTime)
+                        continue;
+                    container.ActiveStatusEffects.Remove(effect);
+                    var ev = new StatusEffectRemovedEvent(uid);
+                    RaiseLocalEvent(effect, ref ev);
+                    QueueDel(effect);
+                }
+            }
+        }
 
         /// <summary>Whether one of the entity's status effects was spawned from the prototype.</summary>
         public bool HasStatusEffect(EntityUid uid, EntProtoId effectProto, StatusEffectContainerComponent? container = null)
@@ -48,6 +74,10 @@ namespace Content.Shared.StatusEffectNew
             {
                 time.EffectEnt = Spawn(effectProto);
                 container.ActiveStatusEffects.Add(time.EffectEnt);
+                EnsureComp<StatusEffectComponent>(time.EffectEnt).EndEffectTime = _timing.CurTime + duration;
+                var ev = new StatusEffectAppliedEvent(uid);
+                RaiseLocalEvent(time.EffectEnt, ref ev);
+                return true;
             }
 
             EnsureComp<StatusEffectComponent>(time.EffectEnt).EndEffectTime = _timing.CurTime + duration;

@@ -71,10 +71,36 @@ public readonly record struct Angle(double Theta)
 
     public Vector2 ToVec() => RotateVec(Vector2.UnitX);
 
+    /// <summary>The side the angle's <see cref="ToVec"/> points nearest to.</summary>
+    public Direction GetCardinalDir()
+        => (Direction) (((int) Math.Round(Theta / (Math.PI / 2)) % 4 + 4) % 4);
+
     public static Angle operator +(Angle a, Angle b) => new(a.Theta + b.Theta);
     public static Angle operator -(Angle a, Angle b) => new(a.Theta - b.Theta);
     public static implicit operator Angle(double theta) => new(theta);
     public static implicit operator double(Angle angle) => angle.Theta;
+}
+
+/// <summary>The four sides, counter-clockwise from east as <see cref="Angle"/> turns.</summary>
+public enum Direction : byte
+{
+    East,
+    North,
+    West,
+    South,
+}
+
+public static class DirectionExtensions
+{
+    public static Vector2i ToIntVec(this Direction dir) => dir switch
+    {
+        Direction.East => new Vector2i(1, 0),
+        Direction.North => new Vector2i(0, 1),
+        Direction.West => new Vector2i(-1, 0),
+        _ => new Vector2i(0, -1),
+    };
+
+    public static Vector2 ToVec(this Direction dir) => dir.ToIntVec();
 }
 
 public static class MathHelper

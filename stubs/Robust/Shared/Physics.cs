@@ -2,6 +2,7 @@
 using System.Numerics;
 using Robust.Shared.GameObjects;
 using Robust.Shared.IoC;
+using Robust.Shared.Serialization.Manager.Attributes;
 using Robust.Shared.Physics.Components;
 using Robust.Shared.Physics.Controllers;
 
@@ -22,6 +23,16 @@ namespace Robust.Shared.Physics.Components
         public Vector2 LinearVelocity;
         public bool Predict;
         public BodyStatus BodyStatus;
+
+        /// <summary>The collision layers the body is on (the content's collision group flags).</summary>
+        [DataField]
+        public int CollisionLayer;
+
+        [DataField]
+        public bool CanCollide = true;
+
+        [DataField]
+        public float Mass = 1f;
     }
 }
 
@@ -41,6 +52,13 @@ namespace Robust.Shared.Physics.Systems
             body.LinearVelocity = velocity;
             if (dirty)
                 Dirty(uid, body);
+        }
+
+        /// <summary>Changes the body's velocity by the impulse over its mass.</summary>
+        public void ApplyLinearImpulse(EntityUid uid, Vector2 impulse, object? manager = null, PhysicsComponent? body = null)
+        {
+            if (Resolve(uid, ref body) && body.Mass > 0f)
+                body.LinearVelocity += impulse / body.Mass;
         }
 
         public override void Update(float frameTime)

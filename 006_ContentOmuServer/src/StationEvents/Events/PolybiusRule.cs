@@ -251,8 +251,8 @@ public sealed class PolybiusRule : StationEventSystem<PolybiusRuleComponent>
         if (options.Count == 0)
             return false;
 
-        var (coordinates, rotation) = RobustRandom.Pick(options);
-        SpawnAttachedTo(prototype, coordinates, rotation: rotation);
+        var (spot, rotation) = RobustRandom.Pick(options);
+        SpawnAttachedTo(prototype, spot, rotation: rotation);
         return true;
     }
 

@@ -33,6 +33,10 @@ public class SharedAudioSystem : EntitySystem
     public void PlayGlobal(SoundSpecifier? sound, EntityUid recipient, AudioParams? audioParams = null)
         => PlayPvs(sound, recipient, audioParams);
 
+    /// <summary>Played for the recipient's player alone, at the coordinates.</summary>
+    public void PlayStatic(SoundSpecifier? sound, EntityUid recipient, Robust.Shared.Map.EntityCoordinates coordinates, AudioParams? audioParams = null)
+        => PlayPvs(sound, recipient, audioParams);
+
     /// <summary>Played for everyone near the source; the user's own client played it already.</summary>
     public void PlayPredicted(SoundSpecifier? sound, EntityUid source, EntityUid? user, AudioParams? audioParams = null)
         => PlayPvs(sound, source, audioParams);

@@ -41,6 +41,8 @@ public interface IEntityManager
     bool RemoveComponent(EntityUid uid, Type type);
     bool RemoveComponent(EntityUid uid, IComponent component);
     bool RemoveComponentDeferred<T>(EntityUid uid) where T : IComponent;
+    void AddComponents(EntityUid target, ComponentRegistry registry, bool removeExisting = true);
+    void RemoveComponents(EntityUid target, ComponentRegistry registry);
     bool HasComponent<T>([NotNullWhen(true)] EntityUid? uid) where T : IComponent;
     bool HasComponent([NotNullWhen(true)] EntityUid? uid, Type type);
     T GetComponent<T>(EntityUid uid) where T : IComponent;
@@ -372,6 +374,24 @@ public sealed class EntityManager : IEntityManager
         ShutdownComponent(uid, comp);
         _removeQueue.Add((uid, comp));
         return true;
+    }
+
+    /// <summary>Adds each component of the registry, read from its YAML; an existing one is replaced, or kept when not removeExisting.</summary>
+    public void AddComponents(EntityUid target, ComponentRegistry registry, bool removeExisting = true)
+    {
+        foreach (var (name, entry) in registry)
+        {
+            var reg = _factory.GetRegistration(name);
+            if (!removeExisting && HasComponent(target, reg.Type))
+                continue;
+            AddComponent(target, (IComponent) _serialization.Read(reg.Type, entry.Mapping)!, overwrite: true);
+        }
+    }
+
+    public void RemoveComponents(EntityUid target, ComponentRegistry registry)
+    {
+        foreach (var name in registry.Keys)
+            RemoveComponent(target, _factory.GetRegistration(name).Type);
     }
 
     public bool HasComponent<T>([NotNullWhen(true)] EntityUid? uid) where T : IComponent => TryGetComponent<T>(uid, out _);

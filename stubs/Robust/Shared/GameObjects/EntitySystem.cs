@@ -225,6 +225,7 @@ public abstract partial class EntitySystem : IEntitySystem
     protected T Comp<T>(EntityUid uid) where T : IComponent => EntityManager.GetComponent<T>(uid);
     protected T? CompOrNull<T>(EntityUid? uid) where T : class, IComponent => EntityManager.TryGetComponent<T>(uid, out var c) ? c : null;
     protected bool HasComp<T>([NotNullWhen(true)] EntityUid? uid) where T : IComponent => EntityManager.HasComponent<T>(uid);
+    protected bool HasComp<T>(EntityUid uid) where T : IComponent => EntityManager.HasComponent<T>(uid);
     protected bool HasComp([NotNullWhen(true)] EntityUid? uid, Type type) => EntityManager.HasComponent(uid, type);
     protected T AddComp<T>(EntityUid uid) where T : IComponent, new() => EntityManager.AddComponent<T>(uid);
     protected void AddComp<T>(EntityUid uid, T component, bool overwrite = false) where T : IComponent => EntityManager.AddComponent(uid, component, overwrite);
@@ -254,6 +255,14 @@ public abstract partial class EntitySystem : IEntitySystem
     protected EntityUid Spawn(string? prototype, EntityCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
     protected EntityUid Spawn(string? prototype, MapCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
     protected EntityUid SpawnAtPosition(string? prototype, EntityCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
+
+    /// <summary>Spawned on the coordinates' parent, turned to the rotation.</summary>
+    protected EntityUid SpawnAttachedTo(string? prototype, EntityCoordinates coordinates, Robust.Shared.Maths.Angle rotation = default)
+    {
+        var uid = EntityManager.SpawnEntity(prototype, coordinates);
+        Transform(uid).LocalRotation = rotation;
+        return uid;
+    }
     protected void Del(EntityUid? uid) => EntityManager.DeleteEntity(uid);
     protected void QueueDel(EntityUid? uid) => EntityManager.QueueDeleteEntity(uid);
     protected bool PredictedQueueDel(EntityUid? uid) { EntityManager.QueueDeleteEntity(uid); return true; }

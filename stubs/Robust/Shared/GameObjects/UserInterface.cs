@@ -194,4 +194,14 @@ public class EntityLookupSystem : EntitySystem
 
         return found;
     }
+
+    /// <summary>Adds the entities with the component that stand within range of the coordinates.</summary>
+    public void GetEntitiesInRange<T>(Robust.Shared.Map.EntityCoordinates coordinates, float range, HashSet<Entity<T>> entities) where T : IComponent
+    {
+        foreach (var uid in GetEntitiesInRange(_transform.ToMapCoordinates(coordinates), range))
+        {
+            if (TryComp<T>(uid, out var comp))
+                entities.Add((uid, comp));
+        }
+    }
 }

@@ -39,7 +39,14 @@ public sealed class EntityPrototype : IPrototype, IInheritingPrototype
     }
 
     /// <param name="Mapping">The component's YAML mapping (with its <c>type</c> key), merged with the parents'.</param>
-    public sealed record ComponentRegistryEntry(YamlMappingNode Mapping);
+    public sealed record ComponentRegistryEntry(YamlMappingNode Mapping)
+    {
+        /// <summary>The component that the YAML describes, read when first asked for.</summary>
+        public GameObjects.IComponent Component => _component ??= (GameObjects.IComponent) IoC.IoCManager.Resolve<Serialization.Manager.ISerializationManager>()
+            .Read(IoC.IoCManager.Resolve<GameObjects.IComponentFactory>().GetRegistration(((YamlScalarNode) Mapping.Children["type"]).Value!).Type, Mapping)!;
+
+        private GameObjects.IComponent? _component;
+    }
 }
 
 /// <summary>Component name (as written after <c>type:</c>) to its YAML.</summary>

@@ -1,0 +1,16 @@
+// Stand-in for the base game's doors and prying: Content.Shared.Doors.Components, Content.Shared.Prying.Components.
+namespace Content.Shared.Doors.Components
+{
+    [RegisterComponent]
+    public sealed partial class DoorComponent : Component;
+
+    [RegisterComponent]
+    public sealed partial class AirlockComponent : Component;
+}
+
+namespace Content.Shared.Prying.Components
+{
+    /// <summary>Raised on what was pried open; User pried it.</summary>
+    [ByRefEvent]
+    public readonly record struct PriedEvent(EntityUid User);
+}
