@@ -370,11 +370,10 @@ public sealed class PolybiusTests : IDisposable
     private (EntityUid Station, EntityUid Grid) Station()
     {
         var station = Spawn();
-        Ents.AddComponent<StationDataComponent>(station);
         Ents.AddComponent<StationCargoOrderDatabaseComponent>(station);
         var grid = Spawn();
         var tiles = Ents.AddComponent<MapGridComponent>(grid).Tiles;
-        Ents.AddComponent<StationMemberComponent>(grid).Station = station;
+        Ents.AddComponent<StationDataComponent>(station).Grids.Add(grid);
         var steel = new Tile(_server.Prototypes.Index<ContentTileDefinition>("FloorSteel").TileId);
         for (var x = -3; x <= 3; x++)
         for (var y = -3; y <= 3; y++)

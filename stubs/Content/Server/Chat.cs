@@ -1,4 +1,4 @@
-// Stand-in for the base game's chat: Content.Server.Chat (admin chat, station announcements, the server's chat system). Nothing is sent; each message is recorded and logged.
+// Stand-in for the base game's chat: Content.Server.Chat (admin chat, station announcements, the server's chat system; suicide named for event order only). Nothing is sent; each message is recorded and logged.
 using Robust.Shared.Audio;
 
 namespace Content.Server.Chat.Managers
@@ -45,4 +45,9 @@ namespace Content.Server.Chat.Systems
             Log.Info($"station announcement to {ToPrettyString(source)} from {sender}: {message}");
         }
     }
+}
+
+namespace Content.Server.Chat
+{
+    public sealed class SuicideSystem : EntitySystem;
 }

@@ -215,9 +215,23 @@ namespace Content.Server.GameTicking.Rules
             return station != null;
         }
     }
+
+    /// <summary>Runs the nuclear operatives rule (named for event order only).</summary>
+    public sealed class NukeopsRuleSystem : EntitySystem;
 }
 
 namespace Content.Server.GameTicking.Rules.Components
 {
-    internal static class NamespaceMarker;
+    public enum WinCondition : byte
+    {
+        NukeExploded,
+    }
+
+    /// <summary>The nuclear operatives rule; WinConditions are what happened this round.</summary>
+    [RegisterComponent]
+    public sealed partial class NukeopsRuleComponent : Component
+    {
+        [DataField]
+        public List<WinCondition> WinConditions = new();
+    }
 }

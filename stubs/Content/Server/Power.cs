@@ -1,13 +1,22 @@
-// Stand-in for the base game's server power: Content.Server.Power.Components and .EntitySystems (a receiver's powered state is kept, not computed from a grid).
+// Stand-in for the base game's server power: Content.Server.Power (what a machine draws and what a generator supplies).
 using Content.Server.Power.Components;
 
 namespace Content.Server.Power.Components
 {
+    /// <summary>A machine that draws power; Powered while its network feeds it.</summary>
     [RegisterComponent]
     public sealed partial class ApcPowerReceiverComponent : Component
     {
         [DataField]
-        public bool Powered = true;
+        public bool Powered;
+    }
+
+    /// <summary>A generator; CurrentSupply is what it gives its network now, in watts.</summary>
+    [RegisterComponent]
+    public sealed partial class PowerSupplierComponent : Component
+    {
+        [DataField]
+        public float CurrentSupply;
     }
 }
 

@@ -1,4 +1,4 @@
-// Stand-in for the base game's silicons: Content.Shared.Silicons.StationAi (the AI held in a core, and the core's eye), .Borgs.Components and .Laws.Components.
+// Stand-in for the base game's silicons: Content.Shared.Silicons.StationAi (the AI held in a core, and the core's eye), .Borgs.Components (borgs, MMIs) and .Laws.Components.
 namespace Content.Shared.Silicons.StationAi
 {
     /// <summary>On the AI's own entity, held inside its core.</summary>
@@ -18,6 +18,10 @@ namespace Content.Shared.Silicons.Borgs.Components
 {
     [RegisterComponent]
     public sealed partial class BorgChassisComponent : Component;
+
+    /// <summary>A man-machine interface: a brain put in it drives a borg.</summary>
+    [RegisterComponent]
+    public sealed partial class MMIComponent : Component;
 }
 
 namespace Content.Shared.Silicons.Laws.Components

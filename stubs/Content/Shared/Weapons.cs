@@ -111,4 +111,11 @@ namespace Content.Shared.Weapons.Melee.Events
         /// <summary>Whether the swing hit anything.</summary>
         public bool IsHit => HitEntities.Count > 0;
     }
+
+    /// <summary>Raised on what a melee attack hits; Used is the weapon, or the attacker itself when bare-handed.</summary>
+    public sealed class AttackedEvent(EntityUid used, EntityUid user) : HandledEntityEventArgs
+    {
+        public readonly EntityUid Used = used;
+        public readonly EntityUid User = user;
+    }
 }

@@ -41,6 +41,7 @@ public interface IEntityManager
     bool RemoveComponent(EntityUid uid, Type type);
     bool RemoveComponent(EntityUid uid, IComponent component);
     bool RemoveComponentDeferred<T>(EntityUid uid) where T : IComponent;
+    bool RemoveComponentDeferred(EntityUid uid, IComponent component);
     void AddComponents(EntityUid target, ComponentRegistry registry, bool removeExisting = true);
     void RemoveComponents(EntityUid target, ComponentRegistry registry);
     bool HasComponent<T>([NotNullWhen(true)] EntityUid? uid) where T : IComponent;
@@ -368,8 +369,11 @@ public sealed class EntityManager : IEntityManager
     }
 
     public bool RemoveComponentDeferred<T>(EntityUid uid) where T : IComponent
+        => TryGetComponent<T>(uid, out var comp) && RemoveComponentDeferred(uid, comp);
+
+    public bool RemoveComponentDeferred(EntityUid uid, IComponent comp)
     {
-        if (!TryGetComponent<T>(uid, out var comp))
+        if (comp.Owner != uid || comp.LifeStage >= ComponentLifeStage.Removing)
             return false;
         ShutdownComponent(uid, comp);
         _removeQueue.Add((uid, comp));

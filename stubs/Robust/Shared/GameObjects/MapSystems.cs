@@ -1,8 +1,10 @@
-// Stand-in for the engine's map and transform systems: Robust.Shared.GameObjects. Positions without physics or grids.
+// Stand-in for the engine's map and transform systems: Robust.Shared.GameObjects. Positions and grids, without physics: tiles of one unit and what is anchored on them.
 using System.Diagnostics.CodeAnalysis;
 using System.Numerics;
 using Robust.Shared.IoC;
 using Robust.Shared.Map;
+using Robust.Shared.Maths;
+using Robust.Shared.Map.Components;
 
 namespace Robust.Shared.GameObjects;
 
@@ -57,6 +59,32 @@ public class SharedMapSystem : EntitySystem
             EntityManager.RunMapInit(ent);
     }
 
+    /// <summary>The grid's tile under the coordinates; one unit a tile.</summary>
+    public TileRef GetTileRef(EntityUid gridUid, Robust.Shared.Map.Components.MapGridComponent grid, EntityCoordinates coordinates)
+    {
+        var local = coordinates.EntityId == gridUid
+            ? coordinates.Position
+            : System<SharedTransformSystem>().ToMapCoordinates(coordinates).Position - System<SharedTransformSystem>().GetWorldPosition(gridUid);
+        var indices = new Vector2i((int) MathF.Floor(local.X), (int) MathF.Floor(local.Y));
+        return new TileRef(gridUid, indices, grid.Tiles.GetValueOrDefault(indices, Tile.Empty));
+    }
+
+    /// <summary>The entities anchored on the grid's tile.</summary>
+    public AnchoredEntitiesEnumerator GetAnchoredEntities(Entity<Robust.Shared.Map.Components.MapGridComponent> grid, Vector2i indices)
+    {
+        var found = new List<EntityUid>();
+        foreach (var child in Transform(grid.Owner).Children)
+        {
+            var xform = Transform(child);
+            if (xform.Anchored && (int) MathF.Floor(xform.LocalPosition.X) == indices.X && (int) MathF.Floor(xform.LocalPosition.Y) == indices.Y)
+                found.Add(child);
+        }
+
+        return new AnchoredEntitiesEnumerator(found);
+    }
+
+    private T System<T>() where T : IEntitySystem => EntityManager.System<T>();
+
     public void DeleteMap(MapId mapId)
     {
         if (_maps.Remove(mapId, out var uid))
@@ -64,8 +92,35 @@ public class SharedMapSystem : EntitySystem
     }
 }
 
+public struct AnchoredEntitiesEnumerator(List<EntityUid> entities)
+{
+    private int _index;
+
+    public bool MoveNext([NotNullWhen(true)] out EntityUid? uid)
+    {
+        uid = _index < entities.Count ? entities[_index++] : null;
+        return uid != null;
+    }
+}
+
 public class SharedTransformSystem : EntitySystem
 {
+    /// <summary>Fixes the entity to the tile it stands on.</summary>
+    public bool AnchorEntity(EntityUid uid, TransformComponent? xform = null)
+    {
+        xform ??= Transform(uid);
+        var pos = xform.LocalPosition;
+        xform.LocalPosition = new Vector2(MathF.Floor(pos.X) + 0.5f, MathF.Floor(pos.Y) + 0.5f);
+        xform.Anchored = true;
+        return true;
+    }
+
+    /// <summary>An entity that becomes a grid is its own grid, and the grid of what stands on it.</summary>
+    public override void Initialize()
+    {
+        SubscribeLocalEvent<MapGridComponent, ComponentStartup>((uid, _, _) => SetMap(uid, Transform(uid), Transform(uid).MapID, Transform(uid).MapUid));
+    }
+
     public void SetCoordinates(EntityUid uid, EntityCoordinates coordinates)
     {
         var xform = Transform(uid);
@@ -80,17 +135,16 @@ public class SharedTransformSystem : EntitySystem
         xform.ParentUid = coordinates.EntityId;
         xform.LocalPosition = coordinates.Position;
         parent.Children.Add(uid);
-        SetMap(uid, xform, parent.MapID, parent.MapUid, HasComp<Robust.Shared.Map.Components.MapGridComponent>(coordinates.EntityId) ? coordinates.EntityId : parent.GridUid);
+        SetMap(uid, xform, parent.MapID, parent.MapUid);
     }
 
-    /// <summary>The map and the grid an entity stands on follow its parent's; a grid is its own.</summary>
-    private void SetMap(EntityUid uid, TransformComponent xform, MapId mapId, EntityUid? mapUid, EntityUid? gridUid = null)
+    private void SetMap(EntityUid uid, TransformComponent xform, MapId mapId, EntityUid? mapUid)
     {
         xform.MapID = mapId;
         xform.MapUid = mapUid;
-        xform.GridUid = HasComp<Robust.Shared.Map.Components.MapGridComponent>(uid) ? uid : gridUid;
+        xform.GridUid = HasComp<MapGridComponent>(uid) ? uid : Exists(xform.ParentUid) ? Transform(xform.ParentUid).GridUid : null;
         foreach (var child in xform.Children)
-            SetMap(child, Transform(child), mapId, mapUid, xform.GridUid);
+            SetMap(child, Transform(child), mapId, mapUid);
     }
 
     /// <summary>Takes the entity off its parent, into nullspace.</summary>
@@ -120,6 +174,8 @@ public class SharedTransformSystem : EntitySystem
     public MapCoordinates GetMapCoordinates(EntityUid uid) => new(GetWorldPosition(uid), Transform(uid).MapID);
 
     public MapCoordinates GetMapCoordinates(TransformComponent xform) => GetMapCoordinates(xform.Owner);
+
+    public MapCoordinates GetMapCoordinates(EntityUid uid, TransformComponent xform) => GetMapCoordinates(uid);
 
     public MapCoordinates ToMapCoordinates(EntityCoordinates coordinates)
     {

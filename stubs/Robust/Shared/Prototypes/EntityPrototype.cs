@@ -1,4 +1,8 @@
 // Stand-in for the engine's entity prototype: Robust.Shared.Prototypes.EntityPrototype and ComponentRegistry.
+using System.Diagnostics.CodeAnalysis;
+using Robust.Shared.GameObjects;
+using Robust.Shared.IoC;
+using Robust.Shared.Serialization.Manager;
 using Robust.Shared.Serialization.Manager.Attributes;
 using YamlDotNet.RepresentationModel;
 
@@ -28,13 +32,13 @@ public sealed class EntityPrototype : IPrototype, IInheritingPrototype
 
     public override string ToString() => $"EntityPrototype({ID})";
 
-    /// <summary>The component as the prototype's YAML gives it, read anew on each call.</summary>
-    public bool TryGetComponent<T>([System.Diagnostics.CodeAnalysis.NotNullWhen(true)] out T? component, GameObjects.IComponentFactory factory) where T : GameObjects.IComponent
+    /// <summary>Reads the prototype's entry for the component type, if it has one.</summary>
+    public bool TryGetComponent<T>([NotNullWhen(true)] out T? component, IComponentFactory factory) where T : IComponent
     {
         component = default;
         if (!Components.TryGetValue(factory.GetComponentName(typeof(T)), out var entry))
             return false;
-        component = (T) IoC.IoCManager.Resolve<Serialization.Manager.ISerializationManager>().Read(typeof(T), entry.Mapping)!;
+        component = (T) IoCManager.Resolve<ISerializationManager>().Read(typeof(T), entry.Mapping)!;
         return true;
     }
 
