@@ -155,6 +155,7 @@ public sealed class ServerHost
         IoCManager.Register<IPlayerManager, PlayerManager>();
         IoCManager.Register<ISharedPlayerManager, PlayerManager>();
         IoCManager.Register<INetworkOutbox, PlayerManager>();
+        IoCManager.Register<IHttpClientHolder, HttpClientHolder>();
     }
 
     /// <summary>The base game's and the forks' server managers.</summary>
@@ -165,10 +166,10 @@ public sealed class ServerHost
         IoCManager.Register<UserDbDataManager>();
         IoCManager.Register<IGameMapManager, GameMapManager>();
         IoCManager.Register<AchievementManager>();
+        IoCManager.Register<IAdminLogManager, AdminLogManager>();
         IoCManager.Register<PlayTimeTrackingManager>();
         IoCManager.Register<RedialManager>();
         IoCManager.Register<IChatManager, ChatManager>();
-        IoCManager.Register<IAdminLogManager, AdminLogManager>();
         IoCManager.Register<ISharedAdminLogManager, AdminLogManager>();
     }
 

@@ -327,15 +327,15 @@ public sealed class PolybiusTests : IDisposable
     {
         var cabinet = Spawn("PolybiusArcade");
         Ents.GetComponent<TransformComponent>(cabinet).Anchored = true;
-        var front = Spawn("MobHuman", 1.2f);
-        var behind = Spawn("MobHuman", -1.2f);
-        var fighter = Spawn("MobHuman", 0.8f, 0.3f);
+        var front = Spawn("MobHuman", 0f, -1.2f);
+        var behind = Spawn("MobHuman", 0f, 1.2f);
+        var fighter = Spawn("MobHuman", 0.3f, -0.8f);
         Ents.AddComponent<CombatModeComponent>(fighter).IsInCombatMode = true;
         Ticks(1);
 
         Assert.True(Ents.HasComponent<PolybiusPulledComponent>(front));
         Assert.True(Ents.HasComponent<NoRotateOnMoveComponent>(front));
-        Assert.True(Ents.GetComponent<PhysicsComponent>(front).LinearVelocity.X < 0f);
+        Assert.True(Ents.GetComponent<PhysicsComponent>(front).LinearVelocity.Y > 0f);
         Assert.Equal(Math.PI, Math.Abs(Ents.GetComponent<TransformComponent>(front).LocalRotation.Theta), 3);
         Assert.False(Ents.HasComponent<PolybiusPulledComponent>(behind));
         Assert.Equal(Vector2.Zero, Ents.GetComponent<PhysicsComponent>(behind).LinearVelocity);

@@ -30,7 +30,7 @@ public sealed class SecretDoublePlusTests : IDisposable
     private GameTicker Ticker => _server.Systems.GetEntitySystem<GameTicker>();
     private PlayerManager Players => (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
     private List<string> Announcements => ((ChatManager) _server.Dependencies.Resolve<IChatManager>()).AdminAnnouncements;
-    private List<AdminLog> Logs => ((AdminLogManager) _server.Dependencies.Resolve<IAdminLogManager>()).Logs;
+    private List<AdminLogEntry> Logs => ((AdminLogManager) _server.Dependencies.Resolve<IAdminLogManager>()).Entries;
 
     private SecretDoublePlusComponent Director()
     {

@@ -1,20 +1,18 @@
 namespace Content.Shared.Database;
 
-/// <summary>
-/// What an admin log entry is about. Stored as its number, so members keep their values.
-/// </summary>
+/// <summary>What an admin log entry is about; stored by value.</summary>
 public enum LogType
 {
-    Chaos = 1,
-    ForceFeed = 2,
-    SecretDoublePlus = 3,
+    Painting,
+    Chaos,
+    ForceFeed,
+    SecretDoublePlus,
 }
 
-/// <summary>
-/// How much an admin log entry matters.
-/// </summary>
+/// <summary>How much an admin log entry matters.</summary>
 public enum LogImpact : sbyte
 {
+    Low = -1,
     Medium = 0,
     High = 1,
 }

@@ -1,8 +1,6 @@
 // Stand-in for the base game's round flow: Content.Server.GameTicking (the game ticker, game rules, presets and round events).
-using System.Diagnostics.CodeAnalysis;
 using Content.Server.GameTicking.Events;
 using Content.Server.GameTicking.Presets;
-using Content.Shared.Station.Components;
 using Content.Shared.CCVar;
 using Content.Shared.GameTicking;
 using Content.Shared.GameTicking.Components;
@@ -54,8 +52,7 @@ namespace Content.Server.GameTicking
             var uid = Spawn(ruleId);
             EnsureComp<GameRuleComponent>(uid);
             AllPreviousGameRules.Add((RoundDuration(), ruleId));
-            var ev = new GameRuleAddedEvent(uid, ruleId);
-            RaiseLocalEvent(uid, ref ev, true);
+            RaiseLocalEvent(uid, new GameRuleAddedEvent(uid, ruleId), true);
 
             if (RunLevel == GameRunLevel.InRound)
             {
@@ -73,8 +70,8 @@ namespace Content.Server.GameTicking
             if (!HasComp<GameRuleComponent>(uid) || HasComp<ActiveGameRuleComponent>(uid) || HasComp<EndedGameRuleComponent>(uid))
                 return false;
             AddComp<ActiveGameRuleComponent>(uid);
-            var ev = new GameRuleStartedEvent(uid, Prototype(uid)?.ID ?? "");
-            RaiseLocalEvent(uid, ref ev, true);
+            Comp<GameRuleComponent>(uid).ActivatedAt = _timing.CurTime;
+            RaiseLocalEvent(uid, new GameRuleStartedEvent(uid, Prototype(uid)?.ID ?? ""), true);
             return true;
         }
 
@@ -83,8 +80,7 @@ namespace Content.Server.GameTicking
             if (!RemComp<ActiveGameRuleComponent>(uid))
                 return false;
             AddComp<EndedGameRuleComponent>(uid);
-            var ev = new GameRuleEndedEvent(uid, Prototype(uid)?.ID ?? "");
-            RaiseLocalEvent(uid, ref ev, true);
+            RaiseLocalEvent(uid, new GameRuleEndedEvent(uid, Prototype(uid)?.ID ?? ""), true);
             return true;
         }
 
@@ -100,9 +96,13 @@ namespace Content.Server.GameTicking
 
         public TimeSpan RoundDuration() => _timing.CurTime - RoundStartTimeSpan;
 
+        /// <summary>The number of the running (or last) round, counted from 1.</summary>
+        public int RoundId { get; private set; }
+
         /// <summary>The preset's rules are added and started once the round runs.</summary>
         public void StartRound()
         {
+            RoundId++;
             CurrentPreset = Preset;
             RaiseLocalEvent(new RoundStartingEvent());
             RoundStartTimeSpan = _timing.CurTime;
@@ -117,6 +117,14 @@ namespace Content.Server.GameTicking
             RunLevel = GameRunLevel.PostRound;
             RaiseLocalEvent(new RoundEndTextAppendEvent());
             RaiseLocalEvent(new RoundEndMessageEvent());
+        }
+
+        /// <summary>Adds the rule and starts it, in a round or not.</summary>
+        public EntityUid StartGameRule(string ruleId)
+        {
+            var uid = AddGameRule(ruleId);
+            StartGameRule(uid);
+            return uid;
         }
 
         /// <summary>The round's rules go with it.</summary>
@@ -162,6 +170,7 @@ namespace Content.Server.GameTicking.Rules
     /// <summary>Calls the rule's hooks for each rule entity with <typeparamref name="T"/>: when added, started and ended, and each tick while active.</summary>
     public abstract partial class GameRuleSystem<T> : EntitySystem where T : IComponent
     {
+        [Dependency] protected readonly IPrototypeManager PrototypeManager = default!;
         [Dependency] protected readonly IRobustRandom RobustRandom = default!;
         [Dependency] protected readonly GameTicker GameTicker = default!;
 
@@ -173,19 +182,19 @@ namespace Content.Server.GameTicking.Rules
             SubscribeLocalEvent<T, GameRuleEndedEvent>(OnEnded);
         }
 
-        private void OnAdded(EntityUid uid, T component, ref GameRuleAddedEvent args)
+        private void OnAdded(EntityUid uid, T component, GameRuleAddedEvent args)
         {
             if (TryComp<GameRuleComponent>(uid, out var rule))
                 Added(uid, component, rule, args);
         }
 
-        private void OnStarted(EntityUid uid, T component, ref GameRuleStartedEvent args)
+        private void OnStarted(EntityUid uid, T component, GameRuleStartedEvent args)
         {
             if (TryComp<GameRuleComponent>(uid, out var rule))
                 Started(uid, component, rule, args);
         }
 
-        private void OnEnded(EntityUid uid, T component, ref GameRuleEndedEvent args)
+        private void OnEnded(EntityUid uid, T component, GameRuleEndedEvent args)
         {
             if (TryComp<GameRuleComponent>(uid, out var rule))
                 Ended(uid, component, rule, args);
@@ -202,17 +211,6 @@ namespace Content.Server.GameTicking.Rules
             var query = EntityQueryEnumerator<ActiveGameRuleComponent, T, GameRuleComponent>();
             while (query.MoveNext(out var uid, out _, out var component, out var rule))
                 ActiveTick(uid, component, rule, frameTime);
-        }
-
-        /// <summary>One of the stations, at random.</summary>
-        protected bool TryGetRandomStation([NotNullWhen(true)] out EntityUid? station)
-        {
-            var stations = new List<EntityUid>();
-            var query = EntityQueryEnumerator<StationDataComponent>();
-            while (query.MoveNext(out var uid, out _))
-                stations.Add(uid);
-            station = stations.Count == 0 ? null : RobustRandom.Pick(stations);
-            return station != null;
         }
     }
 

@@ -20,17 +20,32 @@ namespace Content.Shared.GameTicking
     /// <summary>Raised when a player's mob has spawned into the round.</summary>
     public sealed class PlayerSpawnCompleteEvent(EntityUid mob, bool lateJoin) : EntityEventArgs
     {
+        public PlayerSpawnCompleteEvent(EntityUid mob, Robust.Shared.Player.ICommonSession player, string? jobId, bool lateJoin,
+            EntityUid station, Content.Shared.Preferences.HumanoidCharacterProfile profile) : this(mob, lateJoin)
+        {
+            Player = player;
+            JobId = jobId;
+            Station = station;
+            Profile = profile;
+        }
+
         public EntityUid Mob { get; } = mob;
         public bool LateJoin { get; } = lateJoin;
+        public Robust.Shared.Player.ICommonSession Player { get; } = default!;
+        public string? JobId { get; }
+        public EntityUid Station { get; }
+        public Content.Shared.Preferences.HumanoidCharacterProfile Profile { get; } = new();
     }
 }
 
 namespace Content.Shared.GameTicking.Components
 {
-    /// <summary>On every game rule entity: what the rule costs the game director and how many players it needs.</summary>
+    /// <summary>A game rule's entity: when it started, what it costs the game director and how many players it needs.</summary>
     [RegisterComponent]
     public sealed partial class GameRuleComponent : Component
     {
+        public TimeSpan ActivatedAt;
+
         [DataField]
         public float? ChaosScore;
 
@@ -38,7 +53,7 @@ namespace Content.Shared.GameTicking.Components
         public int MinPlayers;
     }
 
-    /// <summary>On a game rule while it runs.</summary>
+    /// <summary>On a game rule's entity while the rule runs.</summary>
     [RegisterComponent]
     public sealed partial class ActiveGameRuleComponent : Component;
 
@@ -56,12 +71,24 @@ namespace Content.Shared.GameTicking.Components
         public TimeSpan RuleStartTime;
     }
 
-    [ByRefEvent]
-    public readonly record struct GameRuleAddedEvent(EntityUid RuleEntity, string RuleId);
+    /// <summary>Raised on a game rule's entity, and broadcast, when it is added.</summary>
+    public sealed class GameRuleAddedEvent(EntityUid ruleEntity, string ruleId) : EntityEventArgs
+    {
+        public EntityUid RuleEntity { get; } = ruleEntity;
+        public string RuleId { get; } = ruleId;
+    }
 
-    [ByRefEvent]
-    public readonly record struct GameRuleStartedEvent(EntityUid RuleEntity, string RuleId);
+    /// <summary>Raised on a game rule's entity, and broadcast, when it starts.</summary>
+    public sealed class GameRuleStartedEvent(EntityUid ruleEntity, string ruleId) : EntityEventArgs
+    {
+        public EntityUid RuleEntity { get; } = ruleEntity;
+        public string RuleId { get; } = ruleId;
+    }
 
-    [ByRefEvent]
-    public readonly record struct GameRuleEndedEvent(EntityUid RuleEntity, string RuleId);
+    /// <summary>Raised on a game rule's entity, and broadcast, when it ends.</summary>
+    public sealed class GameRuleEndedEvent(EntityUid ruleEntity, string ruleId) : EntityEventArgs
+    {
+        public EntityUid RuleEntity { get; } = ruleEntity;
+        public string RuleId { get; } = ruleId;
+    }
 }

@@ -31,13 +31,13 @@ namespace Content.Shared.Interaction
     {
         [Dependency] private readonly SharedTransformSystem _transform = default!;
 
-        /// <summary>Turns the user so that its rotation's <see cref="Angle.ToVec"/> points at the map position.</summary>
+        /// <summary>Turns the user to face the map position.</summary>
         public bool TryFaceCoordinates(EntityUid user, System.Numerics.Vector2 coordinates, TransformComponent? xform = null)
         {
             var diff = coordinates - _transform.GetWorldPosition(user);
             if (diff.LengthSquared() <= 0.0001f)
                 return false;
-            (xform ?? Transform(user)).LocalRotation = new Angle(Math.Atan2(diff.Y, diff.X));
+            (xform ?? Transform(user)).LocalRotation = diff.ToWorldAngle();
             return true;
         }
     }
@@ -101,5 +101,51 @@ namespace Content.Shared.Interaction.Events
     public sealed class SuicideGhostEvent(EntityUid victim) : HandledEntityEventArgs
     {
         public readonly EntityUid Victim = victim;
+    }
+}
+
+namespace Content.Shared.Interaction
+{
+    /// <summary>Raised on the target when a user activates it in the world.</summary>
+    public sealed class ActivateInWorldEvent(EntityUid user, EntityUid target, bool complex) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Target { get; } = target;
+        public bool Complex { get; } = complex;
+    }
+
+    /// <summary>Raised on the user when it interacts with a target bare-handed.</summary>
+    public sealed class UserInteractHandEvent(EntityUid user, EntityUid target) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Target { get; } = target;
+    }
+
+    /// <summary>Raised on the user when it uses a held item on a target.</summary>
+    public sealed class UserInteractUsingEvent(EntityUid user, EntityUid used, EntityUid target) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Used { get; } = used;
+        public EntityUid Target { get; } = target;
+    }
+}
+
+namespace Content.Shared.Interaction.Events
+{
+    /// <summary>Raised on both sides when one touches the other.</summary>
+    public sealed class ContactInteractionEvent(EntityUid other) : HandledEntityEventArgs
+    {
+        public EntityUid Other = other;
+    }
+}
+
+namespace Content.Shared.Interaction.Components
+{
+    /// <summary>An entity that answers a bare-hand interaction with a popup; when it last did.</summary>
+    [RegisterComponent]
+    public sealed partial class InteractionPopupComponent : Component
+    {
+        [ViewVariables]
+        public TimeSpan LastInteractTime;
     }
 }

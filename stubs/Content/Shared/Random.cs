@@ -1,4 +1,4 @@
-// Stand-in for the base game's random helpers and weighted tables: Content.Shared.Random.
+// Stand-in for the base game's random helpers and weighted tables: Content.Shared.Random (+ .Helpers).
 using Content.Shared.Dataset;
 using Robust.Shared.Prototypes;
 using Robust.Shared.Random;
@@ -21,14 +21,8 @@ namespace Content.Shared.Random.Helpers
 {
     public static class SharedRandomExtensions
     {
-        /// <summary>One seed from several numbers, the same on every machine (unlike HashCode).</summary>
-        public static int HashCodeCombine(params int[] values)
-        {
-            var hash = 17;
-            foreach (var value in values)
-                hash = unchecked(hash * 31 + value);
-            return hash;
-        }
+        /// <summary>A random one of the dataset's localization ids.</summary>
+        public static string Pick(this IRobustRandom random, LocalizedDatasetPrototype dataset) => random.Pick(dataset.Values);
 
         /// <summary>A key, each as likely as its share of the weights' sum.</summary>
         public static T Pick<T>(this IRobustRandom random, Dictionary<T, float> weights) where T : notnull
@@ -44,8 +38,13 @@ namespace Content.Shared.Random.Helpers
             return weights.Last(w => w.Value > 0).Key;
         }
 
-        /// <summary>One of the dataset's lines, localized.</summary>
-        public static string Pick(this IRobustRandom random, LocalizedDatasetPrototype dataset)
-            => Loc.GetString(random.Pick(dataset.Values));
+        /// <summary>One seed from several numbers, the same on every machine (unlike HashCode).</summary>
+        public static int HashCodeCombine(params int[] values)
+        {
+            var hash = 17;
+            foreach (var value in values)
+                hash = unchecked(hash * 31 + value);
+            return hash;
+        }
     }
 }
