@@ -1,4 +1,4 @@
-// Stand-in for the base game's server shuttles: Content.Server.Shuttles (the emergency shuttle that takes the crew away).
+// Stand-in for the base game's server shuttles: Content.Server.Shuttles (the emergency shuttle that takes the crew away, and the central command grid).
 using Content.Server.Shuttles.Components;
 
 namespace Content.Server.Shuttles.Components
@@ -6,6 +6,10 @@ namespace Content.Server.Shuttles.Components
     /// <summary>Marks the grid that takes the crew away at the end of the round.</summary>
     [RegisterComponent]
     public sealed partial class EmergencyShuttleComponent : Component;
+
+    /// <summary>On the central command grid, which is no part of a station proper.</summary>
+    [RegisterComponent]
+    public sealed partial class StationCentcommComponent : Component;
 }
 
 namespace Content.Server.Shuttles.Systems

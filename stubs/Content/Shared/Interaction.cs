@@ -1,4 +1,4 @@
-// Stand-in for the base game's interaction events: Content.Shared.Interaction (activating in the world, using an item on an entity, using it in hand, attempts, hugs, suicide).
+// Stand-in for the base game's interaction events: Content.Shared.Interaction (activating in the world, using an item on an entity, using it in hand, attempts, hugs, suicide, turning to face).
 using Robust.Shared.Map;
 namespace Content.Shared.Interaction
 {
@@ -24,6 +24,21 @@ namespace Content.Shared.Interaction
             var a = _transform.GetMapCoordinates(origin);
             var b = _transform.GetMapCoordinates(other);
             return a.MapId == b.MapId && (a.Position - b.Position).Length() <= range;
+        }
+    }
+
+    public sealed class RotateToFaceSystem : EntitySystem
+    {
+        [Dependency] private readonly SharedTransformSystem _transform = default!;
+
+        /// <summary>Turns the user to face the map position.</summary>
+        public bool TryFaceCoordinates(EntityUid user, System.Numerics.Vector2 coordinates, TransformComponent? xform = null)
+        {
+            var diff = coordinates - _transform.GetWorldPosition(user);
+            if (diff.LengthSquared() <= 0.0001f)
+                return false;
+            (xform ?? Transform(user)).LocalRotation = diff.ToWorldAngle();
+            return true;
         }
     }
 
@@ -86,5 +101,51 @@ namespace Content.Shared.Interaction.Events
     public sealed class SuicideGhostEvent(EntityUid victim) : HandledEntityEventArgs
     {
         public readonly EntityUid Victim = victim;
+    }
+}
+
+namespace Content.Shared.Interaction
+{
+    /// <summary>Raised on the target when a user activates it in the world.</summary>
+    public sealed class ActivateInWorldEvent(EntityUid user, EntityUid target, bool complex) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Target { get; } = target;
+        public bool Complex { get; } = complex;
+    }
+
+    /// <summary>Raised on the user when it interacts with a target bare-handed.</summary>
+    public sealed class UserInteractHandEvent(EntityUid user, EntityUid target) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Target { get; } = target;
+    }
+
+    /// <summary>Raised on the user when it uses a held item on a target.</summary>
+    public sealed class UserInteractUsingEvent(EntityUid user, EntityUid used, EntityUid target) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Used { get; } = used;
+        public EntityUid Target { get; } = target;
+    }
+}
+
+namespace Content.Shared.Interaction.Events
+{
+    /// <summary>Raised on both sides when one touches the other.</summary>
+    public sealed class ContactInteractionEvent(EntityUid other) : HandledEntityEventArgs
+    {
+        public EntityUid Other = other;
+    }
+}
+
+namespace Content.Shared.Interaction.Components
+{
+    /// <summary>An entity that answers a bare-hand interaction with a popup; when it last did.</summary>
+    [RegisterComponent]
+    public sealed partial class InteractionPopupComponent : Component
+    {
+        [ViewVariables]
+        public TimeSpan LastInteractTime;
     }
 }

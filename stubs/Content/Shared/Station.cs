@@ -10,6 +10,14 @@ namespace Content.Shared.Station.Components
         [ViewVariables]
         public readonly HashSet<EntityUid> Grids = new();
     }
+
+    /// <summary>On a grid: the station it belongs to.</summary>
+    [RegisterComponent]
+    public sealed partial class StationMemberComponent : Component
+    {
+        [ViewVariables]
+        public EntityUid Station;
+    }
 }
 
 namespace Content.Shared.Station

@@ -29,13 +29,14 @@ namespace Robust.Server.Player
 
         private readonly Dictionary<NetUserId, Session> _sessions = new();
 
-        public IEnumerable<ICommonSession> Sessions => _sessions.Values.ToArray();
+        public ICommonSession[] Sessions => _sessions.Values.ToArray();
         public int PlayerCount => _sessions.Count;
         public EntityUid? LocalEntity => null;
         public event EventHandler<SessionStatusEventArgs>? PlayerStatusChanged;
 
-        private sealed class Session(NetUserId userId, string name) : ICommonSession
+        private sealed class Session(NetUserId userId, string name) : ICommonSession, INetChannel
         {
+            public INetChannel Channel => this;
             public NetUserId UserId { get; } = userId;
             public string Name { get; } = name;
             public SessionStatus Status { get; set; } = SessionStatus.Connecting;

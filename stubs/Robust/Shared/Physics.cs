@@ -35,6 +35,13 @@ namespace Robust.Shared.Physics.Components
         public bool Predict;
         public BodyStatus BodyStatus;
 
+        /// <summary>The collision layers the body is on (the content's collision group flags).</summary>
+        [DataField]
+        public int CollisionLayer;
+
+        [DataField]
+        public bool CanCollide = true;
+
         [DataField]
         public BodyType BodyType = BodyType.Dynamic;
 
@@ -59,6 +66,13 @@ namespace Robust.Shared.Physics.Systems
             body.LinearVelocity = velocity;
             if (dirty)
                 Dirty(uid, body);
+        }
+
+        /// <summary>Changes the body's velocity by the impulse over its mass.</summary>
+        public void ApplyLinearImpulse(EntityUid uid, Vector2 impulse, object? manager = null, PhysicsComponent? body = null)
+        {
+            if (Resolve(uid, ref body) && body.Mass > 0f)
+                body.LinearVelocity += impulse / body.Mass;
         }
 
         public void SetAngularVelocity(EntityUid uid, float value, bool dirty = true, object? manager = null, PhysicsComponent? body = null)
@@ -97,7 +111,7 @@ namespace Robust.Shared.Physics.Systems
             {
                 if (body.LinearVelocity == Vector2.Zero || body.BodyType == BodyType.Static || !xforms.TryGetComponent(uid, out var xform) || xform.Anchored)
                     continue;
-                if (Collides(uid, xform, body.LinearVelocity * frameTime))
+                if (body.CanCollide && Collides(uid, xform, body.LinearVelocity * frameTime))
                     body.LinearVelocity = Vector2.Zero;
                 else
                     xform.LocalPosition += body.LinearVelocity * frameTime;
@@ -118,7 +132,7 @@ namespace Robust.Shared.Physics.Systems
             var statics = EntityQueryEnumerator<PhysicsComponent, TransformComponent>();
             while (statics.MoveNext(out var other, out var body, out var otherXform))
             {
-                if (body.BodyType != BodyType.Static || other == uid || otherXform.MapID != mapComp.MapId)
+                if (body.BodyType != BodyType.Static || !body.CanCollide || other == uid || otherXform.MapID != mapComp.MapId)
                     continue;
                 var at = transform.GetWorldPosition(other);
                 if (!Overlap(from + step, at) || Overlap(from, at))

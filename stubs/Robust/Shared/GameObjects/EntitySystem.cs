@@ -184,6 +184,8 @@ public abstract partial class EntitySystem : IEntitySystem
     protected void RaiseNetworkEvent(EntityEventArgs message) => _outbox.Send(message, null);
     protected void RaiseNetworkEvent(EntityEventArgs message, ICommonSession session) => _outbox.Send(message, [session]);
     protected void RaiseNetworkEvent(EntityEventArgs message, Filter filter) => _outbox.Send(message, filter.Recipients);
+    protected void RaiseNetworkEvent(EntityEventArgs message, Robust.Shared.Network.INetChannel channel)
+        => _outbox.Send(message, Filter.Broadcast().Recipients.Where(s => s.UserId == channel.UserId).ToArray());
     protected void RaiseNetworkEvent(EntityEventArgs message, EntityUid recipient)
     {
         if (TryComp<ActorComponentBase>(recipient, out var actor))
@@ -218,6 +220,7 @@ public abstract partial class EntitySystem : IEntitySystem
     protected T Comp<T>(EntityUid uid) where T : IComponent => EntityManager.GetComponent<T>(uid);
     protected T? CompOrNull<T>(EntityUid? uid) where T : class, IComponent => EntityManager.TryGetComponent<T>(uid, out var c) ? c : null;
     protected bool HasComp<T>([NotNullWhen(true)] EntityUid? uid) where T : IComponent => EntityManager.HasComponent<T>(uid);
+    protected bool HasComp<T>(EntityUid uid) where T : IComponent => EntityManager.HasComponent<T>(uid);
     protected bool HasComp([NotNullWhen(true)] EntityUid? uid, Type type) => EntityManager.HasComponent(uid, type);
     protected T AddComp<T>(EntityUid uid) where T : IComponent, new() => EntityManager.AddComponent<T>(uid);
     protected void AddComp<T>(EntityUid uid, T component, bool overwrite = false) where T : IComponent => EntityManager.AddComponent(uid, component, overwrite);
@@ -249,6 +252,14 @@ public abstract partial class EntitySystem : IEntitySystem
     protected EntityUid Spawn(string? prototype, EntityCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
     protected EntityUid Spawn(string? prototype, MapCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
     protected EntityUid SpawnAtPosition(string? prototype, EntityCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
+
+    /// <summary>Spawned on the coordinates' parent, turned to the rotation.</summary>
+    protected EntityUid SpawnAttachedTo(string? prototype, EntityCoordinates coordinates, Robust.Shared.Maths.Angle rotation = default)
+    {
+        var uid = EntityManager.SpawnEntity(prototype, coordinates);
+        Transform(uid).LocalRotation = rotation;
+        return uid;
+    }
     protected void Del(EntityUid? uid) => EntityManager.DeleteEntity(uid);
     protected void QueueDel(EntityUid? uid) => EntityManager.QueueDeleteEntity(uid);
     protected bool PredictedQueueDel(EntityUid? uid) { EntityManager.QueueDeleteEntity(uid); return true; }

@@ -113,11 +113,24 @@ public class SharedUserInterfaceSystem : EntitySystem
             RaiseUiMessage(uid.Value, msg.UiKey, message, actor);
     }
 
+    /// <summary>A message to the actor's window, sent to the actor's player.</summary>
+    public void ServerSendUiMessage(EntityUid uid, Enum key, BoundUserInterfaceMessage message, EntityUid actor)
+    {
+        message.UiKey = key;
+        message.Entity = GetNetEntity(uid);
+        message.Actor = actor;
+        RaiseNetworkEvent(message, actor);
+    }
+
     /// <summary>The last state set for each window, by entity and key.</summary>
     public readonly Dictionary<(EntityUid, Enum), BoundUserInterfaceState> States = new();
 
     public void SetUiState(EntityUid uid, Enum key, BoundUserInterfaceState state)
         => States[(uid, key)] = state;
+
+    /// <summary>A message from the window of the actor the message names.</summary>
+    public bool RaiseUiMessage(EntityUid uid, Enum key, BoundUserInterfaceMessage message)
+        => RaiseUiMessage(uid, key, message, message.Actor);
 
     /// <summary>A message from the actor's window, as the network would bring it in: refused when an attempt handler cancels.</summary>
     public bool RaiseUiMessage(EntityUid uid, Enum key, BoundUserInterfaceMessage message, EntityUid actor)
