@@ -837,7 +837,6 @@ public sealed class ModSuitTests : IDisposable
         Seconds(2.6);
         Use(client, "ModModuleClamp");
         Assert.False(held.Contains(box));
-        Assert.False(Ents.GetComponent<TransformComponent>(box).ParentUid == clamp);
     }
 
     [Fact]

@@ -54,6 +54,8 @@ namespace Robust.Shared.Physics.Systems
 {
     public class SharedPhysicsSystem : EntitySystem
     {
+        [Dependency] private readonly SharedTransformSystem _transform = default!;
+
         public override void Initialize()
         {
             UpdatesAfter.Add(typeof(VirtualController));
@@ -124,17 +126,16 @@ namespace Robust.Shared.Physics.Systems
         /// <summary>Whether the step brings the body's tile-sized box onto a static body's it was clear of; either side may prevent the touch.</summary>
         private bool Collides(EntityUid uid, TransformComponent xform, Vector2 step)
         {
-            if (xform.MapUid is not { } map || !TryComp(map, out MapComponent? mapComp))
+            if (xform.MapID == MapId.Nullspace)
                 return false;
-            var transform = EntityManager.System<SharedTransformSystem>();
-            var from = transform.GetWorldPosition(uid);
+            var from = _transform.GetWorldPosition(uid);
             static bool Overlap(Vector2 a, Vector2 b) => MathF.Abs(a.X - b.X) < 1f && MathF.Abs(a.Y - b.Y) < 1f;
             var statics = EntityQueryEnumerator<PhysicsComponent, TransformComponent>();
             while (statics.MoveNext(out var other, out var body, out var otherXform))
             {
-                if (body.BodyType != BodyType.Static || !body.CanCollide || other == uid || otherXform.MapID != mapComp.MapId)
+                if (body.BodyType != BodyType.Static || !body.CanCollide || other == uid || otherXform.MapID != xform.MapID)
                     continue;
-                var at = transform.GetWorldPosition(other);
+                var at = _transform.GetWorldPosition(other);
                 if (!Overlap(from + step, at) || Overlap(from, at))
                     continue;
                 var ours = new PreventCollideEvent(uid, other);
