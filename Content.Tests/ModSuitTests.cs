@@ -797,7 +797,7 @@ public sealed class ModSuitTests : IDisposable
         Assert.Equal(crate, Ents.GetComponent<PullerComponent>(client.Mob).Pulling);
         Assert.InRange(Position(crate).X, 0.5f, 1.5f);
 
-        Seconds(0.1);
+        Seconds(0.1); // the magnet's cooldown runs out
         Aim(client, action, -5f, 0f);
         Assert.Null(Ents.GetComponent<PullerComponent>(client.Mob).Pulling);
         Assert.True(Body(crate).LinearVelocity.X < -10f);
