@@ -162,33 +162,6 @@ namespace Robust.Shared.Physics.Controllers
         public virtual void UpdateBeforeSolve(bool prediction, float frameTime) { }
         public virtual void UpdateAfterSolve(bool prediction, float frameTime) { }
 
-        public void SetAngularVelocity(EntityUid uid, float value, bool dirty = true, object? manager = null, PhysicsComponent? body = null)
-        {
-            if (Resolve(uid, ref body, false))
-                body.AngularVelocity = value;
-        }
-
-        public void SetBodyStatus(EntityUid uid, PhysicsComponent body, BodyStatus status, bool dirty = true) => body.BodyStatus = status;
-
-        /// <summary>Prediction is the client's; the server has nothing to recompute.</summary>
-        public void UpdateIsPredicted(EntityUid? uid, PhysicsComponent? body = null) { }
-
-        /// <summary>Touches are found afresh each step here, so there is nothing to rebuild.</summary>
-        public void RegenerateContacts(Entity<PhysicsComponent?> ent) { }
-
-        /// <summary>The body's velocity plus that of each parent body it rides on.</summary>
-        public Vector2 GetMapLinearVelocity(EntityUid uid)
-        {
-            var velocity = Vector2.Zero;
-            for (var cur = uid; cur.IsValid(); cur = Transform(cur).ParentUid)
-            {
-                if (TryComp(cur, out PhysicsComponent? body))
-                    velocity += body.LinearVelocity;
-            }
-
-            return velocity;
-        }
-
         public override void Update(float frameTime) => UpdateBeforeSolve(false, frameTime);
     }
 }
