@@ -55,7 +55,6 @@ namespace Content.Server.Chat.Systems
 
     public sealed class ChatSystem : SharedChatSystem
     {
-        [Dependency] private readonly IPrototypeManager _proto = default!;
         [Dependency] private readonly EntityLookupSystem _lookup = default!;
         [Dependency] private readonly SharedTransformSystem _transform = default!;
 
@@ -74,7 +73,9 @@ namespace Content.Server.Chat.Systems
         {
             if (desiredType == InGameICChatType.Speak)
             {
-                var accent = new Content.Shared.Speech.AccentGetEvent(source, message);
+                var transform = new TransformSpeechEvent(source, message);
+                RaiseLocalEvent(source, transform);
+                var accent = new Content.Shared.Speech.AccentGetEvent(source, transform.Message);
                 RaiseLocalEvent(source, accent);
                 message = accent.Message;
             }
@@ -82,6 +83,7 @@ namespace Content.Server.Chat.Systems
             Log.Info($"{ToPrettyString(source)} {desiredType}: {message}");
             if (desiredType != InGameICChatType.Speak)
                 return;
+            RaiseLocalEvent(source, new EntitySpokeEvent(source, message));
             foreach (var listener in _lookup.GetEntitiesInRange(_transform.GetMapCoordinates(source), VoiceRange))
             {
                 if (listener != source)
@@ -89,24 +91,6 @@ namespace Content.Server.Chat.Systems
             }
         }
 
-        /// <summary>Emotes with a chat line: a cancellable <see cref="BeforeEmoteEvent"/>, then <see cref="EmoteEvent"/>.</summary>
-        public bool TryEmoteWithChat(EntityUid source, ProtoId<EmotePrototype> emote, ChatTransmitRange range = ChatTransmitRange.Normal,
-            bool hideLog = false, string? nameOverride = null, bool ignoreActionBlocker = false, bool forceEmote = false)
-        {
-            if (!_proto.TryIndex(emote, out var proto))
-                return false;
-            var before = new BeforeEmoteEvent(source, proto);
-            RaiseLocalEvent(source, before);
-            if (before.Cancelled)
-                return false;
-            Said.Add((source, InGameICChatType.Emote, proto.ID));
-            var ev = new EmoteEvent(proto);
-            RaiseLocalEvent(source, ref ev);
-            return true;
-        }
-
-        public bool TryEmoteWithoutChat(EntityUid uid, ProtoId<EmotePrototype> emote, bool ignoreActionBlocker = false)
-            => TryEmoteWithChat(uid, emote, ChatTransmitRange.HideChat, true, null, ignoreActionBlocker);
 
         public void DispatchStationAnnouncement(EntityUid source, string message, string? sender = null,
             bool playDefaultSound = true, SoundSpecifier? announcementSound = null, Color? colorOverride = null)

@@ -109,13 +109,13 @@ namespace Content.Server.StationEvents.Events
     /// <summary>A game rule that happens to a station: finds the station and places on it.</summary>
     public abstract class StationEventSystem<T> : GameRuleSystem<T> where T : IComponent
     {
-        [Dependency] private readonly StationSystem _station = default!;
-
-        protected StationSystem StationSystem => _station;
+        [Dependency] protected readonly Robust.Shared.Audio.Systems.SharedAudioSystem Audio = default!;
+        [Dependency] protected readonly IPrototypeManager PrototypeManager = default!;
+        [Dependency] protected readonly StationSystem StationSystem = default!;
 
         protected bool TryGetRandomStation([NotNullWhen(true)] out EntityUid? station, Func<EntityUid, bool>? filter = null)
         {
-            var stations = _station.GetStations().Where(s => filter?.Invoke(s) ?? true).ToList();
+            var stations = StationSystem.GetStations().Where(s => filter?.Invoke(s) ?? true).ToList();
             station = stations.Count > 0 ? RobustRandom.Pick(stations) : null;
             return station != null;
         }
@@ -128,7 +128,7 @@ namespace Content.Server.StationEvents.Events
             targetCoords = EntityCoordinates.Invalid;
             var candidates = station.Comp.Grids
                 .Where(g => TryComp(g, out Robust.Shared.Map.Components.MapGridComponent? _))
-                .SelectMany(g => _station.OpenTiles(g).Select(t => (Grid: g, Tile: t)))
+                .SelectMany(g => StationSystem.OpenTiles(g).Select(t => (Grid: g, Tile: t)))
                 .ToList();
             if (candidates.Count == 0)
                 return false;

@@ -114,6 +114,13 @@ namespace Content.Shared.Actions
     }
 
     [RegisterComponent]
+    public sealed partial class WorldTargetActionComponent : Component
+    {
+        [DataField]
+        public WorldTargetActionEvent? Event;
+    }
+
+    [RegisterComponent]
     public sealed partial class ActionsComponent : Component
     {
         [ViewVariables]
@@ -193,7 +200,7 @@ namespace Content.Shared.Actions
         public BaseActionEvent? GetEvent(EntityUid uid)
             => (BaseActionEvent?) CompOrNull<InstantActionComponent>(uid)?.Event
                ?? (BaseActionEvent?) CompOrNull<Content.Shared.Actions.Components.EntityTargetActionComponent>(uid)?.Event
-               ?? CompOrNull<Content.Shared.Actions.Components.WorldTargetActionComponent>(uid)?.Event;
+               ?? CompOrNull<WorldTargetActionComponent>(uid)?.Event;
 
         /// <summary>Off cooldown.</summary>
         public bool ValidAction(Entity<ActionComponent> ent, bool canReach = true)
@@ -205,7 +212,7 @@ namespace Content.Shared.Actions
             return EntityManager.System<SharedTransformSystem>().InRange(Transform(user).Coordinates, target, range);
         }
 
-        public bool ValidateWorldTarget(EntityUid user, EntityCoordinates target, Entity<Content.Shared.Actions.Components.WorldTargetActionComponent> ent)
+        public bool ValidateWorldTarget(EntityUid user, EntityCoordinates target, Entity<WorldTargetActionComponent> ent)
             => InReach(user, target, ent);
 
         public bool ValidateEntityTarget(EntityUid user, EntityUid target, Entity<Content.Shared.Actions.Components.EntityTargetActionComponent> ent)
@@ -330,12 +337,5 @@ namespace Content.Shared.Actions.Components
     {
         [DataField]
         public Content.Shared.Actions.EntityTargetActionEvent? Event;
-    }
-
-    [RegisterComponent]
-    public sealed partial class WorldTargetActionComponent : Component
-    {
-        [DataField]
-        public Content.Shared.Actions.WorldTargetActionEvent? Event;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the base game's chat: Content.Shared.Chat (chat kinds, emote events and sounds) and Content.Shared.Speech.Components.
+// Stand-in for the base game's chat: Content.Shared.Chat (chat kinds, speech events, emotes and their sounds; each emote is recorded and logged) and Content.Shared.Speech.Components.
 using Content.Shared.Chat.Prototypes;
 using Robust.Shared.Audio;
 using Robust.Shared.Audio.Systems;
@@ -9,6 +9,30 @@ namespace Content.Shared.Chat
     public abstract class SharedChatSystem : EntitySystem
     {
         [Dependency] private readonly SharedAudioSystem _audio = default!;
+        [Dependency] private readonly IPrototypeManager _proto = default!;
+
+        /// <summary>Every emote performed, in order.</summary>
+        public readonly List<(EntityUid Source, string Emote)> Emotes = new();
+
+        /// <summary>Emotes with a chat line: a cancellable <see cref="BeforeEmoteEvent"/>, then <see cref="EmoteEvent"/>.</summary>
+        public bool TryEmoteWithChat(EntityUid source, ProtoId<EmotePrototype> emote, ChatTransmitRange range = ChatTransmitRange.Normal,
+            bool hideLog = false, string? nameOverride = null, bool ignoreActionBlocker = false, bool forceEmote = false)
+        {
+            if (!_proto.TryIndex(emote, out var proto))
+                return false;
+            var before = new BeforeEmoteEvent(source, proto);
+            RaiseLocalEvent(source, before);
+            if (before.Cancelled)
+                return false;
+            Emotes.Add((source, proto.ID));
+            Log.Info($"{nameOverride ?? Name(source)} emotes {emote}");
+            var ev = new EmoteEvent(proto);
+            RaiseLocalEvent(source, ref ev);
+            return true;
+        }
+
+        public bool TryEmoteWithoutChat(EntityUid uid, ProtoId<EmotePrototype> emote, bool ignoreActionBlocker = false)
+            => TryEmoteWithChat(uid, emote, ChatTransmitRange.HideChat, true, null, ignoreActionBlocker);
 
         /// <summary>Plays the emote's sound from the set, if the set has one.</summary>
         public bool TryPlayEmoteSound(EntityUid uid, EmoteSoundsPrototype? proto, ProtoId<EmotePrototype> emote)
@@ -25,6 +49,20 @@ namespace Content.Shared.Chat
         Speak,
         Emote,
         Whisper,
+    }
+
+    /// <summary>Raised on a speaker before its message goes out, for accents and the like to rewrite it.</summary>
+    public sealed class TransformSpeechEvent(EntityUid sender, string message) : EntityEventArgs
+    {
+        public readonly EntityUid Sender = sender;
+        public string Message = message;
+    }
+
+    /// <summary>Raised on an entity once it has said the message.</summary>
+    public sealed class EntitySpokeEvent(EntityUid source, string message) : EntityEventArgs
+    {
+        public readonly EntityUid Source = source;
+        public readonly string Message = message;
     }
 
     public enum ChatTransmitRange : byte

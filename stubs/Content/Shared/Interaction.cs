@@ -1,4 +1,4 @@
-// Stand-in for the base game's interaction events: Content.Shared.Interaction (activating in the world, using an item on an entity, using it in hand, attempts, hugs, suicide).
+// Stand-in for the base game's interaction events: Content.Shared.Interaction (activating in the world, using an item on an entity, using it in hand, attempts, hugs, suicide, turning to face).
 using Robust.Shared.Map;
 namespace Content.Shared.Interaction
 {
@@ -93,6 +93,27 @@ namespace Content.Shared.Interaction
         }
     }
 
+    public sealed class RotateToFaceSystem : EntitySystem
+    {
+        [Dependency] private readonly SharedTransformSystem _transform = default!;
+
+        public bool TryFaceAngle(EntityUid user, Angle diffAngle, TransformComponent? xform = null)
+        {
+            (xform ?? Transform(user)).LocalRotation = diffAngle;
+            return true;
+        }
+
+        /// <summary>Turns the user to face the map position.</summary>
+        public bool TryFaceCoordinates(EntityUid user, System.Numerics.Vector2 coordinates, TransformComponent? xform = null)
+        {
+            var diff = coordinates - _transform.GetWorldPosition(user);
+            if (diff.LengthSquared() <= 0.0001f)
+                return false;
+            (xform ?? Transform(user)).LocalRotation = diff.ToWorldAngle();
+            return true;
+        }
+    }
+
     /// <summary>Raised on the item a user clicked with, after any interaction with the target.</summary>
     public sealed class AfterInteractEvent(EntityUid user, EntityUid used, EntityUid? target, EntityCoordinates clickLocation, bool canReach) : HandledEntityEventArgs
     {
@@ -109,24 +130,6 @@ namespace Content.Shared.Interaction
         public EntityUid User { get; } = user;
         public EntityUid Used { get; } = used;
         public EntityUid Target { get; } = target;
-    }
-
-    /// <summary>Turns entities to face a direction or a point.</summary>
-    public sealed class RotateToFaceSystem : EntitySystem
-    {
-        [Dependency] private readonly SharedTransformSystem _transform = default!;
-
-        public bool TryFaceAngle(EntityUid user, Angle diffAngle, TransformComponent? xform = null)
-        {
-            _transform.SetWorldRotation(user, diffAngle);
-            return true;
-        }
-
-        public bool TryFaceCoordinates(EntityUid user, System.Numerics.Vector2 coordinates, TransformComponent? xform = null)
-        {
-            var diff = coordinates - _transform.GetWorldPosition(user);
-            return diff.LengthSquared() <= 0.01f || TryFaceAngle(user, new Angle(Math.Atan2(diff.Y, diff.X)));
-        }
     }
 }
 

@@ -13,5 +13,7 @@ namespace Content.Shared.Physics
         GhostImpassable = 1 << 5,
         BulletImpassable = 1 << 6,
         InteractImpassable = 1 << 7,
+
+        MobMask = Impassable | MidImpassable | HighImpassable | LowImpassable,
     }
 }

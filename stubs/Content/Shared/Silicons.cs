@@ -1,4 +1,4 @@
-// Stand-in for the base game's silicons: Content.Shared.Silicons.StationAi (the AI held in a core, and the core's eye) and .Borgs.Components (borgs, MMIs).
+// Stand-in for the base game's silicons: Content.Shared.Silicons.StationAi (the AI held in a core, and the core's eye), .Borgs (borgs, their containers and types, MMIs) and .Laws.Components.
 namespace Content.Shared.Silicons.StationAi
 {
     /// <summary>On the AI's own entity, held inside its core.</summary>
@@ -69,5 +69,20 @@ namespace Content.Shared.Silicons.Borgs
             ent.Comp.BrainContainer = _container.EnsureContainer<Container>(ent, BorgChassisComponent.BrainContainerId);
             ent.Comp.ModuleContainer = _container.EnsureContainer<Container>(ent, BorgChassisComponent.ModuleContainerId);
         }
+    }
+}
+
+namespace Content.Shared.Silicons.Laws.Components
+{
+    /// <summary>On something bound by silicon laws.</summary>
+    [RegisterComponent]
+    public sealed partial class SiliconLawBoundComponent : Component;
+
+    /// <summary>On what gives an entity its laws: the sound of a law upload.</summary>
+    [RegisterComponent]
+    public sealed partial class SiliconLawProviderComponent : Component
+    {
+        [DataField]
+        public Robust.Shared.Audio.SoundSpecifier? LawUploadSound;
     }
 }

@@ -253,7 +253,15 @@ public abstract partial class EntitySystem : IEntitySystem
     protected EntityUid Spawn(string? prototype, EntityCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
     protected EntityUid Spawn(string? prototype, MapCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
     protected EntityUid SpawnAtPosition(string? prototype, EntityCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
-    protected EntityUid SpawnAttachedTo(string? prototype, EntityCoordinates coordinates) => EntityManager.SpawnEntity(prototype, coordinates);
+    protected bool HasComp<T>(EntityUid uid) where T : IComponent => EntityManager.HasComponent<T>(uid);
+
+    /// <summary>Spawned on the coordinates' parent, turned to the rotation.</summary>
+    protected EntityUid SpawnAttachedTo(string? prototype, EntityCoordinates coordinates, Robust.Shared.Maths.Angle rotation = default)
+    {
+        var uid = EntityManager.SpawnEntity(prototype, coordinates);
+        Transform(uid).LocalRotation = rotation;
+        return uid;
+    }
 
     /// <summary>Gives the target a copy of the component.</summary>
     protected T CopyComp<T>(EntityUid source, EntityUid target, T sourceComponent) where T : IComponent
