@@ -32,7 +32,7 @@ namespace Content.Shared.Interaction
 
         /// <summary>
         /// A click on the world: with a held item, it is used on the target (then after-interacted at the spot);
-        /// bare-handed, the target is touched, and one with an interaction popup counts it as a friendly interaction.
+        /// bare-handed, the target is touched: an item is picked up, and one with an interaction popup counts it as a friendly interaction.
         /// </summary>
         public void UserInteraction(EntityUid user, EntityCoordinates coordinates, EntityUid? target, bool checkCanInteract = true, bool checkAccess = true)
         {
@@ -56,6 +56,11 @@ namespace Content.Shared.Interaction
             RaiseLocalEvent(user, new UserInteractHandEvent(user, touched));
             RaiseLocalEvent(touched, new Content.Shared.Interaction.Events.ContactInteractionEvent(user));
             RaiseLocalEvent(user, new Content.Shared.Interaction.Events.ContactInteractionEvent(touched));
+            if (HasComp<Content.Shared.Item.ItemComponent>(touched))
+            {
+                EntityManager.System<Content.Shared.Hands.EntitySystems.SharedHandsSystem>().TryPickupAnyHand(user, touched);
+                return;
+            }
             if (TryComp<Content.Shared.Interaction.Components.InteractionPopupComponent>(touched, out var popup))
             {
                 popup.LastInteractTime = _timing.CurTime;

@@ -1,0 +1,109 @@
+using System.Numerics;
+using Content.Host;
+using Content.Omu.Server.Crewlet;
+using Content.Server.Chat.Systems;
+using Content.Shared.Animals.Components;
+using Content.Shared.Chat;
+using Content.Shared.Hands.EntitySystems;
+using Content.Shared.Item;
+using Content.Shared.Mind;
+using Content.Shared.Mind.Components;
+using Robust.Server.Player;
+using Robust.Shared.GameObjects;
+using Robust.Shared.Map;
+using Robust.Shared.Network;
+using Robust.Shared.Random;
+
+namespace Content.Tests;
+
+/// <summary>The crewlet brain (006 Crewlet), run from its HTN operator in a booted server.</summary>
+public sealed class CrewletBrainTests : IDisposable
+{
+    private readonly ServerHost _server = ServerHost.Boot([]);
+
+    public CrewletBrainTests() => _server.Dependencies.Resolve<IRobustRandom>().SetSeed(16);
+
+    public void Dispose() => _server.Shutdown();
+
+    private EntityManager Ents => _server.Entities;
+
+    private T Sys<T>() where T : IEntitySystem => _server.Systems.GetEntitySystem<T>();
+
+    private EntityUid Spawn(string? proto = null, float x = 0f, float y = 0f)
+        => Ents.SpawnEntity(proto, new MapCoordinates(new Vector2(x, y), _server.DefaultMap));
+
+    private void Tick(int ticks)
+    {
+        for (var i = 0; i < ticks; i++)
+            _server.Tick();
+    }
+
+    private EntityUid Player(string name, float x = 0f)
+    {
+        var mob = Spawn("MobHuman", x);
+        var players = (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
+        var session = players.Connect(new NetUserId(Guid.NewGuid()), name);
+        players.JoinGame(session);
+        players.SetAttachedEntity(session, mob);
+        var mind = Ents.Spawn(null);
+        Ents.AddComponent<MindComponent>(mind).UserId = session.UserId;
+        Ents.GetComponent<MindComponent>(mind).OwnedEntity = mob;
+        Ents.EnsureComponent<MindContainerComponent>(mob).Mind = mind;
+        return mob;
+    }
+
+    /// <summary>A crewlet copied from a template player, owned by <paramref name="owner"/>, standing at x.</summary>
+    private Entity<CrewletBrainComponent> Crewlet(EntityUid owner, float x)
+    {
+        var template = Player("template", -20f);
+        Assert.True(Sys<CrewletSystem>().TryCreate(template, owner, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap), out var crewlet));
+        return (crewlet.Value, Ents.GetComponent<CrewletBrainComponent>(crewlet.Value));
+    }
+
+    private float X(EntityUid uid) => Sys<SharedTransformSystem>().GetWorldPosition(uid).X;
+
+    private void Say(EntityUid speaker, string line)
+        => Sys<ChatSystem>().TrySendInGameICMessage(speaker, line, InGameICChatType.Speak, false);
+
+    private bool Said(EntityUid speaker, string line)
+        => Sys<ChatSystem>().Said.Any(s => s.Source == speaker && s.Message == line);
+
+    private void Place(EntityUid uid, float x) => Sys<SharedTransformSystem>().SetMapCoordinates(uid, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap));
+
+    [Fact]
+    public void OwnerCommandsStayComeFetchAndName()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        Tick(30 * 4);
+
+        // "stay": it keeps its place while the owner walks off.
+        Say(owner, "stay");
+        Place(owner, 8f);
+        Tick(30 * 2);
+        Assert.Equal(CrewletActivity.Stay, crewlet.Comp.Activity);
+        Assert.InRange(X(crewlet), 0f, 2f);
+        Assert.True(Said(crewlet, "crewlet-command-echo (command: stay)"));
+
+        // "come": the stay ends and it walks up close, nearer than it would follow on its own.
+        Place(owner, 5f);
+        Say(owner, "come here");
+        Tick(30 * 3);
+        Assert.InRange(X(crewlet), 3f, 7f);
+
+        // Fetch by name: it picks the toolbox up and drops it at the owner's feet.
+        var toolbox = Spawn(null, 9f);
+        Ents.AddComponent<ItemComponent>(toolbox);
+        Sys<MetaDataSystem>().SetEntityName(toolbox, "toolbox");
+        Say(owner, "fetch the toolbox");
+        Tick(30 * 8);
+        Assert.InRange(X(toolbox), 4f, 6f);
+        Assert.False(Sys<SharedHandsSystem>().IsHolding(crewlet.Owner, toolbox));
+
+        // Its name called, it answers with a line it remembers.
+        Ents.EnsureComponent<ParrotMemoryComponent>(crewlet).SpeechMemories.Add(new SpeechMemory(null, "good morning"));
+        Say(owner, $"hey {Ents.GetComponent<MetaDataComponent>(crewlet).EntityName}!");
+        Tick(2);
+        Assert.True(Said(crewlet, "good morning"));
+    }
+}
