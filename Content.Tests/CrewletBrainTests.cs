@@ -5,7 +5,9 @@ using Content.Server.Chat.Systems;
 using Content.Shared.Animals.Components;
 using Content.Shared.Chat;
 using Content.Shared.Hands.EntitySystems;
+using Content.Shared.Interaction;
 using Content.Shared.Item;
+using Content.Velrivo.Shared.Paint;
 using Content.Shared.Mind;
 using Content.Shared.Mind.Components;
 using Robust.Server.Player;
@@ -105,5 +107,33 @@ public sealed class CrewletBrainTests : IDisposable
         Say(owner, $"hey {Ents.GetComponent<MetaDataComponent>(crewlet).EntityName}!");
         Tick(2);
         Assert.True(Said(crewlet, "good morning"));
+    }
+
+    [Fact]
+    public void LearnsAHabitFromTheOwnerAndRepeatsIt()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        var brush = Spawn("Paintbrush", 0.5f);
+        var canvases = new[] { Spawn("PaintCanvas", 3f, 1f), Spawn("PaintCanvas", 3f, -1f) };
+        var hands = Sys<SharedHandsSystem>();
+        Tick(30);
+
+        // The owner paints twice in its sight: a brush used on a canvas.
+        Assert.True(hands.TryPickupAnyHand(owner, brush));
+        foreach (var canvas in canvases)
+        {
+            Sys<SharedInteractionSystem>().UserInteraction(owner, Ents.GetComponent<TransformComponent>(canvas).Coordinates, canvas);
+            Sys<SharedUserInterfaceSystem>().CloseUi(canvas, PaintUiKey.Key, owner);
+            Tick(30 * 2);
+        }
+        hands.TryDrop(owner, brush);
+        Assert.Contains(crewlet.Comp.Habits, h => h.Learned && h.Key.Action == CrewletToolAction.Use && h.Key.Tool == "Paintbrush");
+
+        // Left to itself (idling into its habits), it picks the brush up and takes it to a canvas.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Habit] = 1f };
+        for (var i = 0; i < 30 * 120 && !canvases.Any(c => Sys<SharedUserInterfaceSystem>().IsUiOpen(c, PaintUiKey.Key, crewlet)); i++)
+            Tick(1);
+        Assert.Contains(canvases, c => Sys<SharedUserInterfaceSystem>().IsUiOpen(c, PaintUiKey.Key, crewlet));
     }
 }

@@ -31,7 +31,7 @@ namespace Content.Shared.Interaction
             => InRangeUnobstructed(user.Owner, target.Owner, range);
 
         /// <summary>
-        /// A click on the world: with a held item, it is used on the target (then after-interacted at the spot);
+        /// A click on the world: with a held item, it is used on the target (a use that is handled touches it; otherwise it is after-interacted at the spot);
         /// bare-handed, the target is touched: an item is picked up, and one with an interaction popup counts it as a friendly interaction.
         /// </summary>
         public void UserInteraction(EntityUid user, EntityCoordinates coordinates, EntityUid? target, bool checkCanInteract = true, bool checkAccess = true)
@@ -45,7 +45,11 @@ namespace Content.Shared.Interaction
                     var interact = new InteractUsingEvent(user, item, t);
                     RaiseLocalEvent(t, interact);
                     if (interact.Handled)
+                    {
+                        RaiseLocalEvent(t, new Content.Shared.Interaction.Events.ContactInteractionEvent(user));
+                        RaiseLocalEvent(user, new Content.Shared.Interaction.Events.ContactInteractionEvent(t));
                         return;
+                    }
                 }
                 RaiseLocalEvent(item, new AfterInteractEvent(user, item, target, coordinates, target == null || InRangeUnobstructed(user, target.Value)));
                 return;
