@@ -7,13 +7,19 @@ using Content.Shared.GameTicking;
 using Content.Shared.Implants;
 using Content.Shared.Mind;
 using Content.Shared.Mind.Components;
+using Content.Shared.Popups;
 using Content.Shared.Preferences;
 using Content.Shared.Roles;
 using Content.Shared.Station.Components;
+using Content.Shared.Zombies;
+using Content.Velrivo.Server.FloorGoblin;
 using Content.Velrivo.Shared.DropPod;
+using Content.Velrivo.Shared.FloorGoblin;
 using Content.Velrivo.Shared.RoundIntro;
 using Robust.Server.GameStates;
 using Robust.Server.Player;
+using Robust.Shared.Audio;
+using Robust.Shared.Audio.Systems;
 using Robust.Shared.GameObjects;
 using Robust.Shared.Map;
 using Robust.Shared.Map.Components;
@@ -126,4 +132,32 @@ public sealed class StationTests : IDisposable
         Assert.False(Ents.HasComponent<OccluderComponent>(body));
         Assert.True(Ents.HasComponent<MindContainerComponent>(body));
     }
+
+    [Fact]
+    public void InfectedMobsShowSymptomsAndCoughOnceTheGraceRunsOut()
+    {
+        var mob = Ents.SpawnEntity("MobHuman", new MapCoordinates(Vector2.Zero, _server.DefaultMap));
+        var pending = Ents.AddComponent<PendingZombieComponent>(mob);
+        pending.GracePeriod = TimeSpan.FromSeconds(5);
+        pending.SymptomInterval = TimeSpan.FromSeconds(2);
+        var popups = Ents.System<SharedPopupSystem>().Shown;
+        Ticks(2);
+        Assert.DoesNotContain(popups, p => p.Source == mob);
+
+        // The base game counts the grace period down; once it is out a symptom comes each interval, with a cough.
+        pending.GracePeriod = TimeSpan.Zero;
+        Ticks(1);
+        var symptom = Assert.Single(popups, p => p.Source == mob);
+        Assert.Equal(($"zombie-infection-symptom (target: {mob})", PopupType.SmallCaution), (symptom.Message, symptom.Type));
+        var cough = Ents.System<SharedAudioSystem>().Played.Single(p => p.Source == mob).Sound;
+        Assert.Equal("/Audio/Voice/Human/cough.ogg", Assert.IsType<SoundPathSpecifier>(cough).Path);
+        Ticks(2 * 30 - 2);
+        Assert.Single(popups, p => p.Source == mob);
+        Ticks(3);
+        Assert.Equal(2, popups.Count(p => p.Source == mob));
+    }
+
+    [Fact]
+    public void FloorGoblinCrawlRunsAsTheSharedCrawlSystem()
+        => Assert.IsType<CrawlUnderFloorSystem>(Ents.System<SharedCrawlUnderFloorSystem>());
 }
