@@ -3,6 +3,7 @@ using Robust.Shared.Prototypes;
 
 namespace Content.Shared.Dataset;
 
+/// <summary>Localization ids of lines to pick from.</summary>
 [Prototype]
 public sealed partial class LocalizedDatasetPrototype : IPrototype
 {

@@ -101,6 +101,17 @@ namespace Content.Shared.Weapons.Melee.Events
     [ByRefEvent]
     public record struct MeleeAttackEvent(EntityUid Weapon);
 
+    /// <summary>Raised on the weapon when a melee swing lands, with what it hit.</summary>
+    public sealed class MeleeHitEvent(List<EntityUid> hitEntities, EntityUid user, EntityUid weapon) : HandledEntityEventArgs
+    {
+        public readonly IReadOnlyList<EntityUid> HitEntities = hitEntities;
+        public readonly EntityUid User = user;
+        public readonly EntityUid Weapon = weapon;
+
+        /// <summary>Whether the swing hit anything.</summary>
+        public bool IsHit => HitEntities.Count > 0;
+    }
+
     /// <summary>Raised on what a melee attack hits; Used is the weapon, or the attacker itself when bare-handed.</summary>
     public sealed class AttackedEvent(EntityUid used, EntityUid user) : HandledEntityEventArgs
     {

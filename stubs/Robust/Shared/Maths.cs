@@ -90,6 +90,9 @@ public static class VectorExtensions
 public static class MathHelper
 {
     public static double DegreesToRadians(double degrees) => degrees * Math.PI / 180.0;
+
+    /// <summary>The value a fraction of the way from a to b.</summary>
+    public static float Lerp(float a, float b, float blend) => a + (b - a) * blend;
 }
 
 /// <summary>An axis-aligned box.</summary>

@@ -67,6 +67,10 @@ public class SharedAudioSystem : EntitySystem
     public (EntityUid Entity, AudioComponent Component)? PlayGlobal(SoundSpecifier? sound, ICommonSession recipient, AudioParams? audioParams = null)
         => Play(sound, recipient.AttachedEntity ?? EntityUid.Invalid, $"to {recipient}", audioParams);
 
+    /// <summary>Heard by the entity's player wherever they are.</summary>
+    public (EntityUid Entity, AudioComponent Component)? PlayGlobal(SoundSpecifier? sound, EntityUid recipient, AudioParams? audioParams = null)
+        => Play(sound, recipient, $"to {recipient}", audioParams);
+
     /// <summary>Played for everyone near the source; the user's own client played it already.</summary>
     public (EntityUid Entity, AudioComponent Component)? PlayPredicted(SoundSpecifier? sound, EntityUid source, EntityUid? user, AudioParams? audioParams = null)
         => PlayPvs(sound, source, audioParams);
