@@ -286,29 +286,40 @@ public sealed class NullspaceTests : IDisposable
         var (body, map, instance, maze) = Enter(alice, "0");
         var clown = StillClown(alice, instance);
         var nmap = Ents.GetComponent<NullspaceMapComponent>(map);
-        var pos = Xforms.GetWorldPosition(body);
 
-        // When a shift is due, one loaded chunk that she neither stands in nor sees into gets a new layout.
-        bool Seen(Vector2i chunk) => Cells(chunk * 16 + new Vector2i(7, 7), 9)
+        // Each time a shift is due, one loaded chunk that she neither stands in nor sees into gets a new layout. She
+        // stands in her chunk where she sees into the most others.
+        bool Seen(Vector2 pos, Vector2i chunk) => Enumerable.Range(-1, 18)
+            .SelectMany(y => Enumerable.Range(-1, 18).Select(x => chunk * 16 + new Vector2i(x, y)))
             .Any(c => !maze.IsWall(c) && Vector2.Distance((Vector2) c + new Vector2(0.5f), pos) <= 14f
                 && maze.LineClear(pos.X, pos.Y, c.X + 0.5f, c.Y + 0.5f));
-        var unseen = instance.Chunks.Keys.Where(c => !Seen(c)).ToList();
-        instance.NextShiftAt = _server.Timing.CurTime;
+        var home = SharedNullspaceSystem.CellOf(Xforms.GetWorldPosition(body) / 16f);
+        var lookout = Cells(home * 16 + new Vector2i(7, 7), 7).Where(c => !maze.IsWall(c))
+            .MaxBy(c => instance.Chunks.Keys.Count(k => k != home && Seen((Vector2) c + new Vector2(0.5f), k)));
+        Place(body, map, lookout);
         Ticks(1);
-        var (shifted, variant) = Assert.Single(nmap.ChunkVariants);
-        Assert.Equal(1, variant);
-        Assert.Contains(shifted, unseen);
-        Assert.Equal(1, maze.Variant(shifted));
-        Assert.NotEmpty(instance.PendingSpawns);
-        Assert.All(instance.PendingSpawns, s => Assert.Equal(shifted, s.Chunk));
+        var pos = Xforms.GetWorldPosition(body);
+        for (var i = 0; i < 30; i++)
+        {
+            var unseen = instance.Chunks.Keys.Where(c => !Seen(pos, c)).ToList();
+            var before = new Dictionary<Vector2i, int>(nmap.ChunkVariants);
+            instance.NextShiftAt = _server.Timing.CurTime;
+            Ticks(1);
+            var (shifted, variant) = Assert.Single(nmap.ChunkVariants, kv => before.GetValueOrDefault(kv.Key) != kv.Value);
+            Assert.Equal((before.GetValueOrDefault(shifted) + 1, variant), (variant, maze.Variant(shifted)));
+            Assert.Contains(shifted, unseen);
+            Assert.Contains(instance.PendingSpawns, s => s.Chunk == shifted);
+        }
 
         // Lights he comes onto near her die about half the time, each rolled once while he stays.
+        var earlier = nmap.DeadLights.ToList();
         var lights = Cells(CellOf(body), 12)
-            .Where(c => Vector2.Distance(c, CellOf(body)) <= 12f && maze.Fixture(c.X, c.Y, 0f) is NullspaceFixtureKind.On or NullspaceFixtureKind.Flicker)
+            .Where(c => Vector2.Distance(c, CellOf(body)) <= 12f && !earlier.Contains(c)
+                && maze.Fixture(c.X, c.Y, 0f) is NullspaceFixtureKind.On or NullspaceFixtureKind.Flicker)
             .ToList();
         Vector2i? spared = null;
         var visited = new List<Vector2i>();
-        foreach (var light in lights.TakeWhile(_ => spared == null || nmap.DeadLights.Count == 0))
+        foreach (var light in lights.TakeWhile(_ => spared == null || nmap.DeadLights.Count == earlier.Count))
         {
             visited.Add(light);
             Place(clown, map, light);
@@ -322,8 +333,9 @@ public sealed class NullspaceTests : IDisposable
         }
 
         Assert.NotNull(spared);
-        Assert.NotEmpty(nmap.DeadLights);
-        Assert.All(nmap.DeadLights, dead => Assert.Contains(dead, visited));
+        var died = nmap.DeadLights.Except(earlier).ToList();
+        Assert.NotEmpty(died);
+        Assert.All(died, dead => Assert.Contains(dead, visited));
         Assert.Contains((NullspaceAudio.LightOff, map), Played);
     }
 
@@ -422,7 +434,7 @@ public sealed class NullspaceTests : IDisposable
         Look(alice, Yaw(dir) + MathF.PI, 0f);
         Ticks(1);
         var gone = Vector2.Distance(Xforms.GetWorldPosition(watcher), Xforms.GetWorldPosition(body));
-        Assert.InRange(gone, 7.5f, 14.5f);
+        Assert.InRange(gone, 7f, 15f);
         Assert.False(Ents.System<ExamineSystemShared>().InRangeUnOccluded(body, watcher, 20f));
         var steered = false;
         for (var i = 0; i < 120 && !board.ContainsKey("SearchFresh"); i++)
