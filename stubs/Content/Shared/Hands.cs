@@ -1,4 +1,4 @@
-// Stand-in for the base game's hands: Content.Shared.Hands.
+// Stand-in for the base game's hands: Content.Shared.Hands. What is picked up leaves the container it was in.
 using Content.Shared.Hands.Components;
 using Robust.Shared.Map;
 
@@ -25,6 +25,7 @@ namespace Content.Shared.Hands.EntitySystems
     public class SharedHandsSystem : EntitySystem
     {
         [Dependency] private readonly SharedTransformSystem _transform = default!;
+        [Dependency] private readonly Robust.Shared.Containers.SharedContainerSystem _container = default!;
 
         public override void Initialize()
         {
@@ -55,6 +56,32 @@ namespace Content.Shared.Hands.EntitySystems
                     hands.Hands[hand] = null;
             }
         }
+
+        public bool IsHolding(Entity<HandsComponent?> ent, EntityUid? entity) => IsHolding(ent, entity, out _);
+
+        /// <summary>Drops what the active hand holds where the holder stands.</summary>
+        public bool TryDrop(Entity<HandsComponent?> ent, EntityCoordinates? targetDropLocation = null, bool checkActionBlocker = true)
+            => GetActiveItem(ent) is { } held && TryDrop(ent, held, targetDropLocation, checkActionBlocker);
+
+        /// <summary>Drops the held entity, where the holder stands or at the location.</summary>
+        public bool TryDrop(Entity<HandsComponent?> ent, EntityUid entity, EntityCoordinates? targetDropLocation = null, bool checkActionBlocker = true)
+        {
+            if (!IsHolding(ent, entity, out var hand))
+                return false;
+            ent.Comp ??= Comp<HandsComponent>(ent);
+            ent.Comp.Hands[hand!] = null;
+            _transform.SetCoordinates(entity, targetDropLocation ?? _transform.GetMoverCoordinates(ent));
+            Dirty(ent, ent.Comp);
+            return true;
+        }
+
+        /// <summary>Drops what the named hand holds.</summary>
+        public bool TryDrop(Entity<HandsComponent?> ent, string handId, EntityCoordinates? targetDropLocation = null, bool checkActionBlocker = true)
+            => GetHeldItem(ent, handId) is { } held && TryDrop(ent, held, targetDropLocation, checkActionBlocker);
+
+        /// <summary>Picks the entity up into a free hand.</summary>
+        public bool TryPickup(EntityUid uid, EntityUid entity, string? handId = null, bool checkActionBlocker = true, bool animateUser = false, bool animate = true, HandsComponent? handsComp = null)
+            => TryPickupAnyHand(uid, entity, checkActionBlocker, animateUser, animate, handsComp);
 
         public bool IsHolding(Entity<HandsComponent?> ent, EntityUid? entity, out string? inHand)
         {
@@ -126,7 +153,8 @@ namespace Content.Shared.Hands.EntitySystems
             bool animateUser = false, bool animate = true, HandsComponent? handsComp = null)
         {
             if (!Resolve(uid, ref handsComp, false) || !Exists(entity) ||
-                !TryGetEmptyHand((uid, handsComp), out var hand))
+                !TryGetEmptyHand((uid, handsComp), out var hand) ||
+                _container.TryGetContainingContainer(entity, out var from) && !_container.Remove(entity, from, reparent: false))
                 return false;
             handsComp.Hands[hand!] = entity;
             _transform.SetCoordinates(entity, new EntityCoordinates(uid, System.Numerics.Vector2.Zero));

@@ -7,6 +7,8 @@ namespace Robust.Shared.Maths;
 [Serializable]
 public readonly record struct Vector2i(int X, int Y)
 {
+    public float Length => MathF.Sqrt(X * X + Y * Y);
+
     public static readonly Vector2i Zero = new(0, 0);
     public static Vector2i operator +(Vector2i a, Vector2i b) => new(a.X + b.X, a.Y + b.Y);
     public static Vector2i operator -(Vector2i a, Vector2i b) => new(a.X - b.X, a.Y - b.Y);
@@ -75,10 +77,36 @@ public readonly record struct Angle(double Theta)
     /// <summary>The way the angle faces in the world: angle zero faces down (-Y).</summary>
     public Vector2 ToWorldVec() => RotateVec(-Vector2.UnitY);
 
+    /// <summary>The side the angle faces (<see cref="ToWorldVec"/>) nearest to.</summary>
+    public Direction GetCardinalDir()
+        => (Direction) (((int) Math.Round(Theta / (Math.PI / 2)) % 4 + 4) % 4);
+
     public static Angle operator +(Angle a, Angle b) => new(a.Theta + b.Theta);
     public static Angle operator -(Angle a, Angle b) => new(a.Theta - b.Theta);
     public static implicit operator Angle(double theta) => new(theta);
     public static implicit operator double(Angle angle) => angle.Theta;
+}
+
+/// <summary>The four sides, counter-clockwise from south as <see cref="Angle"/> turns from zero.</summary>
+public enum Direction : byte
+{
+    South,
+    East,
+    North,
+    West,
+}
+
+public static class DirectionExtensions
+{
+    public static Vector2i ToIntVec(this Direction dir) => dir switch
+    {
+        Direction.East => new Vector2i(1, 0),
+        Direction.North => new Vector2i(0, 1),
+        Direction.West => new Vector2i(-1, 0),
+        _ => new Vector2i(0, -1),
+    };
+
+    public static Vector2 ToVec(this Direction dir) => dir.ToIntVec();
 }
 
 public static class VectorExtensions
@@ -109,3 +137,6 @@ public static class Vector2Helpers
     /// <summary>The vector scaled to length 1; the zero vector stays zero.</summary>
     public static Vector2 Normalized(this Vector2 vec) => vec == Vector2.Zero ? vec : Vector2.Normalize(vec);
 }
+
+/// <summary>A circle in world space.</summary>
+public readonly record struct Circle(System.Numerics.Vector2 Position, float Radius);

@@ -48,7 +48,9 @@ public class SharedAudioSystem : EntitySystem
         if (!(audioParams ?? sound.Params).Loop)
             return null;
         var stream = Spawn();
-        return (stream, AddComp<AudioComponent>(stream));
+        var audio = AddComp<AudioComponent>(stream);
+        audio.Params = audioParams ?? sound.Params;
+        return (stream, audio);
     }
 
     public (EntityUid Entity, AudioComponent Component)? PlayPvs(SoundSpecifier? sound, EntityUid source, AudioParams? audioParams = null)
@@ -70,6 +72,10 @@ public class SharedAudioSystem : EntitySystem
     /// <summary>Heard by the entity's player wherever they are.</summary>
     public (EntityUid Entity, AudioComponent Component)? PlayGlobal(SoundSpecifier? sound, EntityUid recipient, AudioParams? audioParams = null)
         => Play(sound, recipient, $"to {recipient}", audioParams);
+
+    /// <summary>Played for the recipient's player alone, at the coordinates.</summary>
+    public void PlayStatic(SoundSpecifier? sound, EntityUid recipient, Robust.Shared.Map.EntityCoordinates coordinates, AudioParams? audioParams = null)
+        => PlayPvs(sound, recipient, audioParams);
 
     /// <summary>Played for everyone near the source; the user's own client played it already.</summary>
     public (EntityUid Entity, AudioComponent Component)? PlayPredicted(SoundSpecifier? sound, EntityUid source, EntityUid? user, AudioParams? audioParams = null)
