@@ -4,9 +4,13 @@ using Content.Omu.Server.Crewlet;
 using Content.Server.Chat.Systems;
 using Content.Shared.Animals.Components;
 using Content.Shared.Chat;
+using Content.Shared.Damage;
+using Content.Shared.Damage.Components;
+using Content.Shared.Damage.Systems;
 using Content.Shared.Hands.EntitySystems;
 using Content.Shared.Interaction;
 using Content.Shared.Item;
+using Content.Velrivo.Maths.FixedPoint;
 using Content.Velrivo.Shared.Paint;
 using Content.Shared.Mind;
 using Content.Shared.Mind.Components;
@@ -72,6 +76,8 @@ public sealed class CrewletBrainTests : IDisposable
 
     private void Place(EntityUid uid, float x) => Sys<SharedTransformSystem>().SetMapCoordinates(uid, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap));
 
+    private static DamageSpecifier Blunt(int amount) => new() { DamageDict = { ["Blunt"] = FixedPoint2.New(amount) } };
+
     [Fact]
     public void OwnerCommandsStayComeFetchAndName()
     {
@@ -135,5 +141,20 @@ public sealed class CrewletBrainTests : IDisposable
         for (var i = 0; i < 30 * 120 && !canvases.Any(c => Sys<SharedUserInterfaceSystem>().IsUiOpen(c, PaintUiKey.Key, crewlet)); i++)
             Tick(1);
         Assert.Contains(canvases, c => Sys<SharedUserInterfaceSystem>().IsUiOpen(c, PaintUiKey.Key, crewlet));
+    }
+
+    [Fact]
+    public void HurtItStrikesBackThenRests()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        var stranger = Player("stranger", 3f);
+        Ents.AddComponent<DamageableComponent>(stranger);
+        Tick(30);
+
+        Sys<DamageableSystem>().TryChangeDamage(crewlet, Blunt(10), origin: stranger);
+        Tick(30 * 2);
+        Assert.True(Ents.GetComponent<DamageableComponent>(stranger).TotalDamage > 0);
+        Assert.Equal(CrewletActivity.Rest, crewlet.Comp.Activity);
     }
 }
