@@ -8,13 +8,19 @@ using Content.Shared.Damage;
 using Content.Shared.Damage.Components;
 using Content.Shared.Damage.Systems;
 using Content.Shared.Hands.EntitySystems;
+using Content.Shared.Examine;
 using Content.Shared.Interaction;
+using Content.Shared.Interaction.Components;
+using Content.Shared.Popups;
+using Content.Shared.Sound.Components;
 using Content.Shared.Item;
 using Content.Velrivo.Maths.FixedPoint;
 using Content.Velrivo.Shared.Paint;
 using Content.Shared.Mind;
 using Content.Shared.Mind.Components;
 using Robust.Server.Player;
+using Robust.Shared.Audio;
+using Robust.Shared.Audio.Systems;
 using Robust.Shared.GameObjects;
 using Robust.Shared.Map;
 using Robust.Shared.Network;
@@ -156,5 +162,47 @@ public sealed class CrewletBrainTests : IDisposable
         Tick(30 * 2);
         Assert.True(Ents.GetComponent<DamageableComponent>(stranger).TotalDamage > 0);
         Assert.Equal(CrewletActivity.Rest, crewlet.Comp.Activity);
+    }
+
+    [Fact]
+    public void StaresBackAtAnExaminerAndHugsBack()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        var stranger = Player("stranger", 4f);
+        Tick(30 * 5);
+
+        // Examined, it says it is being looked at, walks up and stares.
+        Ents.EventBus.RaiseLocalEvent(crewlet, new ExaminedEvent(crewlet, stranger, true));
+        Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message == "crewlet-looking" && p.Recipients.SequenceEqual([stranger]));
+        Tick(30 * 3);
+        Assert.True(Said(crewlet, "crewlet-stare"));
+        Assert.True(Sys<SharedTransformSystem>().GetWorldPosition(crewlet).X > 3f);
+
+        // Hugged by someone it does not mind, it hugs them back.
+        crewlet.Comp.HugBackChance = 1f;
+        var popup = Ents.AddComponent<InteractionPopupComponent>(stranger);
+        Tick(30 * 5);
+        Sys<SharedInteractionSystem>().UserInteraction(stranger, Ents.GetComponent<TransformComponent>(crewlet).Coordinates, crewlet);
+        var hugged = popup.LastInteractTime;
+        Tick(30);
+        Assert.True(popup.LastInteractTime > hugged);
+    }
+
+    [Fact]
+    public void IdleItTakesAHornToTheOwnerAndHonks()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Honk] = 1f };
+        var horn = Spawn(null, 4f);
+        Ents.AddComponent<ItemComponent>(horn);
+        Ents.AddComponent<EmitSoundOnUseComponent>(horn).Sound = new SoundPathSpecifier("/Audio/Items/bikehorn.ogg");
+
+        for (var i = 0; i < 30 * 60 && !Sys<SharedAudioSystem>().Played.Any(p => p.Source == horn); i++)
+            Tick(1);
+        Assert.Contains(Sys<SharedAudioSystem>().Played, p => p.Source == horn);
+        Assert.True(Sys<SharedHandsSystem>().IsHolding(crewlet.Owner, horn));
+        Assert.InRange(X(crewlet), -2.5f, 2.5f);
     }
 }

@@ -31,12 +31,18 @@ namespace Content.Shared.Interaction
             => InRangeUnobstructed(user.Owner, target.Owner, range);
 
         /// <summary>
-        /// A click on the world: with a held item, it is used on the target (a use that is handled touches it; otherwise it is after-interacted at the spot);
+        /// A click on the world: a click on the held item uses it in hand; with a held item, it is used on the target (a use that is handled touches it; otherwise it is after-interacted at the spot);
         /// bare-handed, the target is touched: an item is picked up, and one with an interaction popup counts it as a friendly interaction.
         /// </summary>
         public void UserInteraction(EntityUid user, EntityCoordinates coordinates, EntityUid? target, bool checkCanInteract = true, bool checkAccess = true)
         {
             var used = EntityManager.System<Content.Shared.Hands.EntitySystems.SharedHandsSystem>().GetActiveItem(user);
+            if (used != null && target == used)
+            {
+                UseInHandInteraction(user, used.Value);
+                return;
+            }
+
             if (used is { } item)
             {
                 if (target is { } t)
@@ -82,11 +88,16 @@ namespace Content.Shared.Interaction
             return ev.Handled;
         }
 
-        /// <summary>Uses the held item in hand.</summary>
+        /// <summary>Uses the held item in hand; a use that is handled touches it.</summary>
         public bool UseInHandInteraction(EntityUid user, EntityUid used, bool checkCanUse = true, bool checkCanInteract = true, bool checkUseDelay = true)
         {
             var ev = new Content.Shared.Interaction.Events.UseInHandEvent(user);
             RaiseLocalEvent(used, ev, true);
+            if (ev.Handled)
+            {
+                RaiseLocalEvent(used, new Content.Shared.Interaction.Events.ContactInteractionEvent(user));
+                RaiseLocalEvent(user, new Content.Shared.Interaction.Events.ContactInteractionEvent(used));
+            }
             return ev.Handled;
         }
 
