@@ -1,9 +1,12 @@
 using System.Numerics;
 using Content.Host;
 using Content.Omu.Server.Crewlet;
+using Content.Omu.Shared.Crewlet;
 using Content.Server.Chat.Systems;
+using Content.Server.NPC.HTN;
 using Content.Shared.Animals.Components;
 using Content.Shared.Chat;
+using Content.Shared.Bed.Cryostorage;
 using Content.Shared.Damage;
 using Content.Shared.Damage.Components;
 using Content.Shared.Damage.Systems;
@@ -14,6 +17,10 @@ using Content.Shared.Interaction.Components;
 using Content.Shared.Popups;
 using Content.Shared.Sound.Components;
 using Content.Shared.Item;
+using Content.Shared.Mind.Components;
+using Content.Shared.Mobs;
+using Content.Shared.Mobs.Systems;
+using Content.Shared.Movement.Systems;
 using Content.Velrivo.Maths.FixedPoint;
 using Content.Velrivo.Shared.Paint;
 using Content.Shared.Mind;
@@ -204,5 +211,62 @@ public sealed class CrewletBrainTests : IDisposable
         Assert.Contains(Sys<SharedAudioSystem>().Played, p => p.Source == horn);
         Assert.True(Sys<SharedHandsSystem>().IsHolding(crewlet.Owner, horn));
         Assert.InRange(X(crewlet), -2.5f, 2.5f);
+    }
+
+    [Fact]
+    public void ItsHtnTaskStartsAndStopsItAndAPlayerTakesItOver()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        Tick(1);
+        Assert.True(crewlet.Comp.Active);
+
+        // A player's mind entering the body stops the AI; the plan keeps running but it no longer thinks.
+        Ents.EventBus.RaiseLocalEvent(crewlet, new MindAddedMessage(crewlet, Ents.Spawn(null)));
+        Assert.False(crewlet.Comp.Active);
+        Tick(30 * 4);
+        Assert.False(crewlet.Comp.Active);
+        Assert.InRange(X(crewlet), 0.9f, 1.1f);
+
+        // A second crewlet stops when its task does, with its HTN brain taken away.
+        var other = Crewlet(owner, -1f);
+        Tick(30);
+        Assert.True(other.Comp.Active);
+        Ents.RemoveComponent<HTNComponent>(other);
+        Assert.False(other.Comp.Active);
+    }
+
+    [Fact]
+    public void FollowsIsRecalledMournsAndIsOrphanedByCryo()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        Tick(30 * 4);
+
+        // It keeps within follow range of an owner who walks off.
+        Place(owner, 9f);
+        Tick(30 * 5);
+        Assert.InRange(X(crewlet), 4f, 9f);
+
+        // Unable to walk and left far behind for 90 seconds, it is pulled through a portal to its owner.
+        Ents.GetComponent<MovementSpeedModifierComponent>(crewlet).BaseWalkSpeed = 0f;
+        Place(owner, 30f);
+        Tick(30 * 95);
+        Assert.InRange(X(crewlet), 29f, 31f);
+        Assert.True(Said(crewlet, "crewlet-recall (name: human)"));
+        Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message == "crewlet-dread" && p.Recipients.SequenceEqual([owner]));
+
+        // A dead owner is mourned with a line.
+        Sys<MobStateSystem>().ChangeMobState(owner, MobState.Dead);
+        Tick(30 * 2);
+        Assert.Equal(CrewletActivity.Mourn, crewlet.Comp.Activity);
+        Assert.True(new[] { "wake up", "don't leave", "come back" }.Any(line => Said(crewlet, $"{line} (name: human)")));
+
+        // An owner in cryostorage for a minute is given up.
+        Sys<MobStateSystem>().ChangeMobState(owner, MobState.Alive);
+        Ents.AddComponent<CryostorageContainedComponent>(owner);
+        Tick(30 * 62);
+        Assert.Null(Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner);
+        Assert.Null(crewlet.Comp.KnownOwner);
     }
 }
