@@ -7,6 +7,8 @@ using Content.Server.NPC.HTN;
 using Content.Shared.Animals.Components;
 using Content.Shared.Chat;
 using Content.Shared.Bed.Cryostorage;
+using Content.Shared.Buckle.Components;
+using Content.Shared.Cuffs.Components;
 using Content.Shared.Damage;
 using Content.Shared.Damage.Components;
 using Content.Shared.Damage.Systems;
@@ -16,8 +18,10 @@ using Content.Shared.Interaction;
 using Content.Shared.Interaction.Components;
 using Content.Shared.Popups;
 using Content.Shared.Sound.Components;
+using Content.Shared.Storage.Components;
 using Content.Shared.Item;
 using Content.Shared.Mind.Components;
+using Content.Shared.Movement.Pulling.Systems;
 using Content.Shared.Mobs;
 using Content.Shared.Mobs.Systems;
 using Content.Shared.Movement.Systems;
@@ -25,9 +29,11 @@ using Content.Velrivo.Maths.FixedPoint;
 using Content.Velrivo.Shared.Paint;
 using Content.Shared.Mind;
 using Content.Shared.Mind.Components;
+using Content.Shared.Movement.Pulling.Systems;
 using Robust.Server.Player;
 using Robust.Shared.Audio;
 using Robust.Shared.Audio.Systems;
+using Robust.Shared.Containers;
 using Robust.Shared.GameObjects;
 using Robust.Shared.Map;
 using Robust.Shared.Network;
@@ -268,5 +274,49 @@ public sealed class CrewletBrainTests : IDisposable
         Tick(30 * 62);
         Assert.Null(Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner);
         Assert.Null(crewlet.Comp.KnownOwner);
+    }
+
+    [Fact]
+    public void WorriesForAHurtOwnerAndEscapesRestraints()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        var stranger = Player("stranger", 4f);
+        var containers = Sys<SharedContainerSystem>();
+        Tick(30 * 4);
+
+        // The owner hurt, it cries and comes to hug them.
+        Ents.AddComponent<DamageableComponent>(owner);
+        var popup = Ents.AddComponent<InteractionPopupComponent>(owner);
+        Sys<DamageableSystem>().TryChangeDamage(owner, Blunt(10), origin: stranger);
+        Tick(30 * 2);
+        Assert.Contains(Sys<SharedChatSystem>().Emotes, e => e.Source == crewlet.Owner && e.Emote == "Crying");
+        Assert.True(popup.LastInteractTime > TimeSpan.Zero);
+
+        // Shut in a closet, it opens it.
+        var closet = Spawn(null, 1f);
+        var storage = Ents.AddComponent<EntityStorageComponent>(closet);
+        containers.Insert(crewlet.Owner, containers.EnsureContainer<Container>(closet, EntityStorageComponent.ContainerName));
+        Tick(30 * 16);
+        Assert.True(storage.Open);
+        Assert.False(containers.IsEntityInContainer(crewlet));
+
+        // Buckled to a chair and pulled along, it gets loose of both.
+        var chair = Spawn(null, 1f);
+        Ents.AddComponent<StrapComponent>(chair).BuckledEntities.Add(crewlet);
+        var buckle = Ents.EnsureComponent<BuckleComponent>(crewlet);
+        (buckle.Buckled, buckle.BuckledTo) = (true, chair);
+        Sys<PullingSystem>().TryStartPull(stranger, crewlet);
+        Tick(30 * 32);
+        Assert.False(buckle.Buckled);
+        Assert.False(Sys<PullingSystem>().IsPulled(crewlet));
+
+        // Cuffed, it slips the cuff off.
+        crewlet.Comp.SlipCuffsChance = 1f;
+        var cuff = Spawn(null, 1f);
+        Ents.AddComponent<CuffableComponent>(crewlet).CuffedHandCount = 2;
+        containers.Insert(cuff, containers.EnsureContainer<Container>(crewlet, CuffableComponent.Container));
+        Tick(30 * 10);
+        Assert.Equal(0, Ents.GetComponent<CuffableComponent>(crewlet).CuffedHandCount);
     }
 }
