@@ -3,7 +3,30 @@ using Content.Host;
 using Content.Omu.Server.Crewlet;
 using Content.Omu.Shared.Crewlet;
 using Content.Server.Chat.Managers;
+using Content.Server.Ghost.Roles.Components;
+using Content.Server.NPC.HTN;
+using Content.Shared._EinsteinEngines.Language.Components;
+using Content.Shared.Cloning.Events;
+using Content.Shared.Containers.ItemSlots;
 using Content.Shared.Damage;
+using Content.Shared.Damage.Components;
+using Content.Shared.Clothing.Components;
+using Content.Shared.Hands.EntitySystems;
+using Content.Shared.Inventory;
+using Content.Shared.Jittering;
+using Content.Shared.Maps;
+using Content.Shared.Mobs;
+using Content.Shared.Mobs.Components;
+using Content.Shared.Mobs.Systems;
+using Content.Shared.NPC;
+using Content.Shared.Physics;
+using Content.Server.Chat.Systems;
+using Content.Shared.Movement.Components;
+using Content.Shared.Movement.Systems;
+using Content.Shared.NameIdentifier;
+using Content.Shared.Silicons.Borgs.Components;
+using Content.Shared.SSDIndicator;
+using Content.Shared.Tag;
 using Content.Shared.Damage.Systems;
 using Content.Shared.Interaction;
 using Content.Shared.Mind;
@@ -11,8 +34,14 @@ using Content.Shared.Mind.Components;
 using Content.Velrivo.Maths.FixedPoint;
 using Robust.Server.Player;
 using Robust.Shared.GameObjects;
+using Robust.Shared.Audio;
+using Robust.Shared.Audio.Systems;
 using Robust.Shared.Map;
+using Robust.Shared.Map.Components;
+using Robust.Shared.Maths;
 using Robust.Shared.Network;
+using Robust.Shared.Physics.Components;
+using Robust.Shared.Player;
 
 namespace Content.Tests;
 
@@ -44,15 +73,39 @@ public sealed class CrewletTests : IDisposable
         var session = players.Connect(new NetUserId(Guid.NewGuid()), name);
         players.JoinGame(session);
         players.SetAttachedEntity(session, mob);
+        Mind(mob, name, session);
+        return mob;
+    }
+
+    /// <summary>Gives a body a player's mind.</summary>
+    private void Mind(EntityUid mob, string name, ICommonSession? session = null)
+    {
+        session ??= ((PlayerManager) _server.Dependencies.Resolve<IPlayerManager>()).Connect(new NetUserId(Guid.NewGuid()), name);
         var mind = Ents.Spawn(null);
         Ents.AddComponent<MindComponent>(mind).UserId = session.UserId;
         Ents.GetComponent<MindComponent>(mind).OwnedEntity = mob;
         Ents.EnsureComponent<MindContainerComponent>(mob).Mind = mind;
-        return mob;
     }
+
+    private MapCoordinates Where(EntityUid uid) => Sys<SharedTransformSystem>().GetMapCoordinates(uid);
+
+    private string Name(EntityUid uid) => Ents.GetComponent<MetaDataComponent>(uid).EntityName;
 
     private EntityUid? CrewletOf(EntityUid owner)
         => Ents.TryGetComponent(owner, out CrewletOwnerComponent? links) ? links.Crewlets.FirstOrDefault() : null;
+
+    /// <summary>A crewlet copied from a fresh player's body, owned by <paramref name="owner"/>.</summary>
+    private EntityUid Crewlet(EntityUid owner, string proto = "MobHuman", float x = 0f)
+    {
+        var template = Spawn(proto, x);
+        Mind(template, "template");
+        Assert.True(Sys<CrewletSystem>().TryCreate(template, owner, Where(template), out var crewlet));
+        return crewlet.Value;
+    }
+
+    private DamageSpecifier Blunt(int amount) => new() { DamageDict = { ["Blunt"] = FixedPoint2.New(amount) } };
+
+    private bool Alive(EntityUid uid) => Ents.EntityExists(uid) && !Ents.IsQueuedForDeletion(uid);
 
     [Fact]
     public void SeededHostHatchesACrewletOwnedByTheSeederWhoseOpinionMoves()
@@ -92,5 +145,189 @@ public sealed class CrewletTests : IDisposable
         var copy = Player("copy");
         Ents.AddComponent<CrewletComponent>(copy);
         Assert.False(crewlets.CanCreate(copy));                    // already a crewlet
+
+        var vetoed = Player("vetoed");
+        Ents.Bus.SubscribeDirected(typeof(CrewletTests), typeof(MetaDataComponent),
+            (EntityUid uid, IComponent? _, ref CloningAttemptEvent ev) => ev.Cancelled |= uid == vetoed, null, null);
+        Assert.False(crewlets.CanCreate(vetoed));                  // a clone vetoed
+        Assert.True(crewlets.CanCreate(player));
+    }
+
+    [Fact]
+    public void TryCreateCopiesAPersonOrAFreshBorgChassisWithTheKit()
+    {
+        var crewlets = Sys<CrewletSystem>();
+        var owner = Player("owner");
+        var person = Player("person");
+        Sys<MetaDataSystem>().SetEntityName(person, "The Great-Engine Smith");
+        Assert.True(crewlets.TryCreate(person, owner, Where(person), out var copy));
+
+        var comp = Ents.GetComponent<CrewletComponent>(copy.Value);
+        Assert.Equal(owner, comp.CrewletOwner);
+        Assert.Contains(copy.Value, Ents.GetComponent<CrewletOwnerComponent>(owner).Crewlets);
+        Assert.Equal("crewlet-name (name: Great)", Name(copy.Value));
+        Assert.Equal("crewlet-description (name: The Great-Engine Smith)", Ents.GetComponent<MetaDataComponent>(copy.Value).EntityDescription);
+        Assert.Equal("Great", Ents.GetComponent<CrewletAccentComponent>(copy.Value).Name);
+        Assert.Contains("DoorBumpOpener", Ents.GetComponent<TagComponent>(copy.Value).Tags.Select(t => t.Id));
+        Assert.Contains("CrewletProtection", Ents.GetComponent<DamageProtectionBuffComponent>(copy.Value).Modifiers.Keys.Select(k => k.Id));
+        Assert.Equal("TauCetiBasic", Ents.GetComponent<LanguageSpeakerComponent>(copy.Value).CurrentLanguage?.Id);
+        Assert.Equal(0.85f, Ents.GetComponent<PhysicsComponent>(copy.Value).FixtureScale, 3);
+        Assert.True(Ents.HasComponent<HTNComponent>(copy.Value));
+        Assert.False(Ents.HasComponent<SSDIndicatorComponent>(copy.Value));
+
+        // A borg is a fresh chassis of its prototype: no cell, no transponder, walking at its sprint speed.
+        var borg = Spawn("BorgChassisGeneric");
+        Mind(borg, "borg");
+        Assert.NotNull(Ents.GetComponent<ItemSlotsComponent>(borg).Slots["cell_slot"].Item);
+        Assert.True(crewlets.TryCreate(borg, owner, Where(borg), out var chassis));
+        Assert.Null(Ents.GetComponent<ItemSlotsComponent>(chassis.Value).Slots["cell_slot"].Item);
+        Assert.False(Ents.HasComponent<BorgTransponderComponent>(chassis.Value));
+        Assert.False(Ents.HasComponent<NameIdentifierComponent>(chassis.Value));
+        Assert.False(Ents.HasComponent<GhostRoleComponent>(chassis.Value));
+        Assert.True(Ents.HasComponent<CrewletReputationComponent>(chassis.Value));
+        var move = Ents.GetComponent<MovementSpeedModifierComponent>(chassis.Value);
+        Assert.Equal(move.BaseSprintSpeed, move.BaseWalkSpeed);
+        Assert.Equal(2, Ents.GetComponent<CrewletOwnerComponent>(owner).Crewlets.Count);
+    }
+
+    [Fact]
+    public void OwnerLinksStayInSyncBothWays()
+    {
+        var crewlets = Sys<CrewletSystem>();
+        var (a, b) = (Player("a"), Player("b", 1f));
+        var first = Spawn();
+        var second = Spawn();
+        var firstComp = Ents.AddComponent<CrewletComponent>(first);
+        var secondComp = Ents.AddComponent<CrewletComponent>(second);
+
+        crewlets.SetOwner((first, firstComp), a);
+        crewlets.SetOwner((first, firstComp), b);
+        Assert.False(Ents.HasComponent<CrewletOwnerComponent>(a));
+        crewlets.SetOwner((second, secondComp), b);
+        Assert.Equal([first, second], Ents.GetComponent<CrewletOwnerComponent>(b).Crewlets.Order());
+
+        Ents.DeleteEntity(first);
+        Assert.Equal([second], Ents.GetComponent<CrewletOwnerComponent>(b).Crewlets);
+        Ents.DeleteEntity(b);
+        Assert.Null(secondComp.CrewletOwner);
+    }
+
+    [Fact]
+    public void FlareFleshesFreeFloorAndTheFleshFormPasses()
+    {
+        var grid = Spawn();
+        var tiles = Ents.AddComponent<MapGridComponent>(grid);
+        var floor = new Tile(_server.Prototypes.Index<ContentTileDefinition>("Plating").TileId);
+        for (var x = 0; x < 5; x++)
+            for (var y = 0; y < 5; y++)
+                tiles.Tiles[new Vector2i(x, y)] = floor;
+        var crewlet = Crewlet(Player());
+        var xforms = Sys<SharedTransformSystem>();
+        xforms.SetCoordinates(crewlet, new EntityCoordinates(grid, 2.5f, 2.5f));
+        var wall = Spawn();
+        xforms.SetCoordinates(wall, new EntityCoordinates(grid, 2.5f, 2.5f));
+        Ents.AddComponent<PhysicsComponent>(wall).CollisionLayer = (int) CollisionGroup.Impassable;
+
+        Sys<CrewletSystem>().Flare(crewlet);
+
+        var flesh = _server.Prototypes.Index<ContentTileDefinition>("FloorFlesh").TileId;
+        var fleshed = tiles.Tiles.Where(t => t.Value.TypeId == flesh).Select(t => t.Key).ToList();
+        Assert.Equal(4, fleshed.Count);
+        Assert.DoesNotContain(new Vector2i(2, 2), fleshed);                                    // blocked
+        Assert.All(fleshed, t => Assert.True(Math.Abs(t.X - 2) <= 1 && Math.Abs(t.Y - 2) <= 1)); // within range
+        Assert.Contains(Ents.GetEntities(), e => Ents.GetComponent<MetaDataComponent>(e).EntityPrototype?.ID == "CrewletFlare");
+
+        // A refreshed form replaces the one before; it passes when its time is up.
+        Sys<CrewletSystem>().FleshForm(crewlet, "CrewletFleshForm", TimeSpan.FromSeconds(1));
+        var before = Ents.GetComponent<CrewletFleshFormComponent>(crewlet).Form!.Value;
+        Sys<CrewletSystem>().FleshForm(crewlet, "CrewletFleshForm", TimeSpan.FromSeconds(1));
+        var form = Ents.GetComponent<CrewletFleshFormComponent>(crewlet).Form!.Value;
+        Assert.Equal(crewlet, Ents.GetComponent<TransformComponent>(form).ParentUid);
+        Tick(1);
+        Assert.False(Alive(before));
+        Assert.True(Alive(form));
+        Tick(31);
+        Assert.False(Alive(form));
+        Assert.False(Ents.HasComponent<CrewletFleshFormComponent>(crewlet));
+    }
+
+    [Fact]
+    public void RegenerationHealsOnlyInAllowedStates()
+    {
+        var crewlet = Crewlet(Player());
+        var damage = Sys<DamageableSystem>();
+        damage.TryChangeDamage(crewlet, Blunt(10));
+        Assert.Equal(8, Ents.GetComponent<DamageableComponent>(crewlet).TotalDamage.Int());    // its protection
+        Tick(31);
+        Assert.Equal(7, Ents.GetComponent<DamageableComponent>(crewlet).TotalDamage.Int());
+
+        Ents.GetComponent<MobStateComponent>(crewlet).CurrentState = MobState.Dead;
+        Tick(31);
+        Assert.Equal(7, Ents.GetComponent<DamageableComponent>(crewlet).TotalDamage.Int());
+    }
+
+    [Fact]
+    public void DeathMeltsACrewletThatDropsEverythingUnlessRevived()
+    {
+        var crewlet = Crewlet(Player(), "MobHumanDressed");
+        var hat = Spawn();
+        Ents.AddComponent<ClothingComponent>(hat).Slots = SlotFlags.HEAD;
+        Assert.True(Sys<InventorySystem>().TryEquip(crewlet, hat, "head", force: true));
+        var held = Spawn();
+        Assert.True(Sys<SharedHandsSystem>().TryPickupAnyHand(crewlet, held));
+        var states = Sys<MobStateSystem>();
+
+        states.ChangeMobState(crewlet, MobState.Dead);
+        Assert.True(Ents.HasComponent<CrewletMeltingComponent>(crewlet));
+        Assert.True(Ents.HasComponent<JitteringComponent>(crewlet));
+        states.ChangeMobState(crewlet, MobState.Alive);                 // revived: no melt
+        Assert.False(Ents.HasComponent<CrewletMeltingComponent>(crewlet));
+
+        states.ChangeMobState(crewlet, MobState.Dead);
+        Tick(30 * 11);
+        Assert.False(Alive(crewlet));
+        Assert.True(Alive(hat) && Alive(held));
+        Assert.NotEqual(crewlet, Ents.GetComponent<TransformComponent>(hat).ParentUid);
+        Assert.NotEqual(crewlet, Ents.GetComponent<TransformComponent>(held).ParentUid);
+        var spawned = Ents.GetEntities().Select(e => Ents.GetComponent<MetaDataComponent>(e).EntityPrototype?.ID).ToList();
+        Assert.Contains("CrewletThroes", spawned);
+        Assert.Contains("CrewletMelt", spawned);
+        Assert.Contains(Sys<SharedAudioSystem>().Played, p => p.Sound is SoundPathSpecifier { Path: "/Audio/Voice/Crewlet/scream.ogg" });
+    }
+
+    [Fact]
+    public void AMindlessCrewletFallsQuietAfterItsScreamLimit()
+    {
+        var crewlet = Crewlet(Player());
+        var chat = Sys<ChatSystem>();
+        int Screams() => chat.Emotes.Count(e => e.Source == crewlet && e.Emote == "Scream");
+        Tick(70);
+        for (var i = 0; i < 6; i++)
+        {
+            Sys<DamageableSystem>().TryChangeDamage(crewlet, Blunt(1));
+            Tick(70);
+        }
+
+        Assert.Equal(5, Screams());
+        Assert.False(chat.TryEmoteWithChat(crewlet, "Scream"));
+        Assert.True(chat.TryEmoteWithChat(crewlet, "Gasp"));
+    }
+
+    [Fact]
+    public void NpcRecoveryRestoresTheBrainOfAMindlessCrewletOnly()
+    {
+        var crewlet = Crewlet(Player());
+        var played = Crewlet(Player("other"));
+        Mind(played, "played");
+        foreach (var uid in new[] { crewlet, played })
+        {
+            Ents.RemoveComponent<HTNComponent>(uid);
+            Ents.RemoveComponent<ActiveNPCComponent>(uid);
+        }
+
+        Tick(30 * 61);
+
+        Assert.True(Ents.HasComponent<HTNComponent>(crewlet) && Ents.HasComponent<ActiveNPCComponent>(crewlet));
+        Assert.False(Ents.HasComponent<HTNComponent>(played));
     }
 }

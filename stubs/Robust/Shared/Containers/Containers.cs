@@ -100,11 +100,14 @@ public class SharedContainerSystem : EntitySystem
     public bool TryRemoveFromContainer(EntityUid uid, bool force = false)
         => TryGetContainingContainer(uid, out var container) && Remove(uid, container, force: force);
 
-    /// <summary>Deletes everything inside.</summary>
+    /// <summary>Takes everything out and deletes it.</summary>
     public void CleanContainer(BaseContainer container)
     {
         foreach (var uid in container.ContainedEntities.ToArray())
+        {
+            Remove(uid, container, reparent: false, force: true);
             EntityManager.DeleteEntity(uid);
+        }
     }
 
     public List<EntityUid> EmptyContainer(BaseContainer container, bool force = false, EntityCoordinates? destination = null, bool reparent = true)
