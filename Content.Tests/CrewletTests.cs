@@ -21,6 +21,13 @@ using Content.Shared.Mobs.Systems;
 using Content.Shared.NPC;
 using Content.Shared.Physics;
 using Content.Server.Chat.Systems;
+using Content.Server.Administration.Logs;
+using Content.Shared.Administration.Logs;
+using Content.Shared.Chemistry.EntitySystems;
+using Content.Shared.Chemistry.Events;
+using Content.Shared.Chemistry.Reagent;
+using Content.Shared.EntityEffects;
+using Content.Shared.Popups;
 using Content.Shared.Movement.Components;
 using Content.Shared.Movement.Systems;
 using Content.Shared.NameIdentifier;
@@ -89,6 +96,10 @@ public sealed class CrewletTests : IDisposable
 
     private MapCoordinates Where(EntityUid uid) => Sys<SharedTransformSystem>().GetMapCoordinates(uid);
 
+    private List<Popup> Popups => Sys<SharedPopupSystem>().Shown;
+
+    private AdminLogManager Logs => (AdminLogManager) _server.Dependencies.Resolve<IAdminLogManager>();
+
     private string Name(EntityUid uid) => Ents.GetComponent<MetaDataComponent>(uid).EntityName;
 
     private EntityUid? CrewletOf(EntityUid owner)
@@ -112,16 +123,33 @@ public sealed class CrewletTests : IDisposable
     {
         var host = Player("host");
         var seeder = Player("seeder", 1f);
-        Sys<CrewletGestationSystem>().Seed(host, seeder);
+        var core = Spawn("CrewletCore", 1f);
+        Assert.True(Sys<SharedHandsSystem>().TryPickupAnyHand(seeder, core));
+        var interaction = Sys<SharedInteractionSystem>();
+        interaction.UserInteraction(seeder, Ents.GetComponent<TransformComponent>(host).Coordinates, Spawn("MobHuman"));
+        Assert.Empty(Popups);                                          // no player's mind: refused
+        interaction.UserInteraction(seeder, Ents.GetComponent<TransformComponent>(host).Coordinates, host);
+        Assert.Contains(Popups, p => p.Message.StartsWith("crewlet-seed-start-user") && p.Recipients.Contains(seeder));
+        Assert.Contains(Popups, p => p.Message.StartsWith("crewlet-seed-start-target") && p.Recipients.Contains(host));
 
-        Tick(30 * 8);
+        Tick(30 * 5 + 2);                                              // the do-after, then the omen
+        Assert.False(Alive(core));
+        Assert.Contains(Popups, p => p.Message.StartsWith("crewlet-seed ("));
+        Assert.Contains(Logs.Entries, e => e.Message.Contains("seeded a crewlet"));
+        Assert.Contains(Ents.GetComponent<TransformComponent>(host).Children, c => Ents.GetComponent<MetaDataComponent>(c).EntityPrototype?.ID == "CrewletOmenGlow");
+        Assert.DoesNotContain(Popups, p => p.Message == "crewlet-omen-warning");
+        Tick(30 * 3);
+        Assert.Contains(Popups, p => p.Message == "crewlet-omen-warning" && p.Recipients.Contains(host));
+        Assert.Contains(((ChatManager) _server.Dependencies.Resolve<IChatManager>()).Private, p => p.Message == "crewlet-omen-warning");
+        Assert.Null(CrewletOf(seeder));
+        Tick(30 * 5);
 
         Assert.False(Ents.HasComponent<ActiveCrewletGestationComponent>(host));
-        Assert.Contains(((ChatManager) _server.Dependencies.Resolve<IChatManager>()).Private, p => p.Message == "crewlet-omen-warning");
         var crewlet = CrewletOf(seeder) ?? throw new Xunit.Sdk.XunitException("no crewlet hatched");
         var comp = Ents.GetComponent<CrewletComponent>(crewlet);
         Assert.Equal(seeder, comp.CrewletOwner);
         Assert.Equal(host, comp.Template);
+        Assert.Contains(Logs.Entries, e => e.Message.Contains(" grew "));
 
         // A hug through a bare-hand click raises its opinion; a punch lowers it.
         Sys<SharedInteractionSystem>().UserInteraction(seeder, Ents.GetComponent<TransformComponent>(crewlet).Coordinates, crewlet);
@@ -329,5 +357,40 @@ public sealed class CrewletTests : IDisposable
 
         Assert.True(Ents.HasComponent<HTNComponent>(crewlet) && Ents.HasComponent<ActiveNPCComponent>(crewlet));
         Assert.False(Ents.HasComponent<HTNComponent>(played));
+    }
+
+    [Fact]
+    public void BloodLedgerCreditsInjectorsAndAFullDoseHatchesForTheOneAtTheDose()
+    {
+        var host = Player("host");
+        var (a, b) = (Player("a", 1f), Player("b", 2f));
+        var solutions = Sys<SharedSolutionContainerSystem>();
+        Assert.True(solutions.TryGetSolution(host, "bloodstream", out var blood));
+        void Inject(EntityUid? by, int amount)
+        {
+            if (by is { } user)
+                Ents.EventBus.RaiseLocalEvent(host, new TargetBeforeInjectEvent(user, Spawn(), host));
+            solutions.TryAddReagent(blood.Value, "CrewletSpores", amount);
+        }
+        var effect = _server.Prototypes.Index<ReagentPrototype>("CrewletSpores").Metabolisms!.Values.Single().Effects.Single();
+        var gestation = () => Ents.GetComponent<CrewletGestationComponent>(host);
+
+        Inject(a, 5);
+        Sys<SharedEntityEffectsSystem>().TryApplyEffect(host, effect);       // below a dose: nothing
+        Assert.False(Ents.HasComponent<ActiveCrewletGestationComponent>(host));
+        Inject(b, 6);
+        Inject(b, 4);
+        Tick(1);
+        Inject(null, 3);                                                       // no injection this tick: the host's
+        Assert.Equal([(a, 5), (b, 10), (host, 3)], gestation().Deliveries.Select(d => (d.Deliverer, d.Amount.Int())));
+        solutions.RemoveReagent(blood.Value, "CrewletSpores", 4);             // the oldest washes out first
+        Assert.Equal([(a, 1), (b, 10), (host, 3)], gestation().Deliveries.Select(d => (d.Deliverer, d.Amount.Int())));
+
+        Sys<SharedEntityEffectsSystem>().TryApplyEffect(host, effect);
+        Assert.Equal(0, blood.Value.Comp.Solution.GetTotalPrototypeQuantity("CrewletSpores").Int());
+        Assert.Empty(gestation().Deliveries);
+        Assert.Equal(b, Assert.Single(gestation().Hatches).Owner);
+        Tick(30 * 8);
+        Assert.NotNull(CrewletOf(b));
     }
 }
