@@ -27,6 +27,13 @@ using Content.Shared.Chemistry.EntitySystems;
 using Content.Shared.Chemistry.Events;
 using Content.Shared.Chemistry.Reagent;
 using Content.Shared.EntityEffects;
+using Content.Shared.Chemistry;
+using Content.Shared.Chemistry.Components;
+using Content.Shared.CombatMode;
+using Content.Shared.DoAfter;
+using Content.Shared.Examine;
+using Content.Shared.Nutrition;
+using Content.Shared.Polymorph;
 using Content.Shared.Popups;
 using Content.Shared.Movement.Components;
 using Content.Shared.Movement.Systems;
@@ -392,5 +399,128 @@ public sealed class CrewletTests : IDisposable
         Assert.Equal(b, Assert.Single(gestation().Hatches).Owner);
         Tick(30 * 8);
         Assert.NotNull(CrewletOf(b));
+    }
+
+    private float Opinion(EntityUid crewlet, EntityUid person) => Sys<CrewletReputationSystem>().GetOpinion(crewlet, person);
+
+    /// <summary>A finished feeding do-after, then the food going in, as eating raises them.</summary>
+    private void Feed(EntityUid crewlet, EntityUid by, string reagent)
+    {
+        var eaten = new EatingDoAfterEvent();
+        eaten.DoAfter = new DoAfter(new DoAfterId(by, 0), new DoAfterArgs(Ents, by, TimeSpan.Zero, eaten, crewlet, crewlet), TimeSpan.Zero, default);
+        Ents.EventBus.RaiseLocalEvent(crewlet, eaten);
+        var ingesting = new IngestingEvent(Spawn(), new Solution(reagent, FixedPoint2.New(5)), true);
+        Ents.EventBus.RaiseLocalEvent(crewlet, ref ingesting);
+    }
+
+    /// <summary>An injection as an injector gives it: the target is told first, then the reagent reacts.</summary>
+    private void Treat(EntityUid crewlet, EntityUid by, string reagent)
+    {
+        Ents.EventBus.RaiseLocalEvent(crewlet, new TargetBeforeInjectEvent(by, Spawn(), crewlet));
+        Ents.EventBus.RaiseLocalEvent(crewlet, new ReactionEntityEvent(ReactionMethod.Injection, new Solution(reagent, FixedPoint2.New(5)))
+            { Reagent = _server.Prototypes.Index<ReagentPrototype>(reagent) });
+    }
+
+    private void Shove(EntityUid crewlet, EntityUid by) => Ents.EventBus.RaiseLocalEvent(crewlet, new DisarmedEvent(crewlet, by));
+
+    [Fact]
+    public void OpinionsFollowFeedingInjectionsShovesHarmAndTheOwnerHurt()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner);
+        var reasons = new List<CrewletOpinionReason>();
+        Ents.Bus.SubscribeDirected(typeof(CrewletTests), typeof(MetaDataComponent),
+            (EntityUid uid, IComponent? _, ref CrewletOpinionChangedEvent ev) => reasons.Add(ev.Reason), null, null);
+        var (feeder, medic, shover, hurter, attacker) = (Player("f"), Player("m"), Player("s"), Player("h"), Player("a"));
+
+        Feed(crewlet, feeder, "Water");
+        Assert.Equal(8f, Opinion(crewlet, feeder));
+        Feed(crewlet, feeder, "Toxin");                                   // harmful food: a loss, never the bonus
+        Assert.Equal(-4f, Opinion(crewlet, feeder));
+        Treat(crewlet, medic, "Bicaridine");
+        Assert.Equal(6f, Opinion(crewlet, medic));
+        Treat(crewlet, medic, "Bicaridine");                              // medicine again too soon: nothing
+        Assert.Equal(6f, Opinion(crewlet, medic));
+        Treat(crewlet, medic, "Toxin");
+        Assert.Equal(-6f, Opinion(crewlet, medic));
+        Shove(crewlet, shover);
+        Assert.Equal(-8f, Opinion(crewlet, shover));
+
+        var damage = Sys<DamageableSystem>();
+        damage.TryChangeDamage(crewlet, Blunt(10), origin: hurter);          // 8 after its protection
+        damage.TryChangeDamage(crewlet, Blunt(2), origin: hurter);           // the same tick: the hits add up
+        Assert.Equal(-14.4f, Opinion(crewlet, hurter), 3);
+        Tick(1);
+        damage.TryChangeDamage(crewlet, Blunt(-4), origin: hurter);
+        Assert.Equal(-12.8f, Opinion(crewlet, hurter), 2);                  // a heal of 3.2 after its protection
+
+        var reputation = Sys<CrewletReputationSystem>();
+        reputation.OwnerHurt(crewlet, owner, attacker, 10f);                 // the first hit only primes
+        Assert.Equal(0f, Opinion(crewlet, attacker));
+        Tick(1);
+        reputation.OwnerHurt(crewlet, owner, attacker, 10f);
+        Assert.Equal(-10f, Opinion(crewlet, attacker));
+
+        Assert.Equal([CrewletOpinionReason.Fed, CrewletOpinionReason.FedPoison, CrewletOpinionReason.Treated, CrewletOpinionReason.Poisoned,
+            CrewletOpinionReason.Shoved, CrewletOpinionReason.Hurt, CrewletOpinionReason.Healed, CrewletOpinionReason.OwnerHurt], reasons.Distinct());
+    }
+
+    [Fact]
+    public void OpinionsDecayClampShowOnExamineAndMoveTheOwnership()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner);
+        var (liked, hated, far) = (Player("l", 1f), Player("h", 2f), Player("far", 50f));
+        var interaction = Sys<SharedInteractionSystem>();
+        void Befriend(EntityUid person)
+        {
+            interaction.UserInteraction(person, Ents.GetComponent<TransformComponent>(crewlet).Coordinates, crewlet);
+            Feed(crewlet, person, "Water");
+            Treat(crewlet, person, "Bicaridine");
+        }
+
+        Befriend(liked);
+        Assert.Equal(18f, Opinion(crewlet, liked));
+        Tick(30 * 30);
+        Assert.Equal(17f, Opinion(crewlet, liked), 1);                      // two a minute fade
+        for (var i = 0; i < 10; i++)
+            Treat(crewlet, hated, "Toxin");
+        Assert.Equal(-100f, Opinion(crewlet, hated));
+
+        string[] Examine(EntityUid who)
+        {
+            var ev = new ExaminedEvent(crewlet, who, true);
+            Ents.EventBus.RaiseLocalEvent(crewlet, ev);
+            return ev.Markup.ToArray();
+        }
+        Assert.Contains("crewlet-examine-likes", Assert.Single(Examine(liked)));
+        Assert.Contains("crewlet-examine-hates", Assert.Single(Examine(hated)));
+        Assert.Empty(Examine(far));
+
+        // At the threshold the owner is left for the best-liked one near, else the nearest stranger, else no one.
+        for (var i = 0; i < 4; i++)
+            Shove(crewlet, owner);
+        Assert.Equal(owner, Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner);
+        Shove(crewlet, owner);
+        Assert.Equal(liked, Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner);
+        Assert.Contains(Popups, p => p.Message.StartsWith("crewlet-abandoned") && p.Recipients.Contains(owner));
+        Assert.Contains(Popups, p => p.Message.StartsWith("crewlet-adopted") && p.Recipients.Contains(liked));
+        var stranger = Ents.GetComponent<CrewletComponent>(crewlet).Template!.Value;
+        while (Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner == liked)
+            Shove(crewlet, liked);
+        Assert.Equal(stranger, Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner);
+        for (var i = 0; i < 5; i++)
+            Shove(crewlet, stranger);
+        Assert.Null(Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner);
+        Befriend(far);
+        Assert.Equal(far, Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner);
+
+        // A polymorphed owner takes the crewlet and its opinion into the new body.
+        var body = Spawn("MobHuman", 50f);
+        var polymorphed = new PolymorphedEvent(body, false) { OldEntity = far };
+        Ents.EventBus.RaiseLocalEvent(far, ref polymorphed);
+        Assert.Equal(body, Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner);
+        Assert.Equal(18f, Opinion(crewlet, body));
+        Assert.False(Ents.HasComponent<CrewletOwnerComponent>(far));
     }
 }
