@@ -34,6 +34,14 @@ using Content.Shared.DoAfter;
 using Content.Shared.Examine;
 using Content.Shared.Nutrition;
 using Content.Shared.Polymorph;
+using Content.Omu.Shared.Crewlet;
+using Content.Server.Anomaly;
+using Content.Server.Anomaly.Components;
+using Content.Server.Power.Components;
+using Content.Shared.Animals.Components;
+using Content.Shared.Chat;
+using Content.Shared.GameTicking;
+using Content.Shared.Research.Components;
 using Content.Shared.Popups;
 using Content.Shared.Movement.Components;
 using Content.Shared.Movement.Systems;
@@ -102,6 +110,21 @@ public sealed class CrewletTests : IDisposable
     }
 
     private MapCoordinates Where(EntityUid uid) => Sys<SharedTransformSystem>().GetMapCoordinates(uid);
+
+    /// <summary>A square grid of plating, <paramref name="size"/> tiles a side.</summary>
+    private (EntityUid Grid, MapGridComponent Tiles) Grid(int size)
+    {
+        var grid = Spawn();
+        var tiles = Ents.AddComponent<MapGridComponent>(grid);
+        var floor = new Tile(_server.Prototypes.Index<ContentTileDefinition>("Plating").TileId);
+        for (var x = 0; x < size; x++)
+            for (var y = 0; y < size; y++)
+                tiles.Tiles[new Vector2i(x, y)] = floor;
+        return (grid, tiles);
+    }
+
+    private void Place(EntityUid uid, EntityUid parent, float x, float y)
+        => Sys<SharedTransformSystem>().SetCoordinates(uid, new EntityCoordinates(parent, x, y));
 
     private List<Popup> Popups => Sys<SharedPopupSystem>().Shown;
 
@@ -250,17 +273,11 @@ public sealed class CrewletTests : IDisposable
     [Fact]
     public void FlareFleshesFreeFloorAndTheFleshFormPasses()
     {
-        var grid = Spawn();
-        var tiles = Ents.AddComponent<MapGridComponent>(grid);
-        var floor = new Tile(_server.Prototypes.Index<ContentTileDefinition>("Plating").TileId);
-        for (var x = 0; x < 5; x++)
-            for (var y = 0; y < 5; y++)
-                tiles.Tiles[new Vector2i(x, y)] = floor;
+        var (grid, tiles) = Grid(5);
         var crewlet = Crewlet(Player());
-        var xforms = Sys<SharedTransformSystem>();
-        xforms.SetCoordinates(crewlet, new EntityCoordinates(grid, 2.5f, 2.5f));
+        Place(crewlet, grid, 2.5f, 2.5f);
         var wall = Spawn();
-        xforms.SetCoordinates(wall, new EntityCoordinates(grid, 2.5f, 2.5f));
+        Place(wall, grid, 2.5f, 2.5f);
         Ents.AddComponent<PhysicsComponent>(wall).CollisionLayer = (int) CollisionGroup.Impassable;
 
         Sys<CrewletSystem>().Flare(crewlet);
@@ -522,5 +539,97 @@ public sealed class CrewletTests : IDisposable
         Assert.Equal(body, Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner);
         Assert.Equal(18f, Opinion(crewlet, body));
         Assert.False(Ents.HasComponent<CrewletOwnerComponent>(far));
+    }
+
+    private List<EntityUid> Disguised() => Ents.GetEntities()
+        .Where(e => Ents.HasComponent<CrewletDisguiseComponent>(e) && Ents.HasComponent<MobStateComponent>(e)).ToList();
+
+    /// <summary>Merges the crewlet into a flesh anomaly in the middle of a grid.</summary>
+    private EntityUid Merge(EntityUid crewlet)
+    {
+        var (grid, _) = Grid(9);
+        var anomaly = Spawn("AnomalyFlesh");
+        Place(anomaly, grid, 4.5f, 4.5f);
+        Assert.True(Sys<CrewletMergeSystem>().TryMerge((crewlet, Ents.GetComponent<CrewletComponent>(crewlet)), anomaly));
+        return anomaly;
+    }
+
+    [Fact]
+    public void AMergedCrewletDisguisesTheAnomalysMobsUntilTheLastIsGone()
+    {
+        var owner = Player("owner");
+        var merge = Sys<CrewletMergeSystem>();
+        Assert.False(merge.CanMerge(Spawn()));                             // not an anomaly
+        var crewlet = Crewlet(owner);
+        var anomaly = Merge(crewlet);
+
+        Assert.Null(Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner);
+        Assert.False(Ents.HasComponent<CrewletOwnerComponent>(owner));
+        var huskMap = Ents.GetComponent<TransformComponent>(crewlet).MapUid!.Value;
+        Assert.True(Ents.GetComponent<MapComponent>(huskMap).MapPaused);
+        Assert.Equal("crewlet-husk-map-name", Name(huskMap));
+        Assert.Equal(Color.FromHex("#ff1a1a"), Ents.GetComponent<PointLightComponent>(anomaly).Color);
+        Assert.False(merge.CanMerge(anomaly));                             // merged already
+        var mobs = Disguised();
+        Assert.Equal(6, mobs.Count);                                       // the pulse's and the cap's
+        Assert.All(mobs, m => Assert.StartsWith("crewlet-disguise-name", Name(m)));
+        Assert.All(mobs, m => Assert.True(Ents.HasComponent<CrewletChatterComponent>(m)));
+        Assert.Equal("human", Ents.GetComponent<CrewletAccentComponent>(mobs[0]).Name);
+
+        var examined = new ExaminedEvent(anomaly, owner, true);
+        Ents.EventBus.RaiseLocalEvent(anomaly, examined);
+        Assert.Contains(examined.Markup, m => m.StartsWith("crewlet-merged-anomaly-examine"));
+        var vessel = Spawn();
+        Ents.AddComponent<ResearchClientComponent>(vessel);
+        Ents.AddComponent<AnomalyVesselComponent>(vessel).Anomaly = anomaly;
+        Ents.AddComponent<ApcPowerReceiverComponent>(vessel).Powered = true;
+        var points = new ResearchServerGetPointsPerSecondEvent(vessel, 0);
+        Ents.EventBus.RaiseLocalEvent(vessel, ref points);
+        Assert.Equal(100, points.Points);
+
+        // A dead mob loses its disguise and its place; the timer fills it, and a pulse's mobs are stamped.
+        var states = Sys<MobStateSystem>();
+        states.ChangeMobState(mobs[0], MobState.Dead);
+        Assert.False(Ents.HasComponent<CrewletDisguiseComponent>(mobs[0]));
+        Tick(30 * 31);
+        Assert.Equal(6, Disguised().Count);
+        Sys<AnomalySystem>().DoAnomalyPulse(anomaly);
+        Assert.Equal(7, Disguised().Count);
+
+        // With every mob dead and the anomaly gone, the husk drops where it stood and melts away.
+        foreach (var mob in Disguised())
+            states.ChangeMobState(mob, MobState.Dead);
+        Ents.DeleteEntity(anomaly);
+        Tick(2);
+        Assert.False(Alive(crewlet));
+        Ents.RaiseLocalEvent(new RoundRestartCleanupEvent());
+        Assert.False(Ents.EntityExists(huskMap));
+    }
+
+    [Fact]
+    public void CrewletsLearnTheirOwnersLinesSpeakOfThemselvesByNameAndTheirMobsChatter()
+    {
+        var owner = Player("owner");
+        var stranger = Player("stranger", 1f);
+        var crewlet = Crewlet(owner);
+        var memory = Ents.GetComponent<ParrotMemoryComponent>(crewlet);
+        memory.LearnChance = 1f;
+        var chat = Sys<ChatSystem>();
+        chat.TrySendInGameICMessage(stranger, "hello there little one", InGameICChatType.Speak, false);
+        chat.TrySendInGameICMessage(owner, "hi", InGameICChatType.Speak, false);                  // too short
+        chat.TrySendInGameICMessage(owner, "fetch the wrench", InGameICChatType.Speak, false);
+        chat.TrySendInGameICMessage(owner, "sit down now", InGameICChatType.Speak, false);        // too soon after
+        Assert.Equal(["fetch the wrench"], memory.SpeechMemories.Select(m => m.Message));
+        Assert.Contains(Logs.Entries, e => e.Message.Contains("learned \"fetch the wrench\""));
+
+        Ents.GetComponent<CrewletAccentComponent>(crewlet).Name = "Bob";
+        chat.TrySendInGameICMessage(crewlet, "I'm sure my hat is MINE, I'd say I've got it myself", InGameICChatType.Speak, false);
+        Assert.Equal("Bob is sure Bob's hat is BOB'S, Bob would say Bob has got it Bob", chat.Said[^1].Message);
+
+        Ents.GetComponent<CrewletBrainComponent>(crewlet).Emotes.Add("Gasp");
+        Merge(crewlet);
+        Tick(30 * 65);
+        Assert.Contains(chat.Said, s => s.Message == "fetch the wrench" && Ents.HasComponent<CrewletDisguiseComponent>(s.Source));
+        Assert.Contains(chat.Emotes, e => e.Emote == "Gasp" && Ents.HasComponent<CrewletDisguiseComponent>(e.Source));
     }
 }
