@@ -41,6 +41,9 @@ using Content.Server.Power.Components;
 using Content.Shared.Animals.Components;
 using Content.Shared.Chat;
 using Content.Shared.GameTicking;
+using Content.Server.GameTicking;
+using Content.Shared.Roles.Components;
+using Content.Shared.Station.Components;
 using Content.Shared.Research.Components;
 using Content.Shared.Popups;
 using Content.Shared.Movement.Components;
@@ -631,5 +634,26 @@ public sealed class CrewletTests : IDisposable
         Tick(30 * 65);
         Assert.Contains(chat.Said, s => s.Message == "fetch the wrench" && Ents.HasComponent<CrewletDisguiseComponent>(s.Source));
         Assert.Contains(chat.Emotes, e => e.Emote == "Gasp" && Ents.HasComponent<CrewletDisguiseComponent>(e.Source));
+    }
+
+    [Fact]
+    public void TheOmenSeedsTheOneLivingNonAntagonistPlayerOfTheStation()
+    {
+        var station = Spawn();
+        var (grid, _) = Grid(5);
+        Ents.AddComponent<StationDataComponent>(station).Grids.Add(grid);
+        var (crew, antag, dead) = (Player("crew"), Player("antag"), Player("dead"));
+        var away = Player("away", 50f);
+        foreach (var (player, x) in new[] { (crew, 0.5f), (antag, 1.5f), (dead, 2.5f) })
+            Place(player, grid, x, 0.5f);
+        Ents.AddComponent<JobRoleComponent>(Ents.GetComponent<MindContainerComponent>(antag).Mind!.Value).Antag = true;
+        Sys<MobStateSystem>().ChangeMobState(dead, MobState.Dead);
+
+        Assert.True(Sys<GameTicker>().StartGameRule(Spawn("CrewletOmen")));
+
+        var seeded = Ents.EntityQuery<ActiveCrewletGestationComponent>().Select(c => c.Owner).ToList();
+        Assert.Equal([crew], seeded);
+        Assert.Equal(crew, Assert.Single(Ents.GetComponent<CrewletGestationComponent>(crew).Hatches).Owner);
+        Assert.False(Ents.HasComponent<CrewletGestationComponent>(away));
     }
 }
