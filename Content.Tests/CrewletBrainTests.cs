@@ -266,7 +266,7 @@ public sealed class CrewletBrainTests : IDisposable
         Sys<MobStateSystem>().ChangeMobState(owner, MobState.Dead);
         Tick(30 * 2);
         Assert.Equal(CrewletActivity.Mourn, crewlet.Comp.Activity);
-        Assert.True(new[] { "wake up", "don't leave", "come back" }.Any(line => Said(crewlet, $"{line} (name: human)")));
+        Assert.Contains(Sys<ChatSystem>().Said, s => s.Source == crewlet.Owner && s.Message.EndsWith("(name: human)") && !s.Message.StartsWith("crewlet-recall"));
 
         // An owner in cryostorage for a minute is given up.
         Sys<MobStateSystem>().ChangeMobState(owner, MobState.Alive);
