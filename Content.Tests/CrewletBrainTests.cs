@@ -3,9 +3,11 @@ using Content.Host;
 using Content.Omu.Server.Crewlet;
 using Content.Omu.Shared.Crewlet;
 using Content.Server.Chat.Systems;
+using Content.Server.Instruments;
 using Content.Server.NPC.HTN;
 using Content.Shared.Animals.Components;
 using Content.Shared.Chat;
+using Content.Shared.Chat.TypingIndicator;
 using Content.Shared.Bed.Cryostorage;
 using Content.Shared.Buckle.Components;
 using Content.Shared.Cuffs.Components;
@@ -14,6 +16,7 @@ using Content.Shared.Damage.Components;
 using Content.Shared.Damage.Systems;
 using Content.Shared.Hands.EntitySystems;
 using Content.Shared.Examine;
+using Content.Shared.Fluids.Components;
 using Content.Shared.Interaction;
 using Content.Shared.Interaction.Components;
 using Content.Shared.Popups;
@@ -160,6 +163,11 @@ public sealed class CrewletBrainTests : IDisposable
         for (var i = 0; i < 30 * 120 && !canvases.Any(c => Sys<SharedUserInterfaceSystem>().IsUiOpen(c, PaintUiKey.Key, crewlet)); i++)
             Tick(1);
         Assert.Contains(canvases, c => Sys<SharedUserInterfaceSystem>().IsUiOpen(c, PaintUiKey.Key, crewlet));
+
+        // Struck by its owner right after, it unlearns the habit and cries.
+        Sys<DamageableSystem>().TryChangeDamage(crewlet, Blunt(10), origin: owner);
+        Assert.DoesNotContain(crewlet.Comp.Habits, h => h.Key.Tool == "Paintbrush");
+        Assert.Contains(Sys<SharedChatSystem>().Emotes, e => e.Source == crewlet.Owner && e.Emote == "Crying");
     }
 
     [Fact]
@@ -318,5 +326,47 @@ public sealed class CrewletBrainTests : IDisposable
         containers.Insert(cuff, containers.EnsureContainer<Container>(crewlet, CuffableComponent.Container));
         Tick(30 * 10);
         Assert.Equal(0, Ents.GetComponent<CuffableComponent>(crewlet).CuffedHandCount);
+    }
+
+    private IEnumerable<EntityUid> Spawned(string proto)
+        => Ents.GetEntities().Where(e => Ents.GetComponent<MetaDataComponent>(e).EntityPrototype?.ID == proto);
+
+    [Fact]
+    public void SpeaksFromMemoryGlowsBleedsAndDances()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        Tick(30 * 4);
+
+        // A remembered line is typed, then said.
+        Ents.EnsureComponent<ParrotMemoryComponent>(crewlet).SpeechMemories.Add(new SpeechMemory(null, "cake"));
+        var typed = false;
+        for (var i = 0; i < 30 * 70 && !Said(crewlet, "cake"); i++)
+        {
+            Tick(1);
+            typed |= Ents.TryGetComponent(crewlet, out AppearanceComponent? look) && look.Data.GetValueOrDefault(TypingIndicatorVisuals.State) is TypingIndicatorState.Typing;
+        }
+        Assert.True(typed);
+        Assert.True(Said(crewlet, "cake"));
+
+        // A speech roll that glows flares it; one that bleeds spills its blood.
+        (crewlet.Comp.TypingChance, crewlet.Comp.GlowChance) = (0f, 1f);
+        Tick(30 * 4);
+        Assert.NotEmpty(Spawned("CrewletGlow"));
+        Assert.NotEmpty(Spawned("CrewletFlare"));
+        (crewlet.Comp.GlowChance, crewlet.Comp.BloodWaveChance) = (0f, 1f);
+        Tick(30 * 4);
+        Assert.Contains(Sys<ChatSystem>().Said, s => s.Source == crewlet.Owner && s.Message == "crewlet-blood-wave");
+        Assert.Contains(Ents.GetEntities(), e => Ents.HasComponent<PuddleComponent>(e));
+
+        // Music within earshot sets it dancing, turning on each beat.
+        crewlet.Comp.BloodWaveChance = 0f;
+        var instrument = Spawn(null, 4f);
+        Ents.AddComponent<InstrumentComponent>(instrument).Playing = true;
+        Ents.AddComponent<ActiveInstrumentComponent>(instrument);
+        Tick(30 * 2);
+        Assert.Equal(CrewletActivity.Dance, crewlet.Comp.Activity);
+        Assert.True(crewlet.Comp.Count > 0);
+        Assert.NotEqual(0d, Ents.GetComponent<TransformComponent>(crewlet).LocalRotation.Theta);
     }
 }
