@@ -23,6 +23,7 @@ using Content.Shared.Popups;
 using Content.Shared.Sound.Components;
 using Content.Shared.Storage.Components;
 using Content.Shared.Item;
+using Content.Shared.Maps;
 using Content.Shared.Mind.Components;
 using Content.Shared.Movement.Pulling.Systems;
 using Content.Shared.Mobs;
@@ -39,6 +40,8 @@ using Robust.Shared.Audio.Systems;
 using Robust.Shared.Containers;
 using Robust.Shared.GameObjects;
 using Robust.Shared.Map;
+using Robust.Shared.Map.Components;
+using Robust.Shared.Maths;
 using Robust.Shared.Network;
 using Robust.Shared.Random;
 
@@ -368,5 +371,57 @@ public sealed class CrewletBrainTests : IDisposable
         Assert.Equal(CrewletActivity.Dance, crewlet.Comp.Activity);
         Assert.True(crewlet.Comp.Count > 0);
         Assert.NotEqual(0d, Ents.GetComponent<TransformComponent>(crewlet).LocalRotation.Theta);
+    }
+
+    [Fact]
+    public void MergesIntoAFleshAnomalyNearby()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        var anomaly = Spawn("AnomalyFlesh", 4f);
+        Tick(30 * 10);
+
+        Assert.True(Ents.HasComponent<CrewletMergedAnomalyComponent>(anomaly));
+        Assert.False(crewlet.Comp.Active);
+        Assert.False(Ents.HasComponent<HTNComponent>(crewlet));
+        Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message.StartsWith("crewlet-merge-start"));
+    }
+
+    /// <summary>Steel floor under everything from -10 to 40 along x and -5 to 5 along y.</summary>
+    private void Floor()
+    {
+        var tiles = Ents.AddComponent<MapGridComponent>(Spawn()).Tiles;
+        var steel = new Tile(_server.Prototypes.Index<ContentTileDefinition>("FloorSteel").TileId);
+        for (var x = -10; x < 40; x++)
+        for (var y = -5; y < 5; y++)
+            tiles[new Vector2i(x, y)] = steel;
+    }
+
+    private void Feels(EntityUid crewlet, EntityUid person, float opinion)
+        => Ents.GetComponent<CrewletReputationComponent>(crewlet).Opinions[person] = new CrewletOpinion(opinion, _server.Timing.CurTime);
+
+    [Fact]
+    public void KeepsAwayFromABullyAndIsJealousOfTheOwnersFriend()
+    {
+        Floor();
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        Tick(30 * 4);
+
+        // Someone it dislikes comes close: it walks off out of their reach.
+        var bully = Player("bully", X(crewlet) + 1.5f);
+        Feels(crewlet, bully, -30f);
+        Tick(30 * 3);
+        Assert.True(Vector2.Distance(Sys<SharedTransformSystem>().GetWorldPosition(crewlet), Sys<SharedTransformSystem>().GetWorldPosition(bully)) >= 2f);
+        Place(bully, 35f);
+
+        // Fond of its owner, it sees them pet another crewlet, and shoves that one, which turns on it.
+        var rival = Crewlet(Player("neighbour", -3f), -1f);
+        Tick(30 * 4);
+        Feels(crewlet, owner, 50f);
+        crewlet.Comp.JealousChance = 1f;
+        Sys<SharedInteractionSystem>().UserInteraction(owner, Ents.GetComponent<TransformComponent>(rival).Coordinates, rival);
+        Tick(30 * 4);
+        Assert.Equal(crewlet.Owner, rival.Comp.RetaliationTarget);
     }
 }

@@ -63,20 +63,18 @@ namespace Content.Shared.Interaction
 
             if (target is not { } touched)
                 return;
-            RaiseLocalEvent(user, new UserInteractHandEvent(user, touched));
-            RaiseLocalEvent(touched, new Content.Shared.Interaction.Events.ContactInteractionEvent(user));
-            RaiseLocalEvent(user, new Content.Shared.Interaction.Events.ContactInteractionEvent(touched));
-            if (HasComp<Content.Shared.Item.ItemComponent>(touched))
-            {
-                EntityManager.System<Content.Shared.Hands.EntitySystems.SharedHandsSystem>().TryPickupAnyHand(user, touched);
-                return;
-            }
+            // The target's interaction popup takes the touch first, so the user's hand event sees it asked.
             if (TryComp<Content.Shared.Interaction.Components.InteractionPopupComponent>(touched, out var popup))
             {
                 popup.LastInteractTime = _timing.CurTime;
                 var success = new Content.Shared.Interaction.Events.InteractionSuccessEvent(user);
                 RaiseLocalEvent(touched, ref success);
             }
+            RaiseLocalEvent(user, new UserInteractHandEvent(user, touched));
+            RaiseLocalEvent(touched, new Content.Shared.Interaction.Events.ContactInteractionEvent(user));
+            RaiseLocalEvent(user, new Content.Shared.Interaction.Events.ContactInteractionEvent(touched));
+            if (HasComp<Content.Shared.Item.ItemComponent>(touched))
+                EntityManager.System<Content.Shared.Hands.EntitySystems.SharedHandsSystem>().TryPickupAnyHand(user, touched);
         }
 
         /// <summary>Activates the target, as a use key press on it.</summary>
