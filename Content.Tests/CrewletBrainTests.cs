@@ -9,6 +9,7 @@ using Content.Shared.Animals.Components;
 using Content.Shared.Chat;
 using Content.Shared.Chat.TypingIndicator;
 using Content.Shared.Bed.Cryostorage;
+using Content.Shared.Bed.Sleep;
 using Content.Shared.Buckle.Components;
 using Content.Shared.Cuffs.Components;
 using Content.Shared.Damage;
@@ -22,6 +23,7 @@ using Content.Shared.Interaction.Components;
 using Content.Shared.Popups;
 using Content.Shared.Sound.Components;
 using Content.Shared.Storage.Components;
+using Content.Shared.Stunnable;
 using Content.Shared.Item;
 using Content.Shared.Maps;
 using Content.Shared.Mind.Components;
@@ -189,7 +191,7 @@ public sealed class CrewletBrainTests : IDisposable
     }
 
     [Fact]
-    public void StaresBackAtAnExaminerAndHugsBack()
+    public void StaresBackHugsBackSaysHelloAndRecognizesItsTemplate()
     {
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
@@ -211,6 +213,19 @@ public sealed class CrewletBrainTests : IDisposable
         var hugged = popup.LastInteractTime;
         Tick(30);
         Assert.True(popup.LastInteractTime > hugged);
+
+        // Someone it likes comes up: it types and says hello.
+        var friend = Player("friend", 30f);
+        Feels(crewlet, friend, 30f);
+        Place(friend, X(crewlet) + 2f);
+        Tick(30 * 3);
+        Assert.Contains(Sys<ChatSystem>().Said, s => s.Source == crewlet.Owner && s.Type == InGameICChatType.Speak && s.Message.EndsWith("(name: human)"));
+
+        // The one it was copied from comes up: it knows that face.
+        crewlet.Comp.RecognizeChance = 1f;
+        Place(Ents.GetComponent<CrewletComponent>(crewlet).Template!.Value, X(crewlet) - 2f);
+        Tick(30 * 3);
+        Assert.Contains(Sys<ChatSystem>().Said, s => s.Source == crewlet.Owner && s.Type == InGameICChatType.Emote && s.Message == "crewlet-recognize-stare (name: human)");
     }
 
     [Fact]
@@ -254,11 +269,15 @@ public sealed class CrewletBrainTests : IDisposable
     }
 
     [Fact]
-    public void FollowsIsRecalledMournsAndIsOrphanedByCryo()
+    public void GreetsFollowsIsRecalledMournsAndIsOrphanedByCryo()
     {
         var owner = Player("owner");
-        var crewlet = Crewlet(owner, 1f);
+        var popup = Ents.AddComponent<InteractionPopupComponent>(owner);
+        var crewlet = Crewlet(owner, 3f);
         Tick(30 * 4);
+
+        // It walks up to its new owner and hugs them.
+        Assert.True(popup.LastInteractTime > TimeSpan.Zero);
 
         // It keeps within follow range of an owner who walks off.
         Place(owner, 9f);
@@ -423,5 +442,30 @@ public sealed class CrewletBrainTests : IDisposable
         Sys<SharedInteractionSystem>().UserInteraction(owner, Ents.GetComponent<TransformComponent>(rival).Coordinates, rival);
         Tick(30 * 4);
         Assert.Equal(crewlet.Owner, rival.Comp.RetaliationTarget);
+    }
+
+    [Fact]
+    public void ShadowsTheOwnerAsleepAndDown()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 4f);
+        Tick(30 * 4);
+
+        // The owner asleep, it lies down to sleep beside them, and wakes with them.
+        Assert.True(Sys<SleepingSystem>().TrySleeping(owner));
+        Tick(30 * 6);
+        Assert.True(Ents.HasComponent<SleepingComponent>(crewlet));
+        Sys<SleepingSystem>().TryWaking(owner);
+        Tick(2);
+        Assert.False(Ents.HasComponent<SleepingComponent>(crewlet));
+
+        // The owner crawling, it crawls too, and gets up again with them.
+        Tick(30 * 4);
+        Sys<SharedStunSystem>().TryCrawling(owner, true, false, false, false);
+        Tick(30 * 6);
+        Assert.False(Ents.GetComponent<KnockedDownComponent>(crewlet).AutoStand);
+        Ents.RemoveComponent<KnockedDownComponent>(owner);
+        Tick(2);
+        Assert.True(Ents.GetComponent<KnockedDownComponent>(crewlet).AutoStand);
     }
 }
