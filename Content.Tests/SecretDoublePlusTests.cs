@@ -5,8 +5,10 @@ using Content.Server.Administration.Managers;
 using Content.Server.Antag.Components;
 using Content.Server.Chat.Managers;
 using Content.Server.GameTicking;
+using Content.Velrivo.Server.StationEvents.Components;
 using Content.Shared.Administration;
 using Content.Shared.GameTicking.Components;
+using Content.Shared.EntityTable.EntitySelectors;
 using Content.Shared.Ghost;
 using Content.Shared.Humanoid;
 using Content.Shared.Mind;
@@ -100,6 +102,11 @@ public sealed class SecretDoublePlusTests : IDisposable
         director.EventIntervalMin = director.EventIntervalMax = TimeSpan.FromSeconds(2);
         director.MidRoundSkipChance = 1f;
         director.IgnoreTimings = true;
+        // Only the lights-out events are offered, so the other station events of the data can't be picked.
+        Ents.AddComponent(director.Owner, new SelectedGameRulesComponent
+        {
+            ScheduledGameRules = new AllSelector { Children = [new EntSelector { Id = "LightsOutMinor" }, new EntSelector { Id = "LightsOutMajor" }] },
+        });
         var selected = SecretDoublePlusMetrics.EventSelected.WithLabels("LightsOutMinor").Value;
         var skipped = SecretDoublePlusMetrics.SkippedEvents.Value;
 
