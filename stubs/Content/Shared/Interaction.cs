@@ -31,12 +31,18 @@ namespace Content.Shared.Interaction
             => InRangeUnobstructed(user.Owner, target.Owner, range);
 
         /// <summary>
-        /// A click on the world: with a held item, it is used on the target (then after-interacted at the spot);
-        /// bare-handed, the target is touched, and one with an interaction popup counts it as a friendly interaction.
+        /// A click on the world: a click on the held item uses it in hand; with a held item, it is used on the target (a use that is handled touches it; otherwise it is after-interacted at the spot);
+        /// bare-handed, the target is touched: an item is picked up, and one with an interaction popup counts it as a friendly interaction.
         /// </summary>
         public void UserInteraction(EntityUid user, EntityCoordinates coordinates, EntityUid? target, bool checkCanInteract = true, bool checkAccess = true)
         {
             var used = EntityManager.System<Content.Shared.Hands.EntitySystems.SharedHandsSystem>().GetActiveItem(user);
+            if (used != null && target == used)
+            {
+                UseInHandInteraction(user, used.Value);
+                return;
+            }
+
             if (used is { } item)
             {
                 if (target is { } t)
@@ -45,7 +51,11 @@ namespace Content.Shared.Interaction
                     var interact = new InteractUsingEvent(user, item, t);
                     RaiseLocalEvent(t, interact);
                     if (interact.Handled)
+                    {
+                        RaiseLocalEvent(t, new Content.Shared.Interaction.Events.ContactInteractionEvent(user));
+                        RaiseLocalEvent(user, new Content.Shared.Interaction.Events.ContactInteractionEvent(t));
                         return;
+                    }
                 }
                 RaiseLocalEvent(item, new AfterInteractEvent(user, item, target, coordinates, target == null || InRangeUnobstructed(user, target.Value)));
                 return;
@@ -53,15 +63,18 @@ namespace Content.Shared.Interaction
 
             if (target is not { } touched)
                 return;
-            RaiseLocalEvent(user, new UserInteractHandEvent(user, touched));
-            RaiseLocalEvent(touched, new Content.Shared.Interaction.Events.ContactInteractionEvent(user));
-            RaiseLocalEvent(user, new Content.Shared.Interaction.Events.ContactInteractionEvent(touched));
+            // The target's interaction popup takes the touch first, so the user's hand event sees it asked.
             if (TryComp<Content.Shared.Interaction.Components.InteractionPopupComponent>(touched, out var popup))
             {
                 popup.LastInteractTime = _timing.CurTime;
                 var success = new Content.Shared.Interaction.Events.InteractionSuccessEvent(user);
                 RaiseLocalEvent(touched, ref success);
             }
+            RaiseLocalEvent(user, new UserInteractHandEvent(user, touched));
+            RaiseLocalEvent(touched, new Content.Shared.Interaction.Events.ContactInteractionEvent(user));
+            RaiseLocalEvent(user, new Content.Shared.Interaction.Events.ContactInteractionEvent(touched));
+            if (HasComp<Content.Shared.Item.ItemComponent>(touched))
+                EntityManager.System<Content.Shared.Hands.EntitySystems.SharedHandsSystem>().TryPickupAnyHand(user, touched);
         }
 
         /// <summary>Activates the target, as a use key press on it.</summary>
@@ -73,11 +86,16 @@ namespace Content.Shared.Interaction
             return ev.Handled;
         }
 
-        /// <summary>Uses the held item in hand.</summary>
+        /// <summary>Uses the held item in hand; a use that is handled touches it.</summary>
         public bool UseInHandInteraction(EntityUid user, EntityUid used, bool checkCanUse = true, bool checkCanInteract = true, bool checkUseDelay = true)
         {
             var ev = new Content.Shared.Interaction.Events.UseInHandEvent(user);
             RaiseLocalEvent(used, ev, true);
+            if (ev.Handled)
+            {
+                RaiseLocalEvent(used, new Content.Shared.Interaction.Events.ContactInteractionEvent(user));
+                RaiseLocalEvent(user, new Content.Shared.Interaction.Events.ContactInteractionEvent(used));
+            }
             return ev.Handled;
         }
 

@@ -1,0 +1,427 @@
+using System.Numerics;
+using Content.Host;
+using Content.Omu.Server.Crewlet;
+using Content.Omu.Shared.Crewlet;
+using Content.Server.Chat.Systems;
+using Content.Server.Instruments;
+using Content.Server.NPC.HTN;
+using Content.Shared.Animals.Components;
+using Content.Shared.Chat;
+using Content.Shared.Chat.TypingIndicator;
+using Content.Shared.Bed.Cryostorage;
+using Content.Shared.Buckle.Components;
+using Content.Shared.Cuffs.Components;
+using Content.Shared.Damage;
+using Content.Shared.Damage.Components;
+using Content.Shared.Damage.Systems;
+using Content.Shared.Hands.EntitySystems;
+using Content.Shared.Examine;
+using Content.Shared.Fluids.Components;
+using Content.Shared.Interaction;
+using Content.Shared.Interaction.Components;
+using Content.Shared.Popups;
+using Content.Shared.Sound.Components;
+using Content.Shared.Storage.Components;
+using Content.Shared.Item;
+using Content.Shared.Maps;
+using Content.Shared.Mind.Components;
+using Content.Shared.Movement.Pulling.Systems;
+using Content.Shared.Mobs;
+using Content.Shared.Mobs.Systems;
+using Content.Shared.Movement.Systems;
+using Content.Velrivo.Maths.FixedPoint;
+using Content.Velrivo.Shared.Paint;
+using Content.Shared.Mind;
+using Content.Shared.Mind.Components;
+using Content.Shared.Movement.Pulling.Systems;
+using Robust.Server.Player;
+using Robust.Shared.Audio;
+using Robust.Shared.Audio.Systems;
+using Robust.Shared.Containers;
+using Robust.Shared.GameObjects;
+using Robust.Shared.Map;
+using Robust.Shared.Map.Components;
+using Robust.Shared.Maths;
+using Robust.Shared.Network;
+using Robust.Shared.Random;
+
+namespace Content.Tests;
+
+/// <summary>The crewlet brain (006 Crewlet), run from its HTN operator in a booted server.</summary>
+public sealed class CrewletBrainTests : IDisposable
+{
+    private readonly ServerHost _server = ServerHost.Boot([]);
+
+    public CrewletBrainTests() => _server.Dependencies.Resolve<IRobustRandom>().SetSeed(16);
+
+    public void Dispose() => _server.Shutdown();
+
+    private EntityManager Ents => _server.Entities;
+
+    private T Sys<T>() where T : IEntitySystem => _server.Systems.GetEntitySystem<T>();
+
+    private EntityUid Spawn(string? proto = null, float x = 0f, float y = 0f)
+        => Ents.SpawnEntity(proto, new MapCoordinates(new Vector2(x, y), _server.DefaultMap));
+
+    private void Tick(int ticks)
+    {
+        for (var i = 0; i < ticks; i++)
+            _server.Tick();
+    }
+
+    private EntityUid Player(string name, float x = 0f)
+    {
+        var mob = Spawn("MobHuman", x);
+        var players = (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
+        var session = players.Connect(new NetUserId(Guid.NewGuid()), name);
+        players.JoinGame(session);
+        players.SetAttachedEntity(session, mob);
+        var mind = Ents.Spawn(null);
+        Ents.AddComponent<MindComponent>(mind).UserId = session.UserId;
+        Ents.GetComponent<MindComponent>(mind).OwnedEntity = mob;
+        Ents.EnsureComponent<MindContainerComponent>(mob).Mind = mind;
+        return mob;
+    }
+
+    /// <summary>A crewlet copied from a template player, owned by <paramref name="owner"/>, standing at x.</summary>
+    private Entity<CrewletBrainComponent> Crewlet(EntityUid owner, float x)
+    {
+        var template = Player("template", -20f);
+        Assert.True(Sys<CrewletSystem>().TryCreate(template, owner, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap), out var crewlet));
+        return (crewlet.Value, Ents.GetComponent<CrewletBrainComponent>(crewlet.Value));
+    }
+
+    private float X(EntityUid uid) => Sys<SharedTransformSystem>().GetWorldPosition(uid).X;
+
+    private void Say(EntityUid speaker, string line)
+        => Sys<ChatSystem>().TrySendInGameICMessage(speaker, line, InGameICChatType.Speak, false);
+
+    private bool Said(EntityUid speaker, string line)
+        => Sys<ChatSystem>().Said.Any(s => s.Source == speaker && s.Message == line);
+
+    private void Place(EntityUid uid, float x) => Sys<SharedTransformSystem>().SetMapCoordinates(uid, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap));
+
+    private static DamageSpecifier Blunt(int amount) => new() { DamageDict = { ["Blunt"] = FixedPoint2.New(amount) } };
+
+    [Fact]
+    public void OwnerCommandsStayComeFetchAndName()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        Tick(30 * 4);
+
+        // "stay": it keeps its place while the owner walks off.
+        Say(owner, "stay");
+        Place(owner, 8f);
+        Tick(30 * 2);
+        Assert.Equal(CrewletActivity.Stay, crewlet.Comp.Activity);
+        Assert.InRange(X(crewlet), 0f, 2f);
+        Assert.True(Said(crewlet, "crewlet-command-echo (command: stay)"));
+
+        // "come": the stay ends and it walks up close, nearer than it would follow on its own.
+        Place(owner, 5f);
+        Say(owner, "come here");
+        Tick(30 * 3);
+        Assert.InRange(X(crewlet), 3f, 7f);
+
+        // Fetch by name: it picks the toolbox up and drops it at the owner's feet.
+        var toolbox = Spawn(null, 9f);
+        Ents.AddComponent<ItemComponent>(toolbox);
+        Sys<MetaDataSystem>().SetEntityName(toolbox, "toolbox");
+        Say(owner, "fetch the toolbox");
+        Tick(30 * 8);
+        Assert.InRange(X(toolbox), 4f, 6f);
+        Assert.False(Sys<SharedHandsSystem>().IsHolding(crewlet.Owner, toolbox));
+
+        // Its name called, it answers with a line it remembers.
+        Ents.EnsureComponent<ParrotMemoryComponent>(crewlet).SpeechMemories.Add(new SpeechMemory(null, "good morning"));
+        Say(owner, $"hey {Ents.GetComponent<MetaDataComponent>(crewlet).EntityName}!");
+        Tick(2);
+        Assert.True(Said(crewlet, "good morning"));
+    }
+
+    [Fact]
+    public void LearnsAHabitFromTheOwnerAndRepeatsIt()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        var brush = Spawn("Paintbrush", 0.5f);
+        var canvases = new[] { Spawn("PaintCanvas", 3f, 1f), Spawn("PaintCanvas", 3f, -1f) };
+        var hands = Sys<SharedHandsSystem>();
+        Tick(30);
+
+        // The owner paints twice in its sight: a brush used on a canvas.
+        Assert.True(hands.TryPickupAnyHand(owner, brush));
+        foreach (var canvas in canvases)
+        {
+            Sys<SharedInteractionSystem>().UserInteraction(owner, Ents.GetComponent<TransformComponent>(canvas).Coordinates, canvas);
+            Sys<SharedUserInterfaceSystem>().CloseUi(canvas, PaintUiKey.Key, owner);
+            Tick(30 * 2);
+        }
+        hands.TryDrop(owner, brush);
+        Assert.Contains(crewlet.Comp.Habits, h => h.Learned && h.Key.Action == CrewletToolAction.Use && h.Key.Tool == "Paintbrush");
+
+        // Left to itself (idling into its habits), it picks the brush up and takes it to a canvas.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Habit] = 1f };
+        for (var i = 0; i < 30 * 120 && !canvases.Any(c => Sys<SharedUserInterfaceSystem>().IsUiOpen(c, PaintUiKey.Key, crewlet)); i++)
+            Tick(1);
+        Assert.Contains(canvases, c => Sys<SharedUserInterfaceSystem>().IsUiOpen(c, PaintUiKey.Key, crewlet));
+
+        // Struck by its owner right after, it unlearns the habit and cries.
+        Sys<DamageableSystem>().TryChangeDamage(crewlet, Blunt(10), origin: owner);
+        Assert.DoesNotContain(crewlet.Comp.Habits, h => h.Key.Tool == "Paintbrush");
+        Assert.Contains(Sys<SharedChatSystem>().Emotes, e => e.Source == crewlet.Owner && e.Emote == "Crying");
+    }
+
+    [Fact]
+    public void HurtItStrikesBackThenRests()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        var stranger = Player("stranger", 3f);
+        Ents.AddComponent<DamageableComponent>(stranger);
+        Tick(30);
+
+        Sys<DamageableSystem>().TryChangeDamage(crewlet, Blunt(10), origin: stranger);
+        Tick(30 * 2);
+        Assert.True(Ents.GetComponent<DamageableComponent>(stranger).TotalDamage > 0);
+        Assert.Equal(CrewletActivity.Rest, crewlet.Comp.Activity);
+    }
+
+    [Fact]
+    public void StaresBackAtAnExaminerAndHugsBack()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        var stranger = Player("stranger", 4f);
+        Tick(30 * 5);
+
+        // Examined, it says it is being looked at, walks up and stares.
+        Ents.EventBus.RaiseLocalEvent(crewlet, new ExaminedEvent(crewlet, stranger, true));
+        Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message == "crewlet-looking" && p.Recipients.SequenceEqual([stranger]));
+        Tick(30 * 3);
+        Assert.True(Said(crewlet, "crewlet-stare"));
+        Assert.True(Sys<SharedTransformSystem>().GetWorldPosition(crewlet).X > 3f);
+
+        // Hugged by someone it does not mind, it hugs them back.
+        crewlet.Comp.HugBackChance = 1f;
+        var popup = Ents.AddComponent<InteractionPopupComponent>(stranger);
+        Tick(30 * 5);
+        Sys<SharedInteractionSystem>().UserInteraction(stranger, Ents.GetComponent<TransformComponent>(crewlet).Coordinates, crewlet);
+        var hugged = popup.LastInteractTime;
+        Tick(30);
+        Assert.True(popup.LastInteractTime > hugged);
+    }
+
+    [Fact]
+    public void IdleItTakesAHornToTheOwnerAndHonks()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Honk] = 1f };
+        var horn = Spawn(null, 4f);
+        Ents.AddComponent<ItemComponent>(horn);
+        Ents.AddComponent<EmitSoundOnUseComponent>(horn).Sound = new SoundPathSpecifier("/Audio/Items/bikehorn.ogg");
+
+        for (var i = 0; i < 30 * 60 && !Sys<SharedAudioSystem>().Played.Any(p => p.Source == horn); i++)
+            Tick(1);
+        Assert.Contains(Sys<SharedAudioSystem>().Played, p => p.Source == horn);
+        Assert.True(Sys<SharedHandsSystem>().IsHolding(crewlet.Owner, horn));
+        Assert.InRange(X(crewlet), -2.5f, 2.5f);
+    }
+
+    [Fact]
+    public void ItsHtnTaskStartsAndStopsItAndAPlayerTakesItOver()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        Tick(1);
+        Assert.True(crewlet.Comp.Active);
+
+        // A player's mind entering the body stops the AI; the plan keeps running but it no longer thinks.
+        Ents.EventBus.RaiseLocalEvent(crewlet, new MindAddedMessage(crewlet, Ents.Spawn(null)));
+        Assert.False(crewlet.Comp.Active);
+        Tick(30 * 4);
+        Assert.False(crewlet.Comp.Active);
+        Assert.InRange(X(crewlet), 0.9f, 1.1f);
+
+        // A second crewlet stops when its task does, with its HTN brain taken away.
+        var other = Crewlet(owner, -1f);
+        Tick(30);
+        Assert.True(other.Comp.Active);
+        Ents.RemoveComponent<HTNComponent>(other);
+        Assert.False(other.Comp.Active);
+    }
+
+    [Fact]
+    public void FollowsIsRecalledMournsAndIsOrphanedByCryo()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        Tick(30 * 4);
+
+        // It keeps within follow range of an owner who walks off.
+        Place(owner, 9f);
+        Tick(30 * 5);
+        Assert.InRange(X(crewlet), 4f, 9f);
+
+        // Unable to walk and left far behind for 90 seconds, it is pulled through a portal to its owner.
+        Ents.GetComponent<MovementSpeedModifierComponent>(crewlet).BaseWalkSpeed = 0f;
+        Place(owner, 30f);
+        Tick(30 * 95);
+        Assert.InRange(X(crewlet), 29f, 31f);
+        Assert.True(Said(crewlet, "crewlet-recall (name: human)"));
+        Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message == "crewlet-dread" && p.Recipients.SequenceEqual([owner]));
+
+        // A dead owner is mourned with a line.
+        Sys<MobStateSystem>().ChangeMobState(owner, MobState.Dead);
+        Tick(30 * 2);
+        Assert.Equal(CrewletActivity.Mourn, crewlet.Comp.Activity);
+        Assert.Contains(Sys<ChatSystem>().Said, s => s.Source == crewlet.Owner && s.Message.EndsWith("(name: human)") && !s.Message.StartsWith("crewlet-recall"));
+
+        // An owner in cryostorage for a minute is given up.
+        Sys<MobStateSystem>().ChangeMobState(owner, MobState.Alive);
+        Ents.AddComponent<CryostorageContainedComponent>(owner);
+        Tick(30 * 62);
+        Assert.Null(Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner);
+        Assert.Null(crewlet.Comp.KnownOwner);
+    }
+
+    [Fact]
+    public void WorriesForAHurtOwnerAndEscapesRestraints()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        var stranger = Player("stranger", 4f);
+        var containers = Sys<SharedContainerSystem>();
+        Tick(30 * 4);
+
+        // The owner hurt, it cries and comes to hug them.
+        Ents.AddComponent<DamageableComponent>(owner);
+        var popup = Ents.AddComponent<InteractionPopupComponent>(owner);
+        Sys<DamageableSystem>().TryChangeDamage(owner, Blunt(10), origin: stranger);
+        Tick(30 * 2);
+        Assert.Contains(Sys<SharedChatSystem>().Emotes, e => e.Source == crewlet.Owner && e.Emote == "Crying");
+        Assert.True(popup.LastInteractTime > TimeSpan.Zero);
+
+        // Shut in a closet, it opens it.
+        var closet = Spawn(null, 1f);
+        var storage = Ents.AddComponent<EntityStorageComponent>(closet);
+        containers.Insert(crewlet.Owner, containers.EnsureContainer<Container>(closet, EntityStorageComponent.ContainerName));
+        Tick(30 * 16);
+        Assert.True(storage.Open);
+        Assert.False(containers.IsEntityInContainer(crewlet));
+
+        // Buckled to a chair and pulled along, it gets loose of both.
+        var chair = Spawn(null, 1f);
+        Ents.AddComponent<StrapComponent>(chair).BuckledEntities.Add(crewlet);
+        var buckle = Ents.EnsureComponent<BuckleComponent>(crewlet);
+        (buckle.Buckled, buckle.BuckledTo) = (true, chair);
+        Sys<PullingSystem>().TryStartPull(stranger, crewlet);
+        Tick(30 * 32);
+        Assert.False(buckle.Buckled);
+        Assert.False(Sys<PullingSystem>().IsPulled(crewlet));
+
+        // Cuffed, it slips the cuff off.
+        crewlet.Comp.SlipCuffsChance = 1f;
+        var cuff = Spawn(null, 1f);
+        Ents.AddComponent<CuffableComponent>(crewlet).CuffedHandCount = 2;
+        containers.Insert(cuff, containers.EnsureContainer<Container>(crewlet, CuffableComponent.Container));
+        Tick(30 * 10);
+        Assert.Equal(0, Ents.GetComponent<CuffableComponent>(crewlet).CuffedHandCount);
+    }
+
+    private IEnumerable<EntityUid> Spawned(string proto)
+        => Ents.GetEntities().Where(e => Ents.GetComponent<MetaDataComponent>(e).EntityPrototype?.ID == proto);
+
+    [Fact]
+    public void SpeaksFromMemoryGlowsBleedsAndDances()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        Tick(30 * 4);
+
+        // A remembered line is typed, then said.
+        Ents.EnsureComponent<ParrotMemoryComponent>(crewlet).SpeechMemories.Add(new SpeechMemory(null, "cake"));
+        var typed = false;
+        for (var i = 0; i < 30 * 70 && !Said(crewlet, "cake"); i++)
+        {
+            Tick(1);
+            typed |= Ents.TryGetComponent(crewlet, out AppearanceComponent? look) && look.Data.GetValueOrDefault(TypingIndicatorVisuals.State) is TypingIndicatorState.Typing;
+        }
+        Assert.True(typed);
+        Assert.True(Said(crewlet, "cake"));
+
+        // A speech roll that glows flares it; one that bleeds spills its blood.
+        (crewlet.Comp.TypingChance, crewlet.Comp.GlowChance) = (0f, 1f);
+        Tick(30 * 4);
+        Assert.NotEmpty(Spawned("CrewletGlow"));
+        Assert.NotEmpty(Spawned("CrewletFlare"));
+        (crewlet.Comp.GlowChance, crewlet.Comp.BloodWaveChance) = (0f, 1f);
+        Tick(30 * 4);
+        Assert.Contains(Sys<ChatSystem>().Said, s => s.Source == crewlet.Owner && s.Message == "crewlet-blood-wave");
+        Assert.Contains(Ents.GetEntities(), e => Ents.HasComponent<PuddleComponent>(e));
+
+        // Music within earshot sets it dancing, turning on each beat.
+        crewlet.Comp.BloodWaveChance = 0f;
+        var instrument = Spawn(null, 4f);
+        Ents.AddComponent<InstrumentComponent>(instrument).Playing = true;
+        Ents.AddComponent<ActiveInstrumentComponent>(instrument);
+        Tick(30 * 2);
+        Assert.Equal(CrewletActivity.Dance, crewlet.Comp.Activity);
+        Assert.True(crewlet.Comp.Count > 0);
+        Assert.NotEqual(0d, Ents.GetComponent<TransformComponent>(crewlet).LocalRotation.Theta);
+    }
+
+    [Fact]
+    public void MergesIntoAFleshAnomalyNearby()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        var anomaly = Spawn("AnomalyFlesh", 4f);
+        Tick(30 * 10);
+
+        Assert.True(Ents.HasComponent<CrewletMergedAnomalyComponent>(anomaly));
+        Assert.False(crewlet.Comp.Active);
+        Assert.False(Ents.HasComponent<HTNComponent>(crewlet));
+        Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message.StartsWith("crewlet-merge-start"));
+    }
+
+    /// <summary>Steel floor under everything from -10 to 40 along x and -5 to 5 along y.</summary>
+    private void Floor()
+    {
+        var tiles = Ents.AddComponent<MapGridComponent>(Spawn()).Tiles;
+        var steel = new Tile(_server.Prototypes.Index<ContentTileDefinition>("FloorSteel").TileId);
+        for (var x = -10; x < 40; x++)
+        for (var y = -5; y < 5; y++)
+            tiles[new Vector2i(x, y)] = steel;
+    }
+
+    private void Feels(EntityUid crewlet, EntityUid person, float opinion)
+        => Ents.GetComponent<CrewletReputationComponent>(crewlet).Opinions[person] = new CrewletOpinion(opinion, _server.Timing.CurTime);
+
+    [Fact]
+    public void KeepsAwayFromABullyAndIsJealousOfTheOwnersFriend()
+    {
+        Floor();
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        Tick(30 * 4);
+
+        // Someone it dislikes comes close: it walks off out of their reach.
+        var bully = Player("bully", X(crewlet) + 1.5f);
+        Feels(crewlet, bully, -30f);
+        Tick(30 * 3);
+        Assert.True(Vector2.Distance(Sys<SharedTransformSystem>().GetWorldPosition(crewlet), Sys<SharedTransformSystem>().GetWorldPosition(bully)) >= 2f);
+        Place(bully, 35f);
+
+        // Fond of its owner, it sees them pet another crewlet, and shoves that one, which turns on it.
+        var rival = Crewlet(Player("neighbour", -3f), -1f);
+        Tick(30 * 4);
+        Feels(crewlet, owner, 50f);
+        crewlet.Comp.JealousChance = 1f;
+        Sys<SharedInteractionSystem>().UserInteraction(owner, Ents.GetComponent<TransformComponent>(rival).Coordinates, rival);
+        Tick(30 * 4);
+        Assert.Equal(crewlet.Owner, rival.Comp.RetaliationTarget);
+    }
+}
