@@ -468,4 +468,40 @@ public sealed class CrewletBrainTests : IDisposable
         Tick(2);
         Assert.True(Ents.GetComponent<KnockedDownComponent>(crewlet).AutoStand);
     }
+
+    [Fact]
+    public void PlaysTagWithAnotherCrewletAndFightsItUntilATruce()
+    {
+        Floor();
+        var owner = Player("owner");
+        var first = Crewlet(owner, 1f);
+        var second = Crewlet(owner, -1f);
+        first.Comp.IdleWeights = new() { [CrewletActivity.Tag] = 1f };
+        second.Comp.IdleWeights = new();
+
+        // Tagged, the other one chases back and tags it.
+        var tagged = Ents.GetComponent<InteractionPopupComponent>(first);
+        var chased = false;
+        for (var i = 0; i < 30 * 60 && tagged.LastInteractTime == TimeSpan.Zero; i++)
+        {
+            Tick(1);
+            chased |= second.Comp.Activity == CrewletActivity.Tag && second.Comp.Target == first.Owner;
+        }
+        Assert.True(chased);
+        Assert.True(tagged.LastInteractTime > TimeSpan.Zero);
+
+        // Hurt by the other, it hits back and they brawl, until a truce after fifteen seconds.
+        first.Comp.IdleWeights = new();
+        Sys<DamageableSystem>().TryChangeDamage(second, Blunt(10), origin: first);
+        Tick(30 * 2);
+        Assert.True(Ents.GetComponent<DamageableComponent>(first).TotalDamage > 0);
+        Tick(30 * 20);
+        Assert.True(first.Comp.CrewletTruceUntil > _server.Timing.CurTime && second.Comp.CrewletTruceUntil > _server.Timing.CurTime);
+        for (var i = 0; i < 30 * 10; i++)
+        {
+            Tick(1);
+            Assert.NotEqual(CrewletActivity.Retaliate, first.Comp.Activity);
+            Assert.NotEqual(CrewletActivity.Retaliate, second.Comp.Activity);
+        }
+    }
 }
