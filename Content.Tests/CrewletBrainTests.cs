@@ -24,11 +24,13 @@ using Content.Shared.Popups;
 using Content.Shared.Sound.Components;
 using Content.Shared.Storage.Components;
 using Content.Shared.Stunnable;
+using Content.Shared.Wall;
 using Content.Shared.Item;
 using Content.Shared.Maps;
 using Content.Shared.Mind.Components;
 using Content.Shared.Movement.Pulling.Systems;
 using Content.Shared.Mobs;
+using Content.Shared.Mobs.Components;
 using Content.Shared.Mobs.Systems;
 using Content.Shared.Movement.Systems;
 using Content.Velrivo.Maths.FixedPoint;
@@ -503,5 +505,41 @@ public sealed class CrewletBrainTests : IDisposable
             Assert.NotEqual(CrewletActivity.Retaliate, first.Comp.Activity);
             Assert.NotEqual(CrewletActivity.Retaliate, second.Comp.Activity);
         }
+    }
+
+    /// <summary>Ticks until the popup is touched or a minute passes; whether it was.</summary>
+    private bool TouchedWithin(InteractionPopupComponent popup)
+    {
+        for (var i = 0; i < 30 * 60 && popup.LastInteractTime == TimeSpan.Zero; i++)
+            Tick(1);
+        return popup.LastInteractTime > TimeSpan.Zero;
+    }
+
+    [Fact]
+    public void IdleItLootsAGiftPetsAnAnimalAndKnocksOnAWindow()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        Tick(30 * 4);
+
+        // It picks up something lying about and brings it to its owner.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Loot] = 1f };
+        var trinket = Spawn(null, 5f, 2f);
+        Ents.AddComponent<ItemComponent>(trinket);
+        for (var i = 0; i < 30 * 60 && (Sys<SharedHandsSystem>().IsHolding(crewlet.Owner, trinket) || X(trinket) > 2f); i++)
+            Tick(1);
+        Assert.InRange(X(trinket), -2f, 2f);
+
+        // It goes over to pet an animal.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Pet] = 1f };
+        var animal = Spawn(null, -3f);
+        Ents.AddComponent<MobStateComponent>(animal);
+        Assert.True(TouchedWithin(Ents.AddComponent<InteractionPopupComponent>(animal)));
+
+        // It knocks on a window in the wall.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Knock] = 1f };
+        var window = Spawn(null, 2f, 3f);
+        Ents.AddComponent<WallMountComponent>(window);
+        Assert.True(TouchedWithin(Ents.AddComponent<InteractionPopupComponent>(window)));
     }
 }
