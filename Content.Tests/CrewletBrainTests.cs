@@ -6,38 +6,36 @@ using Content.Server.Chat.Systems;
 using Content.Server.Instruments;
 using Content.Server.NPC.HTN;
 using Content.Shared.Animals.Components;
-using Content.Shared.Chat;
-using Content.Shared.Chat.TypingIndicator;
 using Content.Shared.Bed.Cryostorage;
 using Content.Shared.Bed.Sleep;
 using Content.Shared.Buckle.Components;
+using Content.Shared.Chat;
+using Content.Shared.Chat.TypingIndicator;
 using Content.Shared.Cuffs.Components;
 using Content.Shared.Damage;
 using Content.Shared.Damage.Components;
 using Content.Shared.Damage.Systems;
-using Content.Shared.Hands.EntitySystems;
 using Content.Shared.Examine;
 using Content.Shared.Fluids.Components;
+using Content.Shared.Hands.EntitySystems;
 using Content.Shared.Interaction;
 using Content.Shared.Interaction.Components;
+using Content.Shared.Item;
+using Content.Shared.Maps;
+using Content.Shared.Mind;
+using Content.Shared.Mind.Components;
+using Content.Shared.Mobs;
+using Content.Shared.Mobs.Components;
+using Content.Shared.Mobs.Systems;
+using Content.Shared.Movement.Pulling.Systems;
+using Content.Shared.Movement.Systems;
 using Content.Shared.Popups;
 using Content.Shared.Sound.Components;
 using Content.Shared.Storage.Components;
 using Content.Shared.Stunnable;
 using Content.Shared.Wall;
-using Content.Shared.Item;
-using Content.Shared.Maps;
-using Content.Shared.Mind.Components;
-using Content.Shared.Movement.Pulling.Systems;
-using Content.Shared.Mobs;
-using Content.Shared.Mobs.Components;
-using Content.Shared.Mobs.Systems;
-using Content.Shared.Movement.Systems;
 using Content.Velrivo.Maths.FixedPoint;
 using Content.Velrivo.Shared.Paint;
-using Content.Shared.Mind;
-using Content.Shared.Mind.Components;
-using Content.Shared.Movement.Pulling.Systems;
 using Robust.Server.Player;
 using Robust.Shared.Audio;
 using Robust.Shared.Audio.Systems;
@@ -104,6 +102,30 @@ public sealed class CrewletBrainTests : IDisposable
         => Sys<ChatSystem>().Said.Any(s => s.Source == speaker && s.Message == line);
 
     private void Place(EntityUid uid, float x) => Sys<SharedTransformSystem>().SetMapCoordinates(uid, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap));
+
+    /// <summary>Steel floor under everything from -10 to 40 along x and -5 to 5 along y.</summary>
+    private void Floor()
+    {
+        var tiles = Ents.AddComponent<MapGridComponent>(Spawn()).Tiles;
+        var steel = new Tile(_server.Prototypes.Index<ContentTileDefinition>("FloorSteel").TileId);
+        for (var x = -10; x < 40; x++)
+        for (var y = -5; y < 5; y++)
+            tiles[new Vector2i(x, y)] = steel;
+    }
+
+    private void Feels(EntityUid crewlet, EntityUid person, float opinion)
+        => Ents.GetComponent<CrewletReputationComponent>(crewlet).Opinions[person] = new CrewletOpinion(opinion, _server.Timing.CurTime);
+
+    private IEnumerable<EntityUid> Spawned(string proto)
+        => Ents.GetEntities().Where(e => Ents.GetComponent<MetaDataComponent>(e).EntityPrototype?.ID == proto);
+
+    /// <summary>Ticks until the popup is touched or a minute passes; whether it was.</summary>
+    private bool TouchedWithin(InteractionPopupComponent popup)
+    {
+        for (var i = 0; i < 30 * 60 && popup.LastInteractTime == TimeSpan.Zero; i++)
+            Tick(1);
+        return popup.LastInteractTime > TimeSpan.Zero;
+    }
 
     private static DamageSpecifier Blunt(int amount) => new() { DamageDict = { ["Blunt"] = FixedPoint2.New(amount) } };
 
@@ -352,9 +374,6 @@ public sealed class CrewletBrainTests : IDisposable
         Assert.Equal(0, Ents.GetComponent<CuffableComponent>(crewlet).CuffedHandCount);
     }
 
-    private IEnumerable<EntityUid> Spawned(string proto)
-        => Ents.GetEntities().Where(e => Ents.GetComponent<MetaDataComponent>(e).EntityPrototype?.ID == proto);
-
     [Fact]
     public void SpeaksFromMemoryGlowsBleedsAndDances()
     {
@@ -407,19 +426,6 @@ public sealed class CrewletBrainTests : IDisposable
         Assert.False(Ents.HasComponent<HTNComponent>(crewlet));
         Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message.StartsWith("crewlet-merge-start"));
     }
-
-    /// <summary>Steel floor under everything from -10 to 40 along x and -5 to 5 along y.</summary>
-    private void Floor()
-    {
-        var tiles = Ents.AddComponent<MapGridComponent>(Spawn()).Tiles;
-        var steel = new Tile(_server.Prototypes.Index<ContentTileDefinition>("FloorSteel").TileId);
-        for (var x = -10; x < 40; x++)
-        for (var y = -5; y < 5; y++)
-            tiles[new Vector2i(x, y)] = steel;
-    }
-
-    private void Feels(EntityUid crewlet, EntityUid person, float opinion)
-        => Ents.GetComponent<CrewletReputationComponent>(crewlet).Opinions[person] = new CrewletOpinion(opinion, _server.Timing.CurTime);
 
     [Fact]
     public void KeepsAwayFromABullyAndIsJealousOfTheOwnersFriend()
@@ -505,14 +511,6 @@ public sealed class CrewletBrainTests : IDisposable
             Assert.NotEqual(CrewletActivity.Retaliate, first.Comp.Activity);
             Assert.NotEqual(CrewletActivity.Retaliate, second.Comp.Activity);
         }
-    }
-
-    /// <summary>Ticks until the popup is touched or a minute passes; whether it was.</summary>
-    private bool TouchedWithin(InteractionPopupComponent popup)
-    {
-        for (var i = 0; i < 30 * 60 && popup.LastInteractTime == TimeSpan.Zero; i++)
-            Tick(1);
-        return popup.LastInteractTime > TimeSpan.Zero;
     }
 
     [Fact]
