@@ -514,7 +514,7 @@ public sealed class CrewletBrainTests : IDisposable
     }
 
     [Fact]
-    public void IdleItLootsAGiftPetsAnAnimalAndKnocksOnAWindow()
+    public void IdleItLootsPetsKnocksWandersAndGlances()
     {
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
@@ -539,5 +539,19 @@ public sealed class CrewletBrainTests : IDisposable
         var window = Spawn(null, 2f, 3f);
         Ents.AddComponent<WallMountComponent>(window);
         Assert.True(TouchedWithin(Ents.AddComponent<InteractionPopupComponent>(window)));
+
+        // On a floor, it wanders about near its owner and glances around.
+        Floor();
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Glance] = 1f };
+        var xform = Ents.GetComponent<TransformComponent>(crewlet);
+        var (wandered, glanced) = (false, false);
+        for (var i = 0; i < 30 * 30 && !(wandered && glanced); i++)
+        {
+            var (was, facing) = (Sys<SharedTransformSystem>().GetWorldPosition(crewlet), xform.LocalRotation);
+            Tick(1);
+            wandered |= crewlet.Comp.Activity == CrewletActivity.Wander && Sys<SharedTransformSystem>().GetWorldPosition(crewlet) != was;
+            glanced |= crewlet.Comp.Activity == CrewletActivity.Glance && xform.LocalRotation != facing;
+        }
+        Assert.True(wandered && glanced);
     }
 }
