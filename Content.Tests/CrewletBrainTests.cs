@@ -10,12 +10,14 @@ using Content.Shared.Bed.Cryostorage;
 using Content.Shared.Bed.Sleep;
 using Content.Shared.Buckle.Components;
 using Content.Shared.Chat;
+using Content.Shared.Chemistry.Components;
 using Content.Shared.Chat.TypingIndicator;
 using Content.Shared.Cuffs.Components;
 using Content.Shared.Damage;
 using Content.Shared.Damage.Components;
 using Content.Shared.Damage.Systems;
 using Content.Shared.Examine;
+using Content.Shared.Fluids;
 using Content.Shared.Fluids.Components;
 using Content.Shared.Hands.EntitySystems;
 using Content.Shared.Interaction;
@@ -514,7 +516,7 @@ public sealed class CrewletBrainTests : IDisposable
     }
 
     [Fact]
-    public void IdleItLootsPetsKnocksWandersAndGlances()
+    public void IdleItLootsPetsKnocksMopsWandersAndGlances()
     {
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
@@ -539,6 +541,14 @@ public sealed class CrewletBrainTests : IDisposable
         var window = Spawn(null, 2f, 3f);
         Ents.AddComponent<WallMountComponent>(window);
         Assert.True(TouchedWithin(Ents.AddComponent<InteractionPopupComponent>(window)));
+
+        // It mops up a pool of blood, which would never dry by itself.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Mop] = 1f };
+        var stain = Spawn(null, 3f, -2f);
+        Sys<SharedPuddleSystem>().TrySpillAt(stain, new Solution("Blood", FixedPoint2.New(20)), out var puddle);
+        for (var i = 0; i < 30 * 60 && Ents.EntityExists(puddle); i++)
+            Tick(1);
+        Assert.False(Ents.EntityExists(puddle));
 
         // On a floor, it wanders about near its owner and glances around.
         Floor();
