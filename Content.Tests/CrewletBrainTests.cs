@@ -564,4 +564,43 @@ public sealed class CrewletBrainTests : IDisposable
         }
         Assert.True(wandered && glanced);
     }
+
+    [Fact]
+    public void IdleItWakesASleeperHugsSitsAndMimics()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        crewlet.Comp.IdleWeights = new();
+        Tick(30 * 4);
+
+        // It shakes a sleeping animal awake.
+        var sleeper = Spawn(null, -2f, 2f);
+        Ents.AddComponent<MobStateComponent>(sleeper);
+        Ents.AddComponent<SleepingComponent>(sleeper);
+        for (var i = 0; i < 30 * 30 && Ents.HasComponent<SleepingComponent>(sleeper); i++)
+            Tick(1);
+        Assert.False(Ents.HasComponent<SleepingComponent>(sleeper));
+
+        // It goes over to hug someone it is fond of.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Hug] = 1f };
+        var friend = Player("friend", -3f);
+        Feels(crewlet, friend, 100f);
+        Assert.True(TouchedWithin(Ents.EnsureComponent<InteractionPopupComponent>(friend)));
+
+        // It sits down on a chair.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Sit] = 1f };
+        var chair = Spawn(null, 3f, -2f);
+        Ents.AddComponent<StrapComponent>(chair);
+        var buckle = Ents.EnsureComponent<BuckleComponent>(crewlet);
+        for (var i = 0; i < 30 * 60 && !buckle.Buckled; i++)
+            Tick(1);
+        Assert.Equal(chair, buckle.BuckledTo);
+
+        // It repeats an emote it has seen.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Mimic] = 1f };
+        crewlet.Comp.Emotes.Add("Gasp");
+        for (var i = 0; i < 30 * 60 && !Sys<SharedChatSystem>().Emotes.Any(e => e.Source == crewlet.Owner && e.Emote == "Gasp"); i++)
+            Tick(1);
+        Assert.Contains(Sys<SharedChatSystem>().Emotes, e => e.Source == crewlet.Owner && e.Emote == "Gasp");
+    }
 }

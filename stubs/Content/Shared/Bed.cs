@@ -13,6 +13,8 @@ namespace Content.Shared.Bed.Sleep
 
     public sealed class SleepingSystem : EntitySystem
     {
+        public override void Initialize() => SubscribeLocalEvent<SleepingComponent, Content.Shared.Interaction.InteractHandEvent>((uid, _, args) => args.Handled = TryWaking(uid, user: args.User));
+
         /// <summary>Falls asleep unless something keeps it awake.</summary>
         public bool TrySleeping(Entity<Content.Shared.Mobs.Components.MobStateComponent?> ent)
         {

@@ -71,6 +71,7 @@ namespace Content.Shared.Interaction
                 RaiseLocalEvent(touched, ref success);
             }
             RaiseLocalEvent(user, new UserInteractHandEvent(user, touched));
+            RaiseLocalEvent(touched, new InteractHandEvent(user, touched));
             RaiseLocalEvent(touched, new Content.Shared.Interaction.Events.ContactInteractionEvent(user));
             RaiseLocalEvent(user, new Content.Shared.Interaction.Events.ContactInteractionEvent(touched));
             if (HasComp<Content.Shared.Item.ItemComponent>(touched))
@@ -206,6 +207,13 @@ namespace Content.Shared.Interaction
 
     /// <summary>Raised on the user when it interacts with a target bare-handed.</summary>
     public sealed class UserInteractHandEvent(EntityUid user, EntityUid target) : HandledEntityEventArgs
+    {
+        public EntityUid User { get; } = user;
+        public EntityUid Target { get; } = target;
+    }
+
+    /// <summary>Raised on the target a user touches bare-handed.</summary>
+    public sealed class InteractHandEvent(EntityUid user, EntityUid target) : HandledEntityEventArgs
     {
         public EntityUid User { get; } = user;
         public EntityUid Target { get; } = target;
