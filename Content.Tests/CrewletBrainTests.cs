@@ -11,6 +11,7 @@ using Content.Shared.Bed.Sleep;
 using Content.Shared.Buckle.Components;
 using Content.Shared.Chat;
 using Content.Shared.Chemistry.Components;
+using Content.Shared.Climbing.Components;
 using Content.Shared.Chat.TypingIndicator;
 using Content.Shared.Cuffs.Components;
 using Content.Shared.Damage;
@@ -566,7 +567,7 @@ public sealed class CrewletBrainTests : IDisposable
     }
 
     [Fact]
-    public void IdleItWakesASleeperHugsSitsAndMimics()
+    public void IdleItWakesASleeperHugsSitsClimbsAndMimics()
     {
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
@@ -595,6 +596,15 @@ public sealed class CrewletBrainTests : IDisposable
         for (var i = 0; i < 30 * 60 && !buckle.Buckled; i++)
             Tick(1);
         Assert.Equal(chair, buckle.BuckledTo);
+
+        // It climbs onto a table.
+        Ents.RemoveComponent<BuckleComponent>(crewlet);
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Climb] = 1f };
+        var table = Spawn(null, -2f, -3f);
+        Ents.AddComponent<ClimbableComponent>(table);
+        for (var i = 0; i < 30 * 60 && Sys<SharedTransformSystem>().GetWorldPosition(crewlet) != new Vector2(-2f, -3f); i++)
+            Tick(1);
+        Assert.Equal(new Vector2(-2f, -3f), Sys<SharedTransformSystem>().GetWorldPosition(crewlet));
 
         // It repeats an emote it has seen.
         crewlet.Comp.IdleWeights = new() { [CrewletActivity.Mimic] = 1f };
