@@ -12,6 +12,7 @@ using Content.Shared.Buckle.Components;
 using Content.Shared.Chat;
 using Content.Shared.Chemistry.Components;
 using Content.Shared.Climbing.Components;
+using Content.Shared.Clothing.Components;
 using Content.Shared.Chat.TypingIndicator;
 using Content.Shared.Cuffs.Components;
 using Content.Shared.Damage;
@@ -23,6 +24,7 @@ using Content.Shared.Fluids.Components;
 using Content.Shared.Hands.EntitySystems;
 using Content.Shared.Interaction;
 using Content.Shared.Interaction.Components;
+using Content.Shared.Inventory;
 using Content.Shared.Item;
 using Content.Shared.Maps;
 using Content.Shared.Mind;
@@ -31,12 +33,15 @@ using Content.Shared.Mobs;
 using Content.Shared.Mobs.Components;
 using Content.Shared.Mobs.Systems;
 using Content.Shared.Movement.Pulling.Systems;
+using Content.Shared.Nutrition.Components;
+using Content.Shared.Nutrition.EntitySystems;
 using Content.Shared.Movement.Systems;
 using Content.Shared.Popups;
 using Content.Shared.Sound.Components;
 using Content.Shared.Storage.Components;
 using Content.Shared.Stunnable;
 using Content.Shared.Wall;
+using Content.Shared.Whitelist;
 using Content.Velrivo.Maths.FixedPoint;
 using Content.Velrivo.Shared.Paint;
 using Robust.Server.Player;
@@ -74,9 +79,9 @@ public sealed class CrewletBrainTests : IDisposable
             _server.Tick();
     }
 
-    private EntityUid Player(string name, float x = 0f)
+    private EntityUid Player(string name, float x = 0f, string proto = "MobHuman")
     {
-        var mob = Spawn("MobHuman", x);
+        var mob = Spawn(proto, x);
         var players = (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
         var session = players.Connect(new NetUserId(Guid.NewGuid()), name);
         players.JoinGame(session);
@@ -89,9 +94,9 @@ public sealed class CrewletBrainTests : IDisposable
     }
 
     /// <summary>A crewlet copied from a template player, owned by <paramref name="owner"/>, standing at x.</summary>
-    private Entity<CrewletBrainComponent> Crewlet(EntityUid owner, float x)
+    private Entity<CrewletBrainComponent> Crewlet(EntityUid owner, float x, string proto = "MobHuman")
     {
-        var template = Player("template", -20f);
+        var template = Player("template", -20f, proto);
         Assert.True(Sys<CrewletSystem>().TryCreate(template, owner, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap), out var crewlet));
         return (crewlet.Value, Ents.GetComponent<CrewletBrainComponent>(crewlet.Value));
     }
@@ -612,5 +617,62 @@ public sealed class CrewletBrainTests : IDisposable
         for (var i = 0; i < 30 * 60 && !Sys<SharedChatSystem>().Emotes.Any(e => e.Source == crewlet.Owner && e.Emote == "Gasp"); i++)
             Tick(1);
         Assert.Contains(Sys<SharedChatSystem>().Emotes, e => e.Source == crewlet.Owner && e.Emote == "Gasp");
+    }
+
+    [Fact]
+    public void IdleItDressesPickpocketsHuntsAndEats()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f, "MobHumanDressed");
+        var inventory = Sys<InventorySystem>();
+        Tick(30 * 4);
+
+        // It puts on a hat lying about.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Dress] = 1f };
+        var hat = Spawn(null, 3f, 2f);
+        Ents.AddComponent<ItemComponent>(hat);
+        Ents.AddComponent<ClothingComponent>(hat).Slots = SlotFlags.HEAD;
+        for (var i = 0; i < 30 * 60 && !inventory.TryGetSlotEntity(crewlet, "head", out _); i++)
+            Tick(1);
+        Assert.True(inventory.TryGetSlotEntity(crewlet, "head", out var worn) && worn == hat);
+
+        // It steals the gloves off someone it dislikes (not one it keeps away from), who is warned, and wears them.
+        (crewlet.Comp.IdleWeights, crewlet.Comp.KeepAwayRange) = (new() { [CrewletActivity.Pickpocket] = 1f }, 0f);
+        var mark = Player("mark", X(crewlet) + 1f, "MobHumanDressed");
+        var gloves = Spawn(null, 30f);
+        Ents.AddComponent<ItemComponent>(gloves);
+        Ents.AddComponent<ClothingComponent>(gloves).Slots = SlotFlags.GLOVES;
+        Assert.True(inventory.TryEquip(mark, gloves, "gloves"));
+        Feels(crewlet, mark, -30f);
+        for (var i = 0; i < 30 * 60 && !inventory.TryGetSlotEntity(crewlet, "gloves", out _); i++)
+            Tick(1);
+        Assert.True(inventory.TryGetSlotEntity(crewlet, "gloves", out worn) && worn == gloves);
+        Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message.StartsWith("crewlet-pickpocket") && p.Recipients.SequenceEqual([mark]));
+        Place(mark, 35f);
+
+        // Hungry, it hunts down prey its whitelist names, strikes it dead and devours it.
+        var hunger = Ents.AddComponent<HungerComponent>(crewlet);
+        Sys<HungerSystem>().ModifyHunger(crewlet, -90f);
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Hunt] = 1f };
+        crewlet.Comp.PreyWhitelist = new EntityWhitelist { Components = ["MobThresholds"] };
+        var mouse = Spawn(null, X(crewlet) + 3f, 1f);
+        Ents.AddComponent<MobStateComponent>(mouse);
+        Ents.AddComponent<DamageableComponent>(mouse);
+        Ents.AddComponent<MobThresholdsComponent>(mouse).Thresholds[FixedPoint2.New(5)] = MobState.Dead;
+        for (var i = 0; i < 30 * 60 && Ents.EntityExists(mouse); i++)
+            Tick(1);
+        Assert.False(Ents.EntityExists(mouse));
+        Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message.StartsWith("crewlet-devour ("));
+        Assert.Equal(60f, hunger.CurrentHunger);
+
+        // Hungry again, it eats food lying near.
+        crewlet.Comp.IdleWeights = new();
+        Sys<HungerSystem>().ModifyHunger(crewlet, -50f);
+        var food = Spawn(null, X(crewlet) - 3f);
+        Ents.AddComponent<EdibleComponent>(food).Nutrition = 30f;
+        for (var i = 0; i < 30 * 60 && Ents.EntityExists(food); i++)
+            Tick(1);
+        Assert.False(Ents.EntityExists(food));
+        Assert.Equal(40f, hunger.CurrentHunger);
     }
 }

@@ -73,3 +73,35 @@ namespace Content.Shared.Mobs
         public bool Handled;
     }
 }
+
+namespace Content.Shared.Mobs.Components
+{
+    /// <summary>The damage totals at which a mob enters each state.</summary>
+    [RegisterComponent]
+    public sealed partial class MobThresholdsComponent : Component
+    {
+        [DataField]
+        public SortedDictionary<Content.Velrivo.Maths.FixedPoint.FixedPoint2, MobState> Thresholds = new();
+    }
+}
+
+namespace Content.Shared.Mobs.Systems
+{
+    /// <summary>Moves a mob to the state of the highest threshold its damage has reached.</summary>
+    public sealed class MobThresholdSystem : EntitySystem
+    {
+        [Dependency] private readonly MobStateSystem _mobState = default!;
+
+        public override void Initialize() => SubscribeLocalEvent<MobThresholdsComponent, Content.Shared.Damage.Systems.DamageChangedEvent>(OnDamaged);
+
+        private void OnDamaged(Entity<MobThresholdsComponent> ent, ref Content.Shared.Damage.Systems.DamageChangedEvent args)
+        {
+            var total = CompOrNull<Content.Shared.Damage.DamageableComponent>(ent)?.TotalDamage;
+            var state = MobState.Alive;
+            foreach (var (damage, threshold) in ent.Comp.Thresholds)
+                if (total >= damage)
+                    state = threshold;
+            _mobState.ChangeMobState(ent, state, origin: args.Origin);
+        }
+    }
+}

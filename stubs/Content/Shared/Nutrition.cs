@@ -19,22 +19,24 @@ namespace Content.Shared.Nutrition.Components
 
 namespace Content.Shared.Nutrition.Components
 {
+    /// <summary>Hungrier is lower: a threshold at or below Peckish is hungry.</summary>
     public enum HungerThreshold : byte
     {
-        Overfed,
-        Okay,
-        Peckish,
-        Starving,
         Dead,
+        Starving,
+        Peckish,
+        Okay,
+        Overfed,
     }
 
+    /// <summary>Thirstier is lower.</summary>
     public enum ThirstThreshold : byte
     {
-        OverHydrated,
-        Okay,
-        Thirsty,
-        Parched,
         Dead,
+        Parched,
+        Thirsty,
+        Okay,
+        OverHydrated,
     }
 
     /// <summary>How fed an entity is; the threshold follows the amount.</summary>
@@ -106,6 +108,18 @@ namespace Content.Shared.Nutrition.EntitySystems
 
     public sealed class IngestionSystem : EntitySystem
     {
+        [Dependency] private readonly HungerSystem _hunger = default!;
+
+        public override void Initialize() => SubscribeLocalEvent<EdibleComponent, Content.Shared.Verbs.GetVerbsEvent<Content.Shared.Verbs.AlternativeVerb>>(OnGetVerbs);
+
+        /// <summary>Eating is the food's alternative verb: the user is fed its nutrition and the food is used up.</summary>
+        private void OnGetVerbs(EntityUid uid, EdibleComponent comp, Content.Shared.Verbs.GetVerbsEvent<Content.Shared.Verbs.AlternativeVerb> args)
+        {
+            var user = args.User;
+            if (args.CanInteract && CanConsume(user, uid))
+                args.Verbs.Add(new Content.Shared.Verbs.AlternativeVerb { Text = "food-system-verb-eat", Act = () => { _hunger.ModifyHunger(user, comp.Nutrition); QueueDel(uid); } });
+        }
+
         /// <summary>Whether the eater could eat the food now: it is edible and the eater is not full up.</summary>
         public bool CanConsume(EntityUid user, EntityUid food) => CanConsume(user, user, food, out _);
 
