@@ -21,7 +21,9 @@ using Content.Shared.Standing;
 using Content.Shared.Storage;
 using Content.Shared.Stunnable;
 using Content.Shared.Throwing;
+using Content.Shared.Weapons.Melee.Events;
 using Content.Shared.Weapons.Ranged.Components;
+using Content.Shared.Weapons.Ranged.Events;
 using Content.Shared.Weather;
 using Content.Trauma.Common.RadialSelector;
 using Content.Velrivo.Shared.Loudspeaker.Components;
@@ -576,6 +578,14 @@ public sealed class ModSuitTests : IDisposable
         Assert.Equal("MOD control unit", Ents.GetComponent<MetaDataComponent>(_suit).EntityName);
         Assert.False(Ents.HasComponent<ChameleonClothingComponent>(_suit));
 
+        // A suit that is chameleon clothing of its own keeps its look and its component through the module.
+        Ents.AddComponent<ChameleonClothingComponent>(_suit);
+        Sys<SharedChameleonClothingSystem>().SetSelectedPrototype(_suit, "ClothingHeadModStandard");
+        Assert.True(Install(client, "ModModuleChameleon"));
+        Assert.Equal("MOD helmet", Ents.GetComponent<MetaDataComponent>(_suit).EntityName);
+        Send(client, new ModSuitModuleRemoveMessage(Net("ModModuleChameleon")));
+        Assert.Equal("ClothingHeadModStandard", Ents.GetComponent<ChameleonClothingComponent>(_suit).SelectedId);
+
         Assert.True(Install(client, "ModModuleCloak"));
         SetPanel(false);
         Press(client, Suit.DeployActionEntity);
@@ -592,6 +602,18 @@ public sealed class ModSuitTests : IDisposable
         Assert.False(ModuleComp("ModModuleCloak").Active);
         Assert.False(Ents.HasComponent<ModCloakedComponent>(client.Mob));
         Assert.Equal("modsuit-cloak-broken", Popups[^1]);
+
+        // Swinging a weapon or firing a gun breaks it as well.
+        Use(client, "ModModuleCloak");
+        var swing = new MeleeAttackEvent(client.Mob);
+        Ents.RaiseLocalEvent(client.Mob, ref swing);
+        Assert.False(ModuleComp("ModModuleCloak").Active);
+        Use(client, "ModModuleCloak");
+        var gun = Spawn(null);
+        var shot = new SelfBeforeGunShotEvent(client.Mob, (gun, Ents.AddComponent<GunComponent>(gun)));
+        Ents.RaiseLocalEvent(client.Mob, ref shot);
+        Assert.False(ModuleComp("ModModuleCloak").Active);
+        Assert.False(Ents.HasComponent<ModCloakedComponent>(client.Mob));
     }
 
     [Fact]
@@ -840,7 +862,7 @@ public sealed class ModSuitTests : IDisposable
     }
 
     [Fact]
-    public void MagneticHarnessPullsALooseGunBackIntoItsSlot()
+    public void MagneticHarnessPullsALooseGunBackIntoItsSlotAndFollowsTheWearer()
     {
         var client = WearActive("ModModuleHarness");
         var gun = Spawn(null);
@@ -857,6 +879,16 @@ public sealed class ModSuitTests : IDisposable
         Seconds(1.5);
         Assert.Equal(gun, Worn(client, "suitstorage"));
         Assert.Equal(BodyStatus.OnGround, Body(gun).BodyStatus);
+
+        // Allowed while the suit is off, the harness stays on through deactivation and follows the suit to its next wearer.
+        ModuleComp("ModModuleHarness").AllowFlags = ModModuleAllowFlags.Inactive;
+        Toggle(client);
+        Assert.True(Ents.HasComponent<ModMagneticHarnessComponent>(client.Mob));
+        Assert.True(Sys<InventorySystem>().TryUnequip(client.Mob, "outerClothing"));
+        Assert.False(Ents.HasComponent<ModMagneticHarnessComponent>(client.Mob));
+        var next = Join("next", 1f);
+        Assert.True(Sys<InventorySystem>().TryEquip(next.Mob, _suit, "outerClothing"));
+        Assert.True(Ents.HasComponent<ModMagneticHarnessComponent>(next.Mob));
     }
 
     [Fact]

@@ -34,9 +34,9 @@ public sealed partial class ModGrantComponentsModuleSystem : EntitySystem
         Entity<ModGrantComponentsModuleComponent> ent,
         ref ModSuitWearerChangedEvent args)
     {
-        // Only Wearer grants follow the wearer, and only while something is granted, so an
+        // Only Wearer grants follow the wearer, and only while the module is on, so an
         // inactive module is not switched on by a wearer change.
-        if (ent.Comp.Target != ModGrantTarget.Wearer || ent.Comp.GrantedTo is null)
+        if (ent.Comp.Target != ModGrantTarget.Wearer || !Comp<ModModuleComponent>(ent).Active)
             return;
 
         // Revoke first: Grant overwrites GrantedTo, so the old wearer would otherwise keep the
