@@ -11,6 +11,7 @@ using Content.Shared.Bed.Sleep;
 using Content.Shared.Buckle.Components;
 using Content.Shared.Chat;
 using Content.Shared.Chemistry.Components;
+using Content.Shared.Climbing.Components;
 using Content.Shared.Chat.TypingIndicator;
 using Content.Shared.Cuffs.Components;
 using Content.Shared.Damage;
@@ -563,5 +564,53 @@ public sealed class CrewletBrainTests : IDisposable
             glanced |= crewlet.Comp.Activity == CrewletActivity.Glance && xform.LocalRotation != facing;
         }
         Assert.True(wandered && glanced);
+    }
+
+    [Fact]
+    public void IdleItWakesASleeperHugsSitsClimbsAndMimics()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        crewlet.Comp.IdleWeights = new();
+        Tick(30 * 4);
+
+        // It shakes a sleeping animal awake.
+        var sleeper = Spawn(null, -2f, 2f);
+        Ents.AddComponent<MobStateComponent>(sleeper);
+        Ents.AddComponent<SleepingComponent>(sleeper);
+        for (var i = 0; i < 30 * 30 && Ents.HasComponent<SleepingComponent>(sleeper); i++)
+            Tick(1);
+        Assert.False(Ents.HasComponent<SleepingComponent>(sleeper));
+
+        // It goes over to hug someone it is fond of.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Hug] = 1f };
+        var friend = Player("friend", -3f);
+        Feels(crewlet, friend, 100f);
+        Assert.True(TouchedWithin(Ents.EnsureComponent<InteractionPopupComponent>(friend)));
+
+        // It sits down on a chair.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Sit] = 1f };
+        var chair = Spawn(null, 3f, -2f);
+        Ents.AddComponent<StrapComponent>(chair);
+        var buckle = Ents.EnsureComponent<BuckleComponent>(crewlet);
+        for (var i = 0; i < 30 * 60 && !buckle.Buckled; i++)
+            Tick(1);
+        Assert.Equal(chair, buckle.BuckledTo);
+
+        // It climbs onto a table.
+        Ents.RemoveComponent<BuckleComponent>(crewlet);
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Climb] = 1f };
+        var table = Spawn(null, -2f, -3f);
+        Ents.AddComponent<ClimbableComponent>(table);
+        for (var i = 0; i < 30 * 60 && Sys<SharedTransformSystem>().GetWorldPosition(crewlet) != new Vector2(-2f, -3f); i++)
+            Tick(1);
+        Assert.Equal(new Vector2(-2f, -3f), Sys<SharedTransformSystem>().GetWorldPosition(crewlet));
+
+        // It repeats an emote it has seen.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Mimic] = 1f };
+        crewlet.Comp.Emotes.Add("Gasp");
+        for (var i = 0; i < 30 * 60 && !Sys<SharedChatSystem>().Emotes.Any(e => e.Source == crewlet.Owner && e.Emote == "Gasp"); i++)
+            Tick(1);
+        Assert.Contains(Sys<SharedChatSystem>().Emotes, e => e.Source == crewlet.Owner && e.Emote == "Gasp");
     }
 }
