@@ -13,7 +13,11 @@ using Content.Shared.Hands;
 using Content.Shared.Item;
 using Content.Shared.Item.ItemToggle.Components;
 using Content.Shared.Maps;
+using Content.Shared.Buckle.Components;
+using Content.Shared.Ensnaring.Components;
+using Content.Shared.Mobs;
 using Content.Shared.Mobs.Components;
+using Content.Shared.Mobs.Systems;
 using Content.Shared.Movement.Components;
 using Content.Shared.Movement.Pulling.Components;
 using Content.Shared.Projectiles;
@@ -889,6 +893,45 @@ public sealed class ModSuitTests : IDisposable
         var next = Join("next", 1f);
         Assert.True(Sys<InventorySystem>().TryEquip(next.Mob, _suit, "outerClothing"));
         Assert.True(Ents.HasComponent<ModMagneticHarnessComponent>(next.Mob));
+    }
+
+    [Fact]
+    public void SphereFormIsRefusedOrLeftWhenTheWearerCannotRoll()
+    {
+        var client = WearActive("ModModuleSphere");
+        Place(client.Mob, Grid("FloorBasalt"), 0.5f);
+        var buckle = Ents.AddComponent<BuckleComponent>(client.Mob);
+        buckle.Buckled = true;
+        Use(client, "ModModuleSphere");
+        Assert.Equal("modsuit-sphere-buckled", Popups[^1]);
+        buckle.Buckled = false;
+        var snare = Ents.AddComponent<EnsnareableComponent>(client.Mob);
+        snare.IsEnsnared = true;
+        Use(client, "ModModuleSphere");
+        Assert.Equal("modsuit-sphere-ensnared", Popups[^1]);
+        snare.IsEnsnared = false;
+
+        // In the form: a snare, a knockdown at stamina crit, or death ends it at once.
+        Ents.AddComponent<StaminaComponent>(client.Mob);
+        Ents.EnsureComponent<MobStateComponent>(client.Mob);
+        foreach (var end in new Action[]
+        {
+            () => Ents.RaiseLocalEvent(client.Mob, new EnsnaredChangedEvent(true)),
+            () =>
+            {
+                Sys<SharedStaminaSystem>().TakeStaminaDamage(client.Mob, 100f);
+                Assert.True(Sys<SharedStunSystem>().TryKnockdown(client.Mob, TimeSpan.FromSeconds(1)));
+                Sys<SharedStaminaSystem>().TakeStaminaDamage(client.Mob, -100f);
+            },
+            () => Sys<MobStateSystem>().ChangeMobState(client.Mob, MobState.Dead),
+        })
+        {
+            Seconds(1.5);
+            Use(client, "ModModuleSphere");
+            Assert.True(Ents.HasComponent<ModSphereFormComponent>(client.Mob));
+            end();
+            Assert.False(ModuleComp("ModModuleSphere").Active);
+        }
     }
 
     [Fact]
