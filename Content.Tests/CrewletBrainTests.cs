@@ -675,4 +675,32 @@ public sealed class CrewletBrainTests : IDisposable
         Assert.False(Ents.EntityExists(food));
         Assert.Equal(40f, hunger.CurrentHunger);
     }
+
+    [Fact]
+    public void LearnsAVerbHabitFromTheOwnerAndRepeatsIt()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        var session = _server.Dependencies.Resolve<IPlayerManager>().Sessions.First(s => s.AttachedEntity == owner);
+        var tables = new[] { Spawn(null, 3f, 2f), Spawn(null, 3f, -2f) };
+        foreach (var table in tables)
+            Ents.AddComponent<ClimbableComponent>(table);
+        Tick(30);
+
+        // The owner climbs each table through its verb, in its sight.
+        foreach (var table in tables)
+        {
+            Ents.EventBus.RaiseNetworkEventFromSession(new Content.Shared.Verbs.ExecuteVerbEvent(Ents.GetNetEntity(table), new Content.Shared.Verbs.AlternativeVerb { Text = "comp-climbable-verb-climb" }), session);
+            Place(owner, 0f);
+            Tick(30 * 2);
+        }
+        Assert.Contains(crewlet.Comp.Habits, h => h.Learned && h.Key.Action == CrewletToolAction.Verb);
+
+        // Left to itself, it climbs a table too.
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Habit] = 1f };
+        bool OnTable() => tables.Any(t => Sys<SharedTransformSystem>().GetWorldPosition(crewlet) == Sys<SharedTransformSystem>().GetWorldPosition(t));
+        for (var i = 0; i < 30 * 120 && !OnTable(); i++)
+            Tick(1);
+        Assert.True(OnTable());
+    }
 }
