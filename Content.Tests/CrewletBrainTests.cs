@@ -8,6 +8,7 @@ using Content.Server.NPC.HTN;
 using Content.Shared.Animals.Components;
 using Content.Shared.Bed.Cryostorage;
 using Content.Shared.Bed.Sleep;
+using Content.Shared.Buckle;
 using Content.Shared.Buckle.Components;
 using Content.Shared.Chat;
 using Content.Shared.Chemistry.Components;
@@ -461,7 +462,7 @@ public sealed class CrewletBrainTests : IDisposable
     }
 
     [Fact]
-    public void ShadowsTheOwnerAsleepAndDown()
+    public void ShadowsTheOwnerAsleepDownAndSeated()
     {
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 4f);
@@ -483,6 +484,22 @@ public sealed class CrewletBrainTests : IDisposable
         Ents.RemoveComponent<KnockedDownComponent>(owner);
         Tick(2);
         Assert.True(Ents.GetComponent<KnockedDownComponent>(crewlet).AutoStand);
+
+        // The owner seated, it takes the free seat beside them, and gets up with them.
+        crewlet.Comp.IdleWeights = new();
+        var seats = new[] { Spawn(null, 0f), Spawn(null, 2f, 1f) };
+        foreach (var seat in seats)
+            Ents.AddComponent<StrapComponent>(seat);
+        Ents.EnsureComponent<BuckleComponent>(owner);
+        var buckle = Ents.EnsureComponent<BuckleComponent>(crewlet);
+        Tick(30 * 4);
+        Sys<SharedInteractionSystem>().UserInteraction(owner, Ents.GetComponent<TransformComponent>(seats[0]).Coordinates, seats[0]);
+        for (var i = 0; i < 30 * 30 && !buckle.Buckled; i++)
+            Tick(1);
+        Assert.Equal(seats[1], buckle.BuckledTo);
+        Sys<SharedBuckleSystem>().TryUnbuckle(owner, owner);
+        Tick(2);
+        Assert.False(buckle.Buckled);
     }
 
     [Fact]
@@ -702,5 +719,42 @@ public sealed class CrewletBrainTests : IDisposable
         for (var i = 0; i < 30 * 120 && !OnTable(); i++)
             Tick(1);
         Assert.True(OnTable());
+    }
+
+    [Fact]
+    public void TinkersWithTaughtUsesSigningPaperAndDrawingInCrayon()
+    {
+        Floor();
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        crewlet.Comp.IdleWeights = new();
+        crewlet.Comp.ToolUses =
+        [
+            new CrewletToolUse { Action = CrewletToolAction.Sign, Taught = true, Tool = new() { Components = ["SignatureFontSelector"] }, Target = new() { Components = ["Paper"] } },
+            new CrewletToolUse { Action = CrewletToolAction.Floor, Tool = new() { Components = ["Crayon"] } },
+        ];
+        var pen = Spawn("Pen", 0.5f);
+        var paper = Spawn("Paper", 0.5f, 1f);
+        Tick(30);
+
+        // The owner uses a pen on paper in its sight: the taught use is marked taught.
+        Assert.True(Sys<SharedHandsSystem>().TryPickupAnyHand(owner, pen));
+        Sys<SharedInteractionSystem>().UserInteraction(owner, Ents.GetComponent<TransformComponent>(paper).Coordinates, paper);
+        Sys<SharedHandsSystem>().TryDrop(owner, pen);
+        Assert.Contains(0, crewlet.Comp.TaughtUses);
+
+        // Tinkering, it signs the paper in its own name, and picks a crayon drawing.
+        var crayon = Spawn("Crayon", 2f, -1f);
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Tinker] = 1f };
+        var sheet = Ents.GetComponent<Content.Shared.Paper.PaperComponent>(paper);
+        var drawing = Ents.GetComponent<Content.Shared.Crayon.CrayonComponent>(crayon);
+        for (var i = 0; i < 30 * 120 && sheet.StampedBy.Count == 0; i++)
+            Tick(1);
+        Assert.Contains(sheet.StampedBy, s => s.StampedName == Ents.GetComponent<MetaDataComponent>(crewlet).EntityName);
+        Sys<SharedHandsSystem>().TryDrop(crewlet.Owner, pen);
+        Place(pen, 30f);
+        for (var i = 0; i < 30 * 120 && drawing.SelectedState == ""; i++)
+            Tick(1);
+        Assert.Equal("Smiley", drawing.SelectedState);
     }
 }
