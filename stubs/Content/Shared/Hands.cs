@@ -31,7 +31,11 @@ namespace Content.Shared.Hands.EntitySystems
         {
             base.Initialize();
             SubscribeLocalEvent<HandsComponent, ComponentInit>(OnInit);
+            SubscribeLocalEvent<EntityTerminatingEvent>(OnTerminating);
         }
+
+        /// <summary>A deleted entity leaves the hand that held it.</summary>
+        private void OnTerminating(ref EntityTerminatingEvent args) => RemoveHeld(args.Entity.Owner);
 
         private void OnInit(Entity<HandsComponent> ent, ref ComponentInit args)
         {
