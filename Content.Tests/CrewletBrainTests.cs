@@ -757,4 +757,26 @@ public sealed class CrewletBrainTests : IDisposable
             Tick(1);
         Assert.Equal("Smiley", drawing.SelectedState);
     }
+
+    [Fact]
+    public void LearnsVendingFromTheOwnerAndVends()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        var machines = new[] { Spawn("VendingMachineCola", 3f, 2f), Spawn("VendingMachineCola", 3f, -2f) };
+        crewlet.Comp.ExpendableTargets = new() { Components = ["VendingMachine"] };
+        Tick(30);
+
+        // The owner buys from each vending machine in its sight; left to itself, it vends too.
+        foreach (var machine in machines)
+        {
+            Sys<SharedInteractionSystem>().InteractionActivate(owner, machine);
+            Tick(30 * 2);
+        }
+        Assert.Contains(crewlet.Comp.Habits, h => h.Learned && h.Key.Action == CrewletToolAction.Vend);
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Habit] = 1f };
+        for (var i = 0; i < 30 * 120 && !Spawned("DrinkColaCan").Any(); i++)
+            Tick(1);
+        Assert.Single(Spawned("DrinkColaCan"));
+    }
 }

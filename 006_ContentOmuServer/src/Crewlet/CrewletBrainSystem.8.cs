@@ -610,7 +610,7 @@ public sealed partial class CrewletBrainSystem
     private static bool Handless(CrewletBrainComponent brain)
     {
         return brain.ToolAction is CrewletToolAction.Vent or CrewletToolAction.World or CrewletToolAction.Self
-                   or CrewletToolAction.Press
+                   or CrewletToolAction.Press or CrewletToolAction.Vend
                || brain.ToolHabit is { Ability: not null }
                || brain.ToolAction == CrewletToolAction.Verb && (brain.ToolHabit is not { } key || !Tooled(key));
     }
