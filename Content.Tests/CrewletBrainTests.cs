@@ -779,4 +779,29 @@ public sealed class CrewletBrainTests : IDisposable
             Tick(1);
         Assert.Single(Spawned("DrinkColaCan"));
     }
+
+    [Fact]
+    public void LearnsAWindowPressFromTheOwnerAndPressesIt()
+    {
+        var owner = Player("owner");
+        var session = _server.Dependencies.Resolve<IPlayerManager>().Sessions.First(s => s.AttachedEntity == owner);
+        var crewlet = Crewlet(owner, 1f);
+        var cabinets = new[] { Spawn("PolybiusArcade", 3f, 2f), Spawn("PolybiusArcade", 3f, -2f) };
+        crewlet.Comp.UiMessages = ["PolybiusArcadePlayMessage"];
+        Tick(30);
+
+        // The owner opens each cabinet and presses play in its sight; left to itself, it presses play too.
+        foreach (var cabinet in cabinets)
+        {
+            Sys<SharedInteractionSystem>().InteractionActivate(owner, cabinet);
+            Ents.EventBus.RaiseNetworkEventFromSession(new BoundUIWrapMessage(Ents.GetNetEntity(cabinet), new Content.Omu.Shared.Arcade.PolybiusArcadePlayMessage(), Content.Omu.Shared.Arcade.PolybiusArcadeUiKey.Key), session);
+            Tick(30 * 2);
+        }
+        Assert.Contains(crewlet.Comp.Habits, h => h.Learned && h.Key.Action == CrewletToolAction.Press);
+        crewlet.Comp.IdleWeights = new() { [CrewletActivity.Habit] = 1f };
+        bool Pressed() => Sys<SharedPopupSystem>().Shown.Any(p => p.Message == "polybius-arcade-play-popup" && p.Recipients.SequenceEqual([crewlet.Owner]));
+        for (var i = 0; i < 30 * 120 && !Pressed(); i++)
+            Tick(1);
+        Assert.True(Pressed());
+    }
 }
