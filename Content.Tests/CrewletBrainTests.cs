@@ -804,4 +804,36 @@ public sealed class CrewletBrainTests : IDisposable
             Tick(1);
         Assert.True(Pressed());
     }
+
+    [Fact]
+    public void LearnsACastAtACuffedPersonAndCastsItAsAReflex()
+    {
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 1f);
+        crewlet.Comp.IdleWeights = new();
+        var prisoner = Spawn("MobHuman", 3f, 1f);
+        Ents.AddComponent<CuffableComponent>(prisoner).CuffedHandCount = 2;
+        // The plainest handler of the action's event: it marks the cast handled, so the action is performed.
+        var casts = new List<(EntityUid, EntityUid, CrewletActivity?)>();
+        Ents.Bus.SubscribeDirected(typeof(CrewletBrainTests), typeof(MobStateComponent), (EntityUid uid, IComponent? _, ref Content.Velrivo.Shared.FloorGoblin.StealShoesEvent ev) =>
+        {
+            ev.Handled = true;
+            casts.Add((ev.Performer, ev.Target, (Ents.TryGetComponent(uid, out CrewletBrainComponent? b) ? b.Activity : (CrewletActivity?) null)));
+        }, null, null);
+        var actions = Sys<Content.Shared.Actions.SharedActionsSystem>();
+        var spell = actions.AddAction(owner, "ActionStealShoes")!.Value;
+        Tick(30);
+
+        // The owner casts it twice at the cuffed person in its sight; the crewlet then casts it at them as a reflex.
+        for (var i = 0; i < 2; i++)
+        {
+            actions.SetEventTarget(spell, prisoner);
+            actions.PerformAction(owner, actions.GetAction(spell)!.Value);
+            Tick(30 * 2);
+        }
+        Assert.Contains(crewlet.Comp.Habits, h => h.Learned && h.Key.Action == CrewletToolAction.Cast && (h.Facts & CrewletFacts.Cuffed) != 0);
+        for (var i = 0; i < 30 * 120 && casts.Count < 3; i++)
+            Tick(1);
+        Assert.Equal((crewlet.Owner, prisoner, CrewletActivity.Reflex), casts.Last());
+    }
 }
