@@ -21,24 +21,15 @@ using Robust.Shared.Player;
 namespace Content.Tests;
 
 /// <summary>Billiards (008 rules, 006 server half) played through the table's window messages in a booted server.</summary>
-public sealed class BilliardsTests : IDisposable
+public sealed class BilliardsTests : ServerTest
 {
-    private readonly ServerHost _server = ServerHost.Boot([]);
     private readonly EntityUid _table;
 
     public BilliardsTests() => _table = Spawn("BilliardsTable");
 
-    public void Dispose() => _server.Shutdown();
-
-    private EntityManager Ents => _server.Entities;
     private BilliardsTableComponent Table => Ents.GetComponent<BilliardsTableComponent>(_table);
     private List<string> Popups => Sys<SharedPopupSystem>().Shown.Select(p => p.Message).ToList();
     private List<int> Scores => Table.Players.Select(p => p.Score).ToList();
-
-    private T Sys<T>() where T : IEntitySystem => _server.Systems.GetEntitySystem<T>();
-
-    private EntityUid Spawn(string? proto, float x = 0f)
-        => Ents.SpawnEntity(proto, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap));
 
     private sealed record Client(EntityUid Mob, ICommonSession Session, EntityUid Held);
 
@@ -47,7 +38,7 @@ public sealed class BilliardsTests : IDisposable
     {
         var mob = Spawn("MobHuman", 1f);
         Ents.System<MetaDataSystem>().SetEntityName(mob, name);
-        var players = (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
+        var players = (PlayerManager) Server.Dependencies.Resolve<IPlayerManager>();
         var session = players.Connect(new NetUserId(Guid.NewGuid()), name);
         players.JoinGame(session);
         players.SetAttachedEntity(session, mob);
@@ -82,7 +73,7 @@ public sealed class BilliardsTests : IDisposable
     {
         Send(client, new BilliardsShootMessage(direction, power));
         for (var i = 0; i < 900 && Table.ShotEnd != null; i++)
-            _server.Tick();
+            Server.Tick();
     }
 
     /// <summary>Seeds the table: only the listed object balls stay up, parked along the far rail.</summary>
@@ -128,7 +119,7 @@ public sealed class BilliardsTests : IDisposable
     [Fact]
     public void TableRacksItselfOnMapInitFromTickAndIds()
     {
-        var tick = (int) _server.Timing.CurTick.Value;
+        var tick = (int) Server.Timing.CurTick.Value;
         var table = Spawn("BilliardsTable");
         var seed = SharedRandomExtensions.HashCodeCombine(tick, Ents.GetNetEntity(table).Id, 0);
 
@@ -439,7 +430,7 @@ public sealed class BilliardsTests : IDisposable
         Send(carol, new BilliardsSkipMessage());
         Assert.Equal(1, Table.Turn);
 
-        var players = (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
+        var players = (PlayerManager) Server.Dependencies.Resolve<IPlayerManager>();
         Ents.System<SharedTransformSystem>().SetCoordinates(bob.Mob, new EntityCoordinates(Transform(_table).ParentUid, new Vector2(1f, 0f)));
         players.Disconnect(carol.Session);
         Send(bob, new BilliardsSkipMessage());

@@ -59,31 +59,14 @@ using Robust.Shared.Random;
 namespace Content.Tests;
 
 /// <summary>The crewlet brain (006 Crewlet), run from its HTN operator in a booted server.</summary>
-public sealed class CrewletBrainTests : IDisposable
+public sealed class CrewletBrainTests : ServerTest
 {
-    private readonly ServerHost _server = ServerHost.Boot([]);
-
-    public CrewletBrainTests() => _server.Dependencies.Resolve<IRobustRandom>().SetSeed(16);
-
-    public void Dispose() => _server.Shutdown();
-
-    private EntityManager Ents => _server.Entities;
-
-    private T Sys<T>() where T : IEntitySystem => _server.Systems.GetEntitySystem<T>();
-
-    private EntityUid Spawn(string? proto = null, float x = 0f, float y = 0f)
-        => Ents.SpawnEntity(proto, new MapCoordinates(new Vector2(x, y), _server.DefaultMap));
-
-    private void Tick(int ticks)
-    {
-        for (var i = 0; i < ticks; i++)
-            _server.Tick();
-    }
+    public CrewletBrainTests() => Server.Dependencies.Resolve<IRobustRandom>().SetSeed(16);
 
     private EntityUid Player(string name, float x = 0f, string proto = "MobHuman")
     {
         var mob = Spawn(proto, x);
-        var players = (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
+        var players = (PlayerManager) Server.Dependencies.Resolve<IPlayerManager>();
         var session = players.Connect(new NetUserId(Guid.NewGuid()), name);
         players.JoinGame(session);
         players.SetAttachedEntity(session, mob);
@@ -98,7 +81,7 @@ public sealed class CrewletBrainTests : IDisposable
     private Entity<CrewletBrainComponent> Crewlet(EntityUid owner, float x, string proto = "MobHuman")
     {
         var template = Player("template", -20f, proto);
-        Assert.True(Sys<CrewletSystem>().TryCreate(template, owner, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap), out var crewlet));
+        Assert.True(Sys<CrewletSystem>().TryCreate(template, owner, new MapCoordinates(new Vector2(x, 0f), Server.DefaultMap), out var crewlet));
         return (crewlet.Value, Ents.GetComponent<CrewletBrainComponent>(crewlet.Value));
     }
 
@@ -110,20 +93,20 @@ public sealed class CrewletBrainTests : IDisposable
     private bool Said(EntityUid speaker, string line)
         => Sys<ChatSystem>().Said.Any(s => s.Source == speaker && s.Message == line);
 
-    private void Place(EntityUid uid, float x) => Sys<SharedTransformSystem>().SetMapCoordinates(uid, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap));
+    private void Place(EntityUid uid, float x) => Sys<SharedTransformSystem>().SetMapCoordinates(uid, new MapCoordinates(new Vector2(x, 0f), Server.DefaultMap));
 
     /// <summary>Steel floor under everything from -10 to 40 along x and -5 to 5 along y.</summary>
     private void Floor()
     {
         var tiles = Ents.AddComponent<MapGridComponent>(Spawn()).Tiles;
-        var steel = new Tile(_server.Prototypes.Index<ContentTileDefinition>("FloorSteel").TileId);
+        var steel = new Tile(Server.Prototypes.Index<ContentTileDefinition>("FloorSteel").TileId);
         for (var x = -10; x < 40; x++)
         for (var y = -5; y < 5; y++)
             tiles[new Vector2i(x, y)] = steel;
     }
 
     private void Feels(EntityUid crewlet, EntityUid person, float opinion)
-        => Ents.GetComponent<CrewletReputationComponent>(crewlet).Opinions[person] = new CrewletOpinion(opinion, _server.Timing.CurTime);
+        => Ents.GetComponent<CrewletReputationComponent>(crewlet).Opinions[person] = new CrewletOpinion(opinion, Server.Timing.CurTime);
 
     private IEnumerable<EntityUid> Spawned(string proto)
         => Ents.GetEntities().Where(e => Ents.GetComponent<MetaDataComponent>(e).EntityPrototype?.ID == proto);
@@ -132,7 +115,7 @@ public sealed class CrewletBrainTests : IDisposable
     private bool TouchedWithin(InteractionPopupComponent popup)
     {
         for (var i = 0; i < 30 * 60 && popup.LastInteractTime == TimeSpan.Zero; i++)
-            Tick(1);
+            Ticks(1);
         return popup.LastInteractTime > TimeSpan.Zero;
     }
 
@@ -143,12 +126,12 @@ public sealed class CrewletBrainTests : IDisposable
     {
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
-        Tick(30 * 4);
+        Ticks(30 * 4);
 
         // "stay": it keeps its place while the owner walks off.
         Say(owner, "stay");
         Place(owner, 8f);
-        Tick(30 * 2);
+        Ticks(30 * 2);
         Assert.Equal(CrewletActivity.Stay, crewlet.Comp.Activity);
         Assert.InRange(X(crewlet), 0f, 2f);
         Assert.True(Said(crewlet, "crewlet-command-echo (command: stay)"));
@@ -156,7 +139,7 @@ public sealed class CrewletBrainTests : IDisposable
         // "come": the stay ends and it walks up close, nearer than it would follow on its own.
         Place(owner, 5f);
         Say(owner, "come here");
-        Tick(30 * 3);
+        Ticks(30 * 3);
         Assert.InRange(X(crewlet), 3f, 7f);
 
         // Fetch by name: it picks the toolbox up and drops it at the owner's feet.
@@ -164,14 +147,14 @@ public sealed class CrewletBrainTests : IDisposable
         Ents.AddComponent<ItemComponent>(toolbox);
         Sys<MetaDataSystem>().SetEntityName(toolbox, "toolbox");
         Say(owner, "fetch the toolbox");
-        Tick(30 * 8);
+        Ticks(30 * 8);
         Assert.InRange(X(toolbox), 4f, 6f);
         Assert.False(Sys<SharedHandsSystem>().IsHolding(crewlet.Owner, toolbox));
 
         // Its name called, it answers with a line it remembers.
         Ents.EnsureComponent<ParrotMemoryComponent>(crewlet).SpeechMemories.Add(new SpeechMemory(null, "good morning"));
         Say(owner, $"hey {Ents.GetComponent<MetaDataComponent>(crewlet).EntityName}!");
-        Tick(2);
+        Ticks(2);
         Assert.True(Said(crewlet, "good morning"));
     }
 
@@ -183,7 +166,7 @@ public sealed class CrewletBrainTests : IDisposable
         var brush = Spawn("Paintbrush", 0.5f);
         var canvases = new[] { Spawn("PaintCanvas", 3f, 1f), Spawn("PaintCanvas", 3f, -1f) };
         var hands = Sys<SharedHandsSystem>();
-        Tick(30);
+        Ticks(30);
 
         // The owner paints twice in its sight: a brush used on a canvas.
         Assert.True(hands.TryPickupAnyHand(owner, brush));
@@ -191,7 +174,7 @@ public sealed class CrewletBrainTests : IDisposable
         {
             Sys<SharedInteractionSystem>().UserInteraction(owner, Ents.GetComponent<TransformComponent>(canvas).Coordinates, canvas);
             Sys<SharedUserInterfaceSystem>().CloseUi(canvas, PaintUiKey.Key, owner);
-            Tick(30 * 2);
+            Ticks(30 * 2);
         }
         hands.TryDrop(owner, brush);
         Assert.Contains(crewlet.Comp.Habits, h => h.Learned && h.Key.Action == CrewletToolAction.Use && h.Key.Tool == "Paintbrush");
@@ -199,7 +182,7 @@ public sealed class CrewletBrainTests : IDisposable
         // Left to itself (idling into its habits), it picks the brush up and takes it to a canvas.
         crewlet.Comp.IdleWeights = new() { [CrewletActivity.Habit] = 1f };
         for (var i = 0; i < 30 * 120 && !canvases.Any(c => Sys<SharedUserInterfaceSystem>().IsUiOpen(c, PaintUiKey.Key, crewlet)); i++)
-            Tick(1);
+            Ticks(1);
         Assert.Contains(canvases, c => Sys<SharedUserInterfaceSystem>().IsUiOpen(c, PaintUiKey.Key, crewlet));
 
         // Struck by its owner right after, it unlearns the habit and cries.
@@ -215,10 +198,10 @@ public sealed class CrewletBrainTests : IDisposable
         var crewlet = Crewlet(owner, 1f);
         var stranger = Player("stranger", 3f);
         Ents.AddComponent<DamageableComponent>(stranger);
-        Tick(30);
+        Ticks(30);
 
         Sys<DamageableSystem>().TryChangeDamage(crewlet, Blunt(10), origin: stranger);
-        Tick(30 * 2);
+        Ticks(30 * 2);
         Assert.True(Ents.GetComponent<DamageableComponent>(stranger).TotalDamage > 0);
         Assert.Equal(CrewletActivity.Rest, crewlet.Comp.Activity);
     }
@@ -229,35 +212,35 @@ public sealed class CrewletBrainTests : IDisposable
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
         var stranger = Player("stranger", 4f);
-        Tick(30 * 5);
+        Ticks(30 * 5);
 
         // Examined, it says it is being looked at, walks up and stares.
         Ents.EventBus.RaiseLocalEvent(crewlet, new ExaminedEvent(crewlet, stranger, true));
         Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message == "crewlet-looking" && p.Recipients.SequenceEqual([stranger]));
-        Tick(30 * 3);
+        Ticks(30 * 3);
         Assert.True(Said(crewlet, "crewlet-stare"));
         Assert.True(Sys<SharedTransformSystem>().GetWorldPosition(crewlet).X > 3f);
 
         // Hugged by someone it does not mind, it hugs them back.
         crewlet.Comp.HugBackChance = 1f;
         var popup = Ents.AddComponent<InteractionPopupComponent>(stranger);
-        Tick(30 * 5);
+        Ticks(30 * 5);
         Sys<SharedInteractionSystem>().UserInteraction(stranger, Ents.GetComponent<TransformComponent>(crewlet).Coordinates, crewlet);
         var hugged = popup.LastInteractTime;
-        Tick(30);
+        Ticks(30);
         Assert.True(popup.LastInteractTime > hugged);
 
         // Someone it likes comes up: it types and says hello.
         var friend = Player("friend", 30f);
         Feels(crewlet, friend, 30f);
         Place(friend, X(crewlet) + 2f);
-        Tick(30 * 3);
+        Ticks(30 * 3);
         Assert.Contains(Sys<ChatSystem>().Said, s => s.Source == crewlet.Owner && s.Type == InGameICChatType.Speak && s.Message.EndsWith("(name: human)"));
 
         // The one it was copied from comes up: it knows that face.
         crewlet.Comp.RecognizeChance = 1f;
         Place(Ents.GetComponent<CrewletComponent>(crewlet).Template!.Value, X(crewlet) - 2f);
-        Tick(30 * 3);
+        Ticks(30 * 3);
         Assert.Contains(Sys<ChatSystem>().Said, s => s.Source == crewlet.Owner && s.Type == InGameICChatType.Emote && s.Message == "crewlet-recognize-stare (name: human)");
     }
 
@@ -272,7 +255,7 @@ public sealed class CrewletBrainTests : IDisposable
         Ents.AddComponent<EmitSoundOnUseComponent>(horn).Sound = new SoundPathSpecifier("/Audio/Items/bikehorn.ogg");
 
         for (var i = 0; i < 30 * 60 && !Sys<SharedAudioSystem>().Played.Any(p => p.Source == horn); i++)
-            Tick(1);
+            Ticks(1);
         Assert.Contains(Sys<SharedAudioSystem>().Played, p => p.Source == horn);
         Assert.True(Sys<SharedHandsSystem>().IsHolding(crewlet.Owner, horn));
         Assert.InRange(X(crewlet), -2.5f, 2.5f);
@@ -283,19 +266,19 @@ public sealed class CrewletBrainTests : IDisposable
     {
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
-        Tick(1);
+        Ticks(1);
         Assert.True(crewlet.Comp.Active);
 
         // A player's mind entering the body stops the AI; the plan keeps running but it no longer thinks.
         Ents.EventBus.RaiseLocalEvent(crewlet, new MindAddedMessage(crewlet, Ents.Spawn(null)));
         Assert.False(crewlet.Comp.Active);
-        Tick(30 * 4);
+        Ticks(30 * 4);
         Assert.False(crewlet.Comp.Active);
         Assert.InRange(X(crewlet), 0.9f, 1.1f);
 
         // A second crewlet stops when its task does, with its HTN brain taken away.
         var other = Crewlet(owner, -1f);
-        Tick(30);
+        Ticks(30);
         Assert.True(other.Comp.Active);
         Ents.RemoveComponent<HTNComponent>(other);
         Assert.False(other.Comp.Active);
@@ -307,34 +290,34 @@ public sealed class CrewletBrainTests : IDisposable
         var owner = Player("owner");
         var popup = Ents.AddComponent<InteractionPopupComponent>(owner);
         var crewlet = Crewlet(owner, 3f);
-        Tick(30 * 4);
+        Ticks(30 * 4);
 
         // It walks up to its new owner and hugs them.
         Assert.True(popup.LastInteractTime > TimeSpan.Zero);
 
         // It keeps within follow range of an owner who walks off.
         Place(owner, 9f);
-        Tick(30 * 5);
+        Ticks(30 * 5);
         Assert.InRange(X(crewlet), 4f, 9f);
 
         // Unable to walk and left far behind for 90 seconds, it is pulled through a portal to its owner.
         Ents.GetComponent<MovementSpeedModifierComponent>(crewlet).BaseWalkSpeed = 0f;
         Place(owner, 30f);
-        Tick(30 * 95);
+        Ticks(30 * 95);
         Assert.InRange(X(crewlet), 29f, 31f);
         Assert.True(Said(crewlet, "crewlet-recall (name: human)"));
         Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message == "crewlet-dread" && p.Recipients.SequenceEqual([owner]));
 
         // A dead owner is mourned with a line.
         Sys<MobStateSystem>().ChangeMobState(owner, MobState.Dead);
-        Tick(30 * 2);
+        Ticks(30 * 2);
         Assert.Equal(CrewletActivity.Mourn, crewlet.Comp.Activity);
         Assert.Contains(Sys<ChatSystem>().Said, s => s.Source == crewlet.Owner && s.Message.EndsWith("(name: human)") && !s.Message.StartsWith("crewlet-recall"));
 
         // An owner in cryostorage for a minute is given up.
         Sys<MobStateSystem>().ChangeMobState(owner, MobState.Alive);
         Ents.AddComponent<CryostorageContainedComponent>(owner);
-        Tick(30 * 62);
+        Ticks(30 * 62);
         Assert.Null(Ents.GetComponent<CrewletComponent>(crewlet).CrewletOwner);
         Assert.Null(crewlet.Comp.KnownOwner);
     }
@@ -346,13 +329,13 @@ public sealed class CrewletBrainTests : IDisposable
         var crewlet = Crewlet(owner, 1f);
         var stranger = Player("stranger", 4f);
         var containers = Sys<SharedContainerSystem>();
-        Tick(30 * 4);
+        Ticks(30 * 4);
 
         // The owner hurt, it cries and comes to hug them.
         Ents.AddComponent<DamageableComponent>(owner);
         var popup = Ents.AddComponent<InteractionPopupComponent>(owner);
         Sys<DamageableSystem>().TryChangeDamage(owner, Blunt(10), origin: stranger);
-        Tick(30 * 2);
+        Ticks(30 * 2);
         Assert.Contains(Sys<SharedChatSystem>().Emotes, e => e.Source == crewlet.Owner && e.Emote == "Crying");
         Assert.True(popup.LastInteractTime > TimeSpan.Zero);
 
@@ -360,7 +343,7 @@ public sealed class CrewletBrainTests : IDisposable
         var closet = Spawn(null, 1f);
         var storage = Ents.AddComponent<EntityStorageComponent>(closet);
         containers.Insert(crewlet.Owner, containers.EnsureContainer<Container>(closet, EntityStorageComponent.ContainerName));
-        Tick(30 * 16);
+        Ticks(30 * 16);
         Assert.True(storage.Open);
         Assert.False(containers.IsEntityInContainer(crewlet));
 
@@ -370,7 +353,7 @@ public sealed class CrewletBrainTests : IDisposable
         var buckle = Ents.EnsureComponent<BuckleComponent>(crewlet);
         (buckle.Buckled, buckle.BuckledTo) = (true, chair);
         Sys<PullingSystem>().TryStartPull(stranger, crewlet);
-        Tick(30 * 32);
+        Ticks(30 * 32);
         Assert.False(buckle.Buckled);
         Assert.False(Sys<PullingSystem>().IsPulled(crewlet));
 
@@ -379,7 +362,7 @@ public sealed class CrewletBrainTests : IDisposable
         var cuff = Spawn(null, 1f);
         Ents.AddComponent<CuffableComponent>(crewlet).CuffedHandCount = 2;
         containers.Insert(cuff, containers.EnsureContainer<Container>(crewlet, CuffableComponent.Container));
-        Tick(30 * 10);
+        Ticks(30 * 10);
         Assert.Equal(0, Ents.GetComponent<CuffableComponent>(crewlet).CuffedHandCount);
     }
 
@@ -388,14 +371,14 @@ public sealed class CrewletBrainTests : IDisposable
     {
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
-        Tick(30 * 4);
+        Ticks(30 * 4);
 
         // A remembered line is typed, then said.
         Ents.EnsureComponent<ParrotMemoryComponent>(crewlet).SpeechMemories.Add(new SpeechMemory(null, "cake"));
         var typed = false;
         for (var i = 0; i < 30 * 70 && !Said(crewlet, "cake"); i++)
         {
-            Tick(1);
+            Ticks(1);
             typed |= Ents.TryGetComponent(crewlet, out AppearanceComponent? look) && look.Data.GetValueOrDefault(TypingIndicatorVisuals.State) is TypingIndicatorState.Typing;
         }
         Assert.True(typed);
@@ -403,11 +386,11 @@ public sealed class CrewletBrainTests : IDisposable
 
         // A speech roll that glows flares it; one that bleeds spills its blood.
         (crewlet.Comp.TypingChance, crewlet.Comp.GlowChance) = (0f, 1f);
-        Tick(30 * 4);
+        Ticks(30 * 4);
         Assert.NotEmpty(Spawned("CrewletGlow"));
         Assert.NotEmpty(Spawned("CrewletFlare"));
         (crewlet.Comp.GlowChance, crewlet.Comp.BloodWaveChance) = (0f, 1f);
-        Tick(30 * 4);
+        Ticks(30 * 4);
         Assert.Contains(Sys<ChatSystem>().Said, s => s.Source == crewlet.Owner && s.Message == "crewlet-blood-wave");
         Assert.Contains(Ents.GetEntities(), e => Ents.HasComponent<PuddleComponent>(e));
 
@@ -416,7 +399,7 @@ public sealed class CrewletBrainTests : IDisposable
         var instrument = Spawn(null, 4f);
         Ents.AddComponent<InstrumentComponent>(instrument).Playing = true;
         Ents.AddComponent<ActiveInstrumentComponent>(instrument);
-        Tick(30 * 2);
+        Ticks(30 * 2);
         Assert.Equal(CrewletActivity.Dance, crewlet.Comp.Activity);
         Assert.True(crewlet.Comp.Count > 0);
         Assert.NotEqual(0d, Ents.GetComponent<TransformComponent>(crewlet).LocalRotation.Theta);
@@ -428,7 +411,7 @@ public sealed class CrewletBrainTests : IDisposable
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
         var anomaly = Spawn("AnomalyFlesh", 4f);
-        Tick(30 * 10);
+        Ticks(30 * 10);
 
         Assert.True(Ents.HasComponent<CrewletMergedAnomalyComponent>(anomaly));
         Assert.False(crewlet.Comp.Active);
@@ -442,22 +425,22 @@ public sealed class CrewletBrainTests : IDisposable
         Floor();
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
-        Tick(30 * 4);
+        Ticks(30 * 4);
 
         // Someone it dislikes comes close: it walks off out of their reach.
         var bully = Player("bully", X(crewlet) + 1.5f);
         Feels(crewlet, bully, -30f);
-        Tick(30 * 3);
+        Ticks(30 * 3);
         Assert.True(Vector2.Distance(Sys<SharedTransformSystem>().GetWorldPosition(crewlet), Sys<SharedTransformSystem>().GetWorldPosition(bully)) >= 2f);
         Place(bully, 35f);
 
         // Fond of its owner, it sees them pet another crewlet, and shoves that one, which turns on it.
         var rival = Crewlet(Player("neighbour", -3f), -1f);
-        Tick(30 * 4);
+        Ticks(30 * 4);
         Feels(crewlet, owner, 50f);
         crewlet.Comp.JealousChance = 1f;
         Sys<SharedInteractionSystem>().UserInteraction(owner, Ents.GetComponent<TransformComponent>(rival).Coordinates, rival);
-        Tick(30 * 4);
+        Ticks(30 * 4);
         Assert.Equal(crewlet.Owner, rival.Comp.RetaliationTarget);
     }
 
@@ -466,23 +449,23 @@ public sealed class CrewletBrainTests : IDisposable
     {
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 4f);
-        Tick(30 * 4);
+        Ticks(30 * 4);
 
         // The owner asleep, it lies down to sleep beside them, and wakes with them.
         Assert.True(Sys<SleepingSystem>().TrySleeping(owner));
-        Tick(30 * 6);
+        Ticks(30 * 6);
         Assert.True(Ents.HasComponent<SleepingComponent>(crewlet));
         Sys<SleepingSystem>().TryWaking(owner);
-        Tick(2);
+        Ticks(2);
         Assert.False(Ents.HasComponent<SleepingComponent>(crewlet));
 
         // The owner crawling, it crawls too, and gets up again with them.
-        Tick(30 * 4);
+        Ticks(30 * 4);
         Sys<SharedStunSystem>().TryCrawling(owner, true, false, false, false);
-        Tick(30 * 6);
+        Ticks(30 * 6);
         Assert.False(Ents.GetComponent<KnockedDownComponent>(crewlet).AutoStand);
         Ents.RemoveComponent<KnockedDownComponent>(owner);
-        Tick(2);
+        Ticks(2);
         Assert.True(Ents.GetComponent<KnockedDownComponent>(crewlet).AutoStand);
 
         // The owner seated, it takes the free seat beside them, and gets up with them.
@@ -492,13 +475,13 @@ public sealed class CrewletBrainTests : IDisposable
             Ents.AddComponent<StrapComponent>(seat);
         Ents.EnsureComponent<BuckleComponent>(owner);
         var buckle = Ents.EnsureComponent<BuckleComponent>(crewlet);
-        Tick(30 * 4);
+        Ticks(30 * 4);
         Sys<SharedInteractionSystem>().UserInteraction(owner, Ents.GetComponent<TransformComponent>(seats[0]).Coordinates, seats[0]);
         for (var i = 0; i < 30 * 30 && !buckle.Buckled; i++)
-            Tick(1);
+            Ticks(1);
         Assert.Equal(seats[1], buckle.BuckledTo);
         Sys<SharedBuckleSystem>().TryUnbuckle(owner, owner);
-        Tick(2);
+        Ticks(2);
         Assert.False(buckle.Buckled);
     }
 
@@ -517,7 +500,7 @@ public sealed class CrewletBrainTests : IDisposable
         var chased = false;
         for (var i = 0; i < 30 * 60 && tagged.LastInteractTime == TimeSpan.Zero; i++)
         {
-            Tick(1);
+            Ticks(1);
             chased |= second.Comp.Activity == CrewletActivity.Tag && second.Comp.Target == first.Owner;
         }
         Assert.True(chased);
@@ -526,13 +509,13 @@ public sealed class CrewletBrainTests : IDisposable
         // Hurt by the other, it hits back and they brawl, until a truce after fifteen seconds.
         first.Comp.IdleWeights = new();
         Sys<DamageableSystem>().TryChangeDamage(second, Blunt(10), origin: first);
-        Tick(30 * 2);
+        Ticks(30 * 2);
         Assert.True(Ents.GetComponent<DamageableComponent>(first).TotalDamage > 0);
-        Tick(30 * 20);
-        Assert.True(first.Comp.CrewletTruceUntil > _server.Timing.CurTime && second.Comp.CrewletTruceUntil > _server.Timing.CurTime);
+        Ticks(30 * 20);
+        Assert.True(first.Comp.CrewletTruceUntil > Server.Timing.CurTime && second.Comp.CrewletTruceUntil > Server.Timing.CurTime);
         for (var i = 0; i < 30 * 10; i++)
         {
-            Tick(1);
+            Ticks(1);
             Assert.NotEqual(CrewletActivity.Retaliate, first.Comp.Activity);
             Assert.NotEqual(CrewletActivity.Retaliate, second.Comp.Activity);
         }
@@ -543,14 +526,14 @@ public sealed class CrewletBrainTests : IDisposable
     {
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
-        Tick(30 * 4);
+        Ticks(30 * 4);
 
         // It picks up something lying about and brings it to its owner.
         crewlet.Comp.IdleWeights = new() { [CrewletActivity.Loot] = 1f };
         var trinket = Spawn(null, 5f, 2f);
         Ents.AddComponent<ItemComponent>(trinket);
         for (var i = 0; i < 30 * 60 && (Sys<SharedHandsSystem>().IsHolding(crewlet.Owner, trinket) || X(trinket) > 2f); i++)
-            Tick(1);
+            Ticks(1);
         Assert.InRange(X(trinket), -2f, 2f);
 
         // It goes over to pet an animal.
@@ -570,7 +553,7 @@ public sealed class CrewletBrainTests : IDisposable
         var stain = Spawn(null, 3f, -2f);
         Sys<SharedPuddleSystem>().TrySpillAt(stain, new Solution("Blood", FixedPoint2.New(20)), out var puddle);
         for (var i = 0; i < 30 * 60 && Ents.EntityExists(puddle); i++)
-            Tick(1);
+            Ticks(1);
         Assert.False(Ents.EntityExists(puddle));
 
         // On a floor, it wanders about near its owner and glances around.
@@ -581,7 +564,7 @@ public sealed class CrewletBrainTests : IDisposable
         for (var i = 0; i < 30 * 30 && !(wandered && glanced); i++)
         {
             var (was, facing) = (Sys<SharedTransformSystem>().GetWorldPosition(crewlet), xform.LocalRotation);
-            Tick(1);
+            Ticks(1);
             wandered |= crewlet.Comp.Activity == CrewletActivity.Wander && Sys<SharedTransformSystem>().GetWorldPosition(crewlet) != was;
             glanced |= crewlet.Comp.Activity == CrewletActivity.Glance && xform.LocalRotation != facing;
         }
@@ -594,14 +577,14 @@ public sealed class CrewletBrainTests : IDisposable
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
         crewlet.Comp.IdleWeights = new();
-        Tick(30 * 4);
+        Ticks(30 * 4);
 
         // It shakes a sleeping animal awake.
         var sleeper = Spawn(null, -2f, 2f);
         Ents.AddComponent<MobStateComponent>(sleeper);
         Ents.AddComponent<SleepingComponent>(sleeper);
         for (var i = 0; i < 30 * 30 && Ents.HasComponent<SleepingComponent>(sleeper); i++)
-            Tick(1);
+            Ticks(1);
         Assert.False(Ents.HasComponent<SleepingComponent>(sleeper));
 
         // It goes over to hug someone it is fond of.
@@ -616,7 +599,7 @@ public sealed class CrewletBrainTests : IDisposable
         Ents.AddComponent<StrapComponent>(chair);
         var buckle = Ents.EnsureComponent<BuckleComponent>(crewlet);
         for (var i = 0; i < 30 * 60 && !buckle.Buckled; i++)
-            Tick(1);
+            Ticks(1);
         Assert.Equal(chair, buckle.BuckledTo);
 
         // It climbs onto a table.
@@ -625,14 +608,14 @@ public sealed class CrewletBrainTests : IDisposable
         var table = Spawn(null, -2f, -3f);
         Ents.AddComponent<ClimbableComponent>(table);
         for (var i = 0; i < 30 * 60 && Sys<SharedTransformSystem>().GetWorldPosition(crewlet) != new Vector2(-2f, -3f); i++)
-            Tick(1);
+            Ticks(1);
         Assert.Equal(new Vector2(-2f, -3f), Sys<SharedTransformSystem>().GetWorldPosition(crewlet));
 
         // It repeats an emote it has seen.
         crewlet.Comp.IdleWeights = new() { [CrewletActivity.Mimic] = 1f };
         crewlet.Comp.Emotes.Add("Gasp");
         for (var i = 0; i < 30 * 60 && !Sys<SharedChatSystem>().Emotes.Any(e => e.Source == crewlet.Owner && e.Emote == "Gasp"); i++)
-            Tick(1);
+            Ticks(1);
         Assert.Contains(Sys<SharedChatSystem>().Emotes, e => e.Source == crewlet.Owner && e.Emote == "Gasp");
     }
 
@@ -642,7 +625,7 @@ public sealed class CrewletBrainTests : IDisposable
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f, "MobHumanDressed");
         var inventory = Sys<InventorySystem>();
-        Tick(30 * 4);
+        Ticks(30 * 4);
 
         // It puts on a hat lying about.
         crewlet.Comp.IdleWeights = new() { [CrewletActivity.Dress] = 1f };
@@ -650,7 +633,7 @@ public sealed class CrewletBrainTests : IDisposable
         Ents.AddComponent<ItemComponent>(hat);
         Ents.AddComponent<ClothingComponent>(hat).Slots = SlotFlags.HEAD;
         for (var i = 0; i < 30 * 60 && !inventory.TryGetSlotEntity(crewlet, "head", out _); i++)
-            Tick(1);
+            Ticks(1);
         Assert.True(inventory.TryGetSlotEntity(crewlet, "head", out var worn) && worn == hat);
 
         // It steals the gloves off someone it dislikes (not one it keeps away from), who is warned, and wears them.
@@ -662,7 +645,7 @@ public sealed class CrewletBrainTests : IDisposable
         Assert.True(inventory.TryEquip(mark, gloves, "gloves"));
         Feels(crewlet, mark, -30f);
         for (var i = 0; i < 30 * 60 && !inventory.TryGetSlotEntity(crewlet, "gloves", out _); i++)
-            Tick(1);
+            Ticks(1);
         Assert.True(inventory.TryGetSlotEntity(crewlet, "gloves", out worn) && worn == gloves);
         Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message.StartsWith("crewlet-pickpocket") && p.Recipients.SequenceEqual([mark]));
         Place(mark, 35f);
@@ -677,7 +660,7 @@ public sealed class CrewletBrainTests : IDisposable
         Ents.AddComponent<DamageableComponent>(mouse);
         Ents.AddComponent<MobThresholdsComponent>(mouse).Thresholds[FixedPoint2.New(5)] = MobState.Dead;
         for (var i = 0; i < 30 * 60 && Ents.EntityExists(mouse); i++)
-            Tick(1);
+            Ticks(1);
         Assert.False(Ents.EntityExists(mouse));
         Assert.Contains(Sys<SharedPopupSystem>().Shown, p => p.Message.StartsWith("crewlet-devour ("));
         Assert.Equal(60f, hunger.CurrentHunger);
@@ -688,7 +671,7 @@ public sealed class CrewletBrainTests : IDisposable
         var food = Spawn(null, X(crewlet) - 3f);
         Ents.AddComponent<EdibleComponent>(food).Nutrition = 30f;
         for (var i = 0; i < 30 * 60 && Ents.EntityExists(food); i++)
-            Tick(1);
+            Ticks(1);
         Assert.False(Ents.EntityExists(food));
         Assert.Equal(40f, hunger.CurrentHunger);
     }
@@ -698,18 +681,18 @@ public sealed class CrewletBrainTests : IDisposable
     {
         var owner = Player("owner");
         var crewlet = Crewlet(owner, 1f);
-        var session = _server.Dependencies.Resolve<IPlayerManager>().Sessions.First(s => s.AttachedEntity == owner);
+        var session = Server.Dependencies.Resolve<IPlayerManager>().Sessions.First(s => s.AttachedEntity == owner);
         var tables = new[] { Spawn(null, 3f, 2f), Spawn(null, 3f, -2f) };
         foreach (var table in tables)
             Ents.AddComponent<ClimbableComponent>(table);
-        Tick(30);
+        Ticks(30);
 
         // The owner climbs each table through its verb, in its sight.
         foreach (var table in tables)
         {
             Ents.EventBus.RaiseNetworkEventFromSession(new Content.Shared.Verbs.ExecuteVerbEvent(Ents.GetNetEntity(table), new Content.Shared.Verbs.AlternativeVerb { Text = "comp-climbable-verb-climb" }), session);
             Place(owner, 0f);
-            Tick(30 * 2);
+            Ticks(30 * 2);
         }
         Assert.Contains(crewlet.Comp.Habits, h => h.Learned && h.Key.Action == CrewletToolAction.Verb);
 
@@ -717,7 +700,7 @@ public sealed class CrewletBrainTests : IDisposable
         crewlet.Comp.IdleWeights = new() { [CrewletActivity.Habit] = 1f };
         bool OnTable() => tables.Any(t => Sys<SharedTransformSystem>().GetWorldPosition(crewlet) == Sys<SharedTransformSystem>().GetWorldPosition(t));
         for (var i = 0; i < 30 * 120 && !OnTable(); i++)
-            Tick(1);
+            Ticks(1);
         Assert.True(OnTable());
     }
 
@@ -735,7 +718,7 @@ public sealed class CrewletBrainTests : IDisposable
         ];
         var pen = Spawn("Pen", 0.5f);
         var paper = Spawn("Paper", 0.5f, 1f);
-        Tick(30);
+        Ticks(30);
 
         // The owner uses a pen on paper in its sight: the taught use is marked taught.
         Assert.True(Sys<SharedHandsSystem>().TryPickupAnyHand(owner, pen));
@@ -749,12 +732,12 @@ public sealed class CrewletBrainTests : IDisposable
         var sheet = Ents.GetComponent<Content.Shared.Paper.PaperComponent>(paper);
         var drawing = Ents.GetComponent<Content.Shared.Crayon.CrayonComponent>(crayon);
         for (var i = 0; i < 30 * 120 && sheet.StampedBy.Count == 0; i++)
-            Tick(1);
+            Ticks(1);
         Assert.Contains(sheet.StampedBy, s => s.StampedName == Ents.GetComponent<MetaDataComponent>(crewlet).EntityName);
         Sys<SharedHandsSystem>().TryDrop(crewlet.Owner, pen);
         Place(pen, 30f);
         for (var i = 0; i < 30 * 120 && drawing.SelectedState == ""; i++)
-            Tick(1);
+            Ticks(1);
         Assert.Equal("Smiley", drawing.SelectedState);
     }
 
@@ -765,18 +748,18 @@ public sealed class CrewletBrainTests : IDisposable
         var crewlet = Crewlet(owner, 1f);
         var machines = new[] { Spawn("VendingMachineCola", 3f, 2f), Spawn("VendingMachineCola", 3f, -2f) };
         crewlet.Comp.ExpendableTargets = new() { Components = ["VendingMachine"] };
-        Tick(30);
+        Ticks(30);
 
         // The owner buys from each vending machine in its sight; left to itself, it vends too.
         foreach (var machine in machines)
         {
             Sys<SharedInteractionSystem>().InteractionActivate(owner, machine);
-            Tick(30 * 2);
+            Ticks(30 * 2);
         }
         Assert.Contains(crewlet.Comp.Habits, h => h.Learned && h.Key.Action == CrewletToolAction.Vend);
         crewlet.Comp.IdleWeights = new() { [CrewletActivity.Habit] = 1f };
         for (var i = 0; i < 30 * 120 && !Spawned("DrinkColaCan").Any(); i++)
-            Tick(1);
+            Ticks(1);
         Assert.Single(Spawned("DrinkColaCan"));
     }
 
@@ -784,24 +767,24 @@ public sealed class CrewletBrainTests : IDisposable
     public void LearnsAWindowPressFromTheOwnerAndPressesIt()
     {
         var owner = Player("owner");
-        var session = _server.Dependencies.Resolve<IPlayerManager>().Sessions.First(s => s.AttachedEntity == owner);
+        var session = Server.Dependencies.Resolve<IPlayerManager>().Sessions.First(s => s.AttachedEntity == owner);
         var crewlet = Crewlet(owner, 1f);
         var cabinets = new[] { Spawn("PolybiusArcade", 3f, 2f), Spawn("PolybiusArcade", 3f, -2f) };
         crewlet.Comp.UiMessages = ["PolybiusArcadePlayMessage"];
-        Tick(30);
+        Ticks(30);
 
         // The owner opens each cabinet and presses play in its sight; left to itself, it presses play too.
         foreach (var cabinet in cabinets)
         {
             Sys<SharedInteractionSystem>().InteractionActivate(owner, cabinet);
             Ents.EventBus.RaiseNetworkEventFromSession(new BoundUIWrapMessage(Ents.GetNetEntity(cabinet), new Content.Omu.Shared.Arcade.PolybiusArcadePlayMessage(), Content.Omu.Shared.Arcade.PolybiusArcadeUiKey.Key), session);
-            Tick(30 * 2);
+            Ticks(30 * 2);
         }
         Assert.Contains(crewlet.Comp.Habits, h => h.Learned && h.Key.Action == CrewletToolAction.Press);
         crewlet.Comp.IdleWeights = new() { [CrewletActivity.Habit] = 1f };
         bool Pressed() => Sys<SharedPopupSystem>().Shown.Any(p => p.Message == "polybius-arcade-play-popup" && p.Recipients.SequenceEqual([crewlet.Owner]));
         for (var i = 0; i < 30 * 120 && !Pressed(); i++)
-            Tick(1);
+            Ticks(1);
         Assert.True(Pressed());
     }
 
@@ -822,18 +805,18 @@ public sealed class CrewletBrainTests : IDisposable
         }, null, null);
         var actions = Sys<Content.Shared.Actions.SharedActionsSystem>();
         var spell = actions.AddAction(owner, "ActionStealShoes")!.Value;
-        Tick(30);
+        Ticks(30);
 
         // The owner casts it twice at the cuffed person in its sight; the crewlet then casts it at them as a reflex.
         for (var i = 0; i < 2; i++)
         {
             actions.SetEventTarget(spell, prisoner);
             actions.PerformAction(owner, actions.GetAction(spell)!.Value);
-            Tick(30 * 2);
+            Ticks(30 * 2);
         }
         Assert.Contains(crewlet.Comp.Habits, h => h.Learned && h.Key.Action == CrewletToolAction.Cast && (h.Facts & CrewletFacts.Cuffed) != 0);
         for (var i = 0; i < 30 * 120 && casts.Count < 3; i++)
-            Tick(1);
+            Ticks(1);
         Assert.Equal((crewlet.Owner, prisoner, CrewletActivity.Reflex), casts.Last());
     }
 }

@@ -70,30 +70,13 @@ using Robust.Shared.Player;
 namespace Content.Tests;
 
 /// <summary>Crewlets (006 Crewlet, the omen event): creation, body, gestation, reputation, merge and speech in a booted server.</summary>
-public sealed class CrewletTests : IDisposable
+public sealed class CrewletTests : ServerTest
 {
-    private readonly ServerHost _server = ServerHost.Boot([]);
-
-    public void Dispose() => _server.Shutdown();
-
-    private EntityManager Ents => _server.Entities;
-
-    private T Sys<T>() where T : IEntitySystem => _server.Systems.GetEntitySystem<T>();
-
-    private EntityUid Spawn(string? proto = null, float x = 0f, float y = 0f)
-        => Ents.SpawnEntity(proto, new MapCoordinates(new Vector2(x, y), _server.DefaultMap));
-
-    private void Tick(int ticks)
-    {
-        for (var i = 0; i < ticks; i++)
-            _server.Tick();
-    }
-
     /// <summary>A human played by a connected player, with a mind.</summary>
     private EntityUid Player(string name = "player", float x = 0f)
     {
         var mob = Spawn("MobHuman", x);
-        var players = (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
+        var players = (PlayerManager) Server.Dependencies.Resolve<IPlayerManager>();
         var session = players.Connect(new NetUserId(Guid.NewGuid()), name);
         players.JoinGame(session);
         players.SetAttachedEntity(session, mob);
@@ -104,7 +87,7 @@ public sealed class CrewletTests : IDisposable
     /// <summary>Gives a body a player's mind.</summary>
     private void Mind(EntityUid mob, string name, ICommonSession? session = null)
     {
-        session ??= ((PlayerManager) _server.Dependencies.Resolve<IPlayerManager>()).Connect(new NetUserId(Guid.NewGuid()), name);
+        session ??= ((PlayerManager) Server.Dependencies.Resolve<IPlayerManager>()).Connect(new NetUserId(Guid.NewGuid()), name);
         var mind = Ents.Spawn(null);
         Ents.AddComponent<MindComponent>(mind).UserId = session.UserId;
         Ents.GetComponent<MindComponent>(mind).OwnedEntity = mob;
@@ -118,7 +101,7 @@ public sealed class CrewletTests : IDisposable
     {
         var grid = Spawn();
         var tiles = Ents.AddComponent<MapGridComponent>(grid);
-        var floor = new Tile(_server.Prototypes.Index<ContentTileDefinition>("Plating").TileId);
+        var floor = new Tile(Server.Prototypes.Index<ContentTileDefinition>("Plating").TileId);
         for (var x = 0; x < size; x++)
             for (var y = 0; y < size; y++)
                 tiles.Tiles[new Vector2i(x, y)] = floor;
@@ -130,7 +113,7 @@ public sealed class CrewletTests : IDisposable
 
     private List<Popup> Popups => Sys<SharedPopupSystem>().Shown;
 
-    private AdminLogManager Logs => (AdminLogManager) _server.Dependencies.Resolve<IAdminLogManager>();
+    private AdminLogManager Logs => (AdminLogManager) Server.Dependencies.Resolve<IAdminLogManager>();
 
     private string Name(EntityUid uid) => Ents.GetComponent<MetaDataComponent>(uid).EntityName;
 
@@ -164,17 +147,17 @@ public sealed class CrewletTests : IDisposable
         Assert.Contains(Popups, p => p.Message.StartsWith("crewlet-seed-start-user") && p.Recipients.Contains(seeder));
         Assert.Contains(Popups, p => p.Message.StartsWith("crewlet-seed-start-target") && p.Recipients.Contains(host));
 
-        Tick(30 * 5 + 2);                                              // the do-after, then the omen
+        Ticks(30 * 5 + 2);                                              // the do-after, then the omen
         Assert.False(Alive(core));
         Assert.Contains(Popups, p => p.Message.StartsWith("crewlet-seed ("));
         Assert.Contains(Logs.Entries, e => e.Message.Contains("seeded a crewlet"));
         Assert.Contains(Ents.GetComponent<TransformComponent>(host).Children, c => Ents.GetComponent<MetaDataComponent>(c).EntityPrototype?.ID == "CrewletOmenGlow");
         Assert.DoesNotContain(Popups, p => p.Message == "crewlet-omen-warning");
-        Tick(30 * 3);
+        Ticks(30 * 3);
         Assert.Contains(Popups, p => p.Message == "crewlet-omen-warning" && p.Recipients.Contains(host));
-        Assert.Contains(((ChatManager) _server.Dependencies.Resolve<IChatManager>()).Private, p => p.Message == "crewlet-omen-warning");
+        Assert.Contains(((ChatManager) Server.Dependencies.Resolve<IChatManager>()).Private, p => p.Message == "crewlet-omen-warning");
         Assert.Null(CrewletOf(seeder));
-        Tick(30 * 5);
+        Ticks(30 * 5);
 
         Assert.False(Ents.HasComponent<ActiveCrewletGestationComponent>(host));
         var crewlet = CrewletOf(seeder) ?? throw new Xunit.Sdk.XunitException("no crewlet hatched");
@@ -284,7 +267,7 @@ public sealed class CrewletTests : IDisposable
 
         Sys<CrewletSystem>().Flare(crewlet);
 
-        var flesh = _server.Prototypes.Index<ContentTileDefinition>("FloorFlesh").TileId;
+        var flesh = Server.Prototypes.Index<ContentTileDefinition>("FloorFlesh").TileId;
         var fleshed = tiles.Tiles.Where(t => t.Value.TypeId == flesh).Select(t => t.Key).ToList();
         Assert.Equal(4, fleshed.Count);
         Assert.DoesNotContain(new Vector2i(2, 2), fleshed);                                    // blocked
@@ -297,10 +280,10 @@ public sealed class CrewletTests : IDisposable
         Sys<CrewletSystem>().FleshForm(crewlet, "CrewletFleshForm", TimeSpan.FromSeconds(1));
         var form = Ents.GetComponent<CrewletFleshFormComponent>(crewlet).Form!.Value;
         Assert.Equal(crewlet, Ents.GetComponent<TransformComponent>(form).ParentUid);
-        Tick(1);
+        Ticks(1);
         Assert.False(Alive(before));
         Assert.True(Alive(form));
-        Tick(31);
+        Ticks(31);
         Assert.False(Alive(form));
         Assert.False(Ents.HasComponent<CrewletFleshFormComponent>(crewlet));
     }
@@ -312,11 +295,11 @@ public sealed class CrewletTests : IDisposable
         var damage = Sys<DamageableSystem>();
         damage.TryChangeDamage(crewlet, Blunt(10));
         Assert.Equal(8, Ents.GetComponent<DamageableComponent>(crewlet).TotalDamage.Int());    // its protection
-        Tick(31);
+        Ticks(31);
         Assert.Equal(7, Ents.GetComponent<DamageableComponent>(crewlet).TotalDamage.Int());
 
         Ents.GetComponent<MobStateComponent>(crewlet).CurrentState = MobState.Dead;
-        Tick(31);
+        Ticks(31);
         Assert.Equal(7, Ents.GetComponent<DamageableComponent>(crewlet).TotalDamage.Int());
     }
 
@@ -338,7 +321,7 @@ public sealed class CrewletTests : IDisposable
         Assert.False(Ents.HasComponent<CrewletMeltingComponent>(crewlet));
 
         states.ChangeMobState(crewlet, MobState.Dead);
-        Tick(30 * 11);
+        Ticks(30 * 11);
         Assert.False(Alive(crewlet));
         Assert.True(Alive(hat) && Alive(held));
         Assert.NotEqual(crewlet, Ents.GetComponent<TransformComponent>(hat).ParentUid);
@@ -355,11 +338,11 @@ public sealed class CrewletTests : IDisposable
         var crewlet = Crewlet(Player());
         var chat = Sys<ChatSystem>();
         int Screams() => chat.Emotes.Count(e => e.Source == crewlet && e.Emote == "Scream");
-        Tick(70);
+        Ticks(70);
         for (var i = 0; i < 6; i++)
         {
             Sys<DamageableSystem>().TryChangeDamage(crewlet, Blunt(1));
-            Tick(70);
+            Ticks(70);
         }
 
         Assert.Equal(5, Screams());
@@ -379,7 +362,7 @@ public sealed class CrewletTests : IDisposable
             Ents.RemoveComponent<ActiveNPCComponent>(uid);
         }
 
-        Tick(30 * 61);
+        Ticks(30 * 61);
 
         Assert.True(Ents.HasComponent<HTNComponent>(crewlet) && Ents.HasComponent<ActiveNPCComponent>(crewlet));
         Assert.False(Ents.HasComponent<HTNComponent>(played));
@@ -398,7 +381,7 @@ public sealed class CrewletTests : IDisposable
                 Ents.EventBus.RaiseLocalEvent(host, new TargetBeforeInjectEvent(user, Spawn(), host));
             solutions.TryAddReagent(blood.Value, "CrewletSpores", amount);
         }
-        var effect = _server.Prototypes.Index<ReagentPrototype>("CrewletSpores").Metabolisms!.Values.Single().Effects.Single();
+        var effect = Server.Prototypes.Index<ReagentPrototype>("CrewletSpores").Metabolisms!.Values.Single().Effects.Single();
         var gestation = () => Ents.GetComponent<CrewletGestationComponent>(host);
 
         Inject(a, 5);
@@ -406,7 +389,7 @@ public sealed class CrewletTests : IDisposable
         Assert.False(Ents.HasComponent<ActiveCrewletGestationComponent>(host));
         Inject(b, 6);
         Inject(b, 4);
-        Tick(1);
+        Ticks(1);
         Inject(null, 3);                                                       // no injection this tick: the host's
         Assert.Equal([(a, 5), (b, 10), (host, 3)], gestation().Deliveries.Select(d => (d.Deliverer, d.Amount.Int())));
         solutions.RemoveReagent(blood.Value, "CrewletSpores", 4);             // the oldest washes out first
@@ -416,7 +399,7 @@ public sealed class CrewletTests : IDisposable
         Assert.Equal(0, blood.Value.Comp.Solution.GetTotalPrototypeQuantity("CrewletSpores").Int());
         Assert.Empty(gestation().Deliveries);
         Assert.Equal(b, Assert.Single(gestation().Hatches).Owner);
-        Tick(30 * 8);
+        Ticks(30 * 8);
         Assert.NotNull(CrewletOf(b));
     }
 
@@ -437,7 +420,7 @@ public sealed class CrewletTests : IDisposable
     {
         Ents.EventBus.RaiseLocalEvent(crewlet, new TargetBeforeInjectEvent(by, Spawn(), crewlet));
         Ents.EventBus.RaiseLocalEvent(crewlet, new ReactionEntityEvent(ReactionMethod.Injection, new Solution(reagent, FixedPoint2.New(5)))
-            { Reagent = _server.Prototypes.Index<ReagentPrototype>(reagent) });
+            { Reagent = Server.Prototypes.Index<ReagentPrototype>(reagent) });
     }
 
     private void Shove(EntityUid crewlet, EntityUid by) => Ents.EventBus.RaiseLocalEvent(crewlet, new DisarmedEvent(crewlet, by));
@@ -469,14 +452,14 @@ public sealed class CrewletTests : IDisposable
         damage.TryChangeDamage(crewlet, Blunt(10), origin: hurter);          // 8 after its protection
         damage.TryChangeDamage(crewlet, Blunt(2), origin: hurter);           // the same tick: the hits add up
         Assert.Equal(-14.4f, Opinion(crewlet, hurter), 3);
-        Tick(1);
+        Ticks(1);
         damage.TryChangeDamage(crewlet, Blunt(-4), origin: hurter);
         Assert.Equal(-12.8f, Opinion(crewlet, hurter), 2);                  // a heal of 3.2 after its protection
 
         var reputation = Sys<CrewletReputationSystem>();
         reputation.OwnerHurt(crewlet, owner, attacker, 10f);                 // the first hit only primes
         Assert.Equal(0f, Opinion(crewlet, attacker));
-        Tick(1);
+        Ticks(1);
         reputation.OwnerHurt(crewlet, owner, attacker, 10f);
         Assert.Equal(-10f, Opinion(crewlet, attacker));
 
@@ -500,7 +483,7 @@ public sealed class CrewletTests : IDisposable
 
         Befriend(liked);
         Assert.Equal(18f, Opinion(crewlet, liked));
-        Tick(30 * 30);
+        Ticks(30 * 30);
         Assert.Equal(17f, Opinion(crewlet, liked), 1);                      // two a minute fade
         for (var i = 0; i < 10; i++)
             Treat(crewlet, hated, "Toxin");
@@ -593,7 +576,7 @@ public sealed class CrewletTests : IDisposable
         var states = Sys<MobStateSystem>();
         states.ChangeMobState(mobs[0], MobState.Dead);
         Assert.False(Ents.HasComponent<CrewletDisguiseComponent>(mobs[0]));
-        Tick(30 * 31);
+        Ticks(30 * 31);
         Assert.Equal(6, Disguised().Count);
         Sys<AnomalySystem>().DoAnomalyPulse(anomaly);
         Assert.Equal(7, Disguised().Count);
@@ -602,7 +585,7 @@ public sealed class CrewletTests : IDisposable
         foreach (var mob in Disguised())
             states.ChangeMobState(mob, MobState.Dead);
         Ents.DeleteEntity(anomaly);
-        Tick(2);
+        Ticks(2);
         Assert.False(Alive(crewlet));
         Ents.RaiseLocalEvent(new RoundRestartCleanupEvent());
         Assert.False(Ents.EntityExists(huskMap));
@@ -630,7 +613,7 @@ public sealed class CrewletTests : IDisposable
 
         Ents.GetComponent<CrewletBrainComponent>(crewlet).Emotes.Add("Gasp");
         Merge(crewlet);
-        Tick(30 * 65);
+        Ticks(30 * 65);
         Assert.Contains(chat.Said, s => s.Message == "fetch the wrench" && Ents.HasComponent<CrewletDisguiseComponent>(s.Source));
         Assert.Contains(chat.Emotes, e => e.Emote == "Gasp" && Ents.HasComponent<CrewletDisguiseComponent>(e.Source));
     }

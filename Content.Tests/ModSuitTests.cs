@@ -67,42 +67,27 @@ using Robust.Shared.Player;
 namespace Content.Tests;
 
 /// <summary>ModSuits (011): the standard suit of Resources/Prototypes/Entities/Clothing/modsuits.yml in a booted server.</summary>
-public sealed class ModSuitTests : IDisposable
+public sealed class ModSuitTests : ServerTest
 {
-    private readonly ServerHost _server = ServerHost.Boot([]);
     private readonly EntityUid _suit;
 
     public ModSuitTests() => _suit = Spawn("ClothingModSuitStandard");
 
-    public void Dispose() => _server.Shutdown();
-
-    private EntityManager Ents => _server.Entities;
     private ModSuitComponent Suit => Ents.GetComponent<ModSuitComponent>(_suit);
     private List<string> Popups => Sys<SharedPopupSystem>().Shown.Select(p => p.Message).ToList();
-    private T Sys<T>() where T : IEntitySystem => _server.Systems.GetEntitySystem<T>();
-
-    private EntityUid Spawn(string? proto, float x = 0f)
-        => Ents.SpawnEntity(proto, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap));
-
     private sealed record Client(EntityUid Mob, ICommonSession Session);
 
     private Client Join(string name, float x = 0f)
     {
         var mob = Spawn("MobHumanDressed", x);
-        var players = (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
+        var players = (PlayerManager) Server.Dependencies.Resolve<IPlayerManager>();
         var session = players.Connect(new NetUserId(Guid.NewGuid()), name);
         players.JoinGame(session);
         players.SetAttachedEntity(session, mob);
         return new Client(mob, session);
     }
 
-    private void Ticks(int count)
-    {
-        for (var i = 0; i < count; i++)
-            _server.Tick();
-    }
-
-    private void Seconds(double seconds) => Ticks((int) Math.Ceiling(seconds * _server.Timing.TickRate));
+    private void Seconds(double seconds) => Ticks((int) Math.Ceiling(seconds * Server.Timing.TickRate));
 
     private Client Wear()
     {
@@ -536,7 +521,7 @@ public sealed class ModSuitTests : IDisposable
 
     private HashSet<EntityUid> Actions(Client client) => Ents.GetComponent<ActionsComponent>(client.Mob).Actions;
 
-    private EntityUid MapUid => Sys<SharedMapSystem>().GetMap(_server.DefaultMap);
+    private EntityUid MapUid => Sys<SharedMapSystem>().GetMap(Server.DefaultMap);
 
     private Vector2 Position(EntityUid uid) => Sys<SharedTransformSystem>().GetWorldPosition(uid);
 
@@ -560,7 +545,7 @@ public sealed class ModSuitTests : IDisposable
         var comp = Ents.AddComponent<MapGridComponent>(grid);
         Ents.AddComponent<GravityComponent>(grid);
         for (var x = 0; x < tiles.Length; x++)
-            comp.Tiles[new Vector2i(x, 0)] = new Tile(_server.Prototypes.Index<ContentTileDefinition>(tiles[x]).TileId);
+            comp.Tiles[new Vector2i(x, 0)] = new Tile(Server.Prototypes.Index<ContentTileDefinition>(tiles[x]).TileId);
         return grid;
     }
 

@@ -27,29 +27,18 @@ using Robust.Shared.Player;
 namespace Content.Tests;
 
 /// <summary>The nullspace admin command and the instance it sends players into (005 with 011's shared half).</summary>
-public sealed class NullspaceTests : IDisposable
+public sealed class NullspaceTests : ServerTest
 {
-    private readonly ServerHost _server = ServerHost.Boot([]);
-
-    public void Dispose() => _server.Shutdown();
-
-    private EntityManager Ents => _server.Entities;
-    private PlayerManager Players => (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
+    private PlayerManager Players => (PlayerManager) Server.Dependencies.Resolve<IPlayerManager>();
     private SharedTransformSystem Xforms => Ents.System<SharedTransformSystem>();
     private List<(SoundSpecifier Sound, EntityUid Source)> Played => Ents.System<SharedAudioSystem>().Played;
-
-    private void Ticks(int count)
-    {
-        for (var i = 0; i < count; i++)
-            _server.Tick();
-    }
 
     /// <summary>A player in game with a body that holds their mind (without one when <paramref name="mind"/> is false).</summary>
     private (ICommonSession Session, EntityUid Mob) Join(string name, bool mind = true)
     {
         var session = Players.Connect(new NetUserId(Guid.NewGuid()), name);
         Players.JoinGame(session);
-        var mob = Ents.SpawnEntity(null, new MapCoordinates(Vector2.Zero, _server.DefaultMap));
+        var mob = Ents.SpawnEntity(null, new MapCoordinates(Vector2.Zero, Server.DefaultMap));
         if (mind)
         {
             var mindId = Ents.Spawn(null);
@@ -65,8 +54,8 @@ public sealed class NullspaceTests : IDisposable
 
     private string Run(string command)
     {
-        _server.Console.ExecuteCommand(command);
-        return _server.Console.Output[^1].Text;
+        Server.Console.ExecuteCommand(command);
+        return Server.Console.Output[^1].Text;
     }
 
     private List<EntityUid> All<T>() where T : IComponent
@@ -244,7 +233,7 @@ public sealed class NullspaceTests : IDisposable
         Assert.Contains((NullspaceAudio.Run, body), Played);
         Assert.True(board.TryGetValue<EntityCoordinates>("SearchCoordinates", out var search, Ents));
         Assert.Contains(SharedNullspaceSystem.CellOf(search.Position), Enumerable.Range(0, 4).Select(i => start + dir * i));
-        Assert.InRange(board.GetValue<TimeSpan>("SearchUntil") - _server.Timing.CurTime, TimeSpan.FromSeconds(11), TimeSpan.FromSeconds(12));
+        Assert.InRange(board.GetValue<TimeSpan>("SearchUntil") - Server.Timing.CurTime, TimeSpan.FromSeconds(11), TimeSpan.FromSeconds(12));
         Assert.True(board.GetValue<bool>("SearchFresh"));
     }
 
@@ -303,7 +292,7 @@ public sealed class NullspaceTests : IDisposable
         {
             var unseen = instance.Chunks.Keys.Where(c => !Seen(pos, c)).ToList();
             var before = new Dictionary<Vector2i, int>(nmap.ChunkVariants);
-            instance.NextShiftAt = _server.Timing.CurTime;
+            instance.NextShiftAt = Server.Timing.CurTime;
             Ticks(1);
             var (shifted, variant) = Assert.Single(nmap.ChunkVariants, kv => before.GetValueOrDefault(kv.Key) != kv.Value);
             Assert.Equal((before.GetValueOrDefault(shifted) + 1, variant), (variant, maze.Variant(shifted)));
@@ -404,7 +393,7 @@ public sealed class NullspaceTests : IDisposable
         var board = htn.Blackboard;
         board.SetValue("HuntTarget", body);
         board.SetValue("Exact", true);
-        board.SetValue("SpawnTime", _server.Timing.CurTime - TimeSpan.FromMinutes(20));
+        board.SetValue("SpawnTime", Server.Timing.CurTime - TimeSpan.FromMinutes(20));
         Ents.AddComponent(watcher, htn);
         var speed = Ents.GetComponent<MovementSpeedModifierComponent>(watcher);
         var state = Ents.GetComponent<NullspaceClownComponent>(watcher);
@@ -416,7 +405,7 @@ public sealed class NullspaceTests : IDisposable
         Assert.False(board.GetValue<bool>("Exact"));
         Assert.Equal((NullspaceClownState.Charge, 4.6f / 2.5f), (state.State, speed.BaseWalkSpeed));
         Ticks(1);
-        Assert.InRange(board.GetValue<TimeSpan>("NextPeek") - _server.Timing.CurTime, TimeSpan.FromSeconds(30), TimeSpan.FromSeconds(50));
+        Assert.InRange(board.GetValue<TimeSpan>("NextPeek") - Server.Timing.CurTime, TimeSpan.FromSeconds(30), TimeSpan.FromSeconds(50));
 
         // The honk, then the opposite state at walking speed with the stinger to her; then it peeks from five to
         // nine cells up the corridor she faces, looking at her, for as long as she looks back.
@@ -445,7 +434,7 @@ public sealed class NullspaceTests : IDisposable
 
         Assert.True(steered);
         Assert.Equal(Xforms.GetWorldPosition(body), Xforms.ToMapCoordinates(board.GetValue<EntityCoordinates>("Search")).Position);
-        Assert.InRange(board.GetValue<TimeSpan>("SearchUntil") - _server.Timing.CurTime, TimeSpan.FromSeconds(11.9), TimeSpan.FromSeconds(12));
+        Assert.InRange(board.GetValue<TimeSpan>("SearchUntil") - Server.Timing.CurTime, TimeSpan.FromSeconds(11.9), TimeSpan.FromSeconds(12));
         Assert.False(Ents.HasComponent<NPCSteeringComponent>(watcher));
         Assert.Single(Played, p => p == (NullspaceAudio.Stinger, body));
         Assert.Equal(2, Played.Count(p => p == (NullspaceAudio.HonkDistorted, watcher)));

@@ -34,26 +34,9 @@ using Robust.Shared.Map;
 namespace Content.Tests;
 
 /// <summary>The jobs of the Omu shared folder (008), run in a booted server.</summary>
-public sealed class OmuSharedTests : IDisposable
+public sealed class OmuSharedTests : ServerTest
 {
-    private readonly ServerHost _server = ServerHost.Boot([]);
-
-    public void Dispose() => _server.Shutdown();
-
-    private EntityManager Ents => _server.Entities;
-
-    private T Sys<T>() where T : IEntitySystem => _server.Systems.GetEntitySystem<T>();
-
-    private EntityUid Spawn(string? proto = null, float x = 0f)
-        => Ents.SpawnEntity(proto, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap));
-
     private List<string> Popups => Sys<SharedPopupSystem>().Shown.Select(p => p.Message).ToList();
-
-    private void Ticks(int count)
-    {
-        for (var i = 0; i < count; i++)
-            _server.Tick();
-    }
 
     [Fact]
     public void PolybiusBlurIsAddedOnMapInitAndDroppedOnShutdown()
@@ -86,7 +69,7 @@ public sealed class OmuSharedTests : IDisposable
         Ents.RaiseLocalEvent(inverted, new GotEquippedEvent(user, inverted, "neck"), true);
         Assert.True(buff.Active);
         Assert.False(invertedBuff.Active);
-        Assert.Equal(_server.Timing.CurTick.Value, buff.LastModifiedTick);
+        Assert.Equal(Server.Timing.CurTick.Value, buff.LastModifiedTick);
         Ents.RaiseLocalEvent(worn, new GotUnequippedEvent(user, worn, "neck"), true);
         Assert.False(buff.Active);
 
@@ -99,7 +82,7 @@ public sealed class OmuSharedTests : IDisposable
         wieldable.Wielded = true;
         Ents.RaiseLocalEvent(wielded, new ItemWieldedEvent());
         Assert.True(wieldBuff.Active);
-        Assert.Equal(_server.Timing.CurTick.Value, wieldBuff.LastModifiedTick);
+        Assert.Equal(Server.Timing.CurTick.Value, wieldBuff.LastModifiedTick);
         wieldable.Wielded = false;
         Ents.RaiseLocalEvent(wielded, new ItemUnwieldedEvent());
         Assert.False(wieldBuff.Active);
@@ -133,7 +116,7 @@ public sealed class OmuSharedTests : IDisposable
         var second = random.GetRandom(uid, 7).Next();
         var comp = Ents.GetComponent<PredictedRandomComponent>(uid);
         Assert.Equal(2, comp.Rolls);
-        Assert.Equal(_server.Timing.CurTick.Value, comp.LastModifiedTick);
+        Assert.Equal(Server.Timing.CurTick.Value, comp.LastModifiedTick);
         Assert.NotEqual(first, second);
 
         comp.Rolls = 0;
@@ -180,7 +163,7 @@ public sealed class OmuSharedTests : IDisposable
         Summon(wrestler, action);
         Assert.Equal("steel-chair-already-holding", Popups.Last());
         Ents.GetComponent<HandsComponent>(wrestler).Hands["left"] = null;
-        Sys<SharedTransformSystem>().SetCoordinates(chair, new EntityCoordinates(_server.Systems.GetEntitySystem<SharedMapSystem>().GetMap(_server.DefaultMap), new Vector2(50f, 0f)));
+        Sys<SharedTransformSystem>().SetCoordinates(chair, new EntityCoordinates(Server.Systems.GetEntitySystem<SharedMapSystem>().GetMap(Server.DefaultMap), new Vector2(50f, 0f)));
         Summon(wrestler, action);
         Assert.Contains(chair, Ents.GetComponent<HandsComponent>(wrestler).Hands.Values);
         Assert.Single(shouts);
@@ -315,6 +298,6 @@ public sealed class OmuSharedTests : IDisposable
     {
         var effect = new CrewletGestationEntityEffect { Probability = 0.5f };
         Assert.Equal("entity-effect-guidebook-crewlet-gestation (chance: 0.5, dose: 10)",
-            effect.EntityEffectGuidebookText(_server.Prototypes, _server.Systems));
+            effect.EntityEffectGuidebookText(Server.Prototypes, Server.Systems));
     }
 }

@@ -42,28 +42,12 @@ using Robust.Shared.Prototypes;
 namespace Content.Tests;
 
 /// <summary>The Polybius cabinet, its curse and its station event (006 Arcade and PolybiusRule), in a booted server.</summary>
-public sealed class PolybiusTests : IDisposable
+public sealed class PolybiusTests : ServerTest
 {
     private const string Curse = "StatusEffectPolybius";
 
-    private readonly ServerHost _server = ServerHost.Boot([]);
-
-    public void Dispose() => _server.Shutdown();
-
-    private EntityManager Ents => _server.Entities;
-    private TimeSpan Now => _server.Timing.CurTime;
+    private TimeSpan Now => Server.Timing.CurTime;
     private List<Popup> Popups => Sys<SharedPopupSystem>().Shown;
-
-    private T Sys<T>() where T : IEntitySystem => _server.Systems.GetEntitySystem<T>();
-
-    private EntityUid Spawn(string? proto = null, float x = 0f, float y = 0f)
-        => Ents.SpawnEntity(proto, new MapCoordinates(new Vector2(x, y), _server.DefaultMap));
-
-    private void Ticks(int count)
-    {
-        for (var i = 0; i < count; i++)
-            _server.Tick();
-    }
 
     private void Seconds(double seconds) => Ticks((int) Math.Ceiling(seconds * 30) + 1);
 
@@ -101,7 +85,7 @@ public sealed class PolybiusTests : IDisposable
     {
         var cabinet = Spawn("PolybiusArcade");
         var mob = Spawn("MobHuman", 1f);
-        var players = (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
+        var players = (PlayerManager) Server.Dependencies.Resolve<IPlayerManager>();
         var session = players.Connect(new NetUserId(Guid.NewGuid()), "player");
         players.JoinGame(session);
         players.SetAttachedEntity(session, mob);
@@ -159,7 +143,7 @@ public sealed class PolybiusTests : IDisposable
     [Fact]
     public void AOneWordDatasetEqualToTheLastWordIsPickedAgain()
     {
-        ((PrototypeManager) _server.Prototypes).LoadString("- type: localizedDataset\n  id: PolybiusOneWord\n  values: [the game]\n");
+        ((PrototypeManager) Server.Prototypes).LoadString("- type: localizedDataset\n  id: PolybiusOneWord\n  values: [the game]\n");
         var speaker = Spawn("MobHuman");
         var forgotten = Ents.AddComponent<PolybiusForgottenComponent>(speaker);
         forgotten.Names = forgotten.TrailOffs = "PolybiusOneWord";
@@ -374,7 +358,7 @@ public sealed class PolybiusTests : IDisposable
         var grid = Spawn();
         var tiles = Ents.AddComponent<MapGridComponent>(grid).Tiles;
         Ents.AddComponent<StationDataComponent>(station).Grids.Add(grid);
-        var steel = new Tile(_server.Prototypes.Index<ContentTileDefinition>("FloorSteel").TileId);
+        var steel = new Tile(Server.Prototypes.Index<ContentTileDefinition>("FloorSteel").TileId);
         for (var x = -3; x <= 3; x++)
         for (var y = -3; y <= 3; y++)
             tiles[new Vector2i(x, y)] = steel;
@@ -434,7 +418,7 @@ public sealed class PolybiusTests : IDisposable
         var (_, grid) = Station();
         var arcade = OnGrid("SpaceVillainArcade", grid, 1, 1);
         Ents.GetComponent<TransformComponent>(arcade).LocalRotation = new Angle(1.0);
-        var plating = _server.Prototypes.Index<ContentTileDefinition>("Plating").TileId;
+        var plating = Server.Prototypes.Index<ContentTileDefinition>("Plating").TileId;
         Ents.GetComponent<MapGridComponent>(grid).Tiles[new Vector2i(-2, -2)] = new Tile(plating);
         var onPlating = OnGrid("SpaceVillainArcade", grid, -2, -2);
         StartRule(0f);
@@ -454,7 +438,7 @@ public sealed class PolybiusTests : IDisposable
         var cabinet = OnGrid("PolybiusArcade", grid, 3, 3);
         OnGrid("VendingMachineCola", grid, 0, 0);
         var tiles = Ents.GetComponent<MapGridComponent>(grid).Tiles;
-        tiles[new Vector2i(-1, 0)] = new Tile(_server.Prototypes.Index<ContentTileDefinition>("Plating").TileId);
+        tiles[new Vector2i(-1, 0)] = new Tile(Server.Prototypes.Index<ContentTileDefinition>("Plating").TileId);
         tiles.Remove(new Vector2i(0, 1));
         OnGrid("Airlock", grid, 1, 0);
         var blocker = OnGrid("VendingMachineCola", grid, 0, -1, anchored: false);

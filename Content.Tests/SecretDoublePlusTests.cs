@@ -21,18 +21,12 @@ using Robust.Shared.Player;
 namespace Content.Tests;
 
 /// <summary>The SecretDoublePlus game director (006), started with the server by its preset.</summary>
-public sealed class SecretDoublePlusTests : IDisposable
+public sealed class SecretDoublePlusTests() : ServerTest("--cvar", "game.defaultpreset=SecretDoublePlus", "--cvar", "gamedirector.minimum_time_until_first_event=1")
 {
-    private readonly ServerHost _server = ServerHost.Boot(["--cvar", "game.defaultpreset=SecretDoublePlus",
-        "--cvar", "gamedirector.minimum_time_until_first_event=1"]);
-
-    public void Dispose() => _server.Shutdown();
-
-    private EntityManager Ents => _server.Entities;
-    private GameTicker Ticker => _server.Systems.GetEntitySystem<GameTicker>();
-    private PlayerManager Players => (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
-    private List<string> Announcements => ((ChatManager) _server.Dependencies.Resolve<IChatManager>()).AdminAnnouncements;
-    private List<AdminLogEntry> Logs => ((AdminLogManager) _server.Dependencies.Resolve<IAdminLogManager>()).Entries;
+    private GameTicker Ticker => Server.Systems.GetEntitySystem<GameTicker>();
+    private PlayerManager Players => (PlayerManager) Server.Dependencies.Resolve<IPlayerManager>();
+    private List<string> Announcements => ((ChatManager) Server.Dependencies.Resolve<IChatManager>()).AdminAnnouncements;
+    private List<AdminLogEntry> Logs => ((AdminLogManager) Server.Dependencies.Resolve<IAdminLogManager>()).Entries;
 
     private SecretDoublePlusComponent Director()
     {
@@ -51,12 +45,6 @@ public sealed class SecretDoublePlusTests : IDisposable
         return rules;
     }
 
-    private void Ticks(int count)
-    {
-        for (var i = 0; i < count; i++)
-            _server.Tick();
-    }
-
     private ICommonSession Join(string name)
     {
         var session = Players.Connect(new NetUserId(Guid.NewGuid()), name);
@@ -66,9 +54,9 @@ public sealed class SecretDoublePlusTests : IDisposable
 
     private string Run(string command, ICommonSession? player = null)
     {
-        var before = _server.Console.Output.Count;
-        _server.Console.ExecuteCommand(player, command);
-        return string.Join("\n", _server.Console.Output.Skip(before).Select(o => o.Text));
+        var before = Server.Console.Output.Count;
+        Server.Console.ExecuteCommand(player, command);
+        return string.Join("\n", Server.Console.Output.Skip(before).Select(o => o.Text));
     }
 
     [Fact]
@@ -132,7 +120,7 @@ public sealed class SecretDoublePlusTests : IDisposable
     [Fact]
     public void RoundstartSelectionDropsIncompatibleRulesAndEndsAtALoneRunRule()
     {
-        _server.Prototypes.LoadString("""
+        Server.Prototypes.LoadString("""
             - type: entity
               id: CheapPrimary
               components:
@@ -191,7 +179,7 @@ public sealed class SecretDoublePlusTests : IDisposable
     [Fact]
     public void ChaosFactorsCountLivingAndDeadPlayersLivingAntagsAndPendingRules()
     {
-        _server.Prototypes.LoadString("""
+        Server.Prototypes.LoadString("""
             - type: entity
               id: PendingTraitor
               components:
@@ -254,7 +242,7 @@ public sealed class SecretDoublePlusTests : IDisposable
 
         var player = Join("alice");
         Assert.Equal("You do not have permission to execute 'addchaos'.", Run("addchaos 1", player));
-        _server.Dependencies.Resolve<IAdminManager>().SetAdminFlags(player, AdminFlags.Fun);
+        Server.Dependencies.Resolve<IAdminManager>().SetAdminFlags(player, AdminFlags.Fun);
         Run("addchaos 1", player);
         Assert.Contains(Logs, l => l.Message == "alice added 1 chaos score");
 

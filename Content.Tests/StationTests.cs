@@ -31,24 +31,13 @@ using Robust.Shared.Prototypes;
 namespace Content.Tests;
 
 /// <summary>The round and station jobs of 005: round intros, the department drop pod.</summary>
-public sealed class StationTests : IDisposable
+public sealed class StationTests : ServerTest
 {
-    private readonly ServerHost _server = ServerHost.Boot([]);
-
-    public void Dispose() => _server.Shutdown();
-
-    private EntityManager Ents => _server.Entities;
-    private PlayerManager Players => (PlayerManager) _server.Dependencies.Resolve<IPlayerManager>();
-
-    private void Ticks(int count)
-    {
-        for (var i = 0; i < count; i++)
-            _server.Tick();
-    }
+    private PlayerManager Players => (PlayerManager) Server.Dependencies.Resolve<IPlayerManager>();
 
     private EntityUid Station(out EntityUid grid)
     {
-        grid = Ents.System<SharedMapSystem>().GetMap(_server.DefaultMap);
+        grid = Ents.System<SharedMapSystem>().GetMap(Server.DefaultMap);
         var tiles = Ents.EnsureComponent<MapGridComponent>(grid);
         for (var x = 0; x < 4; x++)
             tiles.Tiles[new Vector2i(x, 0)] = new Tile(1);
@@ -136,7 +125,7 @@ public sealed class StationTests : IDisposable
     [Fact]
     public void InfectedMobsShowSymptomsAndCoughOnceTheGraceRunsOut()
     {
-        var mob = Ents.SpawnEntity("MobHuman", new MapCoordinates(Vector2.Zero, _server.DefaultMap));
+        var mob = Ents.SpawnEntity("MobHuman", new MapCoordinates(Vector2.Zero, Server.DefaultMap));
         var pending = Ents.AddComponent<PendingZombieComponent>(mob);
         pending.GracePeriod = TimeSpan.FromSeconds(5);
         pending.SymptomInterval = TimeSpan.FromSeconds(2);

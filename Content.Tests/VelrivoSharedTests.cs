@@ -51,30 +51,13 @@ using YamlDotNet.RepresentationModel;
 namespace Content.Tests;
 
 /// <summary>The jobs of the Velrivo shared folder (011), run in a booted server.</summary>
-public sealed class VelrivoSharedTests : IDisposable
+public sealed class VelrivoSharedTests : ServerTest
 {
-    private readonly ServerHost _server = ServerHost.Boot([]);
-
-    public void Dispose() => _server.Shutdown();
-
-    private EntityManager Ents => _server.Entities;
-
-    private T Sys<T>() where T : IEntitySystem => _server.Systems.GetEntitySystem<T>();
-
     private T Comp<T>(EntityUid uid) where T : IComponent => Ents.GetComponent<T>(uid);
 
-    private EntityUid Spawn(string? proto = null, float x = 0f)
-        => Ents.SpawnEntity(proto, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap));
-
-    private EntityUid Map => Sys<SharedMapSystem>().GetMap(_server.DefaultMap);
+    private EntityUid Map => Sys<SharedMapSystem>().GetMap(Server.DefaultMap);
 
     private List<string> Popups => Sys<SharedPopupSystem>().Shown.Select(p => p.Message).ToList();
-
-    private void Ticks(int count)
-    {
-        for (var i = 0; i < count; i++)
-            _server.Tick();
-    }
 
     private void Insert(EntityUid item, EntityUid into, string container = "storagebase")
         => Sys<SharedContainerSystem>().Insert(item, Sys<SharedContainerSystem>().EnsureContainer<Container>(into, container));
@@ -125,7 +108,7 @@ public sealed class VelrivoSharedTests : IDisposable
     {
         var stream = new YamlStream();
         stream.Load(new StringReader(yaml));
-        return _server.Dependencies.Resolve<ISerializationManager>().Read<T>(stream.Documents[0].RootNode);
+        return Server.Dependencies.Resolve<ISerializationManager>().Read<T>(stream.Documents[0].RootNode);
     }
 
     private bool Check(EntityUid uid, string condition)
@@ -141,7 +124,7 @@ public sealed class VelrivoSharedTests : IDisposable
 
         var drop = Comp<DropPodComponent>(pod);
         Assert.Equal("DropPod", Ents.MetaQuery(pod).EntityPrototype!.ID);
-        Assert.Equal(_server.Timing.CurTime + TimeSpan.FromSeconds(9.75), drop.LandTime);
+        Assert.Equal(Server.Timing.CurTime + TimeSpan.FromSeconds(9.75), drop.LandTime);
         Assert.False(Comp<TransformComponent>(crate).Anchored);
         Assert.True(Sys<SharedContainerSystem>().TryGetContainer(pod, "drop_pod_contents", out var hold) && hold.Contains(crate));
 
@@ -384,7 +367,7 @@ public sealed class VelrivoSharedTests : IDisposable
         Ticks(30);
         Assert.Equal(Vector2.Zero, body.LinearVelocity);
 
-        map.StartTime = _server.Timing.CurTime;
+        map.StartTime = Server.Timing.CurTime;
         nullspace.Yaw = nullspace.PrevYaw = Angle.FromDegrees(90);
         Ticks(30);
         var facing = Angle.FromDegrees(90).RotateVec(Vector2.UnitY);
@@ -450,7 +433,7 @@ public sealed class VelrivoSharedTests : IDisposable
         var full = Assert.IsType<PaintSurfaceComponentState>(GetState(canvas, surface, surface.CreationTick));
 
         Ticks(2);
-        var from = _server.Timing.CurTick;
+        var from = Server.Timing.CurTick;
         var changes = new Dictionary<int, (byte, byte)>();
         var paint = Sys<PaintSurfaceSystem>();
         Assert.Equal(3, paint.ApplyStroke((canvas, surface), [new Vector2i(14, 0), new Vector2i(16, 0)], PaintShape.Line, 1,
@@ -459,7 +442,7 @@ public sealed class VelrivoSharedTests : IDisposable
         Assert.Equal([Color.White, Color.Red], delta.Palette);
         Assert.Equal([0, 1], delta.Chunks.Keys.Order());
         Ticks(1);
-        var later = Assert.IsType<PaintSurfaceComponentDeltaState>(GetState(canvas, surface, _server.Timing.CurTick));
+        var later = Assert.IsType<PaintSurfaceComponentDeltaState>(GetState(canvas, surface, Server.Timing.CurTick));
         Assert.Null(later.Palette);
         Assert.Empty(later.Chunks);
 
@@ -575,8 +558,8 @@ public sealed class VelrivoSharedTests : IDisposable
     [Fact]
     public void RedialMessageIsRegisteredAndCarriesItsAddress()
     {
-        Assert.IsType<RedialManager>(_server.Dependencies.Resolve<RedialManager>());
-        var message = _server.Dependencies.Resolve<INetManager>().CreateNetMessage<MsgRedial>();
+        Assert.IsType<RedialManager>(Server.Dependencies.Resolve<RedialManager>());
+        var message = Server.Dependencies.Resolve<INetManager>().CreateNetMessage<MsgRedial>();
         message.Address = "127.0.0.1:1212";
         var buffer = new NetOutgoingMessage();
         message.WriteToBuffer(buffer, null!);
