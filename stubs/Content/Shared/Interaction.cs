@@ -24,7 +24,7 @@ namespace Content.Shared.Interaction
         {
             var a = _transform.GetMapCoordinates(origin);
             var b = _transform.GetMapCoordinates(other);
-            return a.MapId == b.MapId && (a.Position - b.Position).Length() <= range;
+            return a.InRange(b, range);
         }
 
         public bool InRangeAndAccessible(Entity<TransformComponent?> user, Entity<TransformComponent?> target, float range = 1.5f)

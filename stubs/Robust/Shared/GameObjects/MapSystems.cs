@@ -312,14 +312,14 @@ public class SharedTransformSystem : EntitySystem
     {
         var ma = ToMapCoordinates(a);
         var mb = ToMapCoordinates(b);
-        return ma.MapId == mb.MapId && ma.MapId != MapId.Nullspace && (ma.Position - mb.Position).Length() <= range;
+        return ma.MapId != MapId.Nullspace && ma.InRange(mb, range);
     }
 
     public bool InRange(EntityUid a, EntityUid b, float range)
     {
         var ma = GetMapCoordinates(a);
         var mb = GetMapCoordinates(b);
-        return ma.MapId == mb.MapId && ma.MapId != MapId.Nullspace && (ma.Position - mb.Position).Length() <= range;
+        return ma.MapId != MapId.Nullspace && ma.InRange(mb, range);
     }
 }
 

@@ -219,7 +219,7 @@ public class EntityLookupSystem : EntitySystem
         while (query.MoveNext(out var uid, out _))
         {
             var at = _transform.GetMapCoordinates(uid);
-            if (at.MapId == coordinates.MapId && (at.Position - coordinates.Position).Length() <= range)
+            if (at.InRange(coordinates, range))
                 found.Add(uid);
         }
 
