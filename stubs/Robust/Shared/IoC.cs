@@ -44,8 +44,6 @@ public sealed class DependencyCollection
         _services[iface] = instance;
     }
 
-    public bool IsRegistered(Type type) => _registered.ContainsKey(type);
-
     public void BuildGraph()
     {
         var built = new List<object>();

@@ -39,14 +39,6 @@ public readonly record struct Color(float R, float G, float B, float A = 1f)
 
         return fallback ?? throw new FormatException($"Invalid color {hex}");
     }
-
-    public string ToHex()
-    {
-        static int Byte(float f) => (int) MathF.Round(Math.Clamp(f, 0f, 1f) * 255f);
-        return $"#{Byte(R):X2}{Byte(G):X2}{Byte(B):X2}{Byte(A):X2}";
-    }
-
-    public Color WithAlpha(float alpha) => this with { A = alpha };
 }
 
 /// <summary>An angle in radians.</summary>

@@ -23,7 +23,6 @@ public partial record struct AudioParams
     }
 
     public AudioParams WithVolume(float volume) => this with { Volume = volume };
-    public AudioParams WithPitch(float pitch) => this with { Pitch = pitch };
     public AudioParams WithVariation(float? variation) => this with { Variation = variation };
 
     [DataField] public float ReferenceDistance { get; set; } = 1f;

@@ -33,7 +33,6 @@ public sealed record CompletionResult(CompletionOption[] Options, string? Hint)
 {
     public static readonly CompletionResult Empty = new([], null);
     public static CompletionResult FromHint(string hint) => new([], hint);
-    public static CompletionResult FromOptions(IEnumerable<string> options) => new(options.Select(o => new CompletionOption(o)).ToArray(), null);
     public static CompletionResult FromHintOptions(IEnumerable<string> options, string? hint) => new(options.Select(o => new CompletionOption(o)).ToArray(), hint);
 }
 

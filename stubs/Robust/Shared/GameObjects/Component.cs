@@ -122,5 +122,4 @@ public abstract class CancellableEntityEventArgs : EntityEventArgs
 {
     public bool Cancelled { get; private set; }
     public void Cancel() => Cancelled = true;
-    public void Uncancel() => Cancelled = false;
 }

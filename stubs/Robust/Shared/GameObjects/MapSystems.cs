@@ -13,8 +13,6 @@ public class SharedMapSystem : EntitySystem
     private readonly Dictionary<MapId, EntityUid> _maps = new();
     private int _nextMapId = 1;
 
-    public IEnumerable<MapId> GetAllMapIds() => _maps.Keys;
-
     public EntityUid CreateMap(out MapId mapId, bool runMapInit = true)
     {
         mapId = new MapId(_nextMapId++);
@@ -34,7 +32,6 @@ public class SharedMapSystem : EntitySystem
 
     public EntityUid CreateMap(bool runMapInit = true) => CreateMap(out _, runMapInit);
 
-    public bool MapExists(MapId mapId) => _maps.ContainsKey(mapId);
 
     public bool TryGetMap(MapId mapId, [NotNullWhen(true)] out EntityUid? uid)
     {
@@ -150,12 +147,6 @@ public class SharedMapSystem : EntitySystem
     }
 
     private T System<T>() where T : IEntitySystem => EntityManager.System<T>();
-
-    public void DeleteMap(MapId mapId)
-    {
-        if (_maps.Remove(mapId, out var uid))
-            Del(uid);
-    }
 }
 
 public struct AnchoredEntitiesEnumerator(List<EntityUid> entities)
