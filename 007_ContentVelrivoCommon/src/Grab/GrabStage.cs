@@ -10,6 +10,4 @@ public enum GrabStage : byte
 {
     No = 0,
     Soft,
-    Hard,
-    Suffocate,
 }

@@ -1,21 +1,16 @@
 using Content.Velrivo.Common.MartialArts;
 using Robust.Shared.GameObjects;
-using Robust.Shared.Serialization;
 using Robust.Shared.Serialization.Manager.Attributes;
 
 namespace Content.Velrivo.Common.MartialArts;
 [RegisterComponent]
 public sealed partial class MartialArtBlockedComponent : Component
 {
-    /// <summary>
-    /// Which combat style this entity is barred from using.
-    /// </summary>
     [DataField]
     public MartialArtsForms Form;
     /// <summary>
     /// Defaults to false when omitted from the prototype data.
-    /// Off by default; set it to enable stamina-damage blocking.
     /// </summary>
     [DataField]
-    public bool StaminaDmgBlock = false;
+    public bool StaminaDmgBlock;
 }

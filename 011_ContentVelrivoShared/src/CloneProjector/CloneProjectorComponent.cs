@@ -4,8 +4,4 @@ namespace Content.Velrivo.Shared.CloneProjector;
 /// A projector that sustains a holographic clone.
 /// </summary>
 [RegisterComponent]
-public sealed partial class CloneProjectorComponent : Component
-{
-    [DataField]
-    public EntityUid? CurrentHologram;
-}
+public sealed partial class CloneProjectorComponent : Component;

@@ -8,7 +8,4 @@ public sealed partial class ObraDinnWitness
 {
     [DataField]
     public string Name = "";
-
-    [DataField]
-    public bool Saw;
 }

@@ -16,7 +16,4 @@ public sealed class ParticleEffectPrototype : IPrototype
 
     [DataField]
     public List<Vector2CurveKey> Size = new();
-
-    [DataField]
-    public List<ParticleBurstData> Bursts = new();
 }

@@ -67,20 +67,11 @@ namespace Content.Server.GameTicking
 
         public bool StartGameRule(EntityUid uid)
         {
-            if (!HasComp<GameRuleComponent>(uid) || HasComp<ActiveGameRuleComponent>(uid) || HasComp<EndedGameRuleComponent>(uid))
+            if (!HasComp<GameRuleComponent>(uid) || HasComp<ActiveGameRuleComponent>(uid))
                 return false;
             AddComp<ActiveGameRuleComponent>(uid);
             Comp<GameRuleComponent>(uid).ActivatedAt = _timing.CurTime;
             RaiseLocalEvent(uid, new GameRuleStartedEvent(uid, Prototype(uid)?.ID ?? ""), true);
-            return true;
-        }
-
-        public bool EndGameRule(EntityUid uid)
-        {
-            if (!RemComp<ActiveGameRuleComponent>(uid))
-                return false;
-            AddComp<EndedGameRuleComponent>(uid);
-            RaiseLocalEvent(uid, new GameRuleEndedEvent(uid, Prototype(uid)?.ID ?? ""), true);
             return true;
         }
 
@@ -167,7 +158,7 @@ namespace Content.Server.GameTicking.Presets
 
 namespace Content.Server.GameTicking.Rules
 {
-    /// <summary>Calls the rule's hooks for each rule entity with <typeparamref name="T"/>: when added, started and ended, and each tick while active.</summary>
+    /// <summary>Calls the rule's hooks for each rule entity with <typeparamref name="T"/>: when added and started, and each tick while active.</summary>
     public abstract partial class GameRuleSystem<T> : EntitySystem where T : IComponent
     {
         [Dependency] protected readonly IPrototypeManager PrototypeManager = default!;
@@ -179,7 +170,6 @@ namespace Content.Server.GameTicking.Rules
             base.Initialize();
             SubscribeLocalEvent<T, GameRuleAddedEvent>(OnAdded);
             SubscribeLocalEvent<T, GameRuleStartedEvent>(OnStarted);
-            SubscribeLocalEvent<T, GameRuleEndedEvent>(OnEnded);
         }
 
         private void OnAdded(EntityUid uid, T component, GameRuleAddedEvent args)
@@ -194,15 +184,8 @@ namespace Content.Server.GameTicking.Rules
                 Started(uid, component, rule, args);
         }
 
-        private void OnEnded(EntityUid uid, T component, GameRuleEndedEvent args)
-        {
-            if (TryComp<GameRuleComponent>(uid, out var rule))
-                Ended(uid, component, rule, args);
-        }
-
         protected virtual void Added(EntityUid uid, T component, GameRuleComponent gameRule, GameRuleAddedEvent args) { }
         protected virtual void Started(EntityUid uid, T component, GameRuleComponent gameRule, GameRuleStartedEvent args) { }
-        protected virtual void Ended(EntityUid uid, T component, GameRuleComponent gameRule, GameRuleEndedEvent args) { }
         protected virtual void ActiveTick(EntityUid uid, T component, GameRuleComponent gameRule, float frameTime) { }
 
         public override void Update(float frameTime)

@@ -57,9 +57,6 @@ namespace Content.Shared.GameTicking.Components
     [RegisterComponent]
     public sealed partial class ActiveGameRuleComponent : Component;
 
-    [RegisterComponent]
-    public sealed partial class EndedGameRuleComponent : Component;
-
     /// <summary>A rule added in a round starts only this long after it was added.</summary>
     [RegisterComponent]
     public sealed partial class DelayedStartRuleComponent : Component
@@ -80,13 +77,6 @@ namespace Content.Shared.GameTicking.Components
 
     /// <summary>Raised on a game rule's entity, and broadcast, when it starts.</summary>
     public sealed class GameRuleStartedEvent(EntityUid ruleEntity, string ruleId) : EntityEventArgs
-    {
-        public EntityUid RuleEntity { get; } = ruleEntity;
-        public string RuleId { get; } = ruleId;
-    }
-
-    /// <summary>Raised on a game rule's entity, and broadcast, when it ends.</summary>
-    public sealed class GameRuleEndedEvent(EntityUid ruleEntity, string ruleId) : EntityEventArgs
     {
         public EntityUid RuleEntity { get; } = ruleEntity;
         public string RuleId { get; } = ruleId;

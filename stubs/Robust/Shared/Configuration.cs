@@ -43,7 +43,6 @@ public sealed class CVarDef<T>(string name, T defaultValue, CVar flags, string? 
 public interface IConfigurationManager
 {
     void RegisterCVar<T>(string name, T defaultValue, CVar flags = CVar.NONE, Action<T>? onValueChanged = null) where T : notnull;
-    bool IsCVarRegistered(string name);
     T GetCVar<T>(string name);
     T GetCVar<T>(CVarDef<T> def) where T : notnull;
     void SetCVar(string name, object value);
@@ -112,8 +111,6 @@ public sealed class ConfigurationManager : IConfigurationManager
         if (onValueChanged != null)
             _cvars[name].Handlers.Add(onValueChanged);
     }
-
-    public bool IsCVarRegistered(string name) => _cvars.ContainsKey(name);
 
     private Entry Get(string name)
     {

@@ -14,15 +14,11 @@ public readonly record struct LocId(string Id)
 public interface ILocalizationManager
 {
     string GetString(string id, params (string, object)[] args);
-    bool HasString(string id);
 }
 
 public sealed class LocalizationManager : ILocalizationManager
 {
     public string GetString(string id, params (string, object)[] args) => Loc.Format(id, args);
-
-    /// <summary>No translation files are loaded, so no id has a text of its own.</summary>
-    public bool HasString(string id) => false;
 }
 
 public static class Loc

@@ -3,12 +3,10 @@ namespace Robust.Shared.Log;
 
 public enum LogLevel
 {
-    Verbose,
     Debug,
     Info,
     Warning,
-    Error,
-    Fatal
+    Error
 }
 
 public interface ISawmill
@@ -16,12 +14,10 @@ public interface ISawmill
     string Name { get; }
     LogLevel? Level { get; set; }
     void Log(LogLevel level, string message);
-    void Verbose(string message);
     void Debug(string message);
     void Info(string message);
     void Warning(string message);
     void Error(string message);
-    void Fatal(string message);
 }
 
 public interface ILogManager
@@ -65,12 +61,10 @@ public sealed class LogManager : ILogManager
                 System.Console.WriteLine(line);
         }
 
-        public void Verbose(string message) => Log(LogLevel.Verbose, message);
         public void Debug(string message) => Log(LogLevel.Debug, message);
         public void Info(string message) => Log(LogLevel.Info, message);
         public void Warning(string message) => Log(LogLevel.Warning, message);
         public void Error(string message) => Log(LogLevel.Error, message);
-        public void Fatal(string message) => Log(LogLevel.Fatal, message);
     }
 }
 

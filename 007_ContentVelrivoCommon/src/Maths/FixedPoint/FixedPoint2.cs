@@ -15,7 +15,6 @@ public readonly struct FixedPoint2 : IEquatable<FixedPoint2>, IComparable<FixedP
     public readonly int Value;
 
     public static readonly FixedPoint2 Zero = new(0);
-    public static readonly FixedPoint2 Epsilon = new(1);
     public static readonly FixedPoint2 MaxValue = new(int.MaxValue);
 
     private FixedPoint2(int value)
@@ -33,8 +32,6 @@ public readonly struct FixedPoint2 : IEquatable<FixedPoint2>, IComparable<FixedP
     public static FixedPoint2 New(double value) => new(Round((decimal) value * ShiftConstant));
 
     public static FixedPoint2 New(string value) => new(Round(decimal.Parse(value, CultureInfo.InvariantCulture) * ShiftConstant));
-
-    public static FixedPoint2 FromCents(int value) => new(value);
 
     public float Float() => (float) Value / ShiftConstant;
 

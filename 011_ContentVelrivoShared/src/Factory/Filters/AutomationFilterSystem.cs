@@ -9,8 +9,4 @@ public sealed class AutomationFilterSystem : EntitySystem;
 /// Whether a name filter lets matching items through or keeps them out.
 /// </summary>
 [Serializable, Robust.Shared.Serialization.NetSerializable]
-public enum NameFilterMode : byte
-{
-    Allow,
-    Deny,
-}
+public enum NameFilterMode : byte;

@@ -18,9 +18,4 @@ public abstract partial class GrantMartialArtKnowledgeComponent : Component
 /// <summary>
 /// A Krav Maga move.
 /// </summary>
-public enum KravMagaMoves : byte
-{
-    LegSweep,
-    NeckChop,
-    LungPunch,
-}
+public enum KravMagaMoves : byte;

@@ -31,7 +31,7 @@ public sealed partial class ModGrantComponentsModuleComponent : Component
 
     /// <summary>
     /// The entity that this module is currently granted to.
-    /// This will be null if the module is not currently toggled.
+    /// This will be null while the module is off, or while it is on with nothing to grant to (no wearer, slot or part).
     /// </summary>
     [DataField, AutoNetworkedField]
     public EntityUid? GrantedTo;

@@ -6,6 +6,5 @@ namespace Content.Velrivo.Shared.Weapons.ThrowableBlocker;
 public enum BlockBehavior : byte
 {
     Drop,
-    Reflect,
     Destroy,
 }

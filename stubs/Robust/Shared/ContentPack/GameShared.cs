@@ -32,17 +32,14 @@ public enum ModUpdateLevel
 public sealed class ModLoader
 {
     private readonly List<GameShared> _entryPoints = new();
-    private readonly List<Assembly> _assemblies = new();
 
     public IReadOnlyList<GameShared> EntryPoints => _entryPoints;
-    public IReadOnlyList<Assembly> LoadedModules => _assemblies;
 
     /// <summary>The last stage that every entry point has run.</summary>
     public ModRunLevel? RunLevel { get; private set; }
 
     public void LoadGameAssembly(Assembly assembly)
     {
-        _assemblies.Add(assembly);
         foreach (var type in assembly.GetTypes().Where(t => !t.IsAbstract && typeof(GameShared).IsAssignableFrom(t)).OrderBy(t => t.FullName))
             _entryPoints.Add((GameShared) Activator.CreateInstance(type)!);
     }

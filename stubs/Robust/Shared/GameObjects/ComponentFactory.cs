@@ -14,7 +14,6 @@ public interface IComponentFactory
     void RegisterTypes(Assembly assembly);
     ComponentRegistration GetRegistration(string name);
     ComponentRegistration GetRegistration(Type type);
-    bool TryGetRegistration(string name, [NotNullWhen(true)] out ComponentRegistration? registration);
     string GetComponentName(Type type);
     IComponent GetComponent(string name);
 }
@@ -46,9 +45,6 @@ public sealed class ComponentFactory : IComponentFactory
 
     public ComponentRegistration GetRegistration(Type type)
         => _byType.TryGetValue(type, out var reg) ? reg : throw new UnknownComponentException(type.Name);
-
-    public bool TryGetRegistration(string name, [NotNullWhen(true)] out ComponentRegistration? registration)
-        => _byName.TryGetValue(name, out registration);
 
     public string GetComponentName(Type type) => GetRegistration(type).Name;
 

@@ -15,7 +15,6 @@ public interface IEntityManager
     IEventBus EventBus { get; }
     IComponentFactory ComponentFactory { get; }
     IEntitySystemManager EntitySysManager { get; }
-    int EntityCount { get; }
     IEnumerable<EntityUid> GetEntities();
 
     EntityUid CreateEntityUninitialized(string? prototypeName, EntityCoordinates coordinates);
@@ -107,7 +106,6 @@ public sealed class EntityManager : IEntityManager
     public IEventBus EventBus => Bus;
     public IComponentFactory ComponentFactory => _factory;
     public IEntitySystemManager EntitySysManager => _systems;
-    public int EntityCount => _entities.Count;
     public IEnumerable<EntityUid> GetEntities() => _entities.Keys.ToArray();
 
     /// <summary>Prototype loads after the start reach the systems as a broadcast event.</summary>

@@ -53,7 +53,6 @@ public abstract partial class EntitySystem : IEntitySystem
 
     public virtual void Initialize() { }
     public virtual void Update(float frameTime) { }
-    public virtual void FrameUpdate(float frameTime) { }
     public virtual void Shutdown() => Bus.UnsubscribeAll(GetType());
 
     #region Subscriptions

@@ -54,9 +54,6 @@ public interface IPrototypeManager
 
     /// <summary>Number of indexable (non-abstract) prototypes of kind <typeparamref name="T"/>.</summary>
     int Count<T>() where T : class, IPrototype;
-
-    /// <summary>Prototypes of this kind in YAML are skipped instead of being an error.</summary>
-    void RegisterIgnore(string kind);
 }
 
 public sealed class PrototypeManager : IPrototypeManager
@@ -64,7 +61,6 @@ public sealed class PrototypeManager : IPrototypeManager
     private readonly ISerializationManager _serialization;
     private readonly Dictionary<string, Kind> _kinds = new();
     private readonly Dictionary<Type, Kind> _byType = new();
-    private readonly HashSet<string> _ignored = new();
     private readonly List<(Kind kind, string id)> _pending = new();
     private int _stringCount;
 
@@ -109,8 +105,6 @@ public sealed class PrototypeManager : IPrototypeManager
         }
     }
 
-    public void RegisterIgnore(string kind) => _ignored.Add(kind);
-
     public void LoadDirectory(string path)
     {
         var files = Directory.EnumerateFiles(path, "*.yml", SearchOption.AllDirectories).Order(StringComparer.Ordinal);
@@ -151,11 +145,7 @@ public sealed class PrototypeManager : IPrototypeManager
                 var kindName = Scalar(mapping, "type")
                                ?? throw new InvalidMappingException($"{file}, line {node.Start.Line}: prototype has no 'type'.");
                 if (!_kinds.TryGetValue(kindName, out var kind))
-                {
-                    if (_ignored.Contains(kindName))
-                        continue;
                     throw new InvalidMappingException($"{file}, line {node.Start.Line}: unknown prototype kind '{kindName}'.");
-                }
 
                 var id = Scalar(mapping, "id")
                          ?? throw new InvalidMappingException($"{file}, line {node.Start.Line}: {kindName} prototype has no 'id'.");

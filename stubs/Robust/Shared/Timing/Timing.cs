@@ -18,33 +18,25 @@ public readonly record struct GameTick(uint Value) : IComparable<GameTick>
 public interface IGameTiming
 {
     TimeSpan CurTime { get; }
-    TimeSpan RealTime { get; }
-    TimeSpan ServerTime { get; }
     GameTick CurTick { get; }
     ushort TickRate { get; }
     TimeSpan TickPeriod { get; }
     float FrameTime { get; }
     bool IsFirstTimePredicted { get; }
     bool InPrediction { get; }
-    bool InSimulation { get; }
     bool ApplyingState { get; }
     bool Paused { get; set; }
 }
 
 public sealed class GameTiming : IGameTiming
 {
-    private readonly System.Diagnostics.Stopwatch _real = System.Diagnostics.Stopwatch.StartNew();
-
     public TimeSpan CurTime { get; private set; }
-    public TimeSpan RealTime => _real.Elapsed;
-    public TimeSpan ServerTime => CurTime;
     public GameTick CurTick { get; private set; } = GameTick.First;
     public ushort TickRate => 30;
     public TimeSpan TickPeriod => TimeSpan.FromTicks(TimeSpan.TicksPerSecond / TickRate);
     public float FrameTime => (float) TickPeriod.TotalSeconds;
     public bool IsFirstTimePredicted => true;
     public bool InPrediction => false;
-    public bool InSimulation => true;
     public bool ApplyingState => false;
     public bool Paused { get; set; }
 
