@@ -1,12 +1,7 @@
 using System.Numerics;
 using Content.Host;
-using Content.Omu.Server.AlertLevel;
 using Content.Omu.Server.Arcade;
-using Content.Omu.Server.Objectives.Components;
-using Content.Omu.Server.SmiteOnMeleeHit.Components;
 using Content.Omu.Server.StationEvents.Components;
-using Content.Omu.Server.Traits;
-using Content.Omu.Shared.Clothing.Components;
 using Content.Server.AlertLevel;
 using Content.Server.Chat.Managers;
 using Content.Server.Chat.Systems;
@@ -52,7 +47,7 @@ public sealed class OmuServerTests : IDisposable
             _server.Tick();
     }
 
-    private EntityUid Spawn(float x = 0f) => Ents.SpawnEntity(null, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap));
+    private EntityUid Spawn(float x = 0f, string? proto = null) => Ents.SpawnEntity(proto, new MapCoordinates(new Vector2(x, 0f), _server.DefaultMap));
 
     /// <summary>A station entity and a grid of it.</summary>
     private (EntityUid Station, EntityUid Grid) Station()
@@ -137,28 +132,23 @@ public sealed class OmuServerTests : IDisposable
     {
         var (station, grid) = Station();
         Ents.AddComponent<AlertLevelComponent>(station).CurrentLevel = "blue";
-        var red = new SoundPathSpecifier("/Audio/red.ogg");
-        var blue = new SoundPathSpecifier("/Audio/blue.ogg");
-        var fallback = new SoundPathSpecifier("/Audio/default.ogg");
 
-        var uid = Ents.CreateEntityUninitialized(null, new EntityCoordinates(grid, Vector2.Zero));
-        Ents.AddComponent(uid, new AlertLevelEmitSoundComponent { DefaultSound = fallback, Sounds = { ["red"] = red, ["blue"] = blue } });
-        var use = Ents.AddComponent<EmitSoundOnUseComponent>(uid);
-        var activate = Ents.AddComponent<EmitSoundOnActivateComponent>(uid);
-        Ents.InitializeAndStartEntity(uid);
-        Assert.Equal((blue, blue), (use.Sound, activate.Sound));
+        var uid = Ents.SpawnEntity("AlertLevelBell", new EntityCoordinates(grid, Vector2.Zero));
+        var use = Ents.GetComponent<EmitSoundOnUseComponent>(uid);
+        var activate = Ents.GetComponent<EmitSoundOnActivateComponent>(uid);
+        (string?, string?) Paths() => ((use.Sound as SoundPathSpecifier)?.Path, (activate.Sound as SoundPathSpecifier)?.Path);
+        Assert.Equal(("/Audio/Misc/bell_blue.ogg", "/Audio/Misc/bell_blue.ogg"), Paths());
 
         Ents.RaiseLocalEvent(new AlertLevelChangedEvent(station, "red"));
-        Assert.Equal((red, red), (use.Sound, activate.Sound));
+        Assert.Equal(("/Audio/Misc/bell_red.ogg", "/Audio/Misc/bell_red.ogg"), Paths());
         Ents.RaiseLocalEvent(new AlertLevelChangedEvent(station, "gamma"));
-        Assert.Equal((fallback, fallback), (use.Sound, activate.Sound));
+        Assert.Equal(("/Audio/Misc/bell.ogg", "/Audio/Misc/bell.ogg"), Paths());
     }
 
     [Fact]
     public void MantleRequirementFailsUntilAMantleExists()
     {
-        var objective = Ents.Spawn();
-        Ents.AddComponent<CyberneticMantleExistsOnStationRequirementComponent>(objective);
+        var objective = Ents.Spawn("StealCyberneticMantleObjective");
         var mind = Ents.Spawn();
 
         bool Cancelled()
@@ -169,7 +159,7 @@ public sealed class OmuServerTests : IDisposable
         }
 
         Assert.True(Cancelled());
-        Ents.AddComponent<CyberneticMantleComponent>(Spawn(100f));
+        Spawn(100f, "ClothingNeckMantleCybernetic");
         Assert.False(Cancelled());
     }
 
@@ -184,8 +174,7 @@ public sealed class OmuServerTests : IDisposable
         var item = Spawn(3f);
         var bullet = Spawn();
         Ents.AddComponent<ProjectileComponent>(bullet);
-        var weapon = Spawn();
-        Ents.AddComponent<SmiteOnMeleeHitComponent>(weapon);
+        var weapon = Spawn(proto: "SmiteStaff");
 
         var hit = new MeleeHitEvent([mob, item, bullet], mob, weapon);
         Ents.EventBus.RaiseLocalEvent(weapon, hit);
@@ -206,39 +195,33 @@ public sealed class OmuServerTests : IDisposable
     [Fact]
     public void SubtleMessagesComeAtIntervalsUnlessAttackLinesShow()
     {
-        var mob = Spawn();
-        var ai = Spawn();
+        var mob = Spawn(proto: "MobHumanSubtleMessages");
+        var ai = Spawn(proto: "MobHumanSubtleMessages");
         Ents.AddComponent<StationAiHeldComponent>(ai);
         var core = Spawn();
         var eye = Spawn();
         Ents.AddComponent<StationAiCoreComponent>(core).RemoteEntity = eye;
         Sys<SharedTransformSystem>().SetCoordinates(ai, new EntityCoordinates(core, Vector2.Zero));
-        foreach (var uid in new[] { mob, ai })
-        {
-            Ents.AddComponent(uid, new SubtleMessagesComponent
-            {
-                Messages = "SubtleMessages",
-                StationAiMessages = "SubtleMessagesStationAi",
-                MinTimeBetweenMessages = TimeSpan.FromSeconds(1),
-                MaxTimeBetweenMessages = TimeSpan.FromSeconds(1),
-            });
-            Ents.RunMapInit(uid);
-        }
 
         // The mob is in a Polybius attack whose lines are still to come.
         var effects = Ents.AddComponent<PolybiusAttackEffectsComponent>(mob);
         effects.PendingLines.Enqueue("polybius-paranoia-start");
         effects.NextLineTime = TimeSpan.FromHours(1);
 
-        Ticks(35);
-        var popup = Assert.Single(Sys<SharedPopupSystem>().Shown);
-        Assert.Contains(popup.Message, new[] { "subtle-message-ai-camera", "subtle-message-ai-static" });
-        Assert.Equal(eye, popup.Source);
-        Assert.Equal(new[] { ai }, popup.Recipients);
+        // Each comes once in every 60 to 120 seconds.
+        Ticks(120 * 30 + 1);
+        var shown = Sys<SharedPopupSystem>().Shown;
+        Assert.NotEmpty(shown);
+        Assert.All(shown, p =>
+        {
+            Assert.Contains(p.Message, new[] { "subtle-message-ai-camera", "subtle-message-ai-static" });
+            Assert.Equal(eye, p.Source);
+            Assert.Equal(new[] { ai }, p.Recipients);
+        });
 
         effects.PendingLines.Clear();
-        Ticks(30);
-        popup = Sys<SharedPopupSystem>().Shown.Single(p => p.Source == mob);
+        Ticks(120 * 30);
+        var popup = shown.First(p => p.Source == mob);
         Assert.Contains(popup.Message, new[] { "subtle-message-footsteps", "subtle-message-watched", "subtle-message-name" });
         Assert.Equal(new[] { mob }, popup.Recipients);
     }

@@ -58,12 +58,11 @@ public sealed class OmuSharedTests : ServerTest
     {
         Ticks(2);
         var user = Spawn();
-        var worn = Spawn();
-        var buff = Ents.AddComponent<RadiusBuffComponent>(worn);
-        Ents.AddComponent<ActivateBuffOnWearComponent>(worn);
-        var inverted = Spawn();
-        var invertedBuff = Ents.AddComponent<RadiusBuffComponent>(inverted);
-        Ents.AddComponent<ActivateBuffOnWearComponent>(inverted).Invert = true;
+        var worn = Spawn("ClothingNeckCloakRallying");
+        var buff = Ents.GetComponent<RadiusBuffComponent>(worn);
+        var inverted = Spawn("ClothingNeckCloakRallying");
+        var invertedBuff = Ents.GetComponent<RadiusBuffComponent>(inverted);
+        Ents.GetComponent<ActivateBuffOnWearComponent>(inverted).Invert = true;
 
         Ents.RaiseLocalEvent(worn, new GotEquippedEvent(user, worn, "neck"), true);
         Ents.RaiseLocalEvent(inverted, new GotEquippedEvent(user, inverted, "neck"), true);
@@ -73,10 +72,9 @@ public sealed class OmuSharedTests : ServerTest
         Ents.RaiseLocalEvent(worn, new GotUnequippedEvent(user, worn, "neck"), true);
         Assert.False(buff.Active);
 
-        var wielded = Spawn();
-        var wieldBuff = Ents.AddComponent<RadiusBuffComponent>(wielded);
-        Ents.AddComponent<ActivateBuffOnWieldComponent>(wielded);
-        var wieldable = Ents.AddComponent<WieldableComponent>(wielded);
+        var wielded = Spawn("RallyingBanner");
+        var wieldBuff = Ents.GetComponent<RadiusBuffComponent>(wielded);
+        var wieldable = Ents.GetComponent<WieldableComponent>(wielded);
         Ents.RaiseLocalEvent(wielded, new ItemWieldedEvent());
         Assert.False(wieldBuff.Active);
         wieldable.Wielded = true;
@@ -91,14 +89,12 @@ public sealed class OmuSharedTests : ServerTest
     [Fact]
     public void DevilSignsWithItsTrueNameUnlessBlank()
     {
-        var devil = Spawn();
-        var comp = Ents.AddComponent<DevilComponent>(devil);
-        comp.TrueName = "Belial";
+        var devil = Spawn("MobDevil");
         var ev = new SignatureNameEvent("Jane Doe");
         Ents.RaiseLocalEvent(devil, ref ev);
         Assert.Equal("Belial", ev.Name);
 
-        comp.TrueName = " ";
+        Ents.GetComponent<DevilComponent>(devil).TrueName = " ";
         ev = new SignatureNameEvent("Jane Doe");
         Ents.RaiseLocalEvent(devil, ref ev);
         Assert.Equal("Jane Doe", ev.Name);
@@ -129,8 +125,7 @@ public sealed class OmuSharedTests : ServerTest
     private (EntityUid Wrestler, EntityUid Item, EntityUid Action) Wrestler()
     {
         var wrestler = Spawn("MobHuman");
-        var item = Spawn();
-        Ents.AddComponent<SteelChairSummonComponent>(item);
+        var item = Spawn("ClothingBeltWrestling");
         Ents.RaiseLocalEvent(item, new GotEquippedEvent(wrestler, item, "belt"), true);
         var action = Ents.GetComponent<SteelChairSummonComponent>(item).ActionEntity!.Value;
         return (wrestler, item, action);
@@ -172,8 +167,7 @@ public sealed class OmuSharedTests : ServerTest
     [Fact]
     public void SteelChairRefusesInOrderHandlessHoldingTooCloseAndFullHands()
     {
-        var item = Spawn();
-        Ents.AddComponent<SteelChairSummonComponent>(item);
+        var item = Spawn("ClothingBeltWrestling");
         var ev = new SummonSteelChairActionEvent { Performer = Spawn() };
         Ents.RaiseLocalEvent(item, ref ev);
         Assert.False(ev.Handled);
@@ -203,8 +197,7 @@ public sealed class OmuSharedTests : ServerTest
     [Fact]
     public void DemonDevoursTheHeartOrElseHandsAndFeetOrNothing()
     {
-        var demon = Spawn();
-        Ents.AddComponent<SlaughterDemonComponent>(demon);
+        var demon = Spawn("MobSlaughterDemon");
         var body = Sys<Content.Shared.Body.Systems.SharedBodySystem>();
 
         var victim = Spawn("MobHuman");

@@ -26,7 +26,6 @@ using Robust.Shared.Map.Components;
 using Robust.Shared.Maths;
 using Robust.Shared.Network;
 using Robust.Shared.Player;
-using Robust.Shared.Prototypes;
 
 namespace Content.Tests;
 
@@ -106,10 +105,7 @@ public sealed class StationTests : ServerTest
     {
         var body = Ents.Spawn(null);
         Ents.AddComponent<MindContainerComponent>(body);
-        var implant = Ents.Spawn(null);
-        var comp = Ents.AddComponent<Content.Velrivo.Server.Implants.Components.ComponentsImplantComponent>(implant);
-        comp.Added = new ComponentRegistry { ["Occluder"] = new(new YamlDotNet.RepresentationModel.YamlMappingNode()) };
-        comp.Removed = new ComponentRegistry { ["MindContainer"] = new(new YamlDotNet.RepresentationModel.YamlMappingNode()) };
+        var implant = Ents.Spawn("ImplantOccluder");
 
         var ev = new ImplantImplantedEvent(implant, body);
         Ents.RaiseLocalEvent(implant, ref ev);

@@ -146,7 +146,7 @@ public sealed class VelrivoSharedTests : ServerTest
     public void LauncherUsedInHandLaunchesItsContainersAtTheUserAndIsDeleted()
     {
         var user = Spawn("MobHuman", 2f);
-        var launcher = Item(new DropPodLauncherComponent());
+        var launcher = Spawn("DropPodBeacon");
         var cargo = Spawn();
         Insert(cargo, launcher);
 
@@ -170,7 +170,7 @@ public sealed class VelrivoSharedTests : ServerTest
             Assert.Equal(1, Ents.Bus.DirectedHandlers(typeof(LimbGnawingSystem), ev));
 
         var body = Spawn("MobHuman");
-        var gnawer = Item(new LimbGnawerComponent());
+        var gnawer = Spawn("MobLimbGnawer");
         var bodies = Sys<SharedBodySystem>();
         SetMobState(body, MobState.Dead);
         Assert.True(Ents.HasComponent<GnawableCorpseComponent>(body));
@@ -197,7 +197,7 @@ public sealed class VelrivoSharedTests : ServerTest
     public void GnawingNeedsADeadBodyAGnawerAndARemovableLimb()
     {
         var body = Spawn("MobHuman");
-        var gnawer = Item(new LimbGnawerComponent());
+        var gnawer = Spawn("MobLimbGnawer");
         SetMobState(body, MobState.Dead);
         Assert.Null(GnawVerb(Spawn(), body));
 
@@ -220,16 +220,14 @@ public sealed class VelrivoSharedTests : ServerTest
     [Fact]
     public void BodyGlowDimsWithWornShieldingAndTakesTheSkinColour()
     {
-        var mob = WithInventory(Spawn());
-        Ents.AddComponent(mob, new HumanoidAppearanceComponent { SkinColor = Color.Red });
-        var light = Ents.AddComponent<PointLightComponent>(mob);
-        Ents.AddComponent<BodyGlowComponent>(mob);
+        var mob = Spawn("MobGlowing");
+        var light = Ents.GetComponent<PointLightComponent>(mob);
         Assert.Equal(Color.Red, light.Color);
         Assert.Equal((3f, 1.5f, true), (light.Radius, light.Energy, light.Enabled));
 
         var inventory = Sys<InventorySystem>();
-        inventory.TryEquip(mob, Item(new GlowShieldingComponent { Reduction = 0.25f }), "head");
-        inventory.TryEquip(mob, Item(new GlowShieldingComponent { Reduction = 0.25f }), "back");
+        inventory.TryEquip(mob, Spawn("ClothingHeadHoodGlowShielding"), "head");
+        inventory.TryEquip(mob, Spawn("ClothingHeadHoodGlowShielding"), "back");
         Assert.Equal((1.5f, 0.75f, true), (light.Radius, light.Energy, light.Enabled));
 
         inventory.TryUnequip(mob, "back");
@@ -299,7 +297,7 @@ public sealed class VelrivoSharedTests : ServerTest
         Sys<InventorySystem>().TryEquip(mob, Item(new CuffableComponent()), "head");
         Assert.False(Check(mob, wearing));
         Sys<InventorySystem>().TryUnequip(mob, "head");
-        Sys<InventorySystem>().TryEquip(mob, Item(new GlowShieldingComponent()), "head");
+        Sys<InventorySystem>().TryEquip(mob, Spawn("ClothingHeadHoodGlowShielding"), "head");
         Assert.True(Check(mob, wearing));
 
         var toolbox = Spawn();
