@@ -13,7 +13,6 @@ using Content.Server.Shuttles.Components;
 using Content.Server.Singularity.Events;
 using Content.Server.Xenoarchaeology.Artifact.XAE.Components;
 using Content.Shared._Lavaland.Aggression;
-using Content.Shared._Velrivo.Wizard.TimeStop;
 using Content.Shared.Access.Components;
 using Content.Shared.Silicons.Borgs.Components;
 using Content.Shared.Destructible;
@@ -449,12 +448,7 @@ public sealed class AchievementTests : IDisposable
             }),
             ("VehicleHorn", m => Raise(Thing(typeof(VehicleComponent)), new VehicleHornedEvent(m))),
             ("WeldDoor", m => Raise(Thing(typeof(DoorComponent), typeof(WeldableComponent)), Done(new WeldFinishedEvent(), m))),
-            ("Chronofield", m =>
-            {
-                var field = Ents.CreateEntityUninitialized(null, new MapCoordinates(default, _server.DefaultMap));
-                Ents.AddComponent<FreezeContactsComponent>(field);
-                Ents.InitializeAndStartEntity(field);
-            }),
+            ("Chronofield", m => Ents.SpawnEntity("Chronofield", new MapCoordinates(default, _server.DefaultMap))),
         ]);
     }
 

@@ -1,6 +1,5 @@
 using System.Numerics;
 using Content.Host;
-using Content.Lavaland.Common.Mobs;
 using Content.Shared._Lavaland.Atmos;
 using Content.Shared._Trauma.Projectiles;
 using Content.Shared._Velrivo.Wizard.Projectiles;
@@ -742,9 +741,7 @@ public sealed class ModSuitTests : ServerTest
         Assert.Equal("modsuit-sphere-missile-pressure", Popups[^1]);
 
         air.Mixture.TotalMoles = 5f;
-        var prey = Spawn(null, 4.3f);
-        Ents.AddComponent<MobStateComponent>(prey);
-        Ents.AddComponent<FaunaComponent>(prey);
+        var prey = Spawn("MobGoliath", 4.3f);
         var charge = Battery.CurrentCharge;
         Aim(client, sphere.MissileActionEntity, 4f, 0f);
         Assert.Equal(30f, charge - Battery.CurrentCharge, 1);
