@@ -626,8 +626,10 @@ public sealed class ModSuitTests : ServerTest
         Use(client, "ModModuleDevice");
         var wrench = device.DeviceEntity!.Value;
         Assert.True(hands.IsHolding(client.Mob, wrench, out _));
+        var other = Spawn(null);
+        hands.TryPickupAnyHand(client.Mob, other);
 
-        // The radial menu opens for the wearer, and the clamp they choose replaces the wrench in hand.
+        // The radial menu opens for the wearer, and the clamp they choose replaces the wrench in hand, the other hand still full.
         Press(client, selector.SelectActionEntity);
         var ui = Sys<SharedUserInterfaceSystem>();
         Assert.True(ui.IsUiOpen(module, RadialSelectorUiKey.Key, client.Mob));
@@ -638,6 +640,7 @@ public sealed class ModSuitTests : ServerTest
         var clamp = device.DeviceEntity!.Value;
         Assert.Equal("ModDeviceClamp", Ents.GetComponent<MetaDataComponent>(clamp).EntityPrototype!.ID);
         Assert.True(hands.IsHolding(client.Mob, clamp, out _));
+        Assert.True(hands.IsHolding(client.Mob, other, out _));
 
         // Dropped, the device turns the module off and goes back into it.
         hands.RemoveHeld(clamp);

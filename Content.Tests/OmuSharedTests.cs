@@ -16,6 +16,7 @@ using Content.Shared.Emag.Components;
 using Content.Shared.Eye.Blinding.Components;
 using Content.Shared.Foldable;
 using Content.Shared.Hands.Components;
+using Content.Shared.Hands.EntitySystems;
 using Content.Shared.Interaction;
 using Content.Shared.Inventory.Events;
 using Content.Shared.Popups;
@@ -181,20 +182,20 @@ public sealed class OmuSharedTests : ServerTest
 
         var (wrestler, wrestlerItem, action) = Wrestler();
         var summoner = Ents.GetComponent<SteelChairSummonComponent>(wrestlerItem);
-        var hands = Ents.GetComponent<HandsComponent>(wrestler);
+        var hands = Sys<SharedHandsSystem>();
         var chair = Spawn("ChairFoldingSteel", 5f);
         summoner.Chair = chair;
-        hands.Hands["left"] = chair;
+        hands.TryPickupAnyHand(wrestler, chair);
         Summon(wrestler, action);
         Assert.Equal("steel-chair-already-holding", Popups.Last());
 
-        hands.Hands["left"] = null;
+        hands.TryDrop(wrestler, chair);
         Summon(wrestler, action);
         Assert.Equal("steel-chair-too-close", Popups.Last());
 
         summoner.Chair = null;
-        hands.Hands["left"] = Spawn();
-        hands.Hands["right"] = Spawn();
+        hands.TryPickupAnyHand(wrestler, Spawn());
+        hands.TryPickupAnyHand(wrestler, Spawn());
         Summon(wrestler, action);
         Assert.Equal("steel-chair-hands-full", Popups.Last());
         Assert.Null(summoner.Chair);

@@ -93,9 +93,9 @@ namespace Content.Shared.Hands.EntitySystems
             var hands = ent.Comp;
             if (entity == null || !Resolve(ent, ref hands, false))
                 return false;
-            foreach (var (hand, held) in hands.Hands)
+            foreach (var hand in hands.Hands.Keys)
             {
-                if (held == entity)
+                if (Held((ent.Owner, hands), hand) == entity)
                 {
                     inHand = hand;
                     return true;
@@ -105,6 +105,10 @@ namespace Content.Shared.Hands.EntitySystems
             return false;
         }
 
+        /// <summary>What the hand holds, if the item is still on the holder and not since put somewhere else.</summary>
+        private EntityUid? Held(Entity<HandsComponent> ent, string hand)
+            => ent.Comp.Hands.GetValueOrDefault(hand) is { } held && Exists(held) && Transform(held).ParentUid == ent.Owner ? held : null;
+
         /// <summary>What the entity holds: items still in its hands, not since put somewhere else.</summary>
         public IEnumerable<EntityUid> EnumerateHeld(Entity<HandsComponent?> ent)
         {
@@ -113,7 +117,7 @@ namespace Content.Shared.Hands.EntitySystems
                 yield break;
             foreach (var hand in hands.SortedHands)
             {
-                if (hands.Hands.GetValueOrDefault(hand) is { } held && Exists(held) && Transform(held).ParentUid == ent.Owner)
+                if (Held((ent.Owner, hands), hand) is { } held)
                     yield return held;
             }
         }
@@ -126,7 +130,7 @@ namespace Content.Shared.Hands.EntitySystems
                 return false;
             foreach (var hand in hands.SortedHands)
             {
-                if (hands.Hands.GetValueOrDefault(hand) is not { } held || !Exists(held))
+                if (Held((ent.Owner, hands), hand) == null)
                 {
                     emptyHand = hand;
                     return true;
@@ -141,7 +145,7 @@ namespace Content.Shared.Hands.EntitySystems
             var hands = ent.Comp;
             if (!Resolve(ent, ref hands, false))
                 return 0;
-            return hands.SortedHands.Count(hand => hands.Hands.GetValueOrDefault(hand) is not { } held || !Exists(held));
+            return hands.SortedHands.Count(hand => Held((ent.Owner, hands), hand) == null);
         }
 
         /// <summary>Into a free hand, or else dropped where the user stands.</summary>
