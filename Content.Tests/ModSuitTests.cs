@@ -172,6 +172,7 @@ public sealed class ModSuitTests : ServerTest
         Assert.All(Suit.PartEntities.Values, part => Assert.True(Suit.PartsContainer.Contains(part)));
         Assert.Null(Worn(client, "head"));
         Assert.DoesNotContain(Suit.ActivateActionEntity!.Value, granted);
+        Assert.False(Sys<InventorySystem>().TryEquip(client.Mob, _suit, "head"));
     }
 
     [Fact]
@@ -859,6 +860,7 @@ public sealed class ModSuitTests : ServerTest
         var client = WearActive("ModModuleHarness");
         var gun = Spawn(null);
         Ents.AddComponent<GunComponent>(gun);
+        Ents.AddComponent(gun, new ClothingComponent { Slots = SlotFlags.SUITSTORAGE });
         Body(gun);
         Assert.True(Sys<InventorySystem>().TryEquip(client.Mob, gun, "suitstorage"));
         Assert.Equal("suitstorage", Ents.GetComponent<ModMagnetizedGunComponent>(gun).Slot);

@@ -4,6 +4,7 @@ using Content.Shared.Atmos.Components;
 using Content.Shared.Body.Components;
 using Content.Shared.Body.Part;
 using Content.Shared.Body.Systems;
+using Content.Shared.Clothing.Components;
 using Content.Shared.Cuffs.Components;
 using Content.Shared.EntityConditions;
 using Content.Shared.EntityEffects;
@@ -64,7 +65,7 @@ public sealed class VelrivoSharedTests : ServerTest
 
     private EntityUid WithInventory(EntityUid uid)
     {
-        Ents.AddComponent(uid, new InventoryComponent { Slots = [new SlotDefinition { Name = "head" }, new SlotDefinition { Name = "back" }] });
+        Ents.AddComponent(uid, new InventoryComponent { Slots = [new SlotDefinition { Name = "head", SlotFlags = SlotFlags.HEAD }, new SlotDefinition { Name = "back", SlotFlags = SlotFlags.BACK }] });
         return uid;
     }
 
@@ -72,6 +73,14 @@ public sealed class VelrivoSharedTests : ServerTest
     {
         var uid = Spawn();
         Ents.AddComponent(uid, comp);
+        return uid;
+    }
+
+    /// <summary>An item with the component, worn on the head or back.</summary>
+    private EntityUid Worn<T>(T comp) where T : IComponent
+    {
+        var uid = Item(comp);
+        Ents.AddComponent(uid, new ClothingComponent { Slots = SlotFlags.HEAD | SlotFlags.BACK });
         return uid;
     }
 
@@ -228,12 +237,12 @@ public sealed class VelrivoSharedTests : ServerTest
         Assert.Equal((3f, 1.5f, true), (light.Radius, light.Energy, light.Enabled));
 
         var inventory = Sys<InventorySystem>();
-        inventory.TryEquip(mob, Item(new GlowShieldingComponent { Reduction = 0.25f }), "head");
-        inventory.TryEquip(mob, Item(new GlowShieldingComponent { Reduction = 0.25f }), "back");
+        inventory.TryEquip(mob, Worn(new GlowShieldingComponent { Reduction = 0.25f }), "head");
+        inventory.TryEquip(mob, Worn(new GlowShieldingComponent { Reduction = 0.25f }), "back");
         Assert.Equal((1.5f, 0.75f, true), (light.Radius, light.Energy, light.Enabled));
 
         inventory.TryUnequip(mob, "back");
-        inventory.TryEquip(mob, Item(new GlowShieldingComponent { Reduction = 0.8f }), "back");
+        inventory.TryEquip(mob, Worn(new GlowShieldingComponent { Reduction = 0.8f }), "back");
         Assert.False(light.Enabled);
         Assert.Equal(0f, Comp<BodyGlowComponent>(mob).Factor);
 
@@ -296,10 +305,10 @@ public sealed class VelrivoSharedTests : ServerTest
         var mob = WithInventory(Spawn("MobHuman"));
         const string wearing = "!type:WearingCondition {slot: head, whitelist: {components: [GlowShielding]}}";
         Assert.False(Check(mob, wearing));
-        Sys<InventorySystem>().TryEquip(mob, Item(new CuffableComponent()), "head");
+        Sys<InventorySystem>().TryEquip(mob, Worn(new CuffableComponent()), "head");
         Assert.False(Check(mob, wearing));
         Sys<InventorySystem>().TryUnequip(mob, "head");
-        Sys<InventorySystem>().TryEquip(mob, Item(new GlowShieldingComponent()), "head");
+        Sys<InventorySystem>().TryEquip(mob, Worn(new GlowShieldingComponent()), "head");
         Assert.True(Check(mob, wearing));
 
         var toolbox = Spawn();
@@ -326,7 +335,7 @@ public sealed class VelrivoSharedTests : ServerTest
         Sys<SharedHandsSystem>().TryPickupAnyHand(mob, boxes[0]);
         for (var i = 1; i < boxes.Count; i++)
             Insert(boxes[i], boxes[i - 1]);
-        var bag = Spawn();
+        var bag = Item(new ClothingComponent { Slots = SlotFlags.BACK });
         Sys<InventorySystem>().TryEquip(mob, bag, "back");
 
         Assert.Equal([..boxes.Take(4), bag], Sys<CarriedItemsSystem>().GetCarriedItems(mob));

@@ -95,12 +95,13 @@ namespace Content.Shared.Inventory
         public bool TryEquip(EntityUid uid, EntityUid item, string slot, bool silent = false, bool force = false, bool predicted = false, InventoryComponent? inventory = null)
             => TryEquip(uid, uid, item, slot, silent, force, predicted, inventory);
 
-        /// <summary>Puts the item in the target's empty slot; unless forced, the slot's whitelist must allow it.</summary>
+        /// <summary>Puts the item in the target's empty slot; unless forced, the item's clothing slots must include the slot's and the slot's whitelist must allow it.</summary>
         public bool TryEquip(EntityUid actor, EntityUid target, EntityUid item, string slot, bool silent = false, bool force = false, bool predicted = false, InventoryComponent? inventory = null)
         {
             if (!TryGetSlot(target, slot, out var definition, inventory) || TryGetSlotEntity(target, slot, out _))
                 return false;
-            if (!force && (_whitelist.IsWhitelistFail(definition.Whitelist, item) || _whitelist.IsWhitelistPass(definition.Blacklist, item)))
+            if (!force && (((CompOrNull<Content.Shared.Clothing.Components.ClothingComponent>(item)?.Slots ?? SlotFlags.NONE) & definition.SlotFlags) == SlotFlags.NONE
+                || _whitelist.IsWhitelistFail(definition.Whitelist, item) || _whitelist.IsWhitelistPass(definition.Blacklist, item)))
                 return false;
             if (_container.TryGetContainingContainer(item, out var from) && !_container.Remove(item, from))
                 return false;
