@@ -155,6 +155,13 @@ public sealed class AchievementTests : IDisposable
         return (session, mob);
     }
 
+    /// <summary>The mob's player spawns into the round, raised with the player's session as the game ticker does.</summary>
+    private void Spawned(EntityUid mob, bool lateJoin = false)
+    {
+        Players.TryGetSessionByEntity(mob, out var session);
+        Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(mob, session!, null, lateJoin, default, new()));
+    }
+
     private List<T> Sent<T>(ICommonSession session) => Players.Sent(session).OfType<T>().ToList();
 
     private void Gib(EntityUid mob)
@@ -363,7 +370,7 @@ public sealed class AchievementTests : IDisposable
                 Raise(m, new CritSuccumbEvent { Handled = true });
                 Raise(m, new CritSuccumbEvent());
             }),
-            ("Spawn", m => Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(m, false))),
+            ("Spawn", m => Spawned(m)),
             ("AirlockPry", m => Raise(Thing(typeof(AirlockComponent)), new PriedEvent(m))),
             ("ArtifactExplosion", m => Raise(Thing(typeof(XenoArtifactNodeComponent), typeof(XAETriggerExplosivesComponent)), new XenoArtifactNodeActivatedEvent(m))),
             ("BrainInMmi", m =>
@@ -533,7 +540,7 @@ public sealed class AchievementTests : IDisposable
         ChangeState(mobB, MobState.Dead, mobA); // the third time by the same killer
         Assert.Equal(["KilledBySame"], Unlocks(b));
 
-        Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(mobC, false));
+        Spawned(mobC);
         ChangeState(mobC, MobState.Critical, mobB);
         Ents.RaiseLocalEvent(new PlayerRageQuitEvent(c.UserId));
         Assert.Equal(["KilledBySame", "KillRageQuit"], Unlocks(b));
@@ -562,9 +569,9 @@ public sealed class AchievementTests : IDisposable
         var (c, mobC) = Join("carol");
         var idle = Players.Connect(new NetUserId(Guid.NewGuid()), "dave");
         WaitFor(() => Manager.IsLoaded(idle));
-        Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(mobA, false));
-        Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(mobB, false));
-        Ents.RaiseLocalEvent(new PlayerSpawnCompleteEvent(mobC, true));
+        Spawned(mobA);
+        Spawned(mobB);
+        Spawned(mobC, true);
         Ents.RaiseLocalEvent(mobB, new DamageChangedEvent(new DamageSpecifier(), true, null));
         Ents.RaiseLocalEvent(mobA, new DamageChangedEvent(new DamageSpecifier(), false, null));
         // The one living humanoid is a zombie.

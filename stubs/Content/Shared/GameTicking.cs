@@ -18,23 +18,15 @@ namespace Content.Shared.GameTicking
 namespace Content.Shared.GameTicking
 {
     /// <summary>Raised when a player's mob has spawned into the round.</summary>
-    public sealed class PlayerSpawnCompleteEvent(EntityUid mob, bool lateJoin) : EntityEventArgs
+    public sealed class PlayerSpawnCompleteEvent(EntityUid mob, Robust.Shared.Player.ICommonSession player, string? jobId, bool lateJoin,
+        EntityUid station, Content.Shared.Preferences.HumanoidCharacterProfile profile) : EntityEventArgs
     {
-        public PlayerSpawnCompleteEvent(EntityUid mob, Robust.Shared.Player.ICommonSession player, string? jobId, bool lateJoin,
-            EntityUid station, Content.Shared.Preferences.HumanoidCharacterProfile profile) : this(mob, lateJoin)
-        {
-            Player = player;
-            JobId = jobId;
-            Station = station;
-            Profile = profile;
-        }
-
         public EntityUid Mob { get; } = mob;
         public bool LateJoin { get; } = lateJoin;
-        public Robust.Shared.Player.ICommonSession Player { get; } = default!;
-        public string? JobId { get; }
-        public EntityUid Station { get; }
-        public Content.Shared.Preferences.HumanoidCharacterProfile Profile { get; } = new();
+        public Robust.Shared.Player.ICommonSession Player { get; } = player;
+        public string? JobId { get; } = jobId;
+        public EntityUid Station { get; } = station;
+        public Content.Shared.Preferences.HumanoidCharacterProfile Profile { get; } = profile;
     }
 }
 
