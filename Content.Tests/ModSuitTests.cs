@@ -171,6 +171,7 @@ public sealed class ModSuitTests : ServerTest
         Assert.All(Suit.PartEntities.Values, part => Assert.True(Suit.PartsContainer.Contains(part)));
         Assert.Null(Worn(client, "head"));
         Assert.DoesNotContain(Suit.ActivateActionEntity!.Value, granted);
+        Assert.False(Sys<InventorySystem>().TryEquip(client.Mob, _suit, "head"));
     }
 
     [Fact]
@@ -625,8 +626,10 @@ public sealed class ModSuitTests : ServerTest
         Use(client, "ModModuleDevice");
         var wrench = device.DeviceEntity!.Value;
         Assert.True(hands.IsHolding(client.Mob, wrench, out _));
+        var other = Spawn(null);
+        hands.TryPickupAnyHand(client.Mob, other);
 
-        // The radial menu opens for the wearer, and the clamp they choose replaces the wrench in hand.
+        // The radial menu opens for the wearer, and the clamp they choose replaces the wrench in hand, the other hand still full.
         Press(client, selector.SelectActionEntity);
         var ui = Sys<SharedUserInterfaceSystem>();
         Assert.True(ui.IsUiOpen(module, RadialSelectorUiKey.Key, client.Mob));
@@ -637,6 +640,7 @@ public sealed class ModSuitTests : ServerTest
         var clamp = device.DeviceEntity!.Value;
         Assert.Equal("ModDeviceClamp", Ents.GetComponent<MetaDataComponent>(clamp).EntityPrototype!.ID);
         Assert.True(hands.IsHolding(client.Mob, clamp, out _));
+        Assert.True(hands.IsHolding(client.Mob, other, out _));
 
         // Dropped, the device turns the module off and goes back into it.
         hands.RemoveHeld(clamp);
@@ -853,6 +857,7 @@ public sealed class ModSuitTests : ServerTest
         var client = WearActive("ModModuleHarness");
         var gun = Spawn(null);
         Ents.AddComponent<GunComponent>(gun);
+        Ents.AddComponent(gun, new ClothingComponent { Slots = SlotFlags.SUITSTORAGE });
         Body(gun);
         Assert.True(Sys<InventorySystem>().TryEquip(client.Mob, gun, "suitstorage"));
         Assert.Equal("suitstorage", Ents.GetComponent<ModMagnetizedGunComponent>(gun).Slot);
