@@ -177,6 +177,7 @@ public sealed class NullspaceTests : ServerTest
         Assert.True(htn.Blackboard.TryGetValue<EntityUid>("HuntTarget", out var hunted, Ents));
         Assert.Equal(body, hunted);
         Assert.Contains(clown, Ents.System<PvsOverrideSystem>().SessionOverrides[alice]);
+        Assert.Equal(1.8f / 2.5f, Ents.GetComponent<MovementSpeedModifierComponent>(clown).BaseWalkSpeed, 4);
 
         // Put beside the player, the clown's plan chases, reaches and catches them.
         var at = xforms.GetWorldPosition(body);
@@ -221,6 +222,7 @@ public sealed class NullspaceTests : ServerTest
         // sprinting steps send him searching where they were heard.
         Place(body, map, start);
         Place(clown, map, start + dir * 5);
+        Ticks(1); // the smoothed facing catches up with the look, so the walk runs straight and clear of the walls
         var mover = Ents.GetComponent<InputMoverComponent>(body);
         mover.HeldMoveButtons = MoveButtons.Up;
         Ticks(30);
@@ -235,6 +237,12 @@ public sealed class NullspaceTests : ServerTest
         Assert.Contains(SharedNullspaceSystem.CellOf(search.Position), Enumerable.Range(0, 4).Select(i => start + dir * i));
         Assert.InRange(board.GetValue<TimeSpan>("SearchUntil") - Server.Timing.CurTime, TimeSpan.FromSeconds(11), TimeSpan.FromSeconds(12));
         Assert.True(board.GetValue<bool>("SearchFresh"));
+
+        // Backing into the wall behind the corridor stops her at it.
+        Place(body, map, start);
+        mover.HeldMoveButtons = MoveButtons.Down;
+        Ticks(90);
+        Assert.Equal(start, CellOf(body));
     }
 
     [Fact]
