@@ -154,6 +154,11 @@ public sealed class BilliardsTests : ServerTest
         // Closing the window from the client.
         Send(cue, new CloseBoundInterfaceMessage());
         Assert.False(WindowOpen(cue));
+
+        // A table without the window in its UserInterface opens none.
+        Ents.RemoveComponent<UserInterfaceComponent>(_table);
+        Assert.True(Use(cue));
+        Assert.False(WindowOpen(cue));
     }
 
     [Fact]

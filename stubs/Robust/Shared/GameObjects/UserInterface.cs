@@ -71,16 +71,17 @@ public class SharedUserInterfaceSystem : EntitySystem
     /// <summary>Opens the window for the actor, when the entity has it.</summary>
     public void OpenUi(EntityUid uid, Enum key, EntityUid? actor, bool predicted = false)
     {
-        if (actor is { } user && HasUi(uid, key))
+        if (actor is { } user)
             TryOpenUi(uid, key, user, predicted);
     }
 
     public bool IsUiOpen(EntityUid uid, Enum key, EntityUid actor)
         => _open.TryGetValue((uid, key), out var actors) && actors.Contains(actor);
 
+    /// <summary>Opens the window for the actor, when the entity has it.</summary>
     public bool TryOpenUi(EntityUid uid, Enum key, EntityUid actor, bool predicted = false)
     {
-        if (!Exists(uid) || !Exists(actor))
+        if (!HasUi(uid, key) || !Exists(actor))
             return false;
         if (!_open.TryGetValue((uid, key), out var actors))
             _open[(uid, key)] = actors = new();
