@@ -324,6 +324,11 @@ public sealed class PolybiusTests : ServerTest
         Assert.False(Ents.HasComponent<PolybiusPulledComponent>(behind));
         Assert.Equal(Vector2.Zero, Ents.GetComponent<PhysicsComponent>(behind).LinearVelocity);
 
+        // Pulled on, it stops at the cabinet, held in front of it.
+        Ticks(60);
+        Assert.True(Sys<SharedTransformSystem>().GetWorldPosition(front).Y <= -1f);
+        Assert.True(Ents.HasComponent<PolybiusPulledComponent>(front));
+
         Ents.GetComponent<ApcPowerReceiverComponent>(cabinet).Powered = false;
         Ticks(1);
         Assert.False(Ents.HasComponent<PolybiusPulledComponent>(front));
