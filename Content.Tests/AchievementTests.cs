@@ -177,8 +177,10 @@ public sealed class AchievementTests : IDisposable
         var id = a.UserId.UserId;
 
         Ents.EventBus.RaiseNetworkEventFromSession(new RequestAchievementsEvent(), a);
-        var hidden = Assert.Single(Sent<AchievementsStateEvent>(a)).Achievements.Single(d => d.Id == "Gibbed");
+        var state = Assert.Single(Sent<AchievementsStateEvent>(a)).Achievements;
+        var hidden = state.Single(d => d.Id == "Gibbed");
         Assert.Equal((null, null, 0, 2, null), (hidden.Name, hidden.Description, hidden.Progress, hidden.Max, hidden.UnlockedAt));
+        Assert.All(state.Where(d => d != hidden), d => Assert.True(d is { Name: not null, Description: not null }, d.Id));
 
         Gib(mobA);
         Assert.Empty(Sent<AchievementUnlockedEvent>(a));
