@@ -29,7 +29,7 @@ public sealed class ActivatableUISystem : EntitySystem
 
     private void OnActivate(Entity<ActivatableUIComponent> ent, ref Content.Shared.Interaction.ActivateInWorldEvent args)
     {
-        if (args.Handled || ent.Comp.Key is not { } key || !_ui.HasUi(ent, key) || !_ui.TryOpenUi(ent, key, args.User))
+        if (args.Handled || ent.Comp.Key is not { } key || !_ui.TryOpenUi(ent, key, args.User))
             return;
         args.Handled = true;
         RaiseLocalEvent(ent, new AfterActivatableUIOpenEvent(args.User, args.User));
