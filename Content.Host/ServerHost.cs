@@ -45,8 +45,12 @@ public sealed class ServerHost
     public MapId DefaultMap { get; private set; }
     public bool Running { get; private set; }
 
+    /// <summary>The host thread's context: awaits started on it resume in <see cref="Tick"/>.</summary>
+    public TickSynchronizationContext Context { get; } = new();
+
     private readonly ConcurrentQueue<string> _input = new();
     private ISawmill _log = default!;
+    private SynchronizationContext? _previousContext;
     private PlayTimeTrackingManager _playTime = default!;
 
     /// <summary>The assemblies that hold game code: the engine's own and the content's.</summary>
@@ -67,6 +71,8 @@ public sealed class ServerHost
 
     private void Start(string[] args)
     {
+        _previousContext = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(Context);
         Dependencies = IoCManager.InitThread();
         RegisterEngine();
         RegisterContent();
@@ -190,9 +196,10 @@ public sealed class ServerHost
         throw new DirectoryNotFoundException($"Resources/{sub} not found above {AppContext.BaseDirectory}");
     }
 
-    /// <summary>One tick: time advances, play time grows, systems update, queued deletions happen, typed commands run.</summary>
+    /// <summary>One tick: what awaits resume with runs, time advances, play time grows, systems update, queued deletions happen, typed commands run.</summary>
     public void Tick()
     {
+        Context.RunPosted();
         Timing.AdvanceTick();
         _playTime.Update(Timing.TickPeriod);
         Mods.BroadcastUpdate(ModUpdateLevel.PreEngine, Timing.FrameTime);
@@ -203,7 +210,10 @@ public sealed class ServerHost
             Console.ExecuteCommand(line);
     }
 
-    /// <summary>Ticks 30 times a second, reading console commands from the input until quit or its end.</summary>
+    /// <summary>
+    /// Ticks 30 times a second, reading console commands from the input until quit or its end; then it ticks on while
+    /// a command or handler still awaits (a download: at most its timeout).
+    /// </summary>
     public void Run(TextReader input)
     {
         var ended = false;
@@ -216,11 +226,11 @@ public sealed class ServerHost
         reader.Start();
 
         var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (Running)
+        while (Running || Context.Busy)
         {
             var inputDone = ended;
             Tick();
-            if (inputDone && _input.IsEmpty)
+            if (inputDone && _input.IsEmpty && !Context.Busy)
                 break;
             var wait = Timing.CurTime - Timing.TickPeriod - clock.Elapsed;
             if (wait > TimeSpan.Zero)
@@ -235,6 +245,8 @@ public sealed class ServerHost
         Running = false;
         Mods.Shutdown();
         Systems.Shutdown();
+        if (SynchronizationContext.Current == Context)
+            SynchronizationContext.SetSynchronizationContext(_previousContext);
         _log.Info("Server stopped.");
     }
 }

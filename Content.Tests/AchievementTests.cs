@@ -127,13 +127,15 @@ public sealed class AchievementTests : IDisposable
     private GameTicker Ticker => _server.Systems.GetEntitySystem<GameTicker>();
     private T Sys<T>() where T : IEntitySystem => _server.Systems.GetEntitySystem<T>();
 
-    private static void WaitFor(Func<bool> done)
+    /// <summary>Waits on the host's thread, running what the database's awaits resume with (no tick passes).</summary>
+    private void WaitFor(Func<bool> done)
     {
         var until = DateTime.UtcNow.AddSeconds(10);
         while (!done())
         {
             Assert.True(DateTime.UtcNow < until, "timed out");
             Thread.Sleep(10);
+            _server.Context.RunPosted();
         }
     }
 
@@ -166,11 +168,15 @@ public sealed class AchievementTests : IDisposable
     private int Progress(ICommonSession session, string id)
         => Manager.BuildData(session, _server.Prototypes.Index<AchievementPrototype>(id)).Progress;
 
-    private async Task<AchievementProgress?> Stored(ICommonSession session, string id)
-        => (await Db.GetAchievementProgressAsync(session.UserId)).SingleOrDefault(p => p.AchievementId == id);
+    private AchievementProgress? Stored(ICommonSession session, string id)
+    {
+        var rows = Db.GetAchievementProgressAsync(session.UserId);
+        WaitFor(() => rows.IsCompleted);
+        return rows.Result.SingleOrDefault(p => p.AchievementId == id);
+    }
 
     [Fact]
-    public async Task ProgressUnlocksIsSentStoredAndLoadsAgain()
+    public void ProgressUnlocksIsSentStoredAndLoadsAgain()
     {
         var (a, mobA) = Join("alice");
         var (b, _) = Join("bob");
@@ -192,7 +198,7 @@ public sealed class AchievementTests : IDisposable
         Assert.Single(Sent<AchievementUnlockedEvent>(a));
 
         AchievementProgress? row = null;
-        WaitFor(() => (row = Stored(a, "Gibbed").Result) is { UnlockedAt: not null });
+        WaitFor(() => (row = Stored(a, "Gibbed")) is { UnlockedAt: not null });
         Assert.Equal(2, row!.Progress);
 
         Players.Disconnect(a);
@@ -210,24 +216,25 @@ public sealed class AchievementTests : IDisposable
     }
 
     [Fact]
-    public async Task DeltasAreSavedOnceByIntervalDisconnectAndRestart()
+    public void DeltasAreSavedOnceByIntervalDisconnectAndRestart()
     {
         var (a, mobA) = Join("alice");
         Gib(mobA);
         _server.Tick(); // the first update saves at once
-        WaitFor(() => Stored(a, "Gibbed").Result is { Progress: 1 });
+        WaitFor(() => Stored(a, "Gibbed") is { Progress: 1 });
         _server.Tick();
         Players.Disconnect(a);
 
         var (b, mobB) = Join("bob");
         Gib(mobB);
         Ticker.RestartRound();
-        WaitFor(() => Stored(b, "Gibbed").Result is { Progress: 1 });
+        WaitFor(() => Stored(b, "Gibbed") is { Progress: 1 });
         Players.Disconnect(b);
 
-        Thread.Sleep(200);
-        Assert.Equal(1, (await Stored(a, "Gibbed"))!.Progress);
-        Assert.Equal(1, (await Stored(b, "Gibbed"))!.Progress);
+        var settled = DateTime.UtcNow.AddMilliseconds(200);
+        WaitFor(() => DateTime.UtcNow > settled);
+        Assert.Equal(1, Stored(a, "Gibbed")!.Progress);
+        Assert.Equal(1, Stored(b, "Gibbed")!.Progress);
     }
 
     [Fact]

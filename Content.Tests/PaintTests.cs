@@ -78,7 +78,10 @@ public sealed class PaintTests : IDisposable
 
     private EntityUid Spawn(string proto) => Ents.SpawnEntity(proto, new MapCoordinates(Vector2.Zero, _server.DefaultMap));
 
-    /// <summary>Runs the command and waits for the line it ends with (its download runs off the game thread).</summary>
+    /// <summary>
+    /// Runs the command and ticks until the line it ends with. The download runs off the host's thread; what follows
+    /// it (the canvas changed, the log, the line) runs in a tick on this thread, never between ticks.
+    /// </summary>
     private string Run(string command)
     {
         var before = _server.Console.Output.Count;
@@ -88,7 +91,10 @@ public sealed class PaintTests : IDisposable
             var last = _server.Console.Output[^1].Text;
             if (_server.Console.Output.Count > before && !last.StartsWith("cmd-paintloadurl-downloading"))
                 return last;
+            var (lines, logs) = (_server.Console.Output.Count, Logs.Entries.Count);
             Thread.Sleep(50);
+            Assert.Equal((lines, logs), (_server.Console.Output.Count, Logs.Entries.Count));
+            _server.Tick();
         }
 
         return _server.Console.Output[^1].Text;
@@ -156,7 +162,10 @@ public sealed class PaintTests : IDisposable
         {
             Ents.EventBus.RaiseNetworkEventFromSession(new PaintLogImageRequestEvent(0, token), who);
             for (var i = 0; i < 100 && Players.Sent(who).OfType<PaintLogImageResponseEvent>().Count() < 2; i++)
+            {
                 Thread.Sleep(20);
+                _server.Tick();
+            }
             return Players.Sent(who).OfType<PaintLogImageResponseEvent>().ToList();
         }
 
