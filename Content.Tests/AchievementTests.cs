@@ -62,7 +62,6 @@ using Robust.Shared.Physics.Events;
 using Content.Server.Database;
 using Content.Server.GameTicking;
 using Content.Server.GameTicking.Presets;
-using Content.Server.Maps;
 using Content.Shared.Body.Components;
 using Content.Shared.Body.Events;
 using Content.Shared.Cloning.Events;
@@ -110,7 +109,7 @@ public sealed class AchievementTests : IDisposable
 
     public AchievementTests()
     {
-        _server = ServerHost.Boot(["--cvar", $"database.sqlite_path={_dbPath}"]);
+        _server = ServerHost.Boot(["--cvar", $"database.sqlite_path={_dbPath}", "--cvar", "achievements.excluded_maps=Box"]);
     }
 
     public void Dispose()
@@ -257,8 +256,6 @@ public sealed class AchievementTests : IDisposable
             """);
         var cfg = _server.Dependencies.Resolve<IConfigurationManager>();
         cfg.SetCVar("achievements.excluded_presets", "Nukeops, Zombie");
-        cfg.SetCVar("achievements.excluded_maps", "Box");
-        var maps = _server.Dependencies.Resolve<IGameMapManager>();
         var (a, mob) = Join("alice");
 
         int Counted(Action setup)
@@ -272,7 +269,7 @@ public sealed class AchievementTests : IDisposable
         void Round(string preset, string map)
         {
             Ticker.Preset = _server.Prototypes.Index<GamePresetPrototype>(preset);
-            maps.SelectMap(map);
+            cfg.SetCVar("game.map", map);
             Ticker.StartRound();
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the base game's round flow: Content.Server.GameTicking (the game ticker, game rules, presets and round events).
 using Content.Server.GameTicking.Events;
 using Content.Server.GameTicking.Presets;
+using Content.Server.Maps;
 using Content.Shared.CCVar;
 using Content.Shared.GameTicking;
 using Content.Shared.GameTicking.Components;
@@ -20,6 +21,7 @@ namespace Content.Server.GameTicking
         [Dependency] private readonly IPlayerManager _players = default!;
         [Dependency] private readonly IPrototypeManager _prototypes = default!;
         [Dependency] private readonly IGameTiming _timing = default!;
+        [Dependency] private readonly IGameMapManager _gameMap = default!;
 
         /// <summary>Every rule added this round, with the round time it was added at.</summary>
         public readonly List<(TimeSpan Time, string RuleId)> AllPreviousGameRules = new();
@@ -99,11 +101,12 @@ namespace Content.Server.GameTicking
         /// <summary>The number of the running (or last) round, counted from 1.</summary>
         public int RoundId { get; private set; }
 
-        /// <summary>The preset's rules are added and started once the round runs.</summary>
+        /// <summary>The round runs on the game map that game.map names; the preset's rules are added and started once it runs.</summary>
         public void StartRound()
         {
             RoundId++;
             CurrentPreset = Preset;
+            _gameMap.SelectMap(_cfg.GetCVar(CCVars.GameMap));
             RaiseLocalEvent(new RoundStartingEvent());
             RoundStartTimeSpan = _timing.CurTime;
             RunLevel = GameRunLevel.InRound;
