@@ -126,8 +126,10 @@ public sealed class ServerHost
 
         Entities.System<SharedMapSystem>().CreateMap(out var mapId);
         DefaultMap = mapId;
+        Console.DefaultMap = mapId;
 
-        // The round starts with the server, with the rules of the preset that game.defaultpreset names.
+        // The round starts with the server, with the rules of the preset that game.defaultpreset names, on the game map
+        // that game.map names.
         var ticker = Entities.System<GameTicker>();
         ticker.StartRound();
         Timing = (GameTiming) Dependencies.Resolve<IGameTiming>();
@@ -139,7 +141,7 @@ public sealed class ServerHost
         var kinds = Prototypes.GetPrototypeKinds().Select(k => $"{k} {Prototypes.EnumeratePrototypes(Prototypes.GetKindType(k)).Count()}");
         _log.Info($"Loaded prototypes: {string.Join(", ", kinds)}");
         _log.Info($"Registered {Console.AvailableCommands.Count} commands: {string.Join(", ", Console.AvailableCommands.Keys.Order())}");
-        _log.Info($"Default map {DefaultMap} ready; round started with preset '{ticker.CurrentPreset?.ID}'; ticking at {Timing.TickRate} per second.");
+        _log.Info($"Default map {DefaultMap} ready; round started with preset '{ticker.CurrentPreset?.ID}' on game map '{Dependencies.Resolve<IGameMapManager>().GetSelectedMap()?.ID}'; ticking at {Timing.TickRate} per second.");
     }
 
     private void RegisterEngine()

@@ -65,10 +65,11 @@ namespace Content.Server.Administration.Logs
     /// <summary>An admin log entry as it was stored.</summary>
     public sealed record AdminLogEntry(int Round, LogType Type, LogImpact Impact, DateTime Date, string Message, string Json);
 
-    /// <summary>Keeps the admin log in memory, each entry's values as JSON, searchable by round, type and text.</summary>
+    /// <summary>Keeps the admin log in memory, each entry's values as JSON, searchable by round, type and text; logs each message.</summary>
     public sealed class AdminLogManager : IAdminLogManager
     {
         [Dependency] private readonly IEntitySystemManager _systems = default!;
+        [Dependency] private readonly ILogManager _log = default!;
 
         public readonly List<AdminLogEntry> Entries = new();
 
@@ -85,6 +86,7 @@ namespace Content.Server.Administration.Logs
             values["message"] = message;
             lock (Entries)
                 Entries.Add(new AdminLogEntry(CurrentRound, type, impact, DateTime.UtcNow, message, JsonSerializer.Serialize(values)));
+            _log.GetSawmill("adminlogs").Info($"{type} {impact}: {message}");
         }
 
         public async IAsyncEnumerable<JsonDocument> AllJson(LogFilter? filter = null, List<JsonDocument>? list = null)

@@ -1,9 +1,13 @@
 // Stand-in for the engine's console: Robust.Shared.Console. Commands run from the server's standard input or a player's shell.
+using System.Globalization;
+using System.Numerics;
 using System.Reflection;
 using Robust.Shared.GameObjects;
 using Robust.Shared.IoC;
 using Robust.Shared.Localization;
+using Robust.Shared.Map;
 using Robust.Shared.Player;
+using Robust.Shared.Prototypes;
 
 namespace Robust.Shared.Console;
 
@@ -70,11 +74,17 @@ public interface IConsoleHost
 
 public sealed class ConsoleHost : IConsoleHost
 {
+    [Dependency] private readonly IEntityManager _entities = default!;
+    [Dependency] private readonly IPrototypeManager _prototypes = default!;
+
     private readonly Dictionary<string, IConsoleCommand> _commands = new();
 
     public IReadOnlyDictionary<string, IConsoleCommand> AvailableCommands => _commands;
     public IConsoleShell LocalShell { get; }
     public IConGroupControllerImplementation? GroupController { get; set; }
+
+    /// <summary>The map the server made at its start, where <c>spawn</c> puts what it spawns.</summary>
+    public MapId DefaultMap { get; set; }
 
     /// <summary>Every line written to any shell, for whoever needs to read back what a command said.</summary>
     public readonly List<(ICommonSession? Session, string Text)> Output = new();
@@ -93,6 +103,26 @@ public sealed class ConsoleHost : IConsoleHost
         {
             foreach (var name in _commands.Keys.Order())
                 shell.WriteLine(name);
+        });
+        RegisterCommand("spawn", "Spawns an entity on the default map and prints its network id.", "spawn <prototype> [x y]", (shell, _, args) =>
+        {
+            var position = Vector2.Zero;
+            if (args.Length is not (1 or 3)
+                || args.Length == 3 && !(float.TryParse(args[1], CultureInfo.InvariantCulture, out position.X)
+                                         && float.TryParse(args[2], CultureInfo.InvariantCulture, out position.Y)))
+            {
+                shell.WriteError("spawn <prototype> [x y]");
+                return;
+            }
+
+            if (!_prototypes.HasIndex<EntityPrototype>(args[0]))
+            {
+                shell.WriteError($"No entity prototype '{args[0]}'.");
+                return;
+            }
+
+            var uid = _entities.SpawnEntity(args[0], new MapCoordinates(position, DefaultMap));
+            shell.WriteLine(_entities.GetNetEntity(uid).ToString());
         });
     }
 
