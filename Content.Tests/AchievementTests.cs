@@ -61,7 +61,6 @@ using Robust.Shared.Physics.Events;
 using Content.Server.Database;
 using Content.Server.GameTicking;
 using Content.Server.GameTicking.Presets;
-using Content.Server.Maps;
 using Content.Shared.Body.Components;
 using Content.Shared.Body.Events;
 using Content.Shared.Cloning.Events;
@@ -109,7 +108,7 @@ public sealed class AchievementTests : IDisposable
 
     public AchievementTests()
     {
-        _server = ServerHost.Boot(["--cvar", $"database.sqlite_path={_dbPath}"]);
+        _server = ServerHost.Boot(["--cvar", $"database.sqlite_path={_dbPath}", "--cvar", "achievements.excluded_maps=Box"]);
     }
 
     public void Dispose()
@@ -126,13 +125,15 @@ public sealed class AchievementTests : IDisposable
     private GameTicker Ticker => _server.Systems.GetEntitySystem<GameTicker>();
     private T Sys<T>() where T : IEntitySystem => _server.Systems.GetEntitySystem<T>();
 
-    private static void WaitFor(Func<bool> done)
+    /// <summary>Waits on the host's thread, running what the database's awaits resume with (no tick passes).</summary>
+    private void WaitFor(Func<bool> done)
     {
         var until = DateTime.UtcNow.AddSeconds(10);
         while (!done())
         {
             Assert.True(DateTime.UtcNow < until, "timed out");
             Thread.Sleep(10);
+            _server.Context.RunPosted();
         }
     }
 
@@ -172,11 +173,15 @@ public sealed class AchievementTests : IDisposable
     private int Progress(ICommonSession session, string id)
         => Manager.BuildData(session, _server.Prototypes.Index<AchievementPrototype>(id)).Progress;
 
-    private async Task<AchievementProgress?> Stored(ICommonSession session, string id)
-        => (await Db.GetAchievementProgressAsync(session.UserId)).SingleOrDefault(p => p.AchievementId == id);
+    private AchievementProgress? Stored(ICommonSession session, string id)
+    {
+        var rows = Db.GetAchievementProgressAsync(session.UserId);
+        WaitFor(() => rows.IsCompleted);
+        return rows.Result.SingleOrDefault(p => p.AchievementId == id);
+    }
 
     [Fact]
-    public async Task ProgressUnlocksIsSentStoredAndLoadsAgain()
+    public void ProgressUnlocksIsSentStoredAndLoadsAgain()
     {
         var (a, mobA) = Join("alice");
         var (b, _) = Join("bob");
@@ -200,7 +205,7 @@ public sealed class AchievementTests : IDisposable
         Assert.Single(Sent<AchievementUnlockedEvent>(a));
 
         AchievementProgress? row = null;
-        WaitFor(() => (row = Stored(a, "Gibbed").Result) is { UnlockedAt: not null });
+        WaitFor(() => (row = Stored(a, "Gibbed")) is { UnlockedAt: not null });
         Assert.Equal(2, row!.Progress);
 
         Players.Disconnect(a);
@@ -218,24 +223,25 @@ public sealed class AchievementTests : IDisposable
     }
 
     [Fact]
-    public async Task DeltasAreSavedOnceByIntervalDisconnectAndRestart()
+    public void DeltasAreSavedOnceByIntervalDisconnectAndRestart()
     {
         var (a, mobA) = Join("alice");
         Gib(mobA);
         _server.Tick(); // the first update saves at once
-        WaitFor(() => Stored(a, "Gibbed").Result is { Progress: 1 });
+        WaitFor(() => Stored(a, "Gibbed") is { Progress: 1 });
         _server.Tick();
         Players.Disconnect(a);
 
         var (b, mobB) = Join("bob");
         Gib(mobB);
         Ticker.RestartRound();
-        WaitFor(() => Stored(b, "Gibbed").Result is { Progress: 1 });
+        WaitFor(() => Stored(b, "Gibbed") is { Progress: 1 });
         Players.Disconnect(b);
 
-        Thread.Sleep(200);
-        Assert.Equal(1, (await Stored(a, "Gibbed"))!.Progress);
-        Assert.Equal(1, (await Stored(b, "Gibbed"))!.Progress);
+        var settled = DateTime.UtcNow.AddMilliseconds(200);
+        WaitFor(() => DateTime.UtcNow > settled);
+        Assert.Equal(1, Stored(a, "Gibbed")!.Progress);
+        Assert.Equal(1, Stored(b, "Gibbed")!.Progress);
     }
 
     [Fact]
@@ -258,8 +264,6 @@ public sealed class AchievementTests : IDisposable
             """);
         var cfg = _server.Dependencies.Resolve<IConfigurationManager>();
         cfg.SetCVar("achievements.excluded_presets", "Nukeops, Zombie");
-        cfg.SetCVar("achievements.excluded_maps", "Box");
-        var maps = _server.Dependencies.Resolve<IGameMapManager>();
         var (a, mob) = Join("alice");
 
         int Counted(Action setup)
@@ -273,7 +277,7 @@ public sealed class AchievementTests : IDisposable
         void Round(string preset, string map)
         {
             Ticker.Preset = _server.Prototypes.Index<GamePresetPrototype>(preset);
-            maps.SelectMap(map);
+            cfg.SetCVar("game.map", map);
             Ticker.StartRound();
         }
 
