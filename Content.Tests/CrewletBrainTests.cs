@@ -19,6 +19,7 @@ using Content.Shared.Cuffs.Components;
 using Content.Shared.Damage;
 using Content.Shared.Damage.Components;
 using Content.Shared.Damage.Systems;
+using Content.Shared.Doors.Components;
 using Content.Shared.Examine;
 using Content.Shared.Fluids;
 using Content.Shared.Fluids.Components;
@@ -156,6 +157,28 @@ public sealed class CrewletBrainTests : ServerTest
         Say(owner, $"hey {Ents.GetComponent<MetaDataComponent>(crewlet).EntityName}!");
         Ticks(2);
         Assert.True(Said(crewlet, "good morning"));
+    }
+
+    [Fact]
+    public void OpensAClosedAirlockOnItsRouteAndWalksThrough()
+    {
+        // A one-tile corridor of floor on a grid, with an airlock across it between the crewlet and its owner.
+        var grid = Spawn();
+        var tiles = Ents.AddComponent<MapGridComponent>(grid).Tiles;
+        for (var x = -2; x < 10; x++)
+            tiles[new Vector2i(x, 0)] = new Tile(Server.Prototypes.Index<ContentTileDefinition>("FloorSteel").TileId);
+        var airlock = Ents.SpawnEntity("Airlock", new EntityCoordinates(grid, new Vector2(2.5f, 0.5f)));
+        var owner = Player("owner");
+        var crewlet = Crewlet(owner, 0f);
+        var xforms = Sys<SharedTransformSystem>();
+        xforms.SetCoordinates(crewlet, new EntityCoordinates(grid, new Vector2(0.5f, 0.5f)));
+        xforms.SetCoordinates(owner, new EntityCoordinates(grid, new Vector2(6.5f, 0.5f)));
+        Ticks(30);
+
+        Say(owner, "come here");
+        Ticks(30 * 6);
+        Assert.Equal(DoorState.Open, Ents.GetComponent<DoorComponent>(airlock).State);
+        Assert.True(X(crewlet) > 3.5f);
     }
 
     [Fact]

@@ -23,6 +23,7 @@ using Robust.Shared.Maths;
 using Robust.Shared.Network;
 using Robust.Shared.Physics.Components;
 using Robust.Shared.Player;
+using Robust.Shared.Random;
 
 namespace Content.Tests;
 
@@ -100,14 +101,19 @@ public sealed class NullspaceTests : ServerTest
     private static IEnumerable<Vector2i> Cells(Vector2i center, int radius)
         => Enumerable.Range(-radius, 2 * radius + 1).SelectMany(y => Enumerable.Range(-radius, 2 * radius + 1).Select(x => center + new Vector2i(x, y)));
 
-    /// <summary>An open cell near <paramref name="near"/> with a wall behind it and open cells <paramref name="length"/> ahead.</summary>
-    private static (Vector2i Cell, Vector2i Dir) Corridor(NullspaceMaze maze, Vector2i near, int length)
+    /// <summary>
+    /// An open cell near <paramref name="near"/> with a wall behind it and open cells <paramref name="length"/> ahead,
+    /// <paramref name="walled"/> on both sides all the way.
+    /// </summary>
+    private static (Vector2i Cell, Vector2i Dir) Corridor(NullspaceMaze maze, Vector2i near, int length, bool walled = false)
     {
         foreach (var cell in Cells(near, 13))
         {
             foreach (var dir in NullspaceMaze.Directions)
             {
-                if (maze.IsWall(cell - dir) && Enumerable.Range(0, length + 1).All(i => !maze.IsWall(cell + dir * i)))
+                var side = new Vector2i(dir.Y, -dir.X);
+                if (maze.IsWall(cell - dir) && Enumerable.Range(0, length + 1).All(i => !maze.IsWall(cell + dir * i)
+                    && (!walled || maze.IsWall(cell + dir * i + side) && maze.IsWall(cell + dir * i - side))))
                     return (cell, dir);
             }
         }
@@ -243,6 +249,53 @@ public sealed class NullspaceTests : ServerTest
         mover.HeldMoveButtons = MoveButtons.Down;
         Ticks(90);
         Assert.Equal(start, CellOf(body));
+    }
+
+    [Fact]
+    public void LookingOffTheCorridorsLineShePressesOnAlongIt()
+    {
+        Server.Dependencies.Resolve<IRobustRandom>().SetSeed(24);
+        var (alice, _) = Join("alice");
+        var (body, map, _, maze) = Enter(alice, "600");
+        Ents.EventBus.RaiseNetworkEventFromSession(new NullspaceStartEvent(), alice);
+        var (start, dir) = Corridor(maze, CellOf(body), 3, walled: true);
+        Place(body, map, start);
+        Look(alice, Yaw(dir) + 0.15f, 0f);
+        Ticks(1);
+
+        // Sprinting (Walk held) for a second and a half: she slides along the side wall, never into it.
+        Ents.GetComponent<InputMoverComponent>(body).HeldMoveButtons = MoveButtons.Up | MoveButtons.Walk;
+        for (var i = 0; i < 45; i++)
+        {
+            Ticks(1);
+            Assert.False(maze.IsWall(CellOf(body)));
+        }
+
+        Assert.True(Vector2.Dot(Xforms.GetWorldPosition(body) - ((Vector2) start + new Vector2(0.5f)), dir) >= 2f);
+    }
+
+    [Fact]
+    public void TheClownFollowsTheCorridorsToAFarPlayerAndCatchesHer()
+    {
+        Server.Dependencies.Resolve<IRobustRandom>().SetSeed(24);
+        var (alice, mob) = Join("alice");
+        var (body, _, instance, maze) = Enter(alice, "0");
+        Ents.EventBus.RaiseNetworkEventFromSession(new NullspaceStartEvent(), alice);
+        Ticks(2);
+        var clown = instance.Clown!.Value;
+        var route = NullspacePathfinding.FindPath(maze, CellOf(clown), CellOf(body), 5000)!.Count - 1;
+        Assert.True(route >= 20);
+
+        // His walk of 0.72 cells a second takes route / 0.72 seconds; with a quarter more for his plan's
+        // restarts, and the four seconds a catch holds her, she is back in her own body.
+        var ticks = (int) ((route / 0.72f * 1.25f + 4f) * 30);
+        for (var i = 0; i < ticks && alice.AttachedEntity != mob; i++)
+        {
+            Assert.False(maze.IsWall(CellOf(clown)));
+            Ticks(1);
+        }
+
+        Assert.Equal(mob, alice.AttachedEntity);
     }
 
     [Fact]

@@ -18,7 +18,7 @@ using Content.Shared.Foldable;
 using Content.Shared.Hands.Components;
 using Content.Shared.Hands.EntitySystems;
 using Content.Shared.Interaction;
-using Content.Shared.Inventory.Events;
+using Content.Shared.Inventory;
 using Content.Shared.Popups;
 using Content.Shared.Repairable;
 using Content.Shared.Wieldable;
@@ -58,19 +58,20 @@ public sealed class OmuSharedTests : ServerTest
     public void RadiusBuffFollowsWearAndWieldAndIsDirtied()
     {
         Ticks(2);
-        var user = Spawn();
+        var (user, other) = (Spawn("MobHumanDressed"), Spawn("MobHumanDressed"));
         var worn = Spawn("ClothingNeckCloakRallying");
         var buff = Ents.GetComponent<RadiusBuffComponent>(worn);
         var inverted = Spawn("ClothingNeckCloakRallying");
         var invertedBuff = Ents.GetComponent<RadiusBuffComponent>(inverted);
         Ents.GetComponent<ActivateBuffOnWearComponent>(inverted).Invert = true;
 
-        Ents.RaiseLocalEvent(worn, new GotEquippedEvent(user, worn, "neck"), true);
-        Ents.RaiseLocalEvent(inverted, new GotEquippedEvent(user, inverted, "neck"), true);
+        var inventory = Sys<InventorySystem>();
+        Assert.True(inventory.TryEquip(user, worn, "neck"));
+        Assert.True(inventory.TryEquip(other, inverted, "neck"));
         Assert.True(buff.Active);
         Assert.False(invertedBuff.Active);
         Assert.Equal(Server.Timing.CurTick.Value, buff.LastModifiedTick);
-        Ents.RaiseLocalEvent(worn, new GotUnequippedEvent(user, worn, "neck"), true);
+        Assert.True(inventory.TryUnequip(user, "neck"));
         Assert.False(buff.Active);
 
         var wielded = Spawn("RallyingBanner");
@@ -125,9 +126,9 @@ public sealed class OmuSharedTests : ServerTest
     /// <summary>A wrestler wearing the summoner, with the action it was granted.</summary>
     private (EntityUid Wrestler, EntityUid Item, EntityUid Action) Wrestler()
     {
-        var wrestler = Spawn("MobHuman");
+        var wrestler = Spawn("MobHumanDressed");
         var item = Spawn("ClothingBeltWrestling");
-        Ents.RaiseLocalEvent(item, new GotEquippedEvent(wrestler, item, "belt"), true);
+        Assert.True(Sys<InventorySystem>().TryEquip(wrestler, item, "belt"));
         var action = Ents.GetComponent<SteelChairSummonComponent>(item).ActionEntity!.Value;
         return (wrestler, item, action);
     }

@@ -309,11 +309,10 @@ public sealed class PolybiusTests : ServerTest
     [Fact]
     public void ThePoweredAnchoredCabinetPullsMobsInFrontAndReleasesThem()
     {
-        var cabinet = Spawn("PolybiusArcade");
-        Ents.GetComponent<TransformComponent>(cabinet).Anchored = true;
-        var front = Spawn("MobHuman", 0f, -1.2f);
-        var behind = Spawn("MobHuman", 0f, 1.2f);
-        var fighter = Spawn("MobHuman", 0.3f, -0.8f);
+        var cabinet = Spawn("PolybiusArcade", 0.5f, 0.5f);
+        var front = Spawn("MobHuman", 0.5f, -0.7f);
+        var behind = Spawn("MobHuman", 0.5f, 1.7f);
+        var fighter = Spawn("MobHuman", 0.8f, -0.3f);
         Ents.AddComponent<CombatModeComponent>(fighter).IsInCombatMode = true;
         Ticks(1);
 
@@ -326,7 +325,7 @@ public sealed class PolybiusTests : ServerTest
 
         // Pulled on, it stops at the cabinet, held in front of it.
         Ticks(60);
-        Assert.True(Sys<SharedTransformSystem>().GetWorldPosition(front).Y <= -1f);
+        Assert.True(Sys<SharedTransformSystem>().GetWorldPosition(front).Y <= 0.5f - 0.85f + 1e-4f);
         Assert.True(Ents.HasComponent<PolybiusPulledComponent>(front));
 
         Ents.GetComponent<ApcPowerReceiverComponent>(cabinet).Powered = false;
@@ -398,6 +397,9 @@ public sealed class PolybiusTests : ServerTest
 
         var cabinet = Assert.Single(Cabinets());
         Assert.Equal(Ents.GetComponent<TransformComponent>(pad).Coordinates, Ents.GetComponent<TransformComponent>(cabinet).Coordinates);
+        var mob = Ents.SpawnEntity("MobHuman", new EntityCoordinates(grid, new Vector2(2.5f, 1.3f)));
+        Ticks(1);
+        Assert.True(Ents.HasComponent<PolybiusPulledComponent>(mob));
         Assert.Single(Popups, p => p.Message.StartsWith("polybius-rule-order-popup") && p.Source == console);
         Assert.Contains(Sys<SharedAudioSystem>().Played, p => p.Source == console);
         var radio = Assert.Single(Sys<RadioSystem>().Sent);
@@ -432,7 +434,7 @@ public sealed class PolybiusTests : ServerTest
         Assert.True(Ents.EntityExists(onPlating));
         var cabinet = Assert.Single(Cabinets());
         var xform = Ents.GetComponent<TransformComponent>(cabinet);
-        Assert.Equal(new Vector2(1.5f, 1.5f), xform.LocalPosition);
+        Assert.Equal((new Vector2(1.5f, 1.5f), true), (xform.LocalPosition, xform.Anchored));
         Assert.Equal(1.0, xform.LocalRotation.Theta);
     }
 

@@ -1,12 +1,15 @@
-// Stand-in for the base game's NPCs: Content.Server.NPC (blackboards, HTN plans run as operator lists, steering).
+// Stand-in for the base game's NPCs: Content.Server.NPC (blackboards, HTN plans run as operator lists, steering along routes over a grid's tiles).
 using System.Diagnostics.CodeAnalysis;
 using System.Numerics;
 using System.Threading;
 using System.Threading.Tasks;
 using Content.Server.NPC.HTN;
 using Content.Server.NPC.HTN.PrimitiveTasks;
+using Content.Shared.Doors.Components;
 using Content.Shared.Movement.Systems;
 using Robust.Shared.Map;
+using Robust.Shared.Map.Components;
+using Robust.Shared.Physics;
 using Robust.Shared.Physics.Components;
 
 namespace Content.Server.NPC
@@ -57,7 +60,7 @@ namespace Content.Server.NPC.Components
         public float Range;
         public SteeringStatus Status = SteeringStatus.Moving;
 
-        /// <summary>The breadcrumbs of the route ahead; walking straight, there are none.</summary>
+        /// <summary>The breadcrumbs of the route ahead, one a grid tile; walking straight off a grid, there are none.</summary>
         public readonly Queue<Pathfinding.PathPoly> CurrentPath = new();
     }
 
@@ -96,9 +99,18 @@ namespace Content.Server.NPC.Systems
         }
     }
 
-    /// <summary>Moves registered NPCs straight at their target at their base walk speed until within range.</summary>
+    /// <summary>
+    /// Moves registered NPCs at their base walk speed until within range: on a grid along a route over its tiles,
+    /// breadcrumb by breadcrumb, off a grid straight at their target.
+    /// </summary>
     public sealed class NPCSteeringSystem : EntitySystem
     {
+        /// <summary>How many tiles a route search reaches before it gives up.</summary>
+        private const int MaxSearch = 8192;
+
+        private static readonly Vector2i[] Directions = [new(1, 0), new(0, 1), new(-1, 0), new(0, -1)];
+
+        [Dependency] private readonly SharedMapSystem _map = default!;
         [Dependency] private readonly SharedTransformSystem _transform = default!;
 
         public NPCSteeringComponent Register(EntityUid uid, EntityCoordinates coordinates, NPCSteeringComponent? component = null)
@@ -128,22 +140,104 @@ namespace Content.Server.NPC.Systems
                 }
 
                 var destination = _transform.ToMapCoordinates(steering.Coordinates);
-                if (destination.MapId != Transform(uid).MapID)
+                var xform = Transform(uid);
+                var from = _transform.GetMapCoordinates(uid);
+                var offset = destination.Position - from.Position;
+                var arrived = offset.Length() <= MathF.Max(steering.Range, 0.05f);
+                var target = (Vector2?) destination.Position;
+                if (destination.MapId == xform.MapID && !arrived && TryComp(xform.GridUid, out MapGridComponent? grid))
+                    target = NextStep(steering, (xform.GridUid.Value, grid), from, destination);
+                if (destination.MapId != xform.MapID || target == null)
                 {
                     steering.Status = SteeringStatus.NoPath;
                     body.LinearVelocity = Vector2.Zero;
                     continue;
                 }
 
-                var target = destination.Position;
-                var offset = target - _transform.GetWorldPosition(uid);
+                offset = target.Value - from.Position;
                 var speed = CompOrNull<MovementSpeedModifierComponent>(uid)?.BaseWalkSpeed ?? 0f;
-                var arrived = offset.Length() <= MathF.Max(steering.Range, 0.05f);
                 steering.Status = arrived ? SteeringStatus.InRange : SteeringStatus.Moving;
-                body.LinearVelocity = arrived || speed <= 0f
+                body.LinearVelocity = arrived || speed <= 0f || offset == Vector2.Zero
                     ? Vector2.Zero
                     : Vector2.Normalize(offset) * MathF.Min(speed, offset.Length() / frameTime);
             }
+        }
+
+        /// <summary>
+        /// Where to steer on the grid: the centre of the route's next breadcrumb (those reached are dropped), or the
+        /// destination itself on its own tile. The route is planned again when it is used up, ends on another tile
+        /// than the destination's, or no longer starts beside the NPC; null when there is none.
+        /// </summary>
+        private Vector2? NextStep(NPCSteeringComponent steering, Entity<MapGridComponent> grid, MapCoordinates from, MapCoordinates destination)
+        {
+            var start = _map.TileIndicesFor(grid, grid.Comp, from);
+            var goal = _map.TileIndicesFor(grid, grid.Comp, destination);
+            var path = steering.CurrentPath;
+            if (start == goal)
+            {
+                path.Clear();
+                return destination.Position;
+            }
+
+            while (path.TryPeek(out var reached) && (reached.Box.Center - (from.Position - _transform.GetWorldPosition(grid))).Length() < 0.05f)
+                path.Dequeue();
+            if (path.Count == 0 || TileOf(path.Last()) != goal || Math.Abs(TileOf(path.Peek()).X - start.X) + Math.Abs(TileOf(path.Peek()).Y - start.Y) > 1)
+            {
+                path.Clear();
+                if (!FindRoute(grid, start, goal, path))
+                    return null;
+            }
+
+            return _map.GridTileToWorldPos(grid, grid.Comp, TileOf(path.Peek()));
+        }
+
+        private static Vector2i TileOf(Pathfinding.PathPoly poly) => new((int) MathF.Floor(poly.Box.BottomLeft.X), (int) MathF.Floor(poly.Box.BottomLeft.Y));
+
+        /// <summary>
+        /// A shortest route from the start tile to the goal over tiles with floor and no static, colliding body (a
+        /// door's tile is passable, its breadcrumb flagged <see cref="Pathfinding.PathfindingBreadcrumbFlag.Door"/>;
+        /// the goal's own bodies don't count), searched breadth first over at most <see cref="MaxSearch"/> tiles.
+        /// </summary>
+        private bool FindRoute(Entity<MapGridComponent> grid, Vector2i start, Vector2i goal, Queue<Pathfinding.PathPoly> path)
+        {
+            var blocked = new HashSet<Vector2i>();
+            var doors = new HashSet<Vector2i>();
+            var bodies = EntityQueryEnumerator<PhysicsComponent, TransformComponent>();
+            while (bodies.MoveNext(out var uid, out var body, out var xform))
+            {
+                if (body.BodyType == BodyType.Static && body.CanCollide && xform.GridUid == grid.Owner && uid != grid.Owner)
+                    (HasComp<DoorComponent>(uid) ? doors : blocked).Add(_map.TileIndicesFor(grid, grid.Comp, _transform.GetMapCoordinates(uid)));
+            }
+
+            var cameFrom = new Dictionary<Vector2i, Vector2i> { [start] = start };
+            var frontier = new Queue<Vector2i>([start]);
+            while (frontier.TryDequeue(out var tile) && tile != goal)
+            {
+                foreach (var dir in Directions)
+                {
+                    var next = tile + dir;
+                    if (cameFrom.Count < MaxSearch && !cameFrom.ContainsKey(next) && grid.Comp.Tiles.TryGetValue(next, out var floor)
+                        && !floor.IsEmpty && (next == goal || !blocked.Contains(next)))
+                    {
+                        cameFrom[next] = tile;
+                        frontier.Enqueue(next);
+                    }
+                }
+            }
+
+            if (!cameFrom.ContainsKey(goal))
+                return false;
+            var route = new List<Vector2i>();
+            for (var tile = goal; tile != start; tile = cameFrom[tile])
+                route.Add(tile);
+            route.Reverse();
+            foreach (var tile in route)
+            {
+                var flags = doors.Contains(tile) ? Pathfinding.PathfindingBreadcrumbFlag.Door : Pathfinding.PathfindingBreadcrumbFlag.None;
+                path.Enqueue(new Pathfinding.PathPoly(grid, new Box2(tile, tile + new Vector2i(1, 1)), new Pathfinding.PathfindingData(flags)));
+            }
+
+            return true;
         }
     }
 }

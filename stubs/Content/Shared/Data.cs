@@ -200,7 +200,6 @@ namespace Content.Shared.Throwing
 
 namespace Content.Shared.Item { internal static class NamespaceMarker; }
 namespace Content.Shared.Tag { internal static class NamespaceMarker; }
-namespace Content.Shared.Doors.Systems { internal static class NamespaceMarker; }
 namespace Content.Shared.Destructible { internal static class NamespaceMarker; }
 namespace Content.Shared.IdentityManagement { internal static class NamespaceMarker; }
 

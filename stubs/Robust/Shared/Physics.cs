@@ -1,4 +1,4 @@
-// Stand-in for the engine's physics: Robust.Shared.Physics.*. Bodies keep a velocity that is integrated into their position each tick, between the virtual controllers' before- and after-solve, and stop at static bodies.
+// Stand-in for the engine's physics: Robust.Shared.Physics.*. Bodies keep a velocity that is integrated into their position each tick, between the virtual controllers' before- and after-solve, and slide along static bodies.
 using System.Numerics;
 using Robust.Shared.GameObjects;
 using Robust.Shared.IoC;
@@ -114,7 +114,11 @@ namespace Robust.Shared.Physics.Systems
             return velocity;
         }
 
-        /// <summary>Moves each body by its velocity unless it would run into a static body, then runs the controllers' after-solve.</summary>
+        /// <summary>
+        /// Moves each body by its velocity; where a step would run into a static body, the blocked axis of the step
+        /// and of the velocity is dropped and the rest taken, so a body slides along what it meets. Then runs the
+        /// controllers' after-solve.
+        /// </summary>
         public override void Update(float frameTime)
         {
             var xforms = GetEntityQuery<TransformComponent>();
@@ -123,23 +127,34 @@ namespace Robust.Shared.Physics.Systems
             {
                 if (body.LinearVelocity == Vector2.Zero || body.BodyType == BodyType.Static || !xforms.TryGetComponent(uid, out var xform) || xform.Anchored)
                     continue;
-                if (body.CanCollide && Collides(uid, xform, body.LinearVelocity * frameTime))
-                    body.LinearVelocity = Vector2.Zero;
-                else
-                    xform.LocalPosition += body.LinearVelocity * frameTime;
+                var step = body.LinearVelocity * frameTime;
+                if (body.CanCollide && Collides(uid, xform, step))
+                {
+                    var (x, y) = (step with { Y = 0f }, step with { X = 0f });
+                    if (Collides(uid, xform, x))
+                        (x, body.LinearVelocity.X) = (Vector2.Zero, 0f);
+                    if (Collides(uid, xform, x + y))
+                        (y, body.LinearVelocity.Y) = (Vector2.Zero, 0f);
+                    step = x + y;
+                }
+
+                xform.LocalPosition += step;
             }
 
             foreach (var controller in EntityManager.EntitySysManager.AllSystems.OfType<VirtualController>())
                 controller.UpdateAfterSolve(false, frameTime);
         }
 
-        /// <summary>Whether the step brings the body's tile-sized box onto a static body's it was clear of; either side may prevent the touch.</summary>
+        /// <summary>
+        /// Whether the step brings the moving body's box (0.35 from its centre, narrower than a tile) onto a static
+        /// body's tile-sized box it was clear of; either side may prevent the touch.
+        /// </summary>
         private bool Collides(EntityUid uid, TransformComponent xform, Vector2 step)
         {
             if (xform.MapID == MapId.Nullspace)
                 return false;
             var from = _transform.GetWorldPosition(uid);
-            static bool Overlap(Vector2 a, Vector2 b) => MathF.Abs(a.X - b.X) < 1f && MathF.Abs(a.Y - b.Y) < 1f;
+            static bool Overlap(Vector2 a, Vector2 b) => MathF.Abs(a.X - b.X) < 0.85f && MathF.Abs(a.Y - b.Y) < 0.85f;
             var statics = EntityQueryEnumerator<PhysicsComponent, TransformComponent>();
             while (statics.MoveNext(out var other, out var body, out var otherXform))
             {

@@ -136,7 +136,10 @@ public sealed class EntityManager : IEntityManager
             {
                 var reg = _factory.GetRegistration(name);
                 var comp = (IComponent) _serialization.Read(reg.Type, entry.Mapping)!;
-                AddComponent(uid, comp, overwrite: true);
+                if (comp is TransformComponent read)
+                    GetComponent<TransformComponent>(uid).Anchored = read.Anchored;
+                else
+                    AddComponent(uid, comp, overwrite: true);
             }
         }
 
@@ -162,6 +165,8 @@ public sealed class EntityManager : IEntityManager
     public void InitializeAndStartEntity(EntityUid uid, bool doMapInit = true)
     {
         var meta = MetaQuery(uid);
+        if (GetComponent<TransformComponent>(uid) is { Anchored: true } xform)
+            System<SharedTransformSystem>().AnchorEntity(uid, xform);
         meta.EntityLifeStage = EntityLifeStage.Initializing;
         foreach (var comp in _entities[uid].Values.ToArray())
             InitComponent(uid, comp);

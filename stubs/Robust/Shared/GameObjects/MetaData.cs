@@ -3,6 +3,7 @@ using System.Numerics;
 using Robust.Shared.Map;
 using Robust.Shared.Maths;
 using Robust.Shared.Prototypes;
+using Robust.Shared.Serialization.Manager.Attributes;
 
 namespace Robust.Shared.GameObjects;
 
@@ -37,6 +38,8 @@ public sealed partial class TransformComponent : Component
     public EntityUid? GridUid { get; set; }
     public Vector2 LocalPosition { get; set; }
     public Angle LocalRotation { get; set; }
+    /// <summary>Fixed to its tile; a prototype's <c>anchored: true</c> anchors the entity where it spawns.</summary>
+    [DataField]
     public bool Anchored { get; set; }
     public readonly HashSet<EntityUid> Children = new();
 
