@@ -369,10 +369,11 @@ public sealed class PolybiusTests : ServerTest
         return (station, grid);
     }
 
+    /// <summary>Spawned on the grid's tile, anchored as its prototype says unless told to stand loose.</summary>
     private EntityUid OnGrid(string proto, EntityUid grid, int x, int y, bool anchored = true)
     {
         var uid = Ents.SpawnEntity(proto, new EntityCoordinates(grid, new Vector2(x + 0.5f, y + 0.5f)));
-        Ents.GetComponent<TransformComponent>(uid).Anchored = anchored;
+        Ents.GetComponent<TransformComponent>(uid).Anchored &= anchored;
         return uid;
     }
 
