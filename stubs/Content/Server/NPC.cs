@@ -157,7 +157,7 @@ namespace Content.Server.NPC.Systems
                 offset = target.Value - from.Position;
                 var speed = CompOrNull<MovementSpeedModifierComponent>(uid)?.BaseWalkSpeed ?? 0f;
                 steering.Status = arrived ? SteeringStatus.InRange : SteeringStatus.Moving;
-                body.LinearVelocity = arrived || speed <= 0f || offset == Vector2.Zero
+                body.LinearVelocity = arrived || speed <= 0f
                     ? Vector2.Zero
                     : Vector2.Normalize(offset) * MathF.Min(speed, offset.Length() / frameTime);
             }
@@ -179,16 +179,17 @@ namespace Content.Server.NPC.Systems
                 return destination.Position;
             }
 
-            while (path.TryPeek(out var reached) && (reached.Box.Center - (from.Position - _transform.GetWorldPosition(grid))).Length() < 0.05f)
+            Vector2 Centre(Pathfinding.PathPoly poly) => _map.GridTileToWorldPos(grid, grid.Comp, TileOf(poly));
+            while (path.TryPeek(out var reached) && (Centre(reached) - from.Position).Length() < 0.05f)
                 path.Dequeue();
-            if (path.Count == 0 || TileOf(path.Last()) != goal || Math.Abs(TileOf(path.Peek()).X - start.X) + Math.Abs(TileOf(path.Peek()).Y - start.Y) > 1)
+            if (!path.TryPeek(out var next) || TileOf(path.Last()) != goal || Math.Abs(TileOf(next).X - start.X) + Math.Abs(TileOf(next).Y - start.Y) > 1)
             {
                 path.Clear();
                 if (!FindRoute(grid, start, goal, path))
                     return null;
             }
 
-            return _map.GridTileToWorldPos(grid, grid.Comp, TileOf(path.Peek()));
+            return Centre(path.Peek());
         }
 
         private static Vector2i TileOf(Pathfinding.PathPoly poly) => new((int) MathF.Floor(poly.Box.BottomLeft.X), (int) MathF.Floor(poly.Box.BottomLeft.Y));
