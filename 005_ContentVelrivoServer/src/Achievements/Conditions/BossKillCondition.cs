@@ -8,7 +8,7 @@ namespace Content.Velrivo.Server.Achievements.Conditions;
 /// <summary>
 /// Optional filters on the killed boss; one left null places no restriction on it.
 /// </summary>
-public sealed class BossKillCondition : AchievementCondition
+public sealed partial class BossKillCondition : AchievementCondition
 {
     [DataField]
     public EntityWhitelist? Whitelist;

@@ -4,7 +4,7 @@ using Robust.Shared.Serialization.Manager.Attributes;
 
 namespace Content.Velrivo.Server.Achievements.Conditions;
 
-public sealed class DestroyCondition : AchievementCondition
+public sealed partial class DestroyCondition : AchievementCondition
 {
     /// <summary>
     /// Must be given in the achievement's data; starts as an empty list.
