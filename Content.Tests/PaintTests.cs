@@ -30,7 +30,7 @@ public sealed class PaintTests : IDisposable
 
     public PaintTests()
     {
-        // A local file server on a free loopback port: a 4x4 red PNG, some text and a body too large to take.
+        // A local file server on a free loopback port: a 4x4 red PNG, some text, a body too large to take and one cut off.
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         var port = ((IPEndPoint) probe.LocalEndpoint).Port;
@@ -50,11 +50,18 @@ public sealed class PaintTests : IDisposable
                 {
                     var body = ctx.Request.Url!.AbsolutePath switch
                     {
-                        "/red.png" => png.ToArray(),
+                        "/red.png" or "/cut.png" => png.ToArray(),
                         "/big.png" => new byte[8 * 1024 * 1024 + 1],
                         _ => "not an image"u8.ToArray(),
                     };
                     ctx.Response.ContentLength64 = body.Length;
+                    if (ctx.Request.Url.AbsolutePath == "/cut.png")
+                    {
+                        await ctx.Response.OutputStream.WriteAsync(body.AsMemory(0, 8));
+                        ctx.Response.Abort();
+                        continue;
+                    }
+
                     await ctx.Response.OutputStream.WriteAsync(body);
                     ctx.Response.Close();
                 }
@@ -117,6 +124,7 @@ public sealed class PaintTests : IDisposable
 
         Assert.StartsWith("cmd-paintloadurl-bad-image", Run($"paintloadurl {net} {_url}notes.txt"));
         Assert.Equal("cmd-paintloadurl-download-failed (error: cmd-paintloadurl-too-large)", Run($"paintloadurl {net} {_url}big.png"));
+        Assert.StartsWith("cmd-paintloadurl-download-failed", Run($"paintloadurl {net} {_url}cut.png"));
         Assert.Equal("cmd-paintloadurl-bad-url", Run($"paintloadurl {net} file:///etc/passwd"));
         Assert.Equal($"cmd-paintloadurl-bad-target (target: {Ents.GetNetEntity(brush)})", Run($"paintloadurl {Ents.GetNetEntity(brush)} {_url}red.png"));
         Assert.Equal("cmd-paintloadurl-bad-target (target: 99999)", Run($"paintloadurl 99999 {_url}red.png"));

@@ -82,7 +82,7 @@ public sealed class PaintLoadUrlCommand : LocalizedEntityCommands
             // Decoding and resizing run on the thread pool so the game thread isn't blocked.
             image = await Task.Run(() => PaintImageImporter.Import(data, size, background));
         }
-        catch (Exception e) when (e is HttpRequestException or TaskCanceledException or InvalidDataException)
+        catch (Exception e) when (e is HttpRequestException or TaskCanceledException or InvalidDataException or IOException)
         {
             shell.WriteError(Loc.GetString("cmd-paintloadurl-download-failed", ("error", e.Message)));
             return;
