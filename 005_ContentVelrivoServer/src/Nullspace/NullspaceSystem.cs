@@ -47,7 +47,7 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
     private readonly List<Vector2i> _calmed = new();
 
     /// <summary> Chunk size in tiles. </summary>
-    private const int Chunk = 16;
+    private const int Chunk = NullspaceParams.Chunk;
     private static readonly EntProtoId WallPrototype = "NullspaceWall";
     private static readonly ProtoId<ContentTileDefinition> FloorTile = "Plating";
     /// <summary> At most this many walls spawn or delete per tick, the rest carries over. </summary>
@@ -61,7 +61,7 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
     private static readonly EntProtoId ClownPrototype = "MobNullspaceClown";
 
     /// <summary> Scale between world units and the maze's own units. </summary>
-    private const float Cell = 2.5f;
+    private const float Cell = NullspaceParams.Cell;
     /// <summary> Clowns accelerate instead of snapping between speeds. </summary>
     private const float ClownAcceleration = 20f;
     /// <summary>
@@ -366,9 +366,9 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
         var targetPos = _transform.GetWorldPosition(target) * Cell;
         // Both values are chunk coordinates; more than one chunk apart means the target has left
         // the 3x3 block around him.
-        var targetCell = ChunkOf(CellOf(targetPos / Cell));
+        var targetChunk = ChunkOf(CellOf(targetPos / Cell));
         var clownChunk = ChunkOf(CellOf(clownPos));
-        var outside = Math.Max(Math.Abs(targetCell.X - clownChunk.X), Math.Abs(targetCell.Y - clownChunk.Y)) > 1;
+        var outside = Math.Max(Math.Abs(targetChunk.X - clownChunk.X), Math.Abs(targetChunk.Y - clownChunk.Y)) > 1;
 
         // barely moved since the last check and not idling at spawn
         var stuck = false;
@@ -497,17 +497,17 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
         var victimPos = _transform.GetWorldPosition(victim) * Cell;
 
         // Prefers 22 to 34 walk cells away; if none qualify, widens to RelocatePathMin to 50.
-        if (!TryPickClownCell(ent.Comp1, maze, victimPos, 22, 34, out var cell)
+        if (!TryPickClownCell(ent.Comp1, maze, victimPos, NullspaceParams.ClownSpawnPathMin, NullspaceParams.ClownSpawnPathMax, out var cell)
             && !TryPickClownCell(ent.Comp1, maze, victimPos, RelocatePathMin, 50, out cell))
             return;
 
         // load the chunks around the spawn cell before spawning
-        var wall = (Vector2) cell + new Vector2(0.5f, 0.5f);
+        var cellCenter = (Vector2) cell + new Vector2(0.5f, 0.5f);
         StreamChunks((ent.Owner, ent.Comp1, ent.Comp2, Comp<MapGridComponent>(ent)), maze, immediate: true, extraCell: cell);
 
-        var clown = Spawn(ClownPrototype, new EntityCoordinates(ent.Owner, wall));
+        var clown = Spawn(ClownPrototype, new EntityCoordinates(ent.Owner, cellCenter));
         ent.Comp1.Clown = clown;
-        ent.Comp1.ClownCheckPosition = wall;
+        ent.Comp1.ClownCheckPosition = cellCenter;
         ent.Comp1.ClownCheckAt = _timing.CurTime + StuckInterval;
         var spawned = _timing.CurTime;
         _npc.SetBlackboard(clown, "HuntTarget", victim);
@@ -529,13 +529,13 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
             _pvs.AddSessionOverride(clown, session);
 
             // the chime comes roughly from the clown's direction
-            var spawnPos = _transform.GetWorldPosition(player) * 2.5f;
-            // 2.5 equals Cell, so both points are in meters. The direction to him is jittered by
+            var listenerPos = _transform.GetWorldPosition(player) * Cell;
+            // Both points are in meters. The direction to him is jittered by
             // up to 0.8 rad (about 46 degrees) each way and the chime placed 12 to 18 m out along
             // it.
-            var angle = MathF.Atan2(wall.Y * 2.5f - spawnPos.Y, wall.X * 2.5f - spawnPos.X)
+            var angle = MathF.Atan2(cellCenter.Y * Cell - listenerPos.Y, cellCenter.X * Cell - listenerPos.X)
                 + _random.NextFloat(-0.8f, 0.8f);
-            var chimePos = spawnPos + new Vector2(MathF.Cos(angle), MathF.Sin(angle)) * _random.NextFloat(12f, 18f);
+            var chimePos = listenerPos + new Vector2(MathF.Cos(angle), MathF.Sin(angle)) * _random.NextFloat(12f, 18f);
             var chime = _audio.PlayStatic(NullspaceAudio.Chime, Filter.SinglePlayer(session),
                 SharedNullspaceSystem.ToCoordinates(ent.Owner, chimePos), true, NullspaceAudio.Positional(
                     1.6f,
@@ -588,10 +588,10 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
     /// <summary> Speed per state before dividing by <see cref="Cell"/>. </summary>
     private static float ClownSpeed(NullspaceClownState state, float aliveSeconds) => state switch
     {
-        NullspaceClownState.Charge => MathF.Min(4.6f, 3f + 0.15f * aliveSeconds / 60f),
+        NullspaceClownState.Charge => MathF.Min(NullspaceParams.ClownChaseSpeedCap, NullspaceParams.ClownChaseSpeed + NullspaceParams.ClownChaseRampPerMin * aliveSeconds / 60f),
         NullspaceClownState.Drift => 2.5f,
         NullspaceClownState.Caught or NullspaceClownState.Pause => 0f,
-        _ => 1.8f,
+        _ => NullspaceParams.ClownHuntSpeed,
     };
 
     /// <summary> A noise within earshot and a short walk sends him to search where it came from. </summary>
@@ -605,19 +605,19 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
             return;
 
         // radius and position are in meters, so his position is scaled to match.
-        var clownPos = _transform.GetWorldPosition(clown) * 2.5f;
+        var clownPos = _transform.GetWorldPosition(clown) * Cell;
         if ((position - clownPos).Length() > radius)
             return;
 
-        var target = CellOf(position / 2.5f);
-        var path = NullspacePathfinding.FindPath(maze, CellOf(clownPos / 2.5f), target, 1500);
+        var target = CellOf(position / Cell);
+        var path = NullspacePathfinding.FindPath(maze, CellOf(clownPos / Cell), target, 1500);
         // The walk must be at most 1.5 times the radius, e.g. a sprint heard at 15 m needs a path
         // of at most 9 cells (22.5 m); no path means no search.
         if (path == null || path.Count * Cell > radius * 1.5f)
             return;
 
         _npc.SetBlackboard(clown, "SearchCoordinates", new EntityCoordinates(instance.Owner, (Vector2) target + new Vector2(0.5f, 0.5f)));
-        _npc.SetBlackboard(clown, "SearchUntil", _timing.CurTime + TimeSpan.FromSeconds(12));
+        _npc.SetBlackboard(clown, "SearchUntil", _timing.CurTime + TimeSpan.FromSeconds(NullspaceParams.ClownSearchTime));
         // Each heard noise hands the HTN a new point and a 12 second window.
         _npc.SetBlackboard(clown, "SearchFresh", true);
     }
@@ -790,7 +790,7 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
 
         var instance = EnsureComp<NullspaceInstanceComponent>(map);
         // Seconds of alive time from StartTime: 55 to 70 unless the caller gives a delay.
-        instance.ClownSpawnAt = clownDelay ?? _random.NextFloat(55f, 70f);
+        instance.ClownSpawnAt = clownDelay ?? _random.NextFloat(NullspaceParams.ClownSpawnMin, NullspaceParams.ClownSpawnMax);
 
         return (map, instance, nmap, grid);
     }
@@ -1024,7 +1024,7 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
         if (distance > Cell)
             return; // teleported, not walked
 
-        var stride = player.Sprinting ? 1.1f : 0.75f;
+        var stride = player.Sprinting ? NullspaceParams.SprintStride : NullspaceParams.WalkStride;
 
         tracker.StepDistance += distance;
         if (tracker.StepDistance < stride)
@@ -1042,8 +1042,8 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
         StepSound(body, tracker, player.Sprinting);
 
         // Noise radius in meters: 15 sprinting, 5 above 1 m/s, else 2.
-        var noisy = player.Sprinting ? 15f : speed > 1f ? 5f : 2f;
-        Hear(instance, maze, pos, noisy);
+        var noiseRadius = player.Sprinting ? NullspaceParams.NoiseSprint : speed > 1f ? NullspaceParams.NoiseWalk : NullspaceParams.NoiseCreep;
+        Hear(instance, maze, pos, noiseRadius);
     }
 
     private void StepSound(EntityUid body, NullspaceTrackerComponent tracker, bool sprinting)
@@ -1246,7 +1246,7 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
         foreach (var cell in disturbed)
         {
             // Beyond 9 m a light is calmed and can be rolled again on his next approach.
-            if ((CellCenter(cell) - clownPos).Length() > 9f)
+            if ((CellCenter(cell) - clownPos).Length() > NullspaceParams.LightCalmRange)
                 _calmed.Add(cell);
         }
 
@@ -1275,11 +1275,11 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
                 if (!NearAnyPlayer(ent.Comp1, center))
                     continue;
 
-                if ((center - clownPos).Length() < 3.2f)
+                if ((center - clownPos).Length() < NullspaceParams.LightKillRange)
                 {
                     // Add is true only the first time while disturbed, so each approach gives one
                     // 45% roll per light.
-                    if (disturbed.Add(cell) && _random.Prob(0.45f))
+                    if (disturbed.Add(cell) && _random.Prob(NullspaceParams.LightKillChance))
                     {
                         // Nothing here removes from DeadLights, so a light that goes out stays
                         // out.
@@ -1305,7 +1305,7 @@ public sealed class NullspaceSystem : SharedNullspaceSystem
                 continue;
 
             // 32 m is 12.8 cells.
-            if ((_transform.GetWorldPosition(body) * Cell - meters).Length() <= 32f)
+            if ((_transform.GetWorldPosition(body) * Cell - meters).Length() <= NullspaceParams.LightActiveRange)
                 return true;
         }
 
