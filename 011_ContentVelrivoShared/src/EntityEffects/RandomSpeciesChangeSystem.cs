@@ -21,16 +21,16 @@ public sealed partial class RandomSpeciesChangeSystem : EntityEffectSystem<Human
     protected override void Effect(Entity<HumanoidAppearanceComponent> entity,
         ref EntityEffectEvent<RandomSpeciesChange> args)
     {
-        var proto = args.Effect;
+        var randomChange = args.Effect;
         var allowedSpecies = _proto.EnumeratePrototypes<SpeciesPrototype>().AsEnumerable();
 
         // A null or empty whitelist allows every species. The blacklist is applied after it, so a
         // species on both lists is excluded.
-        if (proto.SpeciesWhitelist != null && proto.SpeciesWhitelist.Count > 0)
-            allowedSpecies = allowedSpecies.Where(q => proto.SpeciesWhitelist.Contains(q.ID));
+        if (randomChange.SpeciesWhitelist != null && randomChange.SpeciesWhitelist.Count > 0)
+            allowedSpecies = allowedSpecies.Where(q => randomChange.SpeciesWhitelist.Contains(q.ID));
 
-        if (proto.SpeciesBlacklist != null && proto.SpeciesBlacklist.Count > 0)
-            allowedSpecies = allowedSpecies.Where(q => !proto.SpeciesBlacklist.Contains(q.ID));
+        if (randomChange.SpeciesBlacklist != null && randomChange.SpeciesBlacklist.Count > 0)
+            allowedSpecies = allowedSpecies.Where(q => !randomChange.SpeciesBlacklist.Contains(q.ID));
 
         // The Where filters are lazy, so they are evaluated once here and the count check and the
         // pick use the same list.
@@ -42,9 +42,6 @@ public sealed partial class RandomSpeciesChangeSystem : EntityEffectSystem<Human
 
         var newSpecies = _random.Pick(candidates);
 
-        var effect =
-            new SpeciesChange(newSpecies.ID, proto.TransferAppearance);
-
-        _effects.TryApplyEffect(entity.Owner, effect);
+        _effects.TryApplyEffect(entity.Owner, new SpeciesChange(newSpecies.ID, randomChange.TransferAppearance));
     }
 }

@@ -130,17 +130,17 @@ public sealed class LimbGnawingSystem : EntitySystem
     /// </summary>
     private void UpdateMarker(EntityUid body)
     {
-        var servable = false;
+        var hasGnawablePart = false;
         foreach (var (_, part) in _body.GetBodyChildren(body))
         {
             if (!AllGnawable.Contains(part.PartType))
                 continue;
 
-            servable = true;
+            hasGnawablePart = true;
             break;
         }
 
-        if (servable)
+        if (hasGnawablePart)
             EnsureComp<GnawableCorpseComponent>(body);
         else
             RemComp<GnawableCorpseComponent>(body);

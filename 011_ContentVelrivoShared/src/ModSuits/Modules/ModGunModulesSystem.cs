@@ -120,8 +120,8 @@ public sealed class ModGunModulesSystem : VirtualController
     {
         base.UpdateBeforeSolve(prediction, frameTime);
 
-        var suits = EntityQueryEnumerator<ModDampenerFieldComponent, TransformComponent>();
-        while (suits.MoveNext(out var fieldUid, out var field, out var fieldXform))
+        var fields = EntityQueryEnumerator<ModDampenerFieldComponent, TransformComponent>();
+        while (fields.MoveNext(out var fieldUid, out var field, out var fieldXform))
         {
             // The set is shared across fields, so it is emptied before each lookup.
             _projectiles.Clear();

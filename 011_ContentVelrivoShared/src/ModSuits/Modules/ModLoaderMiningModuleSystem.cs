@@ -217,15 +217,15 @@ public sealed class ModLoaderMiningModuleSystem : EntitySystem
             }
         }
 
-        var protectedArea = false;
+        var weatherReachesTile = false;
         if (inAsh)
         {
             // Only counts if the weather actually reaches this tile.
-            protectedArea = _weather.CanWeatherAffect(grid, grid.Comp, tile);
+            weatherReachesTile = _weather.CanWeatherAffect(grid, grid.Comp, tile);
         }
 
         // A layer needs both a running listed weather and a tile that the weather reaches.
-        return inAsh && protectedArea;
+        return inAsh && weatherReachesTile;
     }
 
     private void SetLayers(Entity<ModAshCoatComponent> ent, int layers)
@@ -286,8 +286,8 @@ public sealed class ModLoaderMiningModuleSystem : EntitySystem
             if (TryComp(pulling, out PullableComponent? pullable))
                 _pulling.TryStopPull(pulling, pullable, user);
 
-            var targetTile = _transform.GetMapCoordinates(pulling).Position;
-            var direction = target.Position - targetTile;
+            var pulledPosition = _transform.GetMapCoordinates(pulling).Position;
+            var direction = target.Position - pulledPosition;
             // Caps the throw distance but keeps its direction. With LaunchRange 5, a target 8
             // units away becomes a 5-unit throw.
             if (direction.Length() > ent.Comp.LaunchRange)
@@ -317,7 +317,7 @@ public sealed class ModLoaderMiningModuleSystem : EntitySystem
         // Squared lengths avoid a square root. A body 4 units east of the wearer lands 1 unit
         // east, so the throw vector is 3 units west. A body already within 1 unit gets a zero
         // throw vector.
-        var dropTile = delta.LengthSquared() > MagnetDropOffset * MagnetDropOffset
+        var dropPosition = delta.LengthSquared() > MagnetDropOffset * MagnetDropOffset
             ? origin + delta.Normalized() * MagnetDropOffset
             : start;
 
@@ -327,7 +327,7 @@ public sealed class ModLoaderMiningModuleSystem : EntitySystem
         Dirty(toPull, magnetized);
 
         _audio.PlayPredicted(ent.Comp.Sound, toPull, user);
-        _throwing.TryThrow(toPull, dropTile - start, ent.Comp.PullSpeed, user, 0f);
+        _throwing.TryThrow(toPull, dropPosition - start, ent.Comp.PullSpeed, user, 0f);
     }
 
     /// <summary>

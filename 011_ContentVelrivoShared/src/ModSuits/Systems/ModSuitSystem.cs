@@ -1720,7 +1720,7 @@ public sealed partial class ModSuitSystem : EntitySystem
         }
 
         // Suit storage depends on the outer clothing slot, so take it off first
-        var storedBelt = StashSuitStorage(wearer, slot);
+        var stashedSuitStorage = StashSuitStorage(wearer, slot);
 
         // Any existing gear moves into the part's stored container first
         if (_inventory.TryGetSlotEntity(wearer, slot, out var existing))
@@ -1733,7 +1733,7 @@ public sealed partial class ModSuitSystem : EntitySystem
                     out var unequipped, silent: true, predicted: true) ||
                 !_container.Insert(unequipped.Value, part.StoredContainer))
             {
-                RestoreSuitStorage(wearer, storedBelt);
+                RestoreSuitStorage(wearer, stashedSuitStorage);
                 if (user != null && !silent)
                     _popup.PopupClient(Loc.GetString("modsuit-part-slot-occupied", ("item", existing.Value)),
                         ent, user.Value);
@@ -1756,11 +1756,11 @@ public sealed partial class ModSuitSystem : EntitySystem
             // A failed equip hands back whatever was stashed into the part, so the wearer does not
             // lose their original gear.
             RestoreStoredClothing((partUid, part), wearer, slot);
-            RestoreSuitStorage(wearer, storedBelt);
+            RestoreSuitStorage(wearer, stashedSuitStorage);
             return false;
         }
 
-        RestoreSuitStorage(wearer, storedBelt);
+        RestoreSuitStorage(wearer, stashedSuitStorage);
         Dirty(ent);
         return true;
     }
@@ -1813,7 +1813,7 @@ public sealed partial class ModSuitSystem : EntitySystem
             SetPartSealed((partUid, part), ent, sealing: false, silent: true);
 
         var wearer = ent.Comp.Wearer;
-        var storedBelt = wearer != null ? StashSuitStorage(wearer.Value, slot) : null;
+        var stashedSuitStorage = wearer != null ? StashSuitStorage(wearer.Value, slot) : null;
 
         // Marked before the unequip and cleared only after the part is back in the suit body. This
         // covers both the unequip and the container insert.
@@ -1830,7 +1830,7 @@ public sealed partial class ModSuitSystem : EntitySystem
         if (wearer != null)
         {
             RestoreStoredClothing((partUid, part), wearer.Value, slot);
-            RestoreSuitStorage(wearer.Value, storedBelt);
+            RestoreSuitStorage(wearer.Value, stashedSuitStorage);
         }
         else
         {
