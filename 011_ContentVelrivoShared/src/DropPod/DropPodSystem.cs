@@ -74,7 +74,7 @@ public sealed partial class DropPodSystem : EntitySystem
         if (existing == null)
             return uid;
 
-        var cont = _container.EnsureContainer<Container>(uid, "drop_pod_contents");
+        var cont = _container.EnsureContainer<Container>(uid, DropPodComponent.ContainerId);
 
         // Snapshot the input, since removal can alter a live container collection passed in.
         foreach (var ent in existing.ToList())
@@ -130,7 +130,7 @@ public sealed partial class DropPodSystem : EntitySystem
         }
 
         // Passengers are released last, at the pod's landing coordinates.
-        if (_container.TryGetContainer(uid, "drop_pod_contents", out var container))
+        if (_container.TryGetContainer(uid, DropPodComponent.ContainerId, out var container))
         {
             _container.EmptyContainer(container, force: true, destination: coords);
         }

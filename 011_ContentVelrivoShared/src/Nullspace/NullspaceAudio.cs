@@ -49,9 +49,9 @@ public static class NullspaceAudio
         => AudioParams.Default
             .WithVolume(SharedAudioSystem.GainToVolume(gain))
             .WithPitchScale(pitch)
-            .WithReferenceDistance(referenceMeters / 2.5f)
+            .WithReferenceDistance(referenceMeters / NullspaceParams.Cell)
             .WithRolloffFactor(rolloff)
-            .WithMaxDistance(maxMeters / 2.5f)
+            .WithMaxDistance(maxMeters / NullspaceParams.Cell)
             .WithLoop(loop);
 
     public const string Reverb = "NullspaceCorridor";

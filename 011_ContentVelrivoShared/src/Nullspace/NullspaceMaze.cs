@@ -139,10 +139,10 @@ public sealed class NullspaceMaze
         // The per-fixture value is fixed and the threshold only grows with darkness, so a bulb
         // that dies never comes back at a higher darkness. At darkness 1 about 75% die.
         var h = (Hash(Seed, x, y, 13) % 1000) / 1000f;
-        if (h < darkness * 0.75f)
+        if (h < darkness * NullspaceParams.DarknessDeadLights)
             return NullspaceFixtureKind.Dead;
 
-        if (kind == NullspaceFixtureKind.On && (Hash(Seed, x, y, 14) % 1000) / 1000f < darkness * 0.5f)
+        if (kind == NullspaceFixtureKind.On && (Hash(Seed, x, y, 14) % 1000) / 1000f < darkness * NullspaceParams.DarknessFlickerLights)
             return NullspaceFixtureKind.Flicker;
 
         return kind;
@@ -311,7 +311,7 @@ public sealed class NullspaceMaze
 
         // Braid dead ends: a 40% chance per dead-end node to knock out one of its walls,
         // creating a loop.
-        var rng3 = new Mulberry(Hash(seed, cx, cy, 4));
+        var braidRng = new Mulberry(Hash(seed, cx, cy, 4));
         // Doorways are already open at this point, so a node whose only opening is a doorway also
         // counts as a dead end.
         var walls = new List<int>(4);
@@ -340,23 +340,23 @@ public sealed class NullspaceMaze
                         walls.Add(At(nx, ny));
                 }
 
-                if (openCount == 1 && walls.Count > 0 && rng3.Next() < 0.4)
-                    cells[walls[(int) (rng3.Next() * walls.Count)]] = 0;
+                if (openCount == 1 && walls.Count > 0 && braidRng.Next() < 0.4)
+                    cells[walls[(int) (braidRng.Next() * walls.Count)]] = 0;
             }
         }
 
         // A local broken area: a node-aligned rectangle inside the chunk, either fully
         // opened or, as a warren, opened with its even-even cells left standing as pillars.
-        var rng2 = new Mulberry(Hash(seed, cx, cy, 5));
-        if (rng2.Next() < 0.35)
+        var brokenAreaRng = new Mulberry(Hash(seed, cx, cy, 5));
+        if (brokenAreaRng.Next() < 0.35)
         {
-            var width = 2 + (int) (rng2.Next() * 3);
-            var height = 2 + (int) (rng2.Next() * 3);
+            var width = 2 + (int) (brokenAreaRng.Next() * 3);
+            var height = 2 + (int) (brokenAreaRng.Next() * 3);
             // Floor(rng * (Nodes - width)) keeps the area off the last node column. For example,
             // width 4 gives ax 0..3, ending at most at node 6, which is cell 13.
-            var ax = (int) (rng2.Next() * (Nodes - width)); // node coords, area fits in the chunk
-            var ay = (int) (rng2.Next() * (Nodes - height));
-            var warren = rng2.Next() < 0.65;
+            var ax = (int) (brokenAreaRng.Next() * (Nodes - width)); // node coords, area fits in the chunk
+            var ay = (int) (brokenAreaRng.Next() * (Nodes - height));
+            var warren = brokenAreaRng.Next() < 0.65;
 
             // The range runs from odd cell to odd cell inclusive, so the walls ringing the area
             // stay standing.

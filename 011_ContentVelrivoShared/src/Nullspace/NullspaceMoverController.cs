@@ -116,7 +116,7 @@ public sealed class NullspaceMoverController : VirtualController
             // right.
             var strafe = new Vector2(facing.Y, -facing.X);
             // Normalised so diagonals are not faster. Dividing by 2.5 means Walk 2 targets 0.8.
-            target = Vector2.Normalize(facing * y + strafe * x) * (speed / 2.5f);
+            target = Vector2.Normalize(facing * y + strafe * x) * (speed / NullspaceParams.Cell);
         }
 
         var velocity = body.LinearVelocity;

@@ -72,7 +72,7 @@ public abstract class SharedNullspaceSystem : EntitySystem
     public void ApplyReverb((EntityUid Entity, AudioComponent Component)? audio)
     {
         if (audio is not (var uid, var component) ||
-            !_sharedAudio.Auxiliaries.TryGetValue("NullspaceCorridor", out var aux))
+            !_sharedAudio.Auxiliaries.TryGetValue(NullspaceAudio.Reverb, out var aux))
             return;
 
         _sharedAudio.SetAuxiliary(uid, component, aux);
@@ -99,8 +99,8 @@ public abstract class SharedNullspaceSystem : EntitySystem
     /// <summary>
     /// Cell (2, 3) gives (2.5, 3.5) * 2.5 = (6.25, 8.75).
     /// </summary>
-    public static Vector2 CellCenter(Vector2i cell) => new Vector2(cell.X + 0.5f, cell.Y + 0.5f) * 2.5f;
+    public static Vector2 CellCenter(Vector2i cell) => new Vector2(cell.X + 0.5f, cell.Y + 0.5f) * NullspaceParams.Cell;
 
     public static EntityCoordinates ToCoordinates(EntityUid map, Vector2 meters) =>
-        new(map, meters / 2.5f);
+        new(map, meters / NullspaceParams.Cell);
 }

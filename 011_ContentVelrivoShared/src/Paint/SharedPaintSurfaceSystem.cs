@@ -246,7 +246,7 @@ public abstract partial class SharedPaintSurfaceSystem : EntitySystem
         if (image.Size != ent.Comp.Size
             || image.Pixels.Length != image.Width * image.Height
             || image.Palette.Count == 0
-            || image.Palette.Count > 256)
+            || image.Palette.Count > PaintImage.MaxPalette)
         {
             return false;
         }
