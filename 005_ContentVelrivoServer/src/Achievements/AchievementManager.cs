@@ -178,9 +178,9 @@ public sealed class AchievementManager : IPostInjectInit
 
     public void SaveAll()
     {
-        foreach (var (user, players) in _players)
+        foreach (var (user, entries) in _players)
         {
-            foreach (var (id, entry) in players)
+            foreach (var (id, entry) in entries)
             {
                 SaveEntry(user, id, entry);
             }

@@ -242,12 +242,12 @@ public sealed class RoundIntroSystem : EntitySystem
 
         // Only active rules whose antag selection includes this mind contribute teammates.
         var query = EntityQueryEnumerator<AntagSelectionComponent, Content.Shared.GameTicking.Components.ActiveGameRuleComponent>();
-        while (query.MoveNext(out var roll, out _))
+        while (query.MoveNext(out var selection, out _))
         {
-            if (!ContainsMind(roll, mindId))
+            if (!ContainsMind(selection, mindId))
                 continue;
 
-            foreach (var (otherMind, _) in roll.AssignedMinds)
+            foreach (var (otherMind, _) in selection.AssignedMinds)
             {
                 // The cap applies across all matching rules, so the whole search ends once twelve
                 // are found.

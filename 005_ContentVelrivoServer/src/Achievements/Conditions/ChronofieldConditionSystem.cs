@@ -34,15 +34,15 @@ public sealed class ChronofieldConditionSystem : AchievementConditionSystem<Chro
                 if (session.AttachedEntity is not { } uid)
                     continue;
 
-                var customer = _transform.GetMapCoordinates(uid);
+                var playerPos = _transform.GetMapCoordinates(uid);
                 // Positions on different maps can match, so the map ids are compared before the
                 // distance.
-                if (customer.MapId != center.MapId)
+                if (playerPos.MapId != center.MapId)
                     continue;
 
                 // A player exactly at Radius still counts. For example, an offset of (3,4) is 5
                 // away, which is inside a Radius of 5.
-                if ((customer.Position - center.Position).Length() > condition.Radius)
+                if ((playerPos.Position - center.Position).Length() > condition.Radius)
                     continue;
 
                 Achievements.AddProgress(uid, achievement);

@@ -12,18 +12,18 @@ public sealed partial class DistanceFromStationConditionSystem : PeriodicConditi
 
     protected override void Check()
     {
-        var coords = new List<MapCoordinates>();
+        var stationCoords = new List<MapCoordinates>();
         foreach (var ent in _station.GetStations())
         {
             // stations without a grid are ignored
             if (_station.GetLargestGrid(ent) is not { } grid)
                 continue;
 
-            coords.Add(_transform.GetMapCoordinates(grid));
+            stationCoords.Add(_transform.GetMapCoordinates(grid));
         }
 
         // with no station grid there is nothing to measure from, so nobody progresses
-        if (coords.Count == 0)
+        if (stationCoords.Count == 0)
             return;
 
         foreach (var player in PlayerManager.Sessions)
@@ -31,17 +31,17 @@ public sealed partial class DistanceFromStationConditionSystem : PeriodicConditi
             if (player.AttachedEntity is not { } mob)
                 continue;
 
-            var coords2 = _transform.GetMapCoordinates(mob);
+            var playerCoords = _transform.GetMapCoordinates(mob);
             // stays MaxValue when no station grid shares the player's map, and such players are
             // skipped
             var dist = float.MaxValue;
-            foreach (var other in coords)
+            foreach (var other in stationCoords)
             {
-                if (other.MapId != coords2.MapId)
+                if (other.MapId != playerCoords.MapId)
                     continue;
 
                 // only the nearest station grid on the same map counts
-                dist = MathF.Min(dist, (other.Position - coords2.Position).Length());
+                dist = MathF.Min(dist, (other.Position - playerCoords.Position).Length());
             }
 
             if (dist == float.MaxValue)

@@ -68,9 +68,9 @@ public sealed class CausedMobStateConditionSystem : AchievementConditionSystem<C
     /// </summary>
     public void OnCaused(EntityUid attacker, EntityUid target, MobState state)
     {
-        foreach (var ent in Entries)
+        foreach (var entry in Entries)
         {
-            var cond = ent.Comp;
+            var cond = entry.Comp;
 
             if (!cond.MobStates.Contains(state))
                 continue;
@@ -79,7 +79,7 @@ public sealed class CausedMobStateConditionSystem : AchievementConditionSystem<C
             if (cond.TargetRequirements is { } reqs && !_conditions.TryConditions(target, reqs))
                 continue;
 
-            Achievements.AddProgress(attacker, ent.Prototype, 1);
+            Achievements.AddProgress(attacker, entry.Prototype, 1);
         }
     }
 }
@@ -120,12 +120,12 @@ public sealed class KilledBySameConditionSystem : AchievementConditionSystem<Kil
         var kills = _kills.GetValueOrDefault(key) + 1;
         _kills[key] = kills;
 
-        foreach (var ent in Entries)
+        foreach (var entry in Entries)
         {
             // Exact equality triggers each condition once per pair: with Kills = 3, the third kill
             // adds progress and the fourth does not. Progress goes to the victim.
-            if (kills == ent.Comp.Kills)
-                Achievements.AddProgress(victim, ent.Prototype, 1);
+            if (kills == entry.Comp.Kills)
+                Achievements.AddProgress(victim, entry.Prototype, 1);
         }
     }
 

@@ -31,9 +31,9 @@ public sealed class MobStateEnteredConditionSystem : AchievementConditionSystem<
         }
 
         _handled[ent] = state;
-        foreach (var (ach, rule) in Entries)
+        foreach (var (ach, condition) in Entries)
         {
-            if (rule.MobState == state)
+            if (condition.MobState == state)
                 Achievements.AddProgress(ent, ach);
         }
     }

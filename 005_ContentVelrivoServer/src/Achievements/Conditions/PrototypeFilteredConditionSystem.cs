@@ -16,10 +16,10 @@ public abstract class PrototypeFilteredConditionSystem<T> : AchievementCondition
     {
         foreach (var (prototype, condition) in Entries)
         {
-            var proto = condition.Prototypes;
+            var prototypes = condition.Prototypes;
             // A null filter matches every target, even one with no prototype. A set filter skips
             // targets whose prototype is unknown or not listed.
-            if (proto != null && (target == null || !proto.Contains(target.Value)))
+            if (prototypes != null && (target == null || !prototypes.Contains(target.Value)))
                 continue;
 
             Achievements.AddProgress(player, prototype);

@@ -19,10 +19,10 @@ public sealed partial class RoundEndConditionSystem : AchievementConditionSystem
     {
         var duration = _ticker.RoundDuration();
         // go through all players and add progress for each valid condition
-        foreach (var item in _player.Sessions)
+        foreach (var session in _player.Sessions)
         {
             // Players with no attached entity get no progress.
-            if (item.AttachedEntity is not {} attached)
+            if (session.AttachedEntity is not {} attached)
                 continue;
 
             foreach (var (proto, condition) in Entries)

@@ -23,7 +23,7 @@ public sealed class ZombieVictoryConditionSystem : SessionsConditionSystem<Zombi
         if (Entries.Count == 0)
             return;
 
-        var survivors = 0;
+        var livingZombies = 0;
         foreach (var session in PlayerManager.Sessions)
         {
             if (session.AttachedEntity is not { } uid ||
@@ -37,11 +37,11 @@ public sealed class ZombieVictoryConditionSystem : SessionsConditionSystem<Zombi
             // stop with no progress.
             if (!HasComp<ZombieComponent>(uid))
                 return;
-            survivors++;
+            livingZombies++;
         }
 
         // If no living humanoid players are left at all, nothing is awarded.
-        if (survivors > 0)
+        if (livingZombies > 0)
             ProgressAllPlayers();
     }
 }

@@ -33,12 +33,12 @@ public sealed class ComponentsImplantSystem : EntitySystem
     /// </summary>
     public void OnRemoved(Entity<ComponentsImplantComponent> ent, ref ImplantRemovedEvent args)
     {
-        var implant = args.Implanted;
+        var implanted = args.Implanted;
 
         if (ent.Comp.Removed != null)
-            EntityManager.AddComponents(implant, ent.Comp.Removed, true);
+            EntityManager.AddComponents(implanted, ent.Comp.Removed, true);
 
         if (ent.Comp.Added != null)
-            EntityManager.RemoveComponents(implant, ent.Comp.Added);
+            EntityManager.RemoveComponents(implanted, ent.Comp.Added);
     }
 }

@@ -105,21 +105,21 @@ public sealed partial class PeekAtTargetOperator : HTNOperator
 
         var ownerPos = _transform.GetWorldPosition(owner);
         var targetPos = _transform.GetWorldPosition(target);
-        var look = ownerPos - targetPos;
+        var targetToOwner = ownerPos - targetPos;
         // Turns the owner to face the target every tick, even when it is about to vanish.
-        _transform.SetWorldRotation(owner, (-look).ToWorldAngle());
+        _transform.SetWorldRotation(owner, (-targetToOwner).ToWorldAngle());
 
-        var targetToOwner = _transform.GetWorldRotation(target).ToWorldVec();
+        var targetFacing = _transform.GetWorldRotation(target).ToWorldVec();
 
         // True when the target has turned away: the angle between its facing and the direction to
         // the owner exceeds LookAwayAngle (default 55°). A zero-length offset counts as not
         // turned, and the distance check below then triggers the vanish.
-        var looking = look.LengthSquared() > 1e-6f
-                      && MathF.Acos(Math.Clamp(Vector2.Dot(Vector2.Normalize(look), targetToOwner), -1f, 1f))
-                      > MathHelper.DegreesToRadians(LookAwayAngle);
+        var turnedAway = targetToOwner.LengthSquared() > 1e-6f
+                         && MathF.Acos(Math.Clamp(Vector2.Dot(Vector2.Normalize(targetToOwner), targetFacing), -1f, 1f))
+                         > MathHelper.DegreesToRadians(LookAwayAngle);
         // Staring continues only while all four checks hold. Sight is tested out to MaxRange +
         // VanishMaxRange (9 + 14 = 23 by default).
-        if (_timing.CurTime < end && !looking && look.Length() > VanishDistance &&
+        if (_timing.CurTime < end && !turnedAway && targetToOwner.Length() > VanishDistance &&
             _examine.InRangeUnOccluded(target, owner, MaxRange + VanishMaxRange, null))
             return HTNOperatorStatus.Continuing;
 
