@@ -99,8 +99,8 @@ public sealed class ServerHost
             factory.RegisterTypes(assembly);
 
         Prototypes = Dependencies.Resolve<IPrototypeManager>();
-        ((PrototypeManager) Prototypes).Initialize(Assemblies);
-        ((PrototypeManager) Prototypes).LoadDirectory(FindResources("Prototypes"));
+        Prototypes.Initialize(Assemblies);
+        Prototypes.LoadDirectory(FindResources("Prototypes"));
         var tiles = Dependencies.Resolve<ITileDefinitionManager>();
         foreach (var tile in Prototypes.EnumeratePrototypes<ContentTileDefinition>())
             tiles.Register(tile);

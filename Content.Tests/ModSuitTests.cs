@@ -502,7 +502,7 @@ public sealed class ModSuitTests : ServerTest
         Assert.True(Ents.HasComponent<EmpDisabledComponent>(_suit));
     }
 
-    // Job 9: the modules with systems of their own, grouped by kind.
+    // The modules with systems of their own, grouped by kind.
 
     /// <summary>A deployed, active suit on a new wearer, with the modules put in through the open panel first.</summary>
     private Client WearActive(params string[] modules)

@@ -143,7 +143,7 @@ public sealed class PolybiusTests : ServerTest
     [Fact]
     public void AOneWordDatasetEqualToTheLastWordIsPickedAgain()
     {
-        ((PrototypeManager) Server.Prototypes).LoadString("- type: localizedDataset\n  id: PolybiusOneWord\n  values: [the game]\n");
+        Server.Prototypes.LoadString("- type: localizedDataset\n  id: PolybiusOneWord\n  values: [the game]\n");
         var speaker = Spawn("MobHuman");
         var forgotten = Ents.AddComponent<PolybiusForgottenComponent>(speaker);
         forgotten.Names = forgotten.TrailOffs = "PolybiusOneWord";

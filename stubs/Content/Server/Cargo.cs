@@ -90,7 +90,7 @@ namespace Content.Server.Cargo.Systems
         }
 
         /// <summary>Removes the account's order with that id.</summary>
-        public bool RemoveOrder(EntityUid dbUid, ProtoId<CargoAccountPrototype> account, int index, StationCargoOrderDatabaseComponent orderDatabase)
-            => orderDatabase.Orders.TryGetValue(account, out var orders) && orders.RemoveAll(o => o.OrderId == index) > 0;
+        public bool RemoveOrder(EntityUid dbUid, ProtoId<CargoAccountPrototype> account, int orderId, StationCargoOrderDatabaseComponent orderDatabase)
+            => orderDatabase.Orders.TryGetValue(account, out var orders) && orders.RemoveAll(o => o.OrderId == orderId) > 0;
     }
 }

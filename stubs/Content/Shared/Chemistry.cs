@@ -157,7 +157,7 @@ namespace Content.Shared.Chemistry.EntitySystems
             if (!Resolve(container, ref container.Comp, false))
                 yield break;
             foreach (var (name, solution) in container.Comp.Solutions)
-                yield return (name, Handle(container, name, solution));
+                yield return (name, EnsureSolutionEntity(container, name, solution));
         }
 
         public bool TryGetSolution(EntityUid uid, string? name, [NotNullWhen(true)] out Entity<SolutionComponent>? entity)
@@ -176,7 +176,7 @@ namespace Content.Shared.Chemistry.EntitySystems
         {
             var contents = solution.Comp.Solution;
             contents.Reagents[reagent] = contents.Reagents.GetValueOrDefault(reagent) + quantity;
-            Changed(solution);
+            RaiseSolutionChanged(solution);
             return true;
         }
 
@@ -189,12 +189,12 @@ namespace Content.Shared.Chemistry.EntitySystems
                 contents.Reagents.Remove(reagent);
             else
                 contents.Reagents[reagent] = present - removed;
-            Changed(solution);
+            RaiseSolutionChanged(solution);
             return removed;
         }
 
         /// <summary>Each solution is held by an entity of its own, parented to the container, that wraps the container's solution.</summary>
-        private Entity<SolutionComponent> Handle(EntityUid owner, string name, Solution solution)
+        private Entity<SolutionComponent> EnsureSolutionEntity(EntityUid owner, string name, Solution solution)
         {
             var key = (owner, name);
             if (!_handles.TryGetValue(key, out var handle) || !Exists(handle))
@@ -212,7 +212,7 @@ namespace Content.Shared.Chemistry.EntitySystems
 
         private readonly Dictionary<(EntityUid, string), EntityUid> _handles = new();
 
-        private void Changed(Entity<SolutionComponent> solution)
+        private void RaiseSolutionChanged(Entity<SolutionComponent> solution)
         {
             if (!TryComp<ContainedSolutionComponent>(solution, out var contained))
                 return;
@@ -226,7 +226,7 @@ namespace Content.Shared.Chemistry.EntitySystems
             solution = null;
             if (name == null || !TryComp(uid, out SolutionContainerManagerComponent? manager) || !manager.Solutions.TryGetValue(name, out solution))
                 return false;
-            entity = Handle(uid, name, solution);
+            entity = EnsureSolutionEntity(uid, name, solution);
             return true;
         }
     }

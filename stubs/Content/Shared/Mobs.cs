@@ -98,9 +98,9 @@ namespace Content.Shared.Mobs.Systems
         {
             var total = CompOrNull<Content.Shared.Damage.DamageableComponent>(ent)?.TotalDamage;
             var state = MobState.Alive;
-            foreach (var (damage, threshold) in ent.Comp.Thresholds)
-                if (total >= damage)
-                    state = threshold;
+            foreach (var (threshold, thresholdState) in ent.Comp.Thresholds)
+                if (total >= threshold)
+                    state = thresholdState;
             _mobState.ChangeMobState(ent, state, origin: args.Origin);
         }
     }

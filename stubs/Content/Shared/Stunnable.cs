@@ -131,8 +131,8 @@ namespace Content.Shared.Gravity
         public bool IsWeightless(EntityUid uid)
         {
             var xform = Transform(uid);
-            return !(TryComp(xform.GridUid, out GravityComponent? grid) && grid.Enabled ||
-                     TryComp(xform.MapUid, out GravityComponent? map) && map.Enabled);
+            return !(TryComp(xform.GridUid, out GravityComponent? gridGravity) && gridGravity.Enabled ||
+                     TryComp(xform.MapUid, out GravityComponent? mapGravity) && mapGravity.Enabled);
         }
     }
 }

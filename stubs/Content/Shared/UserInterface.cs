@@ -2,9 +2,9 @@
 namespace Content.Shared.UserInterface;
 
 /// <summary>Raised on an entity after a user's activation opened its window.</summary>
-public sealed class AfterActivatableUIOpenEvent(EntityUid who, EntityUid actor) : EntityEventArgs
+public sealed class AfterActivatableUIOpenEvent(EntityUid user, EntityUid actor) : EntityEventArgs
 {
-    public readonly EntityUid User = who;
+    public readonly EntityUid User = user;
     public readonly EntityUid Actor = actor;
 }
 
