@@ -97,7 +97,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
             origin = _transform.GetMapCoordinates(ent);
 
         // Three random tries. A null result is left for the caller to handle.
-        for (var attempt = 0; attempt < 3; attempt++)
+        for (var attempt = 0; attempt < PickAttempts; attempt++)
         {
             var spot = origin.Offset(_random.NextVector2(radius));
             var coords = ToGridCoordinates(spot);
@@ -268,11 +268,11 @@ public sealed partial class CrewletBrainSystem : EntitySystem
         var brain = ent.Comp;
         // Keeps swinging while the rival is present, the strike time has not run out, they are
         // within interact range and Strike returns false. Any other case turns back to the owner.
-        if (brain.Target is { } pal
-            && Present(pal)
+        if (brain.Target is { } rival
+            && Present(rival)
             && now < brain.StepEnds
-            && DistanceTo(ent, pal) <= brain.InteractRange
-            && !Strike(ent, pal, true))
+            && DistanceTo(ent, rival) <= brain.InteractRange
+            && !Strike(ent, rival, true))
             return;
 
         if (brain.KnownOwner is not { } owner || !Present(owner))
@@ -395,7 +395,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
         var heading = away.LengthSquared() > 0.0001f ? Vector2.Normalize(away) : Vector2.UnitX;
 
         // a little past steady distance, which also keeps clear of the threat's personal space
-        var dest = ent.Comp.KeepAwayRange + 0.5f;
+        var dest = ent.Comp.KeepAwayRange + RefugeMargin;
 
         // tries straight behind first, then gives way to either side of the threat
         foreach (var angle in RefugeAngles)
@@ -568,19 +568,19 @@ public sealed partial class CrewletBrainSystem : EntitySystem
         var brain = ent.Comp;
 
         // one habit lends its tool, another its target
-        if (PickDonor(brain.Habits, Tooled) is not { } usage || PickDonor(brain.Habits, Aimed) is not { } target)
+        if (PickDonor(brain.Habits, Tooled) is not { } toolDonor || PickDonor(brain.Habits, Aimed) is not { } targetDonor)
             return 0f;
 
         // a mix it already knows adds nothing
-        if (IndexOf(brain.Habits, new CrewletHabitKey(CrewletToolAction.Use, usage.Key.Tool, target.Key.Target, null, null, target.Key.Group, usage.Key.ToolGroup, null)) >= 0)
+        if (IndexOf(brain.Habits, new CrewletHabitKey(CrewletToolAction.Use, toolDonor.Key.Tool, targetDonor.Key.Target, null, null, targetDonor.Key.Group, toolDonor.Key.ToolGroup, null)) >= 0)
             return 0f;
 
         // The copy keeps every other field of the target habit.
-        var candidate = target with
+        var candidate = targetDonor with
         {
-            Key = new CrewletHabitKey(CrewletToolAction.Use, usage.Key.Tool, target.Key.Target, null, null, target.Key.Group, usage.Key.ToolGroup, null),
-            ToolState = usage.ToolState,
-            Form = usage.Form,
+            Key = new CrewletHabitKey(CrewletToolAction.Use, toolDonor.Key.Tool, targetDonor.Key.Target, null, null, targetDonor.Key.Group, toolDonor.Key.ToolGroup, null),
+            ToolState = toolDonor.ToolState,
+            Form = toolDonor.Form,
             // the phrase is not carried over
             Phrase = null,
         };

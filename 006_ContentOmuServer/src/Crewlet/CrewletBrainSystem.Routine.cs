@@ -152,22 +152,22 @@ public sealed partial class CrewletBrainSystem
     {
         var key = habit.Key;
         // False only when repeating the same habit with an action other than Press.
-        var usingTool = key != from || key.Action == CrewletToolAction.Press;
+        var revisit = key != from || key.Action == CrewletToolAction.Press;
         // With nothing held, an untooled habit, or a tool of the wrong shape, the step goes
         // through the plain habit choice.
-        if (held is not { } hand || !Tooled(key) || !ToolShaped(ent.Comp, key, hand))
-            return AddHabitChoice(ent, habit, weight, usingTool, now);
+        if (held is not { } heldTool || !Tooled(key) || !ToolShaped(ent.Comp, key, heldTool))
+            return AddHabitChoice(ent, habit, weight, revisit, now);
 
         // A tool-shaped step that can't go ahead adds nothing and does not fall back to the plain
         // choice. A Self action targets the crewlet itself.
-        if (!ToolFits(ent, null, habit, hand)
+        if (!ToolFits(ent, null, habit, heldTool)
             || key.Ability is { } ability && !CastReady(ent.Comp, ability)
             || (key.Action == CrewletToolAction.Self
                 ? ent.Owner
-                : FindToolTarget(ent, null, habit, hand, usingTool, now)) is not { } target)
+                : FindToolTarget(ent, null, habit, heldTool, revisit, now)) is not { } target)
             return 0;
 
-        return AddChoice(key.Action, weight, hand, target, key);
+        return AddChoice(key.Action, weight, heldTool, target, key);
     }
 
     /// <summary>

@@ -305,7 +305,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
         brain.CrewletTruceUntil = now + brain.CrewletTruceTime;
         // A grudge against another crewlet is dropped so retaliation does not keep hitting the
         // truce.
-        if (brain.RetaliationTarget is { } rank && _crewletQuery.HasComp(rank))
+        if (brain.RetaliationTarget is { } grudge && _crewletQuery.HasComp(grudge))
             brain.RetaliationTarget = null;
         return false;
     }
@@ -436,11 +436,11 @@ public sealed partial class CrewletBrainSystem : EntitySystem
             bestDist = dist;
         }
         _fetchable.Clear();
-        if (pick is not { } item2)
+        if (pick is not { } fetched)
             return;
-        brain.FetchItem = item2;
+        brain.FetchItem = fetched;
         brain.FetchUntil = now + brain.FetchMemory;
-        var name = Name(item2);
+        var name = Name(fetched);
         // The echo repeats the part of the name that was actually heard.
         Echo(ent, bestScore > 0 ? name : LastWord(name), now);
     }
@@ -479,7 +479,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
             Begin(ent, item, brain.MeleeRange, now);
         }
 
-        if (!Reach(ent, now, out var moved))
+        if (!Reach(ent, now, out _))
             return;
         Interact(ent, item);
         // The item becomes a gift for the known owner only if the interaction left it in hand.

@@ -157,8 +157,7 @@ public sealed partial class CrewletBrainSystem
         {
             // The start is the crewlet's position in the arrow's own coordinates, so the arrow
             // runs from the crewlet to the target.
-            var start = _transform.ToCoordinates((arrow, Transform(arrow)), _transform.GetMapCoordinates(ent)).Position;
-            pointing.StartPosition = start;
+            pointing.StartPosition = _transform.ToCoordinates((arrow, Transform(arrow)), _transform.GetMapCoordinates(ent)).Position;
             pointing.EndTime = _timing.CurTime + ent.Comp.PointDuration;
             Dirty(arrow, pointing);
         }
@@ -448,9 +447,9 @@ public sealed partial class CrewletBrainSystem
     private static bool TryToolHabit(CrewletBrainComponent brain, out CrewletHabit habit)
     {
         // A mixed-up habit with the same key stands in for the learned one.
-        if (brain.Mixup is { } miss && miss.Key == brain.ToolHabit)
+        if (brain.Mixup is { } mixup && mixup.Key == brain.ToolHabit)
         {
-            habit = miss;
+            habit = mixup;
             return true;
         }
 

@@ -176,13 +176,13 @@ public sealed partial class CrewletBrainSystem
         var key = habit.Key;
 
         // a bolted-on power only counts once its cooldown is up
-        if (key.Ability is { } abil && !CastReady(ent.Comp, abil))
+        if (key.Ability is { } ability && !CastReady(ent.Comp, ability))
             return 0f;
 
         // a power cast on the floor needs no tool or target, only a spot in reach
-        if (key.Action == CrewletToolAction.Floor && key.Ability is { } spell2)
+        if (key.Action == CrewletToolAction.Floor && key.Ability is { } floorAbility)
         {
-            if (PickSpot(ent, ent.Owner, CastReach(ent.Comp, spell2)) is not { } floor)
+            if (PickSpot(ent, ent.Owner, CastReach(ent.Comp, floorAbility)) is not { } floor)
                 return 0f;
 
             _toolChoices.Add(new CrewletToolChoice(key.Action, weight, ent.Owner, null, floor, key));
@@ -244,12 +244,12 @@ public sealed partial class CrewletBrainSystem
             distance = at;
         }
 
-        if (best is not { } pocketed)
+        if (best is not { } nearest)
             return null;
 
         // Sight is checked only for the nearest item, so the check runs once per search. If that
         // item is out of sight, the result is null even when a farther one is visible.
-        return InSight(ent, pocketed) ? pocketed : null;
+        return InSight(ent, nearest) ? nearest : null;
     }
 
     /// Find something to use a tool on: the named thing, or whatever the habit goes with.
@@ -380,10 +380,10 @@ public sealed partial class CrewletBrainSystem
                 return Vend(ent, machine);
 
             case CrewletToolAction.Press:
-                if (brain.ToolTarget is not { } switched || brain.ToolHabit is not { } pressed)
+                if (brain.ToolTarget is not { } pressTarget || brain.ToolHabit is not { } pressKey)
                     return false;
 
-                return Press(ent, switched, pressed);
+                return Press(ent, pressTarget, pressKey);
 
             case CrewletToolAction.Self:
                 if (tool is not { } used)
@@ -392,17 +392,17 @@ public sealed partial class CrewletBrainSystem
                 return _interaction.UseInHandInteraction(ent, used);
 
             case CrewletToolAction.Verb:
-                if (brain.ToolTarget is not { } watched || brain.ToolHabit is not { } wait)
+                if (brain.ToolTarget is not { } verbTarget || brain.ToolHabit is not { } verbKey)
                     return false;
 
-                return RunVerb(ent, watched, wait);
+                return RunVerb(ent, verbTarget, verbKey);
         }
 
         // a piece of work or a tool, held in the hand and used on the target
-        if (brain.ToolTarget is not { } use)
+        if (brain.ToolTarget is not { } handTarget)
             return false;
 
-        Interact(ent, use);
+        Interact(ent, handTarget);
         return true;
     }
 

@@ -79,7 +79,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
 
         // The use in hand is matched to this owner and tick and then cleared, so it is witnessed
         // once. The touched item is both tool and target.
-        if (_useInHand.Item1 == ent.Owner && _useInHand.Item2 == tick)
+        if (_useInHand.User == ent.Owner && _useInHand.At == tick)
         {
             _useInHand = default;
             Witness(ent, CrewletToolAction.Self, args.Other, args.Other);
@@ -128,9 +128,9 @@ public sealed partial class CrewletBrainSystem : EntitySystem
         var form = tool is { } unit ? PrototypeOf(unit) : null;
 
         // The latest creation tick of the target and the tool.
-        var reused = MetaData(target).CreationTick;
-        if (tool is { } used && MetaData(used).CreationTick > reused)
-            reused = MetaData(used).CreationTick;
+        var made = MetaData(target).CreationTick;
+        if (tool is { } used && MetaData(used).CreationTick > made)
+            made = MetaData(used).CreationTick;
 
         var gameTime = _timing.CurTime;
         var tick = _timing.CurTick;
@@ -165,14 +165,14 @@ public sealed partial class CrewletBrainSystem : EntitySystem
 
             // Verbs, spells and presses always pass. Plain uses pass only on expendable targets.
             // Only verbs can be risky, at RiskyImpact or above.
-            var luckOk = verb != null || ability != null || press != null || _whitelist.IsWhitelistPass(brain.ExpendableTargets, target);
-            var riskOk = verb != null && verb.Impact >= brain.RiskyImpact;
+            var expendable = verb != null || ability != null || press != null || _whitelist.IsWhitelistPass(brain.ExpendableTargets, target);
+            var risky = verb != null && verb.Impact >= brain.RiskyImpact;
 
             var facts = Facts(embodied, target);
             // A Self action's tool is its own target, so no tool state is kept.
             var toolState = tool is { } worn && action != CrewletToolAction.Self ? ToolState(brain, worn) : default;
 
-            Note(brain, new CrewletWatch(key, owner, target, luckOk, riskOk, facts, tick, gameTime, toolState, form, tool, reused) { Press = press });
+            Note(brain, new CrewletWatch(key, owner, target, expendable, risky, facts, tick, gameTime, toolState, form, tool, made) { Press = press });
         }
     }
 
@@ -530,7 +530,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
 
         // A Vend habit is re-derived as an Activate; the last branch of TryHabitKey turns that
         // back into Vend on a vending target.
-        var authorized = natural.Action == CrewletToolAction.Vend
+        var lookupAction = natural.Action == CrewletToolAction.Vend
             ? CrewletToolAction.Activate
             : natural.Action;
 
@@ -543,8 +543,8 @@ public sealed partial class CrewletBrainSystem : EntitySystem
         // target that has since changed group or joined a blacklist no longer fits.
         return fits
             && ((Facts(ent, uid) ^ habit.Facts) & ~varied) == 0
-            && TryHabitKey(ent, natural with { Action = authorized }, uid, out var mine)
-            && mine == natural
+            && TryHabitKey(ent, natural with { Action = lookupAction }, uid, out var derived)
+            && derived == natural
             && HabitUsable(ent, natural, uid);
     }
 

@@ -118,13 +118,13 @@ public sealed partial class CrewletBrainSystem : EntitySystem
                 amount += value.Float();
         }
         var now = _timing.CurTime;
-        foreach (var mind in ent.Comp.Crewlets)
+        foreach (var crewlet in ent.Comp.Crewlets)
         {
-            if (TryComp(mind, out CrewletBrainComponent? brain))
+            if (TryComp(crewlet, out CrewletBrainComponent? brain))
             {
                 // Blame needs a known origin and the owner in sight; worry below needs neither.
-                if (args.Origin is { } origin && InSight((mind, brain), ent.Owner))
-                    _reputation.OwnerHurt((mind, null), ent.Owner, origin, amount);
+                if (args.Origin is { } origin && InSight((crewlet, brain), ent.Owner))
+                    _reputation.OwnerHurt((crewlet, null), ent.Owner, origin, amount);
 
                 // The total must exceed WorryDamage. Each new hit that does restarts the window.
                 if (brain.Active && amount > brain.WorryDamage)
@@ -226,9 +226,9 @@ public sealed partial class CrewletBrainSystem : EntitySystem
                 }
 
                 // Back by the owner - use the tool on them and wait out the do-after it starts.
-                var idle = NextDoAfter(ent.Owner);
+                var nextDoAfter = NextDoAfter(ent.Owner);
                 Interact(ent, owner);
-                WaitFor(ent, DoAfterWait(ent.Owner, idle), now);
+                WaitFor(ent, DoAfterWait(ent.Owner, nextDoAfter), now);
                 return;
             case CrewletStep.Wait: // still there when the motion plays out
                 if (now >= brain.StepEnds)

@@ -154,7 +154,7 @@ public sealed partial class CrewletBrainSystem : EntitySystem
     private const CrewletFacts BondFacts = CrewletFacts.Liked | CrewletFacts.Disliked | CrewletFacts.Owner;
 
     // The last interaction a hand had, and the tick it happened on.
-    private (EntityUid Hand, GameTick At) _useInHand;
+    private (EntityUid User, GameTick At) _useInHand;
 
     // How many times over it tries before settling for wherever it got, and
     // how near somewhere has to get to count as there.

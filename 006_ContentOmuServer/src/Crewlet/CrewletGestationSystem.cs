@@ -83,7 +83,7 @@ public sealed class CrewletGestationSystem : EntitySystem
         // This has to run before the reagents are removed and the record is cleared. With
         // deliveries [A:5, B:10] and a dose of 8, B is chosen. If the record holds less than the
         // dose, the host is used.
-        var delivery = DelivererAt(gestation, effect.Dose) ?? host;
+        var deliverer = DelivererAt(gestation, effect.Dose) ?? host;
 
         foreach (var id in _reagents)
         {
@@ -95,7 +95,7 @@ public sealed class CrewletGestationSystem : EntitySystem
         // Cleared after the removals so the record is empty whatever the removals themselves
         // recorded.
         gestation.Deliveries.Clear();
-        Seed((host, gestation), delivery);
+        Seed((host, gestation), deliverer);
     }
 
     public void Seed(Entity<CrewletGestationComponent?> host, EntityUid owner)

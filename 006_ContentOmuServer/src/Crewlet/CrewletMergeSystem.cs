@@ -187,13 +187,13 @@ public sealed class CrewletMergeSystem : EntitySystem
 
         // Taken into the scratch list before emptying, so a husk queued from within the release
         // below is not lost.
-        if (_released.Count == 0)
+        if (_pendingRelease.Count == 0)
             return;
 
-        // Release can queue further husks through component shutdowns; they land in _released and
+        // Release can queue further husks through component shutdowns; they land in _pendingRelease and
         // wait for the next update.
-        _releasing.AddRange(_released);
-        _released.Clear();
+        _releasing.AddRange(_pendingRelease);
+        _pendingRelease.Clear();
         foreach (var husk in _releasing)
         {
             Release(husk);
@@ -227,7 +227,7 @@ public sealed class CrewletMergeSystem : EntitySystem
             || huskComp.Users.Count > anomaly.Comp1.SpawnCap
             || !TryComp<EntitySpawnAnomalyComponent>(anomaly, out var spawner)
             || !TryComp<MapGridComponent>(Transform(anomaly).GridUid, out var grid)
-            || PickMob(spawner) is not { Item1: var settings, Item2: var proto })
+            || PickMob(spawner) is not { Settings: var settings, Id: var proto })
         {
             return;
         }
@@ -430,7 +430,7 @@ public sealed class CrewletMergeSystem : EntitySystem
         // Remove fails for a user already gone, so a husk is queued once; the set also drops
         // duplicates.
         if (huskComp.Users.Remove(ent) && huskComp.Users.Count == 0)
-            _released.Add(husk);
+            _pendingRelease.Add(husk);
     }
 
     private void OnGetPointsPerSecond(Entity<ResearchClientComponent> ent,
@@ -497,7 +497,7 @@ public sealed class CrewletMergeSystem : EntitySystem
     private void OnRoundRestart(RoundRestartCleanupEvent args)
     {
         // Husks still queued die with the map, so the queue is emptied too.
-        _released.Clear();
+        _pendingRelease.Clear();
         if (_huskMap is { } map && Exists(map))
             Del(map);
 
@@ -513,7 +513,7 @@ public sealed class CrewletMergeSystem : EntitySystem
     ///     <see cref="Release"/>'s queue. Swapped into <see cref="_releasing"/> before it runs, so a
     ///     husk queued while releasing is kept for the next update.
     /// </summary>
-    private readonly HashSet<EntityUid> _released = [];
+    private readonly HashSet<EntityUid> _pendingRelease = [];
     /// <summary>
     /// Scratch list that Update releases from, kept apart from the queue that may grow meanwhile.
     /// </summary>

@@ -72,12 +72,12 @@ public sealed partial class CrewletReputationSystem : EntitySystem
         Prune(comp);
 
         // between two crewlets no opinion is kept
-        var crewletTies = HasComp<CrewletComponent>(person);
+        var personIsCrewlet = HasComp<CrewletComponent>(person);
         // Decay is applied before the delta, and the result is clamped to ±MaxOpinion. For
         // example, 10 stored five minutes ago at 1 per minute becomes 5, then 8 after +3. The new
         // timestamp restarts the decay.
-        var value = crewletTies ? 0f : Math.Clamp(GetOpinion(crewlet.AsNullable(), person) + delta, -comp.MaxOpinion, comp.MaxOpinion);
-        if (!crewletTies)
+        var value = personIsCrewlet ? 0f : Math.Clamp(GetOpinion(crewlet.AsNullable(), person) + delta, -comp.MaxOpinion, comp.MaxOpinion);
+        if (!personIsCrewlet)
             comp.Opinions[person] = new CrewletOpinion(value, _timing.CurTime);
 
         // The event is still raised between crewlets, with value 0.

@@ -40,9 +40,9 @@ public sealed class CrewletSpeechSystem : EntitySystem
     public override void Initialize()
     {
         base.Initialize();
-        SubscribeLocalEvent<CrewletComponent, ListenEvent>(OnListen, (System.Type[]?) null, (System.Type[]?) null);
-        SubscribeLocalEvent<CrewletAccentComponent, AccentGetEvent>(OnAccentGet, (System.Type[]?)null, (System.Type[]?)null);
-        SubscribeLocalEvent<CrewletChatterComponent, MapInitEvent>(OnChatterMapInit, (System.Type[]?)null, (System.Type[]?)null);
+        SubscribeLocalEvent<CrewletComponent, ListenEvent>(OnListen);
+        SubscribeLocalEvent<CrewletAccentComponent, AccentGetEvent>(OnAccentGet);
+        SubscribeLocalEvent<CrewletChatterComponent, MapInitEvent>(OnChatterMapInit);
     }
 
     public override void Update(float frameTime)

@@ -597,8 +597,8 @@ public sealed class CrewletSystem : EntitySystem
             }
         }
 
-        foreach (var hand in _hands.EnumerateHeld(uid))
-            _hands.TryDrop(uid, hand, checkActionBlocker: false);
+        foreach (var held in _hands.EnumerateHeld(uid))
+            _hands.TryDrop(uid, held, checkActionBlocker: false);
 
         if (TryComp(uid, out StorageComponent? storage))
             _container.EmptyContainer(storage.Container);
