@@ -104,18 +104,18 @@ public sealed class PolybiusSystem : EntitySystem
     /// </summary>
     private static string FitReplacement(Match match, string replacement)
     {
-        var prefix = match.Groups[1].Value;
-        var suffix = replacement.EndsWith("...")
+        var spokenName = match.Groups[1].Value;
+        var fitted = replacement.EndsWith("...")
             ? replacement
             : replacement + match.Groups[2].Value + match.Groups[3].Value;
 
-        if (prefix == prefix.ToUpperInvariant())
-            return suffix.ToUpperInvariant();
+        if (spokenName == spokenName.ToUpperInvariant())
+            return fitted.ToUpperInvariant();
 
         if (match.Index == 0)
-            return char.ToUpperInvariant(suffix[0]) + suffix[1..];
+            return char.ToUpperInvariant(fitted[0]) + fitted[1..];
 
-        return suffix;
+        return fitted;
     }
 
     private void OnArcadePlay(Entity<PolybiusArcadeComponent> ent, ref PolybiusArcadePlayMessage args)

@@ -119,14 +119,14 @@ public sealed class BilliardsTableSystem : SharedBilliardsTableSystem
         simulation.Finish();
 
         // Ball 0 is the cue ball, which is handed to you rather than counted.
-        var sunk = simulation.PocketOrder.Where(ball => ball != 0).ToList();
+        var sunk = simulation.PocketOrder.Where(ball => ball != BilliardsSimulation.CueBall).ToList();
 
         // Expects all sixteen balls. The positions are stored before the cue ball is respotted so
         // that FreeSpot sees where the others came to rest.
-        for (var ball = 0; ball < 16; ball++)
+        for (var ball = 0; ball < BilliardsSimulation.BallCount; ball++)
             table.Balls[ball] = new BilliardsBall(simulation.Positions[ball], simulation.Pocketed[ball]);
 
-        var scratched = simulation.Pocketed[0];
+        var scratched = simulation.Pocketed[BilliardsSimulation.CueBall];
         // Read before clearing, because the mode rules still need to know this shot was the break.
         var breaking = table.AwaitingBreak;
         table.AwaitingBreak = false;
@@ -134,7 +134,7 @@ public sealed class BilliardsTableSystem : SharedBilliardsTableSystem
         if (scratched)
         {
             var spot = BilliardsSimulation.FreeSpot(table.Balls, BilliardsSimulation.HeadSpot);
-            table.Balls[0] = new BilliardsBall(spot, false);
+            table.Balls[BilliardsSimulation.CueBall] = new BilliardsBall(spot, false);
             table.BallInHand = true;
         }
 

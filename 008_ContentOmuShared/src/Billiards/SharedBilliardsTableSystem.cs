@@ -23,7 +23,6 @@ using Robust.Shared.Maths;
 using Robust.Shared.Prototypes;
 using Robust.Shared.Random;
 using Robust.Shared.Timing;
-using EntProto = Robust.Shared.Prototypes.EntProtoId;
 
 namespace Content.Omu.Shared.Billiards;
 
@@ -49,7 +48,7 @@ public abstract class SharedBilliardsTableSystem : EntitySystem
     [Dependency] private readonly SharedTransformSystem _transform = default!;
     [Dependency] private readonly MobStateSystem _mobState = default!;
 
-    private readonly Dictionary<EntProto, List<EntProto>> _ancestry = new();
+    private readonly Dictionary<EntProtoId, List<EntProtoId>> _ancestry = new();
     private (EntityUid Ball, EntityUid? User) _loading;
 
     public override void Initialize()
@@ -148,7 +147,7 @@ public abstract class SharedBilliardsTableSystem : EntitySystem
         var table = ent.Comp;
         // Shooting needs a full rack of 16 balls, no shot running and a cue in hand. Freeplay
         // and TimeAttack, which has no seats, ignore seats and turns.
-        if (table.ShotEnd is not null || table.Balls.Count != 16 || HeldCue(table, user) is null)
+        if (table.ShotEnd is not null || table.Balls.Count != BilliardsSimulation.BallCount || HeldCue(table, user) is null)
             return false;
         return table.Mode is BilliardsMode.Freeplay or BilliardsMode.TimeAttack ||
             table.Mode != BilliardsMode.Freeplay && !table.Finished && PlayerIndex(table, user) == table.Turn;
@@ -296,20 +295,20 @@ public abstract class SharedBilliardsTableSystem : EntitySystem
         return null;
     }
 
-    private bool IsListed(EntityUid item, List<EntProto> ids) => Ancestry(item).Any(ids.Contains);
+    private bool IsListed(EntityUid item, List<EntProtoId> ids) => Ancestry(item).Any(ids.Contains);
 
     /// <summary>
     /// Cached per prototype id, and the cached list itself is returned, so callers must not change
     /// it. Entities without a prototype get an empty list and never match any listing.
     /// </summary>
-    private List<EntProto> Ancestry(EntityUid item)
+    private List<EntProtoId> Ancestry(EntityUid item)
     {
         if (MetaData(item).EntityPrototype is not { } prototype)
             return [];
         if (_ancestry.TryGetValue(prototype.ID, out var cached))
             return cached;
 
-        cached = [.. _prototype.EnumerateAllParents<EntityPrototype>(prototype.ID, true).Select(parent => new EntProto(parent.Item1))];
+        cached = [.. _prototype.EnumerateAllParents<EntityPrototype>(prototype.ID, true).Select(parent => new EntProtoId(parent.Item1))];
         _ancestry[prototype.ID] = cached;
         return cached;
     }
@@ -344,7 +343,7 @@ public abstract class SharedBilliardsTableSystem : EntitySystem
     private void OnMapInit(Entity<BilliardsTableComponent> ent, ref MapInitEvent args)
     {
         // A full rack that was mapped or saved is kept as it is.
-        if (ent.Comp.Balls.Count == 16)
+        if (ent.Comp.Balls.Count == BilliardsSimulation.BallCount)
             return;
         ent.Comp.Balls = BilliardsSimulation.Rack(TableRandom(ent));
         Dirty(ent);
@@ -473,7 +472,7 @@ public abstract class SharedBilliardsTableSystem : EntitySystem
         }
 
         // Placing the cue ball also marks it as no longer pocketed.
-        table.Balls[0] = new BilliardsBall(args.Position, false);
+        table.Balls[BilliardsSimulation.CueBall] = new BilliardsBall(args.Position, false);
         table.LastActivity = Timing.CurTime;
         DirtyFields(ent.Owner, table, null, nameof(table.Balls), nameof(table.LastActivity));
         UpdateUi(ent);
@@ -500,7 +499,7 @@ public abstract class SharedBilliardsTableSystem : EntitySystem
                 MinShotPower, 1f);
         }
         // Power 0.4 gives a velocity of length 2 along the aim.
-        table.ShotVelocity = aim * (strength * 5f);
+        table.ShotVelocity = aim * (strength * BilliardsSimulation.MaxSpeed);
         table.Shots++;
         table.Shooter = args.Actor;
         table.Aimer = null;

@@ -178,7 +178,7 @@ public sealed class PolybiusRule : StationEventSystem<PolybiusRuleComponent>
         }
 
         // With no matching console there is no radio source, so the broadcast is skipped.
-        if (source is not { } message)
+        if (source is not { } radioSource)
             return;
 
         var broadcast = Loc.GetString(
@@ -189,7 +189,7 @@ public sealed class PolybiusRule : StationEventSystem<PolybiusRuleComponent>
             ("cost", Loc.GetString(comp.Cost)));
         // Index throws if the rule's account is not a known cargo account prototype.
         var channel = PrototypeManager.Index<CargoAccountPrototype>(comp.Account).RadioChannel;
-        _radio.SendRadioMessage(message, broadcast, channel, message);
+        _radio.SendRadioMessage(radioSource, broadcast, channel, radioSource);
     }
 
     /// <summary>

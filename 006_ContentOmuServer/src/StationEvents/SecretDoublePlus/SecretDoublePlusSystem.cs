@@ -77,11 +77,11 @@ public sealed class SecretDoublePlusSystem : GameRuleSystem<SecretDoublePlusComp
 
         // Raising a [0,1) roll to a power above 1 pulls it toward 0, which keeps the variation
         // near 1.0 more often.
-        float exponent = MathF.Pow(_random.NextFloat(), scheduler.ChaosChangeVariationExponent);
-        float variationMax = _random.Prob(0.5f) ? scheduler.ChaosChangeVariationMin : scheduler.ChaosChangeVariationMax;
+        float lerpAmount = MathF.Pow(_random.NextFloat(), scheduler.ChaosChangeVariationExponent);
+        float variationBound = _random.Prob(0.5f) ? scheduler.ChaosChangeVariationMin : scheduler.ChaosChangeVariationMax;
         // One coin flip picks which bound to lerp toward, so the round's multiplier lands between
         // 1.0 and either the min or the max.
-        scheduler.ChaosChangeVariation = MathHelper.Lerp(1.0f, variationMax, exponent);
+        scheduler.ChaosChangeVariation = MathHelper.Lerp(1.0f, variationBound, lerpAmount);
 
         LogMessage($"Using chaos change multiplier of {scheduler.ChaosChangeVariation}", true);
 
@@ -175,21 +175,21 @@ public sealed class SecretDoublePlusSystem : GameRuleSystem<SecretDoublePlusComp
 
         // The primary antag target is fixed from the starting budget and is not recomputed after
         // later picks.
-        float raw = -scheduler.ChaosScore * GetSavedChaosBudgetMultiplier(scheduler);
+        float primaryTarget = -scheduler.ChaosScore * GetSavedChaosBudgetMultiplier(scheduler);
 
         var roundStartEventDict = _prototypeManager.Index(scheduler.RoundStartAntagsWeightTable).Weights.ToDictionary();
         var roundStartEvents = BuildSelectedEventsFromDict(roundStartEventDict);
 
-        bool primairyRuleAdded = false;
+        bool primaryRuleAdded = false;
 
         // The loop ends once the budget is spent. The cap of 50 bounds it when picks keep failing
         // or, with IgnoreIncompatible, keep repeating.
         for (int i = 0; scheduler.ChaosScore < 0 && i < 50; i++)
         {
             var searchPool = baseAntagEvents;
-            var searchTarget = raw;
+            var searchTarget = primaryTarget;
 
-            if (primairyRuleAdded)
+            if (primaryRuleAdded)
             {
                 // After a primary starts, the pool switches and the target follows the remaining
                 // budget.
@@ -216,12 +216,12 @@ public sealed class SecretDoublePlusSystem : GameRuleSystem<SecretDoublePlusComp
 
             // ReadyPlayerCount is compared here, not the biased total used for chaos. A lone-run
             // rule is refused once any rule has started.
-            if (GameTicker.ReadyPlayerCount() >= pick.MinPlayers && !(primairyRuleAdded && isLoneSpawn))
+            if (GameTicker.ReadyPlayerCount() >= pick.MinPlayers && !(primaryRuleAdded && isLoneSpawn))
             {
                 LogMessage($"Roundstart rule chosen: {pick.Proto.ID} with score {pick.ChaosScore}", true);
 
                 StartRule(scheduler, pick, shouldScale: true);
-                primairyRuleAdded = true;
+                primaryRuleAdded = true;
 
                 if (!scheduler.IgnoreIncompatible && _prototypeManager.TryIndex<IncompatibleGameModesPrototype>(pick.Proto.ID, out var incompatible))
                 {

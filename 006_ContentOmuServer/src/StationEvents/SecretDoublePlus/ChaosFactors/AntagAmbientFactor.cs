@@ -52,9 +52,9 @@ public sealed partial class AntagAmbientFactor : ChaosFactor
         _objectives = _entityManager.System<SharedObjectivesSystem>();
         _roles = _entityManager.System<SharedRoleSystem>();
 
-        var chaosRanks = _proto.Index(ChaosRates);
+        var chaosRates = _proto.Index(ChaosRates);
 
-        foreach (var presenceChaosEntry in chaosRanks.Presence.Values)
+        foreach (var presenceChaosEntry in chaosRates.Presence.Values)
         {
             foreach (var antag in presenceChaosEntry.Antags)
             {
@@ -64,7 +64,7 @@ public sealed partial class AntagAmbientFactor : ChaosFactor
             }
         }
 
-        foreach (var objectiveChaosEntry in chaosRanks.Objectives.Values)
+        foreach (var objectiveChaosEntry in chaosRates.Objectives.Values)
         {
             foreach (var objectiveComponent in objectiveChaosEntry.Components)
             {
@@ -202,8 +202,8 @@ public sealed partial class AntagAmbientFactor : ChaosFactor
         var decayTime = curTime - ambient.ExpectedTime - firstSeen;
 
         // A zero DecayPeriod drops the multiplier straight to 0 once ExpectedTime has passed.
-        var percent = ambient.DecayPeriod != TimeSpan.Zero ? decayTime / ambient.DecayPeriod : 1;
+        var decayFraction = ambient.DecayPeriod != TimeSpan.Zero ? decayTime / ambient.DecayPeriod : 1;
 
-        return (1f - Math.Clamp((float) percent, 0f, 1f));
+        return (1f - Math.Clamp((float) decayFraction, 0f, 1f));
     }
 }

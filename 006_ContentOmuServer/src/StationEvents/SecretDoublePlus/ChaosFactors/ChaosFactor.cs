@@ -49,7 +49,7 @@ public abstract partial class ChaosFactor
         // Converts the per-second rate into an amount for this step.
         var chaos = CalculateChaos(context) * runTime;
 
-        SecretDoublePlusMetrics.ChaosFactor.WithLabels(GetType().Name, chaos < 0f ? "negative" : "positive").Inc(MathF.Abs(chaos));
+        SecretDoublePlusMetrics.ChaosFactor.WithLabels(GetType().Name, chaos < 0f ? SecretDoublePlusMetrics.Negative : SecretDoublePlusMetrics.Positive).Inc(MathF.Abs(chaos));
 
         return chaos;
     }

@@ -22,7 +22,7 @@ public sealed partial class LivingPlayersFactor : ChaosFactor
     /// </summary>
     protected override float CalculateChaos(ChaosContext context)
     {
-        var chaosReduced = 0;
+        var livingPlayers = 0;
         foreach (var player in _playerManager.Sessions.ToList())
         {
             // A session with no attached entity never counts as living.
@@ -30,9 +30,9 @@ public sealed partial class LivingPlayersFactor : ChaosFactor
                 _entityManager.HasComponent<HumanoidAppearanceComponent>(player.AttachedEntity) &&
                 !_entityManager.HasComponent<GhostComponent>(player.AttachedEntity))
             {
-                chaosReduced++;
+                livingPlayers++;
             }
         }
-        return chaosReduced * LivingChaosChange * context.Ramping;
+        return livingPlayers * LivingChaosChange * context.Ramping;
     }
 }
