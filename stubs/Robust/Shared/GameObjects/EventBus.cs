@@ -58,7 +58,7 @@ public sealed class EntityEventBus(EntityManager entityManager) : IEventBus
     private readonly Dictionary<Type, SubList> _directed = new();
     private readonly Dictionary<Type, SubList> _broadcast = new();
     private readonly Dictionary<Type, List<Action<object, EntitySessionEventArgs>>> _network = new();
-    private readonly ConcurrentDictionary<Type, MethodInfo> _raiseByType = new();
+    private readonly ConcurrentDictionary<(Type, string), MethodInfo> _raiseByType = new();
     private int _order;
 
     private void Add(Dictionary<Type, SubList> dict, Type evType, Subscription sub)
@@ -171,8 +171,8 @@ public sealed class EntityEventBus(EntityManager entityManager) : IEventBus
     private void Dispatch(object args, string method, EntityUid uid, bool broadcast)
     {
         var type = args.GetType();
-        var generic = _raiseByType.GetOrAdd(type, t => typeof(EntityEventBus)
-            .GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)!.MakeGenericMethod(t));
+        var generic = _raiseByType.GetOrAdd((type, method), key => typeof(EntityEventBus)
+            .GetMethod(key.Item2, BindingFlags.NonPublic | BindingFlags.Instance)!.MakeGenericMethod(key.Item1));
         try
         {
             generic.Invoke(this, [uid, args, broadcast]);
